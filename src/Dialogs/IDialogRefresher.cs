@@ -1,0 +1,10 @@
+namespace Dialogs
+{
+    /// <summary>
+    /// Takes no arguments, so an implementer refreshes from its own state.
+    /// </summary>
+    public interface IDialogRefresher
+    {
+        void UpdateDlg();
+    }
+}

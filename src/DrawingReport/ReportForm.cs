@@ -1,0 +1,152 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using System.Runtime.CompilerServices;
+
+namespace DrawingReport
+{
+    /// <summary>
+    /// Form holding one read-only style multiline text box that shows the drawing summary.
+    /// </summary>
+    public class ReportForm : Form
+    {
+        private IContainer components;
+
+        private TextBox textBox1;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public ReportForm()
+        {
+            InitializeComponent();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void DisplayReport(App.Shapes.Shape gerberImage)
+        {
+            // With no shape or no Group, nothing is shown: the text box stays empty and the title
+            // is unchanged.
+            if (gerberImage == null || gerberImage.Group == null)
+            {
+                return;
+            }
+            // This appends to the existing title, so each call to DisplayReport adds another ":
+            // label" suffix.
+            Text += string.Format( ": {0}" , gerberImage.Label );
+            string text = "Filename: " + gerberImage.Label + Environment.NewLine;
+            text = text + "Type: " + gerberImage.Description + Environment.NewLine;
+
+            // The format line is left out when there is no Context; the rest of the report still
+            // follows.
+            if (gerberImage.Context != null)
+            {
+                text += "Document Format: " + gerberImage.Context.DocumentIntComponentCount.ToString() + " x "
+                    + gerberImage.Context.DocumentChannelsCount.ToString() +
+                    " x " + gerberImage.Context.DocumentBitDepth.ToString() +
+                    " x " + gerberImage.Context.Format.DigitsLeft + "." +
+                    gerberImage.Context.Format.DigitsRight + Environment.NewLine;
+            }
+            // Values are scaled by 1.0 and marked with an inch sign unless the user setting is
+            // metric.
+            double num = 1.0;
+            string text2 = "\"";
+            if (Utilities.AppHelper.UserSettings.IsMetric())
+            {
+                num = 0.0254;
+                text2 = "mm";
+            }
+            text = text + Environment.NewLine + "Unit: " + Environment.NewLine;
+            text = text + "Width: " + Math.Round(gerberImage.GetBounds().Width * num, 4).ToString() + " " + text2 + Environment.NewLine;
+            text = text + "Height: " + Math.Round(gerberImage.GetBounds().Height * num, 4).ToString() + " " + text2 + Environment.NewLine;
+            // Area is scaled by the factor squared because both sides are scaled, e.g. 2 by 3 with
+            // factor 1.0 gives 6 "^2.
+            text = text + "Size: " + Math.Round(gerberImage.GetBounds().Height * gerberImage.GetBounds().Width * num * num, 4).ToString() + " " + text2 + "^2" + Environment.NewLine;
+            text = text + "Bounds left: " + Math.Round(gerberImage.GetBounds().GetLeft() * num, 4).ToString() + " " + text2 + Environment.NewLine;
+            text = text + "Bounds right: " + Math.Round(gerberImage.GetBounds().GetRight() * num, 4).ToString() + " " + text2 + Environment.NewLine;
+            text = text + "Bounds bottom: " + Math.Round(gerberImage.GetBounds().GetBottom() * num, 4).ToString() + " " + text2 + Environment.NewLine;
+            text = text + "Bounds top: " + Math.Round(gerberImage.GetBounds().GetTop() * num, 4).ToString() + " " + text2 + Environment.NewLine;
+            text = text + Environment.NewLine + "Objects: " + Environment.NewLine;
+            int num2 = 0;
+            int num3 = 0;
+            int num4 = 0;
+            int num5 = 0;
+            // The type tests run in order and the first match wins, so an item matching several
+            // types is counted once. Items matching none add to no category, which is why Total
+            // can exceed the sum of the four counts.
+            foreach (Board.Primitive gerberLayer in gerberImage.Group.Items)
+            {
+                if (gerberLayer is CadArcShapes.ArcShape)
+                {
+                    num3++;
+                }
+                else
+                {
+                    if (gerberLayer is App.Schematic.Graphics.SchematicLine)
+                    {
+                        num2++;
+                        continue;
+                    }
+                    if (gerberLayer is CadGeometry.SurfaceShape)
+                    {
+                        num5++;
+                        continue;
+                    }
+                    if (gerberLayer is Cad.PadSymbols.PadSymbol)
+                    {
+                        num4++;
+                    }
+                }
+            }
+            text = text + "\tD-Codes: " + num3.ToString() + Environment.NewLine;
+            text = text + "\tApertures: " + num5.ToString() + Environment.NewLine;
+            text = text + "\tRegions: " + num2.ToString() + Environment.NewLine;
+            text = text + "\tSteps: " + num4.ToString() + Environment.NewLine;
+            text += Environment.NewLine;
+            // Total is the full item count, not the sum of the category counts.
+            text = text + "\tTotal: " + gerberImage.Group.Items.Count.ToString() + Environment.NewLine;
+            textBox1.Text = text;
+            // Puts the caret at the start with nothing selected.
+            textBox1.Select(0, 0);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override void Dispose(bool disposing)
+        {
+            // Components are released only on an explicit dispose, not from the finalizer.
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void InitializeComponent()
+        {
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(ReportForm));
+            textBox1 = new TextBox();
+
+            SuspendLayout();
+
+            textBox1.Dock = DockStyle.Fill;
+            textBox1.Font = new Font( "Lucida Console" , 9.75f, FontStyle.Regular, GraphicsUnit.Point, 0);
+            textBox1.Location = new Point(0, 0);
+            textBox1.Multiline = true;
+            textBox1.Name = "textBox1";
+            textBox1.Size = new Size(361, 371);
+            textBox1.TabIndex = 0;
+            textBox1.WordWrap = false;
+
+            AutoScaleDimensions = new SizeF(6f, 13f);
+            AutoScaleMode = AutoScaleMode.Font;
+            ClientSize = new Size(361, 371);
+            Controls.Add(textBox1);
+            Icon = (Icon)resources.GetObject( "gerb" );
+            Name = "LayerStatsForm";
+            Text = "Stats";
+
+            ResumeLayout(false);
+            PerformLayout();
+        }
+    }
+}

@@ -1,0 +1,209 @@
+using Resources2;
+using Columns;
+using ListViewFilter;
+using System;
+using System.Text.RegularExpressions;
+
+namespace ListViewSortingObjects
+{
+	/// <summary>
+	/// Orders raw cell values, always ascending, with the same number, text and date rules as the
+	/// row comparer.
+	/// </summary>
+	internal class ListViewObjectComparer : System.Collections.IComparer
+	{
+		private int columnIndex;
+
+		private Columns.FilterSettings settings;
+
+		private ListViewFilter.LVFDataType dataType;
+
+		public ListViewObjectComparer(int column, Columns.FilterSettings filterSettings)
+		{
+			Bootstrap.Bootstrap.EnsureInitialized();
+			settings = filterSettings;
+			columnIndex = column;
+			// Out-of-range columns compare as plain text.
+			if (columnIndex >= 0 && columnIndex < settings.Host.Columns.Count)
+			{
+				dataType = settings.Host.Columns.GetDataType(columnIndex);
+			}
+			else
+			{
+				dataType = ListViewFilter.LVFDataType.String;
+			}
+		}
+
+		private bool IsDate(string value)
+		{
+			Regex first = new Regex(StringTable.Get(19666));
+			if (first.IsMatch(value))
+			{
+				return true;
+			}
+			Regex second = new Regex(StringTable.Get(19590));
+			if (second.IsMatch(value))
+			{
+				return true;
+			}
+			Regex third = new Regex(StringTable.Get(19628));
+			if (third.IsMatch(value))
+			{
+				return true;
+			}
+			return false;
+		}
+
+		private bool IsNumeric(string value)
+		{
+			try
+			{
+				if (value.Length == 0)
+				{
+					return false;
+				}
+				int dotCount = 0;
+				bool hasDigit = false;
+				for (int i = 0; i < value.Length; i++)
+				{
+					char c = value[i];
+					if (char.IsDigit(c))
+					{
+						hasDigit = true;
+						continue;
+					}
+					if (i == 0 && c == '-')
+					{
+						continue;
+					}
+					if (i > 0 && c == '.')
+					{
+						dotCount++;
+						if (dotCount > 1)
+						{
+							return false;
+						}
+						continue;
+					}
+					if (!hasDigit || c != ' ')
+					{
+						return false;
+					}
+					return true;
+				}
+				double.Parse(value, Utilities.AppHelper.NumberFormat);
+				return true;
+			}
+			catch
+			{
+				return false;
+			}
+		}
+
+		public int Compare(object a, object b)
+		{
+			// Null sorts before any value; two nulls are equal.
+			if (a == null && b != null)
+			{
+				return -1;
+			}
+			if (a != null && b == null)
+			{
+				return 1;
+			}
+			if (a == null && b == null)
+			{
+				return 0;
+			}
+			// A single pair with a non-date value switches this comparer to text for all later
+			// comparisons, since the field is overwritten.
+			if (dataType == ListViewFilter.LVFDataType.Date && (!IsDate(a.ToString()) || !IsDate(b.ToString())))
+			{
+				dataType = ListViewFilter.LVFDataType.String;
+			}
+			if (dataType == ListViewFilter.LVFDataType.Auto || dataType == ListViewFilter.LVFDataType.Number)
+			{
+				int result = 0;
+				try
+				{
+					// The casts assume string values; any other type throws here and the pair
+					// counts as equal.
+					string text = ((string)a).Replace(',', '.');
+					string text2 = ((string)b).Replace(',', '.');
+					bool firstIsNumber = IsNumeric(text);
+					bool secondIsNumber = IsNumeric(text2);
+					if (firstIsNumber & secondIsNumber)
+					{
+						double firstValue;
+						if (text.IndexOf(' ') >= 0)
+						{
+							// Only the text before the first space is parsed, so "12.5 kg"
+							// compares as 12.5.
+							firstValue = double.Parse(text.Substring(0, text.IndexOf(' ')), Utilities.AppHelper.NumberFormat);
+						}
+						else
+						{
+							firstValue = double.Parse(text, Utilities.AppHelper.NumberFormat);
+						}
+						double secondValue;
+						if (text2.IndexOf(' ') >= 0)
+						{
+							secondValue = double.Parse(text2.Substring(0, text2.IndexOf(' ')), Utilities.AppHelper.NumberFormat);
+						}
+						else
+						{
+							secondValue = double.Parse(text2, Utilities.AppHelper.NumberFormat);
+						}
+						if (firstValue < secondValue)
+						{
+							return -1;
+						}
+						if (firstValue > secondValue)
+						{
+							return 1;
+						}
+						return 0;
+					}
+					// Mixed or non-numeric pairs fall back to text comparison.
+					result = string.Compare(text, text2);
+				}
+				catch (Exception)
+				{
+				}
+				return result;
+			}
+			if (dataType == LVFDataType.String)
+			{
+				return string.Compare((string)a, (string)b);
+			}
+			if (dataType == ListViewFilter.LVFDataType.Date)
+			{
+				string text3 = (string)a;
+				string text4 = (string)b;
+				if (text3 != "" && text4 != "")
+				{
+					try
+					{
+						DateTime dateA = Convert.ToDateTime(text3);
+						DateTime dateB = Convert.ToDateTime(text4);
+						return DateTime.Compare(dateA, dateB);
+					}
+					catch
+					{
+						return 0;
+					}
+				}
+				// An empty value sorts before a filled one.
+				if (text3 == "")
+				{
+					return -1;
+				}
+				if (text4 == "")
+				{
+					return 1;
+				}
+			}
+			return 0;
+		}
+	}
+}
