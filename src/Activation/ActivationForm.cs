@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using System.ServiceModel;
 using quaterex;
 using PlaceholderTextBoxes;
-using GerberLogix;
+using GerberLanlerix;
 
 namespace Activation
 {
@@ -573,7 +573,7 @@ namespace Activation
 			labelText3.TabIndex = 0;
 			labelText3.Text = Resources2.StringTable.Get(53864);
 			pictureBoxLogo.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-			pictureBoxLogo.Image = GerberLogix.Properties.Resources.Logo_QuateRex;
+			pictureBoxLogo.Image = GerberLanlerix.Properties.Resources.Logo_QuateRex;
 			pictureBoxLogo.Location = new Point(12, 12);
 			pictureBoxLogo.Name = Resources2.StringTable.Get(9978);
 			pictureBoxLogo.Size = new Size(693, 143);

@@ -453,7 +453,7 @@ public struct RectangleD
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	public override string ToString()
 	{
-		return StringTable.Get(14056) + X.ToString(AppHelper.Culture) + StringTable.Get(14066) + Y.ToString(AppHelper.Culture) + StringTable.Get(14076) + Width.ToString(AppHelper.Culture) + StringTable.Get(14094) + Height.ToString(AppHelper.Culture) + StringTable.Get(14114);
+		return StringTable.Get(14056) + X.ToString(AppHelper.NumberFormat) + StringTable.Get(14066) + Y.ToString(AppHelper.NumberFormat) + StringTable.Get(14076) + Width.ToString(AppHelper.NumberFormat) + StringTable.Get(14094) + Height.ToString(AppHelper.NumberFormat) + StringTable.Get(14114);
 	}
 
 	/// <summary>
@@ -495,10 +495,10 @@ public struct RectangleD
 			// The fixed offsets 3, 3, 7 and 8 skip each marker's text, so they must match the
 			// lengths of the strings from StringTable.Get. Each value runs up to the next marker.
 			// Markers are searched from the start, so the order of marker entries matters.
-			X = double.Parse(text.Substring(xIndex + 3, yIndex - xIndex - 3), AppHelper.Culture);
-			Y = double.Parse(text.Substring(yIndex + 3, widthIndex - yIndex - 3), AppHelper.Culture);
-			Width = double.Parse(text.Substring(widthIndex + 7, heightIndex - widthIndex - 7), AppHelper.Culture);
-			Height = double.Parse(text.Substring(heightIndex + 8, endIndex - heightIndex - 8), AppHelper.Culture);
+			X = double.Parse(text.Substring(xIndex + 3, yIndex - xIndex - 3), AppHelper.NumberFormat);
+			Y = double.Parse(text.Substring(yIndex + 3, widthIndex - yIndex - 3), AppHelper.NumberFormat);
+			Width = double.Parse(text.Substring(widthIndex + 7, heightIndex - widthIndex - 7), AppHelper.NumberFormat);
+			Height = double.Parse(text.Substring(heightIndex + 8, endIndex - heightIndex - 8), AppHelper.NumberFormat);
 			return true;
 		}
 		catch (Exception)

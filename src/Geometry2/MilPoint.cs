@@ -94,8 +94,8 @@ namespace Geometry2
         {
             return string.Format(
                 StringTable.Get(14004),
-                X.ToString(AppHelper.FormatProvider),
-                Y.ToString(AppHelper.FormatProvider)
+                X.ToString(AppHelper.NumberFormat),
+                Y.ToString(AppHelper.NumberFormat)
             );
         }
 
@@ -108,15 +108,15 @@ namespace Geometry2
             {
                 return string.Format(
                     StringTable.Get(14004),
-                    X.ToString(StringTable.Get(14040), AppHelper.FormatProvider),
-                    Y.ToString(StringTable.Get(14040), AppHelper.FormatProvider)
+                    X.ToString(StringTable.Get(14040), AppHelper.NumberFormat),
+                    Y.ToString(StringTable.Get(14040), AppHelper.NumberFormat)
                 );
             }
             // 밀 -> mm 변환 (25.4mm/inch)
             return string.Format(
                 StringTable.Get(14004),
-                (X / 1000.0 * 25.4f).ToString(StringTable.Get(14048), AppHelper.FormatProvider),
-                (Y / 1000.0 * 25.4f).ToString(StringTable.Get(14048), AppHelper.FormatProvider)
+                (X / 1000.0 * 25.4f).ToString(StringTable.Get(14048), AppHelper.NumberFormat),
+                (Y / 1000.0 * 25.4f).ToString(StringTable.Get(14048), AppHelper.NumberFormat)
             );
         }
 
@@ -127,8 +127,8 @@ namespace Geometry2
             // number of digits must be from 0 to 15, or Math.Round throws.
             return string.Format(
                 StringTable.Get(14004),
-                Math.Round(X, a).ToString(AppHelper.FormatProvider),
-                Math.Round(Y, a).ToString(AppHelper.FormatProvider)
+                Math.Round(X, a).ToString(AppHelper.NumberFormat),
+                Math.Round(Y, a).ToString(AppHelper.NumberFormat)
             );
         }
 
@@ -137,8 +137,8 @@ namespace Geometry2
         {
             return string.Format(
                 StringTable.Get(14004),
-                Math.Round(X * g, a).ToString(AppHelper.FormatProvider),
-                Math.Round(Y * g, a).ToString(AppHelper.FormatProvider)
+                Math.Round(X * g, a).ToString(AppHelper.NumberFormat),
+                Math.Round(Y * g, a).ToString(AppHelper.NumberFormat)
             );
         }
 

@@ -321,5 +321,29 @@ namespace GerberViewerSettings
                 this.WriteString(Resources2.StringTable.Get(0x7ff4), Resources2.StringTable.Get(0x802e), value);
             }
         }
+
+        /// <summary>
+        /// The licence codes: the full code that activation stores, and the dated code of a test or
+        /// non-commercial licence. Empty when none is stored.
+        /// </summary>
+        public string GetFullLicenceCode()
+        {
+            return this.ReadString("Licence", "FullCode", "");
+        }
+
+        public void SetFullLicenceCode(string value)
+        {
+            this.WriteString("Licence", "FullCode", value);
+        }
+
+        public string GetDatedLicenceCode()
+        {
+            return this.ReadString("Licence", "DatedCode", "");
+        }
+
+        public void SetDatedLicenceCode(string value)
+        {
+            this.WriteString("Licence", "DatedCode", value);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -28,12 +29,101 @@ namespace IniFiles
 
 		#region API_function
 
-		//Next 2 are .dll wrapper functions
-		[DllImport("kernel32")]
-		private static extern long WritePrivateProfileString(string section, string key, string val, string filePath);
+		//Next 2 do the work of the kernel32 private-profile calls in managed code
+		private static long WritePrivateProfileString(string section, string key, string val, string filePath)
+		{
+			try
+			{
+				List<string> lines = File.Exists(filePath) ? new List<string>(File.ReadAllLines(filePath, Encoding.Default)) : new List<string>();
+				int sectionLine, sectionEnd;
+				int keyLine = FindProfileKey(lines, section, key, out sectionLine, out sectionEnd);
+				if (keyLine >= 0)
+				{
+					lines[keyLine] = key + "=" + val;
+				}
+				else if (sectionLine >= 0)
+				{
+					lines.Insert(sectionEnd, key + "=" + val);
+				}
+				else
+				{
+					lines.Add("[" + section + "]");
+					lines.Add(key + "=" + val);
+				}
+				File.WriteAllLines(filePath, lines.ToArray(), Encoding.Default);
+				return 1;
+			}
+			catch (Exception)
+			{
+				return 0;
+			}
+		}
 
-		[DllImport("kernel32")]
-		private static extern int GetPrivateProfileString(string section, string key, string def, StringBuilder retVal, int size, string filePath);
+		private static int GetPrivateProfileString(string section, string key, string def, StringBuilder retVal, int size, string filePath)
+		{
+			string value = (def ?? "").TrimEnd();
+			try
+			{
+				if (File.Exists(filePath))
+				{
+					List<string> lines = new List<string>(File.ReadAllLines(filePath, Encoding.Default));
+					int sectionLine, sectionEnd;
+					int keyLine = FindProfileKey(lines, section, key, out sectionLine, out sectionEnd);
+					if (keyLine >= 0)
+					{
+						value = lines[keyLine].Substring(lines[keyLine].IndexOf('=') + 1).Trim();
+						// A value in matching quotes is returned without them.
+						if (value.Length >= 2 && (value[0] == '"' || value[0] == '\'') && value[value.Length - 1] == value[0])
+						{
+							value = value.Substring(1, value.Length - 2);
+						}
+					}
+				}
+			}
+			catch (Exception)
+			{
+			}
+			if (value.Length > size - 1)
+			{
+				value = value.Substring(0, size - 1);
+			}
+			retVal.Append(value);
+			return value.Length;
+		}
+
+		/// <summary>
+		/// Line of the key in the section, or -1; names match without regard to case. sectionLine is the
+		/// section's header line (-1 if absent) and sectionEnd the line after its last entry.
+		/// </summary>
+		private static int FindProfileKey(List<string> lines, string section, string key, out int sectionLine, out int sectionEnd)
+		{
+			sectionLine = -1;
+			sectionEnd = lines.Count;
+			for (int i = 0; i < lines.Count; i++)
+			{
+				string line = lines[i].Trim();
+				if (line.StartsWith("[") && line.EndsWith("]"))
+				{
+					if (sectionLine >= 0)
+					{
+						sectionEnd = i;
+						break;
+					}
+					if (string.Compare(line.Substring(1, line.Length - 2).Trim(), section, true) == 0)
+					{
+						sectionLine = i;
+					}
+				}
+				else if (sectionLine >= 0 && !line.StartsWith(";") && line.IndexOf('=') > 0)
+				{
+					if (string.Compare(line.Substring(0, line.IndexOf('=')).Trim(), key, true) == 0)
+					{
+						return i;
+					}
+				}
+			}
+			return -1;
+		}
 	
 		#endregion //API_functions
 

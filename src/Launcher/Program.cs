@@ -41,7 +41,7 @@ namespace Launcher {
                         new UpdateChecker.UpdateCheckerForm();
                     }
 
-                    Utilities.AppHelper.ProgramType = GerberLogix.ProgramTypeEnum.Demo;
+                    Utilities.AppHelper.ProgramType = GerberLanlerix.ProgramTypeEnum.Demo;
                     bool blnUsers = false;
                     try
                     {
@@ -51,7 +51,7 @@ namespace Launcher {
                             {
                                 if (str.StartsWith(Resources2.StringTable.Get(20446)))
                                 {
-                                    Utilities.AppHelper.ProgramType = GerberLogix.ProgramTypeEnum.Professional;
+                                    Utilities.AppHelper.ProgramType = GerberLanlerix.ProgramTypeEnum.Professional;
                                     blnUsers = true;
                                     break;
                                 }
@@ -61,14 +61,14 @@ namespace Launcher {
                     catch
                     {
                         blnUsers = false;
-                        Utilities.AppHelper.ProgramType = GerberLogix.ProgramTypeEnum.Demo;
+                        Utilities.AppHelper.ProgramType = GerberLanlerix.ProgramTypeEnum.Demo;
                     }
 
                     if (blnUsers == false)
                     {
                         Licensing.LicenceManager.InitialiseLicences();
                         Licensing.LicenceManager.LicenceState ls = Licensing.LicenceManager.CheckLicence();
-                        if (ls == Licensing.LicenceManager.LicenceState.NoLicence || ls == Licensing.LicenceManager.LicenceState.InvalidLicence || ls == Licensing.LicenceManager.LicenceState.NotLicencedFloating)
+                        if (ls == Licensing.LicenceManager.LicenceState.NotLicenced || ls == Licensing.LicenceManager.LicenceState.InvalidLicence || ls == Licensing.LicenceManager.LicenceState.NotLicencedFloating)
                         {
                             if (ls == Licensing.LicenceManager.LicenceState.InvalidLicence)
                             {
@@ -108,7 +108,7 @@ namespace Launcher {
                                 if (lstState == Licensing.LicenceManager.LicenceState.LicenceFull)
                                 {
                                     blnLicence = true;
-                                    Utilities.AppHelper.ProgramType = GerberLogix.ProgramTypeEnum.Professional;
+                                    Utilities.AppHelper.ProgramType = GerberLanlerix.ProgramTypeEnum.Professional;
                                     if (!(frmSearchKey is ServerPicker.ServerAddressForm))
                                     {
                                         Utilities.AppHelper.IsActivated = true;
@@ -120,7 +120,7 @@ namespace Launcher {
                                     if (DateTime.Now.Ticks < Licensing.LicenceManager.GetLicenceDate().Ticks)
                                     {
                                         blnLicence = true;
-                                        Utilities.AppHelper.ProgramType = GerberLogix.ProgramTypeEnum.Demo;
+                                        Utilities.AppHelper.ProgramType = GerberLanlerix.ProgramTypeEnum.Demo;
                                         Utilities.AppHelper.IsActivated = true;
                                         break;
                                     }
@@ -134,7 +134,7 @@ namespace Launcher {
                                 else if (lstState == Licensing.LicenceManager.LicenceState.LicencePrivate)
                                 {
                                     blnLicence = true;
-                                    Utilities.AppHelper.ProgramType = GerberLogix.ProgramTypeEnum.Private;
+                                    Utilities.AppHelper.ProgramType = GerberLanlerix.ProgramTypeEnum.Private;
                                     Utilities.AppHelper.IsActivated = true;
                                     break;
                                 }
@@ -166,7 +166,7 @@ namespace Launcher {
                         }
                         else if (ls == Licensing.LicenceManager.LicenceState.LicenceFull)
                         {
-                            Utilities.AppHelper.ProgramType = GerberLogix.ProgramTypeEnum.Professional;
+                            Utilities.AppHelper.ProgramType = GerberLanlerix.ProgramTypeEnum.Professional;
                         }
                         else if (ls == Licensing.LicenceManager.LicenceState.LicenceDemo)
                         {
@@ -177,11 +177,11 @@ namespace Launcher {
                                     System.Diagnostics.Process.Start(Resources2.StringTable.Get(31820));
                                 }
                             }
-                            Utilities.AppHelper.ProgramType = GerberLogix.ProgramTypeEnum.Demo;
+                            Utilities.AppHelper.ProgramType = GerberLanlerix.ProgramTypeEnum.Demo;
                         }
                         else if (ls == Licensing.LicenceManager.LicenceState.LicencePrivate)
                         {
-                            Utilities.AppHelper.ProgramType = GerberLogix.ProgramTypeEnum.Private;
+                            Utilities.AppHelper.ProgramType = GerberLanlerix.ProgramTypeEnum.Private;
                         }
                         else
                         {

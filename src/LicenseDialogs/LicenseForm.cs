@@ -233,7 +233,7 @@ namespace LicenseDialogs
             licenseGroupBox.TabStop = false;
             licenseGroupBox.Text = Resources2.StringTable.Get(55730);
             helpPictureBox.Anchor = (AnchorStyles.Top | AnchorStyles.Right);
-            helpPictureBox.Image = RenreZo.Properties.Resources._109_AllAnnotations_Help_16x16_72;
+            helpPictureBox.Image = GerberLanlerix.Properties.Resources._109_AllAnnotations_Help_16x16_72;
             helpPictureBox.Location = new Point(516, 12);
             helpPictureBox.Name = Resources2.StringTable.Get(55790);
             helpPictureBox.Size = new Size(16, 16);
@@ -281,7 +281,7 @@ namespace LicenseDialogs
             okButton.UseVisualStyleBackColor = true;
             okButton.Click += new EventHandler(OkButton_Click);
             englishFlagPictureBox.Anchor = AnchorStyles.Top;
-            englishFlagPictureBox.Image = RenreZo.Properties.Resources.english;
+            englishFlagPictureBox.Image = GerberLanlerix.Properties.Resources.english;
             englishFlagPictureBox.Location = new Point(322, 7);
             englishFlagPictureBox.Name = Resources2.StringTable.Get(56212);
             englishFlagPictureBox.Size = new Size(30, 17);
@@ -289,7 +289,7 @@ namespace LicenseDialogs
             englishFlagPictureBox.TabIndex = 4;
             englishFlagPictureBox.TabStop = false;
             germanFlagPictureBox.Anchor = AnchorStyles.Top;
-            germanFlagPictureBox.Image = RenreZo.Properties.Resources.german;
+            germanFlagPictureBox.Image = GerberLanlerix.Properties.Resources.german;
             germanFlagPictureBox.Location = new Point(233, 7);
             germanFlagPictureBox.Name = Resources2.StringTable.Get(56250);
             germanFlagPictureBox.Size = new Size(30, 17);

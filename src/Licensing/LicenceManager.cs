@@ -214,9 +214,9 @@ namespace Licensing
             try
             {
                 if (!PrivateProre)
-                    return Utilities.AppHelper.UserSettings.GetFullLicenceCode();
+                    return Utilities.AppHelper.Selection.GetFullLicenceCode();
                 else
-                   return Utilities.AppHelper.UserSettings.GetDatedLicenceCode();
+                   return Utilities.AppHelper.Selection.GetDatedLicenceCode();
             }
             catch (Exception ex)
             {
@@ -228,9 +228,9 @@ namespace Licensing
             try
             {
                 if (!PrivateProre)
-                    Utilities.AppHelper.UserSettings.SetFullLicenceCode(value);
+                    Utilities.AppHelper.Selection.SetFullLicenceCode(value);
                 else
-                   Utilities.AppHelper.UserSettings.SetDatedLicenceCode(value);
+                   Utilities.AppHelper.Selection.SetDatedLicenceCode(value);
                 return true;
             }
             catch (Exception ex)

@@ -103,7 +103,14 @@ namespace Licensing
             StringBuilder volumeName = new StringBuilder(256);
             uint fileSystemFlags = 0u;
             StringBuilder fileSystemName = new StringBuilder(256);
-            GetVolumeInformation(Resources2.StringTable.Get(56496), volumeName, (uint)volumeName.Capacity, ref serialNumber, ref maxComponentLength, ref fileSystemFlags, fileSystemName, (uint)fileSystemName.Capacity);
+            try
+            {
+                GetVolumeInformation(Resources2.StringTable.Get(56496), volumeName, (uint)volumeName.Capacity, ref serialNumber, ref maxComponentLength, ref fileSystemFlags, fileSystemName, (uint)fileSystemName.Capacity);
+            }
+            catch (Exception)
+            {
+                // Where the native call is missing, as off Windows, this is a failure like any other.
+            }
             return Convert.ToString(serialNumber);
         }
 

@@ -14,7 +14,7 @@ using System.Xml.Linq;
 using Licensing;
 using Utilities;
 using Viewer;
-using NbHO1LfpNeA4vI274X;
+using FloatingLib;
 namespace Overlay
 {
 	public class InfoTooltip : Panel

@@ -311,13 +311,13 @@ namespace UpdateChecker
 				{
 					text += Resources2.StringTable.Get(98);
 				}
-				Compression.ZipReader zipReader = new Compression.ZipReader(packageStream);
-				Archive.ZipEntry entry;
+				ICSharpCode.SharpZipLib.Zip.ZipInputStream zipReader = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(packageStream);
+				ICSharpCode.SharpZipLib.Zip.ZipEntry entry;
 				int num = 0;
 				byte[] array = new byte[2048];
 				while ((entry = zipReader.GetNextEntry()) != null)
 				{
-					if (!entry.IsDirectory())
+					if (!entry.IsDirectory)
 					{
 						if (entry.Name.Contains("..") || entry.Name.IndexOfAny(new char[] { '"', '%' }) >= 0 || Path.IsPathRooted(entry.Name))
 						{

@@ -78,21 +78,21 @@ namespace Utilities
         #region Methods_may_be_dlls
 
         /// <summary>
-        /// Returns the windows temp folder, ending with a backslash.
+        /// Returns the temp folder, ending with a directory separator.
         /// </summary>
         public static string TempPath()
         {
             // Computed once and cached; later calls return the cached string.
             if (strTempPath.Length == 0)
             {
-                // Forward slashes are changed to backslashes so the trailing check below holds.
-                strTempPath = System.IO.Path.GetTempPath().Replace('/', '\\');
+                // Forward slashes are changed to the system's separator so the trailing check below holds.
+                strTempPath = System.IO.Path.GetTempPath().Replace('/', Path.DirectorySeparatorChar);
 
                 if (strTempPath.Length > 0)
                 {
-                    if (strTempPath[strTempPath.Length - 1] != '\\')
+                    if (strTempPath[strTempPath.Length - 1] != Path.DirectorySeparatorChar)
                     {
-                        strTempPath += "\\";
+                        strTempPath += Path.DirectorySeparatorChar;
                     }
                 }
             }

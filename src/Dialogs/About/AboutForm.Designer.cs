@@ -39,7 +39,7 @@ namespace Dialogs.About
 			autoUpdateCheckBox = new CheckBox();
 			((System.ComponentModel.ISupportInitialize)logoPictureBox).BeginInit();
 			this.SuspendLayout();
-			logoPictureBox.Image = GerberLogix.Properties.Resources.Logo_QuateRex;
+			logoPictureBox.Image = GerberLanlerix.Properties.Resources.Logo_QuateRex;
 			logoPictureBox.InitialImage = null;
 			logoPictureBox.Location = new Point(9, 12);
 			logoPictureBox.Name = StringTable.Get(41516);

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Windows.Forms;
-using GerberLogix;
+using GerberLanlerix;
 using Licensing;
 using Resources2;
 using Utilities;

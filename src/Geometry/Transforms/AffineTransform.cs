@@ -415,7 +415,7 @@ namespace Geometry.Transforms
 			//Transform the array of points
 			TransformVectors(rect);
 			//Return a new rectangle with the min and max points from the transformed array 
-			return Equality.GeometryMath.CreateRectangle(Math.Max(Math.Max(rect[0].X, rect[1].X), Math.Max(rect[2].X, rect[3].X)), Math.Max(Math.Max(rect[0].Y, rect[1].Y), Math.Max(rect[2].Y, rect[3].Y)), Math.Min(Math.Min(rect[0].X, rect[1].X), Math.Min(rect[2].X, rect[3].X)), Math.Min(Math.Min(rect[0].Y, rect[1].Y), Math.Min(rect[2].Y, rect[3].Y)));
+			return Equality.GeometryMath.BoundsFromExtents(Math.Max(Math.Max(rect[0].X, rect[1].X), Math.Max(rect[2].X, rect[3].X)), Math.Max(Math.Max(rect[0].Y, rect[1].Y), Math.Max(rect[2].Y, rect[3].Y)), Math.Min(Math.Min(rect[0].X, rect[1].X), Math.Min(rect[2].X, rect[3].X)), Math.Min(Math.Min(rect[0].Y, rect[1].Y), Math.Min(rect[2].Y, rect[3].Y)));
 		}
 
 		/// <summary>
