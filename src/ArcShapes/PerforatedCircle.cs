@@ -162,7 +162,7 @@ namespace ArcShapes
 
 		public override string ToString(int nDecimal)
 		{
-			if(AppHelper.UserSettings.IsMetric())
+			if(AppHelper.Selection.IsMetric())
 			{
 				// 25.4 converts inches to millimetres. Values are rounded after the conversion.
 				double od=Math.Round(OuterRadius*25.4f,nDecimal);

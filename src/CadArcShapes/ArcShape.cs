@@ -569,7 +569,7 @@ namespace CadArcShapes
 			string InFilled = IsPositive ? StringTable.Get(36298) : StringTable.Get(36288);
 			string MirrorText = IsMirrored ? StringTable.Get(59454) : StringTable.Get(59444);
 			
-			if(AppHelper.UserSettings.IsMetric())
+			if(AppHelper.Selection.IsMetric())
 			{
 				cx *= 25.4f;
 				cy *= 25.4f;
@@ -600,7 +600,7 @@ namespace CadArcShapes
 			
 			double mul = 1.0;
 			string UnitsToMeasurements = StringTable.Get(42264);
-			if(AppHelper.UserSettings.IsMetric())
+			if(AppHelper.Selection.IsMetric())
 			{
 				// 0.0254 is 25.4/1000, which matches the conversion in ToShortString. For example,
 				// 1000 becomes 25.4.

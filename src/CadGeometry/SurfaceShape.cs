@@ -237,7 +237,7 @@ namespace CadGeometry {
             if (Layer.Document.Settings.HideSelection.Enabled && IsSelected) { return;}
             // At very small zoom, or with highlighting turned off, a selected surface is drawn
             // like an unselected one in filled mode.
-            if (view.Scale < 0.100000001f || !AppHelper.UserSettings.HighlightSelection()) { Draw(graphics, canvas, fillBrush, pen, pen, CADClasses.DrawModeEnum.Filled, view, transform); return;}
+            if (view.Scale < 0.100000001f || !AppHelper.Selection.HighlightSelection()) { Draw(graphics, canvas, fillBrush, pen, pen, CADClasses.DrawModeEnum.Filled, view, transform); return;}
             GraphicsPath path = getGraphicPath();
             if (outlineOnly) {
                 graphics.DrawPath(new Pen(GetDrawColor(CADClasses.DrawModeEnum.Outline), AppHelper.ScaleStep), path);
@@ -289,7 +289,7 @@ namespace CadGeometry {
             if (!force && Bounds.Width * view.Scale < 5d) { return;}
             if (!force && Bounds.Height * view.Scale < 5d) { return;}
             double width, height;
-            if (AppHelper.UserSettings.UseMetric()) {
+            if (AppHelper.Selection.UseMetric()) {
                 // Bounds are in mils, so multiplying by 25.4 gives micrometres; for example 1000
                 // mils wide shows as 25400.
                 width = System.Math.Round(Bounds.Width * 25.4f, 0);
@@ -356,13 +356,13 @@ namespace CadGeometry {
             double width = Bounds.Width / 1000d;
             double height = Bounds.Height / 1000d;
             string polarity = IsPositive ? StringTable.Get(36298) : StringTable.Get(36288);
-            if (AppHelper.UserSettings.UseMetric()) {
+            if (AppHelper.Selection.UseMetric()) {
                 centerX *= 25.4f;
                 centerY *= 25.4f;
                 width *= 25.4f;
                 height *= 25.4f;
             }
-            return Layer.Name + StringTable.Get(59462) + GetDescription() + StringTable.Get(60158) + Math.Round(centerX, 2).ToString(AppHelper.Culture) + StringTable.Get(59496) + Math.Round(centerY, 2).ToString(AppHelper.Culture) + StringTable.Get(60192) + Math.Round(width, 2).ToString(AppHelper.Culture) + StringTable.Get(60216) + Math.Round(height, 2).ToString(AppHelper.Culture) + StringTable.Get(13996) + polarity;
+            return Layer.Name + StringTable.Get(59462) + GetDescription() + StringTable.Get(60158) + Math.Round(centerX, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(59496) + Math.Round(centerY, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(60192) + Math.Round(width, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(60216) + Math.Round(height, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(13996) + polarity;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -373,7 +373,7 @@ namespace CadGeometry {
             text = text + StringTable.Get(59612) + GetDescription() + StringTable.Get(13594);
             double factor = 1d;
             string unit = StringTable.Get(42264);
-            if (AppHelper.UserSettings.UseMetric()) {
+            if (AppHelper.Selection.UseMetric()) {
                 // One mil is 0.0254 millimetres, so 1000 mils show as 25.4.
                 factor = 0.0254;
                 unit = StringTable.Get(42276);

@@ -58,7 +58,7 @@ namespace ColorPalette
 			// unchecks it, which fires ApplyToLayersRadioButton_CheckedChanged. That handler
 			// enables the apertures group and writes the mode back. In the Default case no event
 			// fires and the designer's enabled states stand.
-			if (AppHelper.UserSettings.GetColorMode() == ColorPalette2.ColorMode.Default)
+			if (AppHelper.Selection.GetColorMode() == ColorPalette2.ColorMode.Default)
 			{
 				applyToLayersRadioButton.Checked = true;
 			}
@@ -73,10 +73,10 @@ namespace ColorPalette
 		private void ColorPaletteForm_Load(object sender, EventArgs e)
 		{
 			backgroundPanel.BackColor = AppHelper.BackColor;
-			cleanBackgroundRadioButton.Checked = AppHelper.UserSettings.GetCleanBackground();
+			cleanBackgroundRadioButton.Checked = AppHelper.Selection.GetCleanBackground();
 			// Setting Checked fires CleanBackgroundRadioButton_CheckedChanged, which writes the
 			// value just read back to the settings.
-			draftBackgroundRadioButton.Checked = !AppHelper.UserSettings.GetCleanBackground();
+			draftBackgroundRadioButton.Checked = !AppHelper.Selection.GetCleanBackground();
 		}
 
 		private void FillLayerList()
@@ -281,7 +281,7 @@ namespace ColorPalette
 
 		private void CleanBackgroundRadioButton_CheckedChanged(object sender, EventArgs e)
 		{
-			AppHelper.UserSettings.SetCleanBackground(cleanBackgroundRadioButton.Checked);
+			AppHelper.Selection.SetCleanBackground(cleanBackgroundRadioButton.Checked);
 		}
 
 		private void ApplyToLayersRadioButton_CheckedChanged(object sender, EventArgs e)
@@ -295,11 +295,11 @@ namespace ColorPalette
 				// Mapping: the layers radio stores ColorMode.Default and the apertures radio
 				// stores ColorMode.Layer. The constructor reads the setting with the same mapping,
 				// so change both together.
-				AppHelper.UserSettings.SetColorMode(ColorPalette2.ColorMode.Default);
+				AppHelper.Selection.SetColorMode(ColorPalette2.ColorMode.Default);
 			}
 			else
 			{
-				AppHelper.UserSettings.SetColorMode(ColorPalette2.ColorMode.Layer);
+				AppHelper.Selection.SetColorMode(ColorPalette2.ColorMode.Layer);
 			}
 		}
 

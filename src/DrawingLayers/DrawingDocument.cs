@@ -114,11 +114,11 @@ namespace DrawingLayers
 						// returned when the layer is deselected. In Layer mode the colour depends
 						// on the current list position, so reordering changes the colour the next
 						// time the layer is selected.
-						if(AppHelper.UserSettings.GetColorMode()==ColorPalette2.ColorMode.Default)
+						if(AppHelper.Selection.GetColorMode()==ColorPalette2.ColorMode.Default)
 						{
 							((Shape)layers[layerName]).SetColor(UserLayers.AcquireColor());
 						}
-						else if(AppHelper.UserSettings.GetColorMode()==ColorPalette2.ColorMode.Layer)
+						else if(AppHelper.Selection.GetColorMode()==ColorPalette2.ColorMode.Layer)
 						{
 							((Shape)layers[layerName]).SetColor(DefaultLayers.GetColor(layerNames.IndexOf(layerName)));
 						}
@@ -132,7 +132,7 @@ namespace DrawingLayers
 						displayedLayers.Remove(layerName);
 						// Only pooled Default-mode colours are released. Index-based colours need
 						// no release.
-						if(AppHelper.UserSettings.GetColorMode()==ColorPalette2.ColorMode.Default)
+						if(AppHelper.Selection.GetColorMode()==ColorPalette2.ColorMode.Default)
 						{
 							UserLayers.ReleaseColor(((Shape)layers[layerName]).GetColor());
 						}

@@ -34,12 +34,12 @@ namespace FileImport {
             ofd.Filter                  = "Gerber and Drill|*.gbr;*.gtl;*.gbl;*.gts;*.gbs;*.gto;*.gbo;*.gtp;*.gbp;*.gm1;*.gm2;*.gm3;*.art;*.pho;*.cmp;*.sol;*.smt;*.smb;*.spt;*.smp;*.ly1;*.ly2;*.ly3;*.ly4;*.ly5;*.ly6;*.ly7;*.ly8;*.ly9;*.ly10;*.ly11;*.ly12;*.ly13;*.ly14;*.ly15;*.ly16;*.lyr;*.GX2;*.GX3;*.reaminer;*.txt;*.drl;*.drd;*.exd;*.xln;*.txt|Gerber Files|*.gbr;*.gtl;*.gbl;*.gts;*.gbs;*.gto;*.gbo;*.gtp;*.gbp;*.gm1;*.gm2;*.gm3;*.art;*.pho;*.cmp;*.sol;*.smt;*.smb;*.spt;*.smp;*.ly1;*.ly2;*.ly3;*.ly4;*.ly5;*.ly6;*.ly7;*.ly8;*.ly9;*.ly10;*.ly11;*.ly12;*.ly13;*.ly14;*.ly15;*.ly16;*.lyr;*.GBX;|Drill Files|*.reaminer;*.txt;*.drl;*.drd;*.exd;*.xln;*.txt";
             ofd.FilterIndex             = 0;
             ofd.Multiselect             = true;
-            ofd.InitialDirectory = AppHelper.UserSettings.LastGerberDirectory;
+            ofd.InitialDirectory = AppHelper.Selection.LastGerberDirectory;
 
             if (ofd.ShowDialog(this) == DialogResult.OK) {
                 // The folder of the first selected file is remembered as the starting directory
                 // for the next browse.
-                AppHelper.UserSettings.LastGerberDirectory = Path.GetDirectoryName(ofd.FileName);
+                AppHelper.Selection.LastGerberDirectory = Path.GetDirectoryName(ofd.FileName);
                 // A new selection replaces the previous list rather than adding to it.
                 listBox.Controls.Clear ();
                 int loc = 0;
@@ -228,7 +228,7 @@ namespace FileImport {
 
             this.buttonOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
             this.buttonOK.Enabled = false;
-            this.buttonOK.Image = GerberLogix.Properties.Resources.Gear;
+            this.buttonOK.Image = GerberLanlerix.Properties.Resources.Gear;
             this.buttonOK.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.buttonOK.Location = new System.Drawing.Point(262, 310);
             this.buttonOK.Name = StringTable.Get(41008);
@@ -239,7 +239,7 @@ namespace FileImport {
             this.buttonOK.Click += new EventHandler(buttonOK_Click);
 
             this.buttonBrowse.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-            this.buttonBrowse.Image = GerberLogix.Properties.Resources.folderopen;
+            this.buttonBrowse.Image = GerberLanlerix.Properties.Resources.folderopen;
             this.buttonBrowse.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
             this.buttonBrowse.Location = new System.Drawing.Point(3, 310);
             this.buttonBrowse.Name = StringTable.Get(41076);

@@ -146,14 +146,14 @@ namespace FileInputControls
 				formatTextBox.BackColor = System.Drawing.Color.LightGreen;
 				outputNameTextBox.BackColor = System.Drawing.Color.LightGreen;
 				statusPictureBox.Visible = true;
-				statusPictureBox.Image = GerberLogix.Properties.Resources.info;
+				statusPictureBox.Image = GerberLanlerix.Properties.Resources.info;
 			}
 			else {
 				fileNameTextBox.BackColor = System.Drawing.Color.OrangeRed;
 				formatTextBox.BackColor = System.Drawing.Color.OrangeRed;
 				outputNameTextBox.BackColor = System.Drawing.Color.OrangeRed;
 				statusPictureBox.Visible = true;
-				statusPictureBox.Image = GerberLogix.Properties.Resources.error;
+				statusPictureBox.Image = GerberLanlerix.Properties.Resources.error;
 			}
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]

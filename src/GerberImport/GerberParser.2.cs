@@ -119,7 +119,7 @@ namespace GerberImport
 			{
 				// Rotation is parsed with the application's number culture, while coordinates go
 				// through ParseLength.
-				double rotation = double.Parse(TakeToken(ref text, ','), AppHelper.NumberCulture);
+				double rotation = double.Parse(TakeToken(ref text, ','), AppHelper.NumberFormat);
 				if (rotation != 0d)
 				{
 					curve.Rotate(rotation);
@@ -163,7 +163,7 @@ namespace GerberImport
 			ParseLength(TakeToken(ref text, ','));
 			ParseLength(TakeToken(ref text, ','));
 			double diameter = ParseLength(TakeToken(ref text, ','));
-			double rotation = double.Parse(TakeToken(ref text, ','), AppHelper.NumberCulture);
+			double rotation = double.Parse(TakeToken(ref text, ','), AppHelper.NumberFormat);
 			// Vertices are evenly spaced on a circle of radius diameter/2, starting on the +X
 			// axis. For example, 6 vertices give 60° steps, and a diameter of 10 puts the first
 			// vertex at (5,0). A count of zero or less adds no contour.

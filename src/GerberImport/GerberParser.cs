@@ -592,12 +592,12 @@ namespace GerberImport
                 string apDef = TakeToken(ref currentLine, 'B');
 
                 Options._formatScaleFactorA = double.Parse(TakeToken(ref currentLine, '*'),
-                                                           AppHelper.CultureEnglishUs);
+                                                           AppHelper.NumberFormat);
 
                 TakeToken(ref apDef, 'A');
 
 
-                Options._formatFactorA = double.Parse(apDef, AppHelper.CultureEnglishUs);
+                Options._formatFactorA = double.Parse(apDef, AppHelper.NumberFormat);
 
                 return true;
             }
@@ -697,7 +697,7 @@ namespace GerberImport
                     if (currentLine.Length > 0)
                     {
                         Options._stepAndRepeatTranslateY = double.Parse(
-                            TakeToken(ref currentLine, '*'), AppHelper.CultureEnglishUs);
+                            TakeToken(ref currentLine, '*'), AppHelper.NumberFormat);
 
                         if (Options._units == InputFilter.unit_t.MM)
                         {
@@ -716,7 +716,7 @@ namespace GerberImport
                     if (repYpos.Length > 0)
                     {
                         Options._stepAndRepeatTranslateX = double.Parse(repYpos,
-                                                                        AppHelper.CultureEnglishUs);
+                                                                        AppHelper.NumberFormat);
                         if (Options._units == InputFilter.unit_t.MM)
                         {
                             Options._stepAndRepeatTranslateX = Options._stepAndRepeatTranslateX/25.4f*1000;
@@ -733,7 +733,7 @@ namespace GerberImport
                     if (repXpos.Length > 0)
                     {
                         Options._imageRepeatXPos = int.Parse(TakeToken(ref repXpos, '*'),
-                                                             AppHelper.CultureEnglishUs);
+                                                             AppHelper.NumberFormat);
                     }
                     else
                     {
@@ -743,7 +743,7 @@ namespace GerberImport
                     if (repYpos.Length > 0)
                     {
                         Options._imageRepeatYPos = int.Parse(TakeToken(ref repYpos, '*'),
-                                                             AppHelper.CultureEnglishUs);
+                                                             AppHelper.NumberFormat);
                     }
                     else
                     {

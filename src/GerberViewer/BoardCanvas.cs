@@ -57,7 +57,7 @@ namespace GerberViewer
 			try
 			{
                 double ratio = 1;
-                if (Utilities.AppHelper.UserSettings.IsInchDisplay())
+                if (Utilities.AppHelper.Selection.IsInchDisplay())
                 {
                     ratio = 25.4;
                 }
@@ -148,7 +148,7 @@ namespace GerberViewer
 					// 80, 160, 240, 320, 400.
 					String strReal = Math.Round((1 * i * RealRealLen / Sect),1).ToString();
                     stringsize = Graph.GetGraphics().MeasureString(strReal, f);
-                    if (Utilities.AppHelper.UserSettings.IsInchDisplay())
+                    if (Utilities.AppHelper.Selection.IsInchDisplay())
                     {
                         // Only the last tick gets the unit suffix. The inch-display and metric
                         // branches each choose between two suffixes by IsInch.
@@ -247,7 +247,7 @@ namespace GerberViewer
 					// The centred message is drawn only for the Professional type or a registered
 					// main window. It is drawn twice with a 1 px offset, dark red under white, to
 					// give a shadow.
-					if (Utilities.AppHelper.ProgramType == RenreZo.ProgramTypeEnum.Professional || !Utilities.AppHelper.MainWindow.IsUnregistered)
+					if (Utilities.AppHelper.ProgramType == GerberLanlerix.ProgramTypeEnum.Professional || !Utilities.AppHelper.MainWindow.IsUnregistered)
 					{
 						using (Font ff = new Font(Resources2.StringTable.Get(59142), 16, FontStyle.Italic))
 						{
@@ -295,7 +295,7 @@ namespace GerberViewer
 					imggraph.EndContainer(graph2);
 					// Professional builds draw no edition label over a loaded board. The other
 					// types always do.
-					if (Utilities.AppHelper.ProgramType != RenreZo.ProgramTypeEnum.Professional)
+					if (Utilities.AppHelper.ProgramType != GerberLanlerix.ProgramTypeEnum.Professional)
 					{
 							this.OutPutVersionInfo(oBufGraph);
 					}
@@ -309,7 +309,7 @@ namespace GerberViewer
 				using (Graphics RGraph = oBufGraph.GetGraphics())
 				{
 					RGraph.Clear(Utilities.AppHelper.TextColor);
-					if (Utilities.AppHelper.ProgramType == RenreZo.ProgramTypeEnum.Professional || !Utilities.AppHelper.MainWindow.IsUnregistered)
+					if (Utilities.AppHelper.ProgramType == GerberLanlerix.ProgramTypeEnum.Professional || !Utilities.AppHelper.MainWindow.IsUnregistered)
 					{
 						using (Font ff = new Font(Resources2.StringTable.Get(59142), 16, FontStyle.Italic))
 						{
@@ -331,17 +331,17 @@ namespace GerberViewer
 		{
 			using (Font f = new Font(Resources2.StringTable.Get(59142), 12, FontStyle.Italic))
 			{
-				if (Utilities.AppHelper.ProgramType == RenreZo.ProgramTypeEnum.Professional)
+				if (Utilities.AppHelper.ProgramType == GerberLanlerix.ProgramTypeEnum.Professional)
 				{
 					SizeF size = oBufGraph.GetGraphics().MeasureString(Resources2.StringTable.Get(41376), f);
 					oBufGraph.GetGraphics().DrawString(Resources2.StringTable.Get(41376), f, Brushes.White, (float)CoordinatesForRendering.ViewWidth - (int)size.Width - 20, (float)CoordinatesForRendering.ViewHeight - (int)size.Height - 20);
 				}
-				else if (Utilities.AppHelper.ProgramType == RenreZo.ProgramTypeEnum.Demo)
+				else if (Utilities.AppHelper.ProgramType == GerberLanlerix.ProgramTypeEnum.Demo)
 				{
 					SizeF size = oBufGraph.GetGraphics().MeasureString(Resources2.StringTable.Get(59210), f);
 					oBufGraph.GetGraphics().DrawString(Resources2.StringTable.Get(59210), f, Brushes.White, (float)CoordinatesForRendering.ViewWidth - (int)size.Width - 20, (float)CoordinatesForRendering.ViewHeight - (int)size.Height - 20);
 				}
-				else if (Utilities.AppHelper.ProgramType == RenreZo.ProgramTypeEnum.Standard)
+				else if (Utilities.AppHelper.ProgramType == GerberLanlerix.ProgramTypeEnum.Standard)
 				{
 					SizeF size = oBufGraph.GetGraphics().MeasureString(Resources2.StringTable.Get(59238), f);
 					size = oBufGraph.GetGraphics().MeasureString(Resources2.StringTable.Get(59238), f);
@@ -406,10 +406,10 @@ namespace GerberViewer
 				PixelProcessing.PixelFilters.ReplaceColor(ref oBufGraph, Utilities.AppHelper.TextColor, Color.White);
 				if (InitWithWatermark)
 				{
-					if (Utilities.AppHelper.ProgramType != RenreZo.ProgramTypeEnum.Professional)
+					if (Utilities.AppHelper.ProgramType != GerberLanlerix.ProgramTypeEnum.Professional)
 					{
 						string StrVersion = Resources2.StringTable.Get(59210);
-						if (Utilities.AppHelper.ProgramType == RenreZo.ProgramTypeEnum.Standard)
+						if (Utilities.AppHelper.ProgramType == GerberLanlerix.ProgramTypeEnum.Standard)
 						{
 							StrVersion = Resources2.StringTable.Get(59238);
 						}

@@ -176,7 +176,7 @@ namespace ImageSizeDialogs
                         CheckPathExists = true,
                         FilterIndex = 0,
                         Title = Resources2.StringTable.Get(0x9a84),
-                        InitialDirectory = AppHelper.UserSettings.LastPictureSaveDir
+                        InitialDirectory = AppHelper.Selection.LastPictureSaveDir
                     };
                     // If the file dialog is cancelled, the export dialog stays open and
                     // DialogResult stays Cancel.
@@ -184,7 +184,7 @@ namespace ImageSizeDialogs
                     {
                         this.SavePath = dialog.FileName;
                         // Remembers the folder for the next export.
-                        AppHelper.UserSettings.LastPictureSaveDir = Path.GetDirectoryName(this.SavePath);
+                        AppHelper.Selection.LastPictureSaveDir = Path.GetDirectoryName(this.SavePath);
                         // Setting OK before closing is what tells the caller to read SavePath,
                         // Width and Height.
                         base.DialogResult = DialogResult.OK;

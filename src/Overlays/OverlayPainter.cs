@@ -32,7 +32,7 @@ namespace Overlays
 		{
 			// Returns early when all three info kinds are off, avoiding a walk over every
 			// primitive.
-			if (!Utilities.AppHelper.UserSettings.ShowLineInfo && !Utilities.AppHelper.UserSettings.ShowPadInfo && !Utilities.AppHelper.UserSettings.ShowSurfaceInfo)
+			if (!Utilities.AppHelper.Selection.ShowLineInfo && !Utilities.AppHelper.Selection.ShowPadInfo && !Utilities.AppHelper.Selection.ShowSurfaceInfo)
 			{
 				return;
 			}
@@ -79,7 +79,7 @@ namespace Overlays
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void PrintItems(Graphics graphics, RectangleD exportDisplayWindow, ViewTransform options)
 		{
-			if (!Utilities.AppHelper.UserSettings.ShowLineInfo && !Utilities.AppHelper.UserSettings.ShowPadInfo && !Utilities.AppHelper.UserSettings.ShowSurfaceInfo)
+			if (!Utilities.AppHelper.Selection.ShowLineInfo && !Utilities.AppHelper.Selection.ShowPadInfo && !Utilities.AppHelper.Selection.ShowSurfaceInfo)
 			{
 				return;
 			}
@@ -117,7 +117,7 @@ namespace Overlays
 		private bool ShouldDrawInfo(Primitive primitive)
 		{
 			// Each primitive type is gated by its own setting; other types never get labels.
-			return primitive is SchematicLine && Utilities.AppHelper.UserSettings.ShowLineInfo || primitive is PadSymbol && Utilities.AppHelper.UserSettings.ShowPadInfo || primitive is SurfaceShape && Utilities.AppHelper.UserSettings.ShowSurfaceInfo;
+			return primitive is SchematicLine && Utilities.AppHelper.Selection.ShowLineInfo || primitive is PadSymbol && Utilities.AppHelper.Selection.ShowPadInfo || primitive is SurfaceShape && Utilities.AppHelper.Selection.ShowSurfaceInfo;
 		}
 	}
 }

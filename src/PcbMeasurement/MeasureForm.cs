@@ -102,12 +102,12 @@ namespace PcbMeasurement
 			// transform used when drawing the overlay.
 			plGoldenPen = new Pen(System.Drawing.Color.White, 0.0001F);
 			isAutoMetric = true;
-			start = AppHelper.NullPoint;
-			end = AppHelper.NullPoint;
+			start = AppHelper.NoMilPoint;
+			end = AppHelper.NoMilPoint;
 			this.mainForm = mainForm;
 			InitializeComponent();
 
-			isAutoMetric = AppHelper.UserSettings.IsMetric();
+			isAutoMetric = AppHelper.Selection.IsMetric();
 			if (!isAutoMetric)
 			{
 				lblAutoMesTxt.Text = StringTable.Get(42264);
@@ -180,7 +180,7 @@ namespace PcbMeasurement
                             polygon.Select(true);
 
                             this.isMouseDown = true;
-                            this.start = this.end = AppHelper.NullPoint;
+                            this.start = this.end = AppHelper.NoMilPoint;
                             this.lastShowPolygon = polygon.getPolygon();
                         }
                     }
@@ -220,8 +220,8 @@ namespace PcbMeasurement
                 }
                 else if (this.nowMeasureState == MeasureType.AnnularRing)
                 {
-                    this.start = AppHelper.NullPoint;
-                    this.end = AppHelper.NullPoint;
+                    this.start = AppHelper.NoMilPoint;
+                    this.end = AppHelper.NoMilPoint;
                     this.isMouseDown = true;
                     Hashtable hashtable = null;
                     hashtable = this.mainForm.Document.FindPrimitivesAt(startPoint, false);
@@ -302,7 +302,7 @@ namespace PcbMeasurement
 			{
 				this.isMouseDown = this.hasEndPoint = false;
 				this.lastShowPolygon = this.currentShowPolygon = null;
-				this.start = this.end = AppHelper.NullPoint;
+				this.start = this.end = AppHelper.NoMilPoint;
 
 				// Object modes selected primitives in the document, so that selection is cleared
 				// and the whole view redrawn. Other modes only need the overlay repainted.
@@ -947,8 +947,8 @@ namespace PcbMeasurement
 		/// </summary>
 		public void UpdateReadout(bool addToReport)
 		{
-            bool isMetric = AppHelper.UserSettings.IsMetric();
-			if(start != AppHelper.NullPoint && end != AppHelper.NullPoint)
+            bool isMetric = AppHelper.Selection.IsMetric();
+			if(start != AppHelper.NoMilPoint && end != AppHelper.NoMilPoint)
 			{
 				// Metric uses one more decimal, 5 places against 4.
 				int nPrecision = 4;
@@ -1128,7 +1128,7 @@ namespace PcbMeasurement
             // and the drawn distances follow the current setting.
             if (s == rbMethodAuto)
             {
-                this.isAutoMetric = AppHelper.UserSettings.IsMetric();
+                this.isAutoMetric = AppHelper.Selection.IsMetric();
                 if (!this.isAutoMetric)
                     lblAutoMesTxt.Text = StringTable.Get(42264);
                 else
@@ -1383,7 +1383,7 @@ namespace PcbMeasurement
                     g.ScaleTransform((float)this.mainForm.Document.Transform.Scale, -(float)this.mainForm.Document.Transform.Scale);
                     try
                     {
-                        if (this.start != AppHelper.NullPoint && this.end != AppHelper.NullPoint)
+                        if (this.start != AppHelper.NoMilPoint && this.end != AppHelper.NoMilPoint)
                         {
                             if (this.start != this.end)
                             {

@@ -1543,11 +1543,11 @@ namespace PolygonOps
                                         // The invalid point and the origin both mean "no hit". A
                                         // real intersection exactly at the origin is therefore
                                         // dropped.
-                                        if (hit != AppHelper.InvalidPoint && hit != MilPoint.Origin && !points.Contains(hit))
+                                        if (hit != AppHelper.NoMilPoint && hit != MilPoint.Origin && !points.Contains(hit))
                                         {
                                             points.Add(hit);
                                         }
-                                        if (hit2 != AppHelper.InvalidPoint && hit2 != MilPoint.Origin && hit != hit2 && !points.Contains(hit2))
+                                        if (hit2 != AppHelper.NoMilPoint && hit2 != MilPoint.Origin && hit != hit2 && !points.Contains(hit2))
                                         {
                                             points.Add(hit2);
                                         }
@@ -1574,11 +1574,11 @@ namespace PolygonOps
                                     hit2 = MilPoint.Origin;
                                     if (IntersectEdges(otherEdge, edge, ref hit, ref hit2))
                                     {
-                                        if (hit != AppHelper.InvalidPoint && hit != MilPoint.Origin && !points.Contains(hit))
+                                        if (hit != AppHelper.NoMilPoint && hit != MilPoint.Origin && !points.Contains(hit))
                                         {
                                             points.Add(hit);
                                         }
-                                        if (hit2 != AppHelper.InvalidPoint && hit2 != MilPoint.Origin && hit != hit2 && !points.Contains(hit2))
+                                        if (hit2 != AppHelper.NoMilPoint && hit2 != MilPoint.Origin && hit != hit2 && !points.Contains(hit2))
                                         {
                                             points.Add(hit2);
                                         }
@@ -1606,11 +1606,11 @@ namespace PolygonOps
                                 hit2 = MilPoint.Origin;
                                 if (IntersectEdges(otherEdge, edge, ref hit, ref hit2))
                                 {
-                                    if (hit != AppHelper.InvalidPoint && hit != MilPoint.Origin && !points.Contains(hit))
+                                    if (hit != AppHelper.NoMilPoint && hit != MilPoint.Origin && !points.Contains(hit))
                                     {
                                         points.Add(hit);
                                     }
-                                    if (hit2 != AppHelper.InvalidPoint && hit2 != MilPoint.Origin && hit != hit2 && !points.Contains(hit2))
+                                    if (hit2 != AppHelper.NoMilPoint && hit2 != MilPoint.Origin && hit != hit2 && !points.Contains(hit2))
                                     {
                                         points.Add(hit2);
                                     }
@@ -1637,11 +1637,11 @@ namespace PolygonOps
                                 hit2 = MilPoint.Origin;
                                 if (IntersectEdges(edge, otherEdge, ref hit, ref hit2))
                                 {
-                                    if (hit != AppHelper.InvalidPoint && hit != MilPoint.Origin && !points.Contains(hit))
+                                    if (hit != AppHelper.NoMilPoint && hit != MilPoint.Origin && !points.Contains(hit))
                                     {
                                         points.Add(hit);
                                     }
-                                    if (hit2 != AppHelper.InvalidPoint && hit2 != MilPoint.Origin && hit != hit2 && !points.Contains(hit2))
+                                    if (hit2 != AppHelper.NoMilPoint && hit2 != MilPoint.Origin && hit != hit2 && !points.Contains(hit2))
                                     {
                                         points.Add(hit2);
                                     }
@@ -1675,11 +1675,11 @@ namespace PolygonOps
                         {
                             // Keys are the hit points and values are the edges hit. The first edge
                             // to report a point keeps it.
-                            if (hit != AppHelper.InvalidPoint && hit != MilPoint.Origin && !hits.ContainsKey(hit))
+                            if (hit != AppHelper.NoMilPoint && hit != MilPoint.Origin && !hits.ContainsKey(hit))
                             {
                                 hits.Add(hit, edge);
                             }
-                            if (hit2 != AppHelper.InvalidPoint && hit2 != MilPoint.Origin && hit != hit2 && !hits.ContainsKey(hit2))
+                            if (hit2 != AppHelper.NoMilPoint && hit2 != MilPoint.Origin && hit != hit2 && !hits.ContainsKey(hit2))
                             {
                                 hits.Add(hit2, edge);
                             }
@@ -1698,11 +1698,11 @@ namespace PolygonOps
                         hit2 = MilPoint.Origin;
                         if (IntersectEdges(edge, line, ref hit, ref hit2))
                         {
-                            if (hit != AppHelper.InvalidPoint && hit != MilPoint.Origin && !hits.ContainsKey(hit))
+                            if (hit != AppHelper.NoMilPoint && hit != MilPoint.Origin && !hits.ContainsKey(hit))
                             {
                                 hits.Add(hit, edge);
                             }
-                            if (hit2 != AppHelper.InvalidPoint && hit2 != MilPoint.Origin && hit != hit2 && !hits.ContainsKey(hit2))
+                            if (hit2 != AppHelper.NoMilPoint && hit2 != MilPoint.Origin && hit != hit2 && !hits.ContainsKey(hit2))
                             {
                                 hits.Add(hit2, edge);
                             }

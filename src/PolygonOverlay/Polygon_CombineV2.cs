@@ -29,7 +29,7 @@ namespace PolygonOverlay { public class OverlayProcessor {
             // Intersection routines leave Origin or InvalidPoint in an output they did not fill,
             // so those values are never used as split points. A real crossing at the origin is
             // skipped too.
-            if (pt == Geometry2.MilPoint.Origin || pt == Utilities.AppHelper.InvalidPoint ) return;
+            if (pt == Geometry2.MilPoint.Origin || pt == Utilities.AppHelper.NoMilPoint ) return;
             if (ht.ContainsKey(a))
             {
                ArrayList l = (ArrayList)ht[a];

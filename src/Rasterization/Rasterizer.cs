@@ -227,7 +227,7 @@ namespace Rasterization
 					new Geometry2.MilPoint(x1, y1),
 						new Geometry2.MilPoint(0, 0),
 						new Geometry2.MilPoint(0, pView.Height), false);
-				if(ipPoint == Utilities.AppHelper.InvalidPoint)
+				if(ipPoint == Utilities.AppHelper.NoMilPoint)
 				{
 					Console.WriteLine(Resources2.StringTable.Get(18630));
 				}
@@ -242,7 +242,7 @@ namespace Rasterization
 					new Geometry2.MilPoint(x1, y1),
 						new Geometry2.MilPoint(pView.GetWidth(), pView.Height),
 						new Geometry2.MilPoint(pView.GetWidth(), 0), false);
-				if(ipPoint == Utilities.AppHelper.InvalidPoint)
+				if(ipPoint == Utilities.AppHelper.NoMilPoint)
 				{
 					Console.WriteLine(Resources2.StringTable.Get(18658));
 				}

@@ -208,19 +208,19 @@ namespace Segments
                     string text = a.Substring(0, a.IndexOf(separator));
                     // Numbers are parsed with the application culture, so the text must use that
                     // culture's decimal format.
-                    start.X = double.Parse(text, Utilities.AppHelper.Culture);
+                    start.X = double.Parse(text, Utilities.AppHelper.NumberFormat);
                     // Each step cuts the consumed part off the front, so the fields must appear in
                     // exactly this order.
                     a = a.Substring(a.IndexOf(separator) + 1).Trim();
                     text = a.Substring(0, a.IndexOf(endMarker));
-                    start.Y = double.Parse(text, Utilities.AppHelper.Culture);
+                    start.Y = double.Parse(text, Utilities.AppHelper.NumberFormat);
 
                     a = a.Substring(a.IndexOf(startMarker) + 1);
                     text = a.Substring(0, a.IndexOf(separator));
-                    end.X = double.Parse(text, Utilities.AppHelper.Culture);
+                    end.X = double.Parse(text, Utilities.AppHelper.NumberFormat);
                     a = a.Substring(a.IndexOf(separator) + 1).Trim();
                     text = a.Substring(0, a.IndexOf(endMarker));
-                    end.Y = double.Parse(text, Utilities.AppHelper.Culture);
+                    end.Y = double.Parse(text, Utilities.AppHelper.NumberFormat);
 
                     return new Curves.LineEdge(start, end);
                 }
@@ -233,24 +233,24 @@ namespace Segments
 
                     a = a.Substring(a.IndexOf(startMarker) + 1);
                     string text2 = a.Substring(0, a.IndexOf(separator));
-                    arcStart.X = double.Parse(text2, Utilities.AppHelper.Culture);
+                    arcStart.X = double.Parse(text2, Utilities.AppHelper.NumberFormat);
                     a = a.Substring(a.IndexOf(separator) + 1).Trim();
                     text2 = a.Substring(0, a.IndexOf(endMarker));
-                    arcStart.Y = double.Parse(text2, Utilities.AppHelper.Culture);
+                    arcStart.Y = double.Parse(text2, Utilities.AppHelper.NumberFormat);
 
                     a = a.Substring(a.IndexOf(startMarker) + 1);
                     text2 = a.Substring(0, a.IndexOf(separator));
-                    arcEnd.X = double.Parse(text2, Utilities.AppHelper.Culture);
+                    arcEnd.X = double.Parse(text2, Utilities.AppHelper.NumberFormat);
                     a = a.Substring(a.IndexOf(separator) + 1).Trim();
                     text2 = a.Substring(0, a.IndexOf(endMarker));
-                    arcEnd.Y = double.Parse(text2, Utilities.AppHelper.Culture);
+                    arcEnd.Y = double.Parse(text2, Utilities.AppHelper.NumberFormat);
 
                     a = a.Substring(a.IndexOf(startMarker) + 1);
                     text2 = a.Substring(0, a.IndexOf(separator));
-                    control.X = double.Parse(text2, Utilities.AppHelper.Culture);
+                    control.X = double.Parse(text2, Utilities.AppHelper.NumberFormat);
                     a = a.Substring(a.IndexOf(separator) + 1).Trim();
                     text2 = a.Substring(0, a.IndexOf(endMarker));
-                    control.Y = double.Parse(text2, Utilities.AppHelper.Culture);
+                    control.Y = double.Parse(text2, Utilities.AppHelper.NumberFormat);
 
                     // Point order in the text is start, end, control, matching the constructor
                     // arguments.

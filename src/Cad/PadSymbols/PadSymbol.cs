@@ -391,7 +391,7 @@ namespace Cad.PadSymbols
             }
             // At very small zoom, or when selection detail is off, the pad is drawn plainly with
             // the dark highlight colours.
-            if (item.Scale < 0.1f || !AppHelper.UserSettings.ShowSelectionDetail())
+            if (item.Scale < 0.1f || !AppHelper.Selection.ShowSelectionDetail())
             {
                 Draw(g, canvas, dark_brush, dark_highlight_pen, dark_highlight_pen, DrawModeEnum.Filled, item, matrix);
                 return;
@@ -579,7 +579,7 @@ namespace Cad.PadSymbols
                 graphicsPath.Widen(pen);
                 graphicsPath2.Widen(pen);
                 double num;
-                if (AppHelper.UserSettings.UseMillimeters())
+                if (AppHelper.Selection.UseMillimeters())
                 {
                     // The displayed value is PadDiameter multiplied by 25.4 and rounded to a whole
                     // number.
@@ -661,7 +661,7 @@ namespace Cad.PadSymbols
             }
             double num6;
             double num7;
-            if (AppHelper.UserSettings.UseMillimeters())
+            if (AppHelper.Selection.UseMillimeters())
             {
                 num6 = Math.Round(Bounds.Width * 25.4f);
                 num7 = Math.Round(Bounds.Height * 25.4f);
@@ -753,12 +753,12 @@ namespace Cad.PadSymbols
                 empty2 = Layer.Apertures.GetAperture(ApertureNumber).ToString(2);
             }
             string text = (IsDark ? StringTable.Get(36298) : StringTable.Get(36288));
-            if (AppHelper.UserSettings.UseMillimeters())
+            if (AppHelper.Selection.UseMillimeters())
             {
                 num *= 25.4f;
                 num2 *= 25.4f;
             }
-            return Layer.Name + StringTable.Get(59462) + GetId() + StringTable.Get(59946) + OrientationIndex.ToString() + StringTable.Get(59978) + Math.Round(num, 2).ToString(AppHelper.Culture) + StringTable.Get(59526) + Math.Round(num2, 2).ToString(AppHelper.Culture) + StringTable.Get(13996) + empty2 + StringTable.Get(13996) + text + StringTable.Get(59996) + Order.ToString(AppHelper.Culture);
+            return Layer.Name + StringTable.Get(59462) + GetId() + StringTable.Get(59946) + OrientationIndex.ToString() + StringTable.Get(59978) + Math.Round(num, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(59526) + Math.Round(num2, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(13996) + empty2 + StringTable.Get(13996) + text + StringTable.Get(59996) + Order.ToString(AppHelper.NumberFormat);
         }
 
         public override string ToString()
@@ -767,7 +767,7 @@ namespace Cad.PadSymbols
             text = text + StringTable.Get(59594) + GraphicType.ToString() + StringTable.Get(13594);
             text = text + StringTable.Get(59612) + GetId() + StringTable.Get(13594);
             text = ((CellName().Length <= 0) ? (text + StringTable.Get(59866) + Layer.Apertures.GetAperture(ApertureNumber).ToString(5) + StringTable.Get(13594)) : (text + StringTable.Get(59866) + CellName() + StringTable.Get(13594)));
-            if (AppHelper.UserSettings.UseMillimeters())
+            if (AppHelper.Selection.UseMillimeters())
             {
                 // In millimetres the coordinates are shown as Location × 25.4 / 1000. Otherwise
                 // they are shown as stored, rounded to 4 places.

@@ -257,10 +257,10 @@ namespace Geometry.EdgeSets
                             // FindIntersection can report the crossing in either out-parameter. An
                             // invalid or infinite point means that slot is unused. If both are
                             // unusable the edge is left whole and the next line is tried.
-                            if (intersection == AppHelper.InvalidPoint || intersection.X == double.PositiveInfinity || intersection.Y == double.PositiveInfinity)
+                            if (intersection == AppHelper.NoMilPoint || intersection.X == double.PositiveInfinity || intersection.Y == double.PositiveInfinity)
                             {
                                 intersection = otherIntersection;
-                                if (intersection == AppHelper.InvalidPoint || intersection.X == double.PositiveInfinity || intersection.Y == double.PositiveInfinity)
+                                if (intersection == AppHelper.NoMilPoint || intersection.X == double.PositiveInfinity || intersection.Y == double.PositiveInfinity)
                                 {
                                     continue;
                                 }

@@ -152,7 +152,7 @@ namespace Geometry.Shapes
 					 }
 				}
 				else if (roundEnds && GeometryMath.SegmentIntersection(a11, a12, a21, a22, true)
-						  != Utilities.AppHelper.None)
+						  != Utilities.AppHelper.NoMilPoint)
 				{
 					 ShapePath p1 = new ShapePath();
 					 p1.AddArc(a11, a12, start, width / 2d, true);

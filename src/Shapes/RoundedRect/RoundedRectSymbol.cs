@@ -320,7 +320,7 @@ namespace Shapes.RoundedRect
             string result;
             // When the user-setting check is true, the dimensions are written in millimetres.
             // Example: width 0.5 gives 12.7.
-            if (Utilities.AppHelper.UserSettings.dQJiOW5mVb())
+            if (Utilities.AppHelper.Selection.dQJiOW5mVb())
             {
                 double num = Math.Round(Width * 25.399999618530273, decimals);
                 double num2 = Math.Round(Height * 25.399999618530273, decimals);

@@ -565,7 +565,7 @@ namespace App.Schematic.Graphics
             // At small zoom or with high quality off, selection is drawn by the fast raster path
             // rather than GDI+.
             if ((view.Scale < 0.1f) ||
-                (!AppHelper.UserSettings.HighQuality()))
+                (!AppHelper.Selection.HighQuality()))
             {
                 Draw(graphics, canvas, brush, pen, pen, DrawModeEnum.Filled, view, transform);
                 return;
@@ -817,7 +817,7 @@ namespace App.Schematic.Graphics
             {
                 string text = "";
 
-                if (AppHelper.UserSettings.UseMetric())
+                if (AppHelper.Selection.UseMetric())
                     text = Math.Round(LineWidth * 25.4f, 0).
                         ToString(AppHelper.NumberFormat);
                 else
@@ -921,7 +921,7 @@ namespace App.Schematic.Graphics
             string polarity = StringTable.Get(36298);
             if (!DarkPolarity)
                 polarity = StringTable.Get(36288);
-            if (AppHelper.UserSettings.UseMetric())
+            if (AppHelper.Selection.UseMetric())
             {
                 startX *= 25.4f;
                 startY *= 25.4f;
@@ -951,7 +951,7 @@ namespace App.Schematic.Graphics
             double factor = 1;
 
             string unit = StringTable.Get(42264);
-            if (AppHelper.UserSettings.UseMetric())
+            if (AppHelper.Selection.UseMetric())
             {
                 // A factor of 0.0254 turns mils into mm. Example: 100 mil gives 2.54.
                 factor = 0.0254;
