@@ -34,7 +34,7 @@ namespace IniFiles
 		{
 			try
 			{
-				List<string> lines = File.Exists(filePath) ? new List<string>(File.ReadAllLines(filePath, Encoding.Default)) : new List<string>();
+				List<string> lines = ReadProfileLines(filePath);
 				int sectionLine, sectionEnd;
 				int keyLine = FindProfileKey(lines, section, key, out sectionLine, out sectionEnd);
 				if (keyLine >= 0)
@@ -64,19 +64,16 @@ namespace IniFiles
 			string value = (def ?? "").TrimEnd();
 			try
 			{
-				if (File.Exists(filePath))
+				List<string> lines = ReadProfileLines(filePath);
+				int sectionLine, sectionEnd;
+				int keyLine = FindProfileKey(lines, section, key, out sectionLine, out sectionEnd);
+				if (keyLine >= 0)
 				{
-					List<string> lines = new List<string>(File.ReadAllLines(filePath, Encoding.Default));
-					int sectionLine, sectionEnd;
-					int keyLine = FindProfileKey(lines, section, key, out sectionLine, out sectionEnd);
-					if (keyLine >= 0)
+					value = lines[keyLine].Substring(lines[keyLine].IndexOf('=') + 1).Trim();
+					// A value in matching quotes is returned without them.
+					if (value.Length >= 2 && (value[0] == '"' || value[0] == '\'') && value[value.Length - 1] == value[0])
 					{
-						value = lines[keyLine].Substring(lines[keyLine].IndexOf('=') + 1).Trim();
-						// A value in matching quotes is returned without them.
-						if (value.Length >= 2 && (value[0] == '"' || value[0] == '\'') && value[value.Length - 1] == value[0])
-						{
-							value = value.Substring(1, value.Length - 2);
-						}
+						value = value.Substring(1, value.Length - 2);
 					}
 				}
 			}
@@ -89,6 +86,14 @@ namespace IniFiles
 			}
 			retVal.Append(value);
 			return value.Length;
+		}
+
+		/// <summary>
+		/// The file's lines, none when it does not exist yet.
+		/// </summary>
+		private static List<string> ReadProfileLines(string filePath)
+		{
+			return File.Exists(filePath) ? new List<string>(File.ReadAllLines(filePath, Encoding.Default)) : new List<string>();
 		}
 
 		/// <summary>
