@@ -72,7 +72,7 @@ namespace CadArcShapes
 			Bounds = GetBounds();
 			//include new bounds
 			if(Document!=null)
-			Document.Extents = GeometryMath.Union(Document.Extents, Bounds);
+			Document.Extents = GeometryMath.CombineBounds(Document.Extents, Bounds);
 		}
         //Returns an array of X/Y coordinates
         //these coordinates form the outermost circle or approx
@@ -205,7 +205,7 @@ namespace CadArcShapes
             ArcRadius = GeometryMath.Distance(StartPoint, ControlPoint);
 			
 			//Get initial boundaries between start and end points
-			RectangleD Box = GeometryMath.BoundsFromPoints(StartPoint.X, StartPoint.Y, EndPoint.X, EndPoint.Y);
+			RectangleD Box = GeometryMath.RectangleFromPoints(StartPoint.X, StartPoint.Y, EndPoint.X, EndPoint.Y);
 			
 			//check each quadrant
             for (int i = 0; i < 360; i += 90)
@@ -214,12 +214,12 @@ namespace CadArcShapes
                 if(GeometryMath.IsAngleInArc(this, i))
                 {
 					//calculate tick on arc edge
-					MilPoint pTick = GeometryMath.PolarOffset(ArcRadius, i);
+					MilPoint pTick = GeometryMath.PolarPoint(ArcRadius, i);
 					pTick.X+=ControlPoint.X;
 					pTick.Y+=ControlPoint.Y;
 					
 					//include in boundaries
-					Box = GeometryMath.Union(Box, GeometryMath.BoundsFromPoints(StartPoint.X, StartPoint.Y, pTick.X,pTick.Y));
+					Box = GeometryMath.CombineBounds(Box, GeometryMath.RectangleFromPoints(StartPoint.X, StartPoint.Y, pTick.X,pTick.Y));
                 }
             }
 			
@@ -332,7 +332,7 @@ namespace CadArcShapes
                 // example, start (0,0), end (6,0) and distances 4 and 6 give d=5, r=6 and h=4.
                 double h = (double)Math.Sqrt(Math.Pow(d, 2) - Math.Pow(r / 2, 2));
 
-                MilPoint A = GeometryMath.PointAlong(StartPoint, EndPoint, r/2.0);
+                MilPoint A = GeometryMath.PointAtDistance(StartPoint, EndPoint, r/2.0);
 
                 //offset perpendicular to the chord
                 double aX = (EndPoint.Y - StartPoint.Y) / r * h;
@@ -371,7 +371,7 @@ namespace CadArcShapes
                     return;
                 }
                 double h = (double)Math.Sqrt(Math.Pow(d, 2) - Math.Pow(r / 2, 2));
-                MilPoint A = GeometryMath.PointAlong(StartPoint, EndPoint, r/2.0);
+                MilPoint A = GeometryMath.PointAtDistance(StartPoint, EndPoint, r/2.0);
 
                 //offset perpendicular to the chord
                 double aX = (EndPoint.Y - StartPoint.Y) / r * h;
@@ -415,9 +415,9 @@ namespace CadArcShapes
         public override void MirrorX()
         {
             Bounds = RectangleD.Empty;
-            StartPoint = GeometryMath.MirrorX(StartPoint);
-            ControlPoint = GeometryMath.MirrorX(ControlPoint);
-            EndPoint = GeometryMath.MirrorX(EndPoint);
+            StartPoint = GeometryMath.MirrorPointX(StartPoint);
+            ControlPoint = GeometryMath.MirrorPointX(ControlPoint);
+            EndPoint = GeometryMath.MirrorPointX(EndPoint);
             // A mirror reverses the direction of the arc. Toggling IsMirrored flips the sign of
             // the sweep in UpdateArcParameters.
             IsMirrored = !IsMirrored;
@@ -428,9 +428,9 @@ namespace CadArcShapes
         public override void MirrorY()
         {
             Bounds = RectangleD.Empty;
-            StartPoint = GeometryMath.MirrorY(StartPoint);
-            ControlPoint = GeometryMath.MirrorY(ControlPoint);
-            EndPoint = GeometryMath.MirrorY(EndPoint);
+            StartPoint = GeometryMath.MirrorPointY(StartPoint);
+            ControlPoint = GeometryMath.MirrorPointY(ControlPoint);
+            EndPoint = GeometryMath.MirrorPointY(EndPoint);
             // The same toggle is done for the Y mirror.
             IsMirrored = !IsMirrored;
             Update();
@@ -539,10 +539,10 @@ namespace CadArcShapes
                 Location = StartPoint,
                 ApertureIndex = this.ApertureIndex,
                 GraphicType = CADClasses.Graphic_Type.Pad,
-                Bounds = GeometryMath.BoundsAround(StartPoint, StartPoint, LineWidth)
+                Bounds = GeometryMath.GetLineBounds(StartPoint, StartPoint, LineWidth)
             };
             pad.Draw(surface, s, Ib, wdp, Lp, DrawMode, view, transform);
-            pad.Bounds = GeometryMath.BoundsAround(EndPoint, EndPoint, LineWidth);
+            pad.Bounds = GeometryMath.GetLineBounds(EndPoint, EndPoint, LineWidth);
             pad.Location = EndPoint;
             pad.Draw(surface, s, Ib, wdp, Lp, DrawMode, view, transform);
         }

@@ -158,11 +158,11 @@ namespace CadGeometry {
                     segment.Rotate(Angle);
                     if (Bounds == RectangleD.Empty) {
                         Bounds = segment.Bounds;
-                    } else { Bounds = GeometryMath.Union(Bounds, segment.Bounds);}
+                    } else { Bounds = GeometryMath.CombineBounds(Bounds, segment.Bounds);}
                 }
             }
             // The layer's extent only grows here to cover the rotated surface.
-            Layer.Extent = GeometryMath.Union(Layer.Extent, Bounds);
+            Layer.Extent = GeometryMath.CombineBounds(Layer.Extent, Bounds);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -171,12 +171,12 @@ namespace CadGeometry {
             CachedPolygon = null;
             Bounds = RectangleD.Empty;
             foreach (SegmentedCurve contour in Contours) {
-                contour.origin = GeometryMath.MirrorX(contour.origin);
+                contour.origin = GeometryMath.MirrorPointX(contour.origin);
                 foreach (Primitive segment in contour.segments) {
                     segment.MirrorX();
                     if (Bounds == RectangleD.Empty) {
                         Bounds = segment.Bounds;
-                    } else { Bounds = GeometryMath.Union(Bounds, segment.Bounds);}
+                    } else { Bounds = GeometryMath.CombineBounds(Bounds, segment.Bounds);}
                 }
             }
             // Mirroring reverses the winding of every contour, so orientation is restored
@@ -190,12 +190,12 @@ namespace CadGeometry {
             CachedPolygon = null;
             Bounds = RectangleD.Empty;
             foreach (SegmentedCurve contour in Contours) {
-                contour.origin = GeometryMath.MirrorY(contour.origin);
+                contour.origin = GeometryMath.MirrorPointY(contour.origin);
                 foreach (Primitive segment in contour.segments) {
                     segment.MirrorY();
                     if (Bounds == RectangleD.Empty) {
                         Bounds = segment.Bounds;
-                    } else { Bounds = GeometryMath.Union(Bounds, segment.Bounds);}
+                    } else { Bounds = GeometryMath.CombineBounds(Bounds, segment.Bounds);}
                 }
             }
             OrientContours();
@@ -212,7 +212,7 @@ namespace CadGeometry {
                     segment.SetOffset(dx, dy);
                     if (Bounds == RectangleD.Empty) {
                         Bounds = segment.Bounds;
-                    } else { Bounds = GeometryMath.Union(Bounds, segment.Bounds);}
+                    } else { Bounds = GeometryMath.CombineBounds(Bounds, segment.Bounds);}
                 }
             }
         }
@@ -226,7 +226,7 @@ namespace CadGeometry {
                 contour.ScaleLocations(scaleX, scaleY);
                 if (Bounds == RectangleD.Empty) {
                     Bounds = contour.Bounds;
-                } else { Bounds = GeometryMath.Union(Bounds, contour.Bounds);}
+                } else { Bounds = GeometryMath.CombineBounds(Bounds, contour.Bounds);}
             }
             // A negative scale factor mirrors, so orientation is checked again.
             OrientContours();
@@ -465,7 +465,7 @@ namespace CadGeometry {
                                     // The middle line is given by two points only to fix its
                                     // direction; the intersection is taken as an infinite line,
                                     // since the last argument is false.
-                                    double xValue = GeometryMath.Intersect(new PointF(-10f, midY), new PointF(10f, midY), previous, current, false).X;
+                                    double xValue = GeometryMath.LineIntersection(new PointF(-10f, midY), new PointF(10f, midY), previous, current, false).X;
                                     if (xValue < minX) {
                                         minX = xValue;
                                         edgeStart = previous;

@@ -82,7 +82,7 @@ namespace DrawingLayers
 			}
 			else
 			{
-				extents=GeometryMath.Union(extents,layer.GetBounds());
+				extents=GeometryMath.CombineBounds(extents,layer.GetBounds());
 			}
 			return layerName;
 		}
@@ -234,7 +234,7 @@ namespace DrawingLayers
 				}
 				else
 				{
-					extents=GeometryMath.Union(extents,l.GetBounds());
+					extents=GeometryMath.CombineBounds(extents,l.GetBounds());
 				}
 			}
 		}

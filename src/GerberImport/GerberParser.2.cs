@@ -34,7 +34,7 @@ namespace GerberImport
 				line = new SchematicLine();
 				line.StartPoint = new MilPoint(points[i].X, points[i].Y);
 				line.EndPoint = new MilPoint(points[i + 1].X, points[i + 1].Y);
-				curve.Extent = Equality.GeometryMath.CombineBounds(curve.Extent, Equality.GeometryMath.BoundsFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
+				curve.Extent = Equality.GeometryMath.CombineBounds(curve.Extent, Equality.GeometryMath.RectangleFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
 				shape.State.Bounds = Equality.GeometryMath.CombineBounds(shape.State.Bounds, curve.Extent);
 				curve.segments.Add(line);
 			}
@@ -43,7 +43,7 @@ namespace GerberImport
 			line = new SchematicLine();
 			line.StartPoint = new MilPoint(points[points.Length - 1].X, points[points.Length - 1].Y);
 			line.EndPoint = new MilPoint(points[0].X, points[0].Y);
-			curve.Extent = Equality.GeometryMath.CombineBounds(curve.Extent, Equality.GeometryMath.BoundsFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
+			curve.Extent = Equality.GeometryMath.CombineBounds(curve.Extent, Equality.GeometryMath.RectangleFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
 			shape.State.Bounds = Equality.GeometryMath.CombineBounds(shape.State.Bounds, curve.Extent);
 			curve.segments.Add(line);
 			shape.Extent = Equality.GeometryMath.CombineBounds(shape.Extent, curve.Extent);
@@ -111,7 +111,7 @@ namespace GerberImport
 					SchematicLine line = new SchematicLine();
 					line.StartPoint = new MilPoint(previousX, previousY);
 					line.EndPoint = new MilPoint(currentX, currentY);
-					curve.Extent = Equality.GeometryMath.CombineBounds(curve.Extent, Equality.GeometryMath.BoundsFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
+					curve.Extent = Equality.GeometryMath.CombineBounds(curve.Extent, Equality.GeometryMath.RectangleFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
 					curve.segments.Add(line);
 				}
 			}
@@ -200,7 +200,7 @@ namespace GerberImport
 					line.StartPoint = previous;
 					line.EndPoint = next;
 					previous = next;
-					curve.Extent = Equality.GeometryMath.CombineBounds(curve.Extent, Equality.GeometryMath.BoundsFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
+					curve.Extent = Equality.GeometryMath.CombineBounds(curve.Extent, Equality.GeometryMath.RectangleFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
 					curve.segments.Add(line);
 				}
 				// The edges are built counter-clockwise from the rotation above. Reversing flips
@@ -256,7 +256,7 @@ namespace GerberImport
 					line.StartPoint = previous;
 					line.EndPoint = next;
 					previous = next;
-					curve.Extent = Equality.GeometryMath.CombineBounds(curve.Extent, Equality.GeometryMath.BoundsFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
+					curve.Extent = Equality.GeometryMath.CombineBounds(curve.Extent, Equality.GeometryMath.RectangleFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
 					curve.segments.Add(line);
 				}
 				curve.ReverseSegments();

@@ -36,8 +36,8 @@ namespace GerberImport
 
             // Only the outer contour widens the owner and shape bounds. The holes lie inside it
             // and cannot enlarge them.
-            shape.Owner.Bounds = GeometryMath.Union(shape.Owner.Bounds, region.BoundingBox);
-            shape.BoundingBox = GeometryMath.Union(shape.BoundingBox, region.BoundingBox);
+            shape.Owner.Bounds = GeometryMath.CombineBounds(shape.Owner.Bounds, region.BoundingBox);
+            shape.BoundingBox = GeometryMath.CombineBounds(shape.BoundingBox, region.BoundingBox);
             // A round hole needs only holeWidth, which is its diameter. holeHeight is ignored
             // here.
             if (holeWidth > 0 & roundHole)
@@ -83,8 +83,8 @@ namespace GerberImport
             region.AddCurveSegment(new MilPoint(0, diameter / 2), new MilPoint(0, -diameter / 2), new MilPoint(0, 0), true, true);
             region.AddCurveSegment(new MilPoint(0, -diameter / 2), new MilPoint(0, diameter / 2), new MilPoint(0, 0), true, true);
             shape.Contours.Add(region);
-            shape.Owner.Bounds = GeometryMath.Union(shape.Owner.Bounds, region.BoundingBox);
-            shape.BoundingBox = GeometryMath.Union(shape.BoundingBox, region.BoundingBox);
+            shape.Owner.Bounds = GeometryMath.CombineBounds(shape.Owner.Bounds, region.BoundingBox);
+            shape.BoundingBox = GeometryMath.CombineBounds(shape.BoundingBox, region.BoundingBox);
 
             if (holeWidth > 0 & roundHole)
             {
@@ -144,7 +144,7 @@ namespace GerberImport
             // The pad diameter is taken from the symbol bounds width, which is OuterRadius.
             nMPad1.PadDiameter = nMacro.Bounds.Width;
 
-            g.Group.Bounds = GeometryMath.Union(g.Group.Bounds, nMPad1.BoundingBox);
+            g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, nMPad1.BoundingBox);
             g.Group.Selectables.Add(nMPad1);
         }
 
@@ -230,7 +230,7 @@ namespace GerberImport
                     mPad.PadDiameter = isolationPad.Size;
                     mPad.RecalculateLocation();
 
-                    g.Group.Bounds = GeometryMath.Union(g.Group.Bounds, mPad.BoundingBox);
+                    g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, mPad.BoundingBox);
                     g.Group.Selectables.Add(mPad);
 
                     break;
@@ -252,7 +252,7 @@ namespace GerberImport
                 macroArc.SymbolId = ring.Id;
                 macroArc.IsDark = true;
                 macroArc.Update();
-                g.Group.Bounds = GeometryMath.Union(g.Group.Bounds, macroArc.BoundingBox);
+                g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, macroArc.BoundingBox);
                 g.Group.Selectables.Add(macroArc);
             }
 
@@ -278,8 +278,8 @@ namespace GerberImport
                 macroLine.StartPoint.Y += y;
                 macroLine.EndPoint.X += x;
                 macroLine.EndPoint.Y += y;
-                macroLine.BoundingBox = GeometryMath.LineBounds(macroLine.StartPoint, macroLine.EndPoint, macroLine.LineWidth / 2);
-                g.Group.Bounds = GeometryMath.Union(g.Group.Bounds, macroLine.BoundingBox);
+                macroLine.BoundingBox = GeometryMath.GetLineBounds(macroLine.StartPoint, macroLine.EndPoint, macroLine.LineWidth / 2);
+                g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, macroLine.BoundingBox);
                 g.Group.Selectables.Add(macroLine);
 
 
@@ -297,8 +297,8 @@ namespace GerberImport
                 macroLine2.StartPoint.Y += y;
                 macroLine2.EndPoint.X += x;
                 macroLine2.EndPoint.Y += y;
-                macroLine2.BoundingBox = GeometryMath.LineBounds(macroLine2.StartPoint, macroLine2.EndPoint, macroLine2.LineWidth / 2);
-                g.Group.Bounds = GeometryMath.Union(g.Group.Bounds, macroLine2.BoundingBox);
+                macroLine2.BoundingBox = GeometryMath.GetLineBounds(macroLine2.StartPoint, macroLine2.EndPoint, macroLine2.LineWidth / 2);
+                g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, macroLine2.BoundingBox);
                 g.Group.Selectables.Add(macroLine2);
             }
         }
@@ -348,7 +348,7 @@ namespace GerberImport
 
             pad.RecalculateLocation();
             pad.PadDiameter = aperture.Size;
-            g.Group.Bounds = GeometryMath.Union(g.Group.Bounds, pad.BoundingBox);
+            g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, pad.BoundingBox);
             g.Group.Selectables.Add(pad);
         }
 
@@ -393,7 +393,7 @@ namespace GerberImport
             {
                 mPad.IsDark = !isReady;
             }
-            g.Group.Bounds = GeometryMath.Union(g.Group.Bounds, mPad.BoundingBox);
+            g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, mPad.BoundingBox);
             g.Group.Selectables.Add(mPad);
         }
 

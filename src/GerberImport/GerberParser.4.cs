@@ -46,7 +46,7 @@ namespace GerberImport {
             if(length<symbol.Size2) {
                 double originalSize=symbol.Size2;
                 symbol.Size=symbol.Size2=length;
-                MilPoint center=GeometryMath.Midpoint(line.StartPoint,line.EndPoint);
+                MilPoint center=GeometryMath.MidPoint(line.StartPoint,line.EndPoint);
                 double normalX=-(line.EndPoint.Y-line.StartPoint.Y)/length;
                 double normalY=(line.EndPoint.X-line.StartPoint.X)/length;
                 line.StartPoint=new MilPoint(center.X+originalSize/2d*normalX,
@@ -87,7 +87,7 @@ namespace GerberImport {
 					line.Rotate(rotation);
 				}
 			}
-			builder.Group.Extents=GeometryMath.Union(builder.Group.Extents,line.Extents);
+			builder.Group.Extents=GeometryMath.CombineBounds(builder.Group.Extents,line.Extents);
 			builder.Group.Items.Add(line);
 		}
 
@@ -145,7 +145,7 @@ namespace GerberImport {
                     line.Rotate(rotation);
                 }
             }
-            builder.Group.Extents=GeometryMath.Union(
+            builder.Group.Extents=GeometryMath.CombineBounds(
                 builder.Group.Extents,line.Extents);
             builder.Group.Items.Add(line);
 		}

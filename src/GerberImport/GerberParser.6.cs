@@ -19,7 +19,7 @@ namespace GerberImport
     {
       // The bounds come from the document group's bounds unioned with this primitive, not from the
       // shape group's own bounds.
-      shape.Group.Bounds = GeometryMath.Union(Document.Group.Bounds, primitive.Bounds);
+      shape.Group.Bounds = GeometryMath.CombineBounds(Document.Group.Bounds, primitive.Bounds);
       shape.Group.Items.Add(primitive);
       double offsetX = 0.0;
       double offsetY = 0.0;

@@ -126,7 +126,7 @@ namespace GerberImport
                 drawLine.Level = 0;
                 drawLine.LineWidth = 0.0;
                 drawLine.BoundingBox = drawLine.GetBounds();
-                current_obj.BoundingBox = Equality.GeometryMath.Union(current_obj.BoundingBox, drawLine.BoundingBox);
+                current_obj.BoundingBox = Equality.GeometryMath.CombineBounds(current_obj.BoundingBox, drawLine.BoundingBox);
 
                 current_obj.segments.Add(drawLine);
                 // The current position advances only after the segment is added, because the
@@ -199,7 +199,7 @@ namespace GerberImport
                             symbol.Size = 1.0;
                             symbol.Id = Options.aperture_current;
                             symbol.Kind = CADClasses.Symbol_Type.r;
-                            symbol.Bounds = Equality.GeometryMath.CreateRect(-symbol.Size / 2, -symbol.Size / 2, symbol.Size, symbol.Size);
+                            symbol.Bounds = Equality.GeometryMath.CreateRectangle(-symbol.Size / 2, -symbol.Size / 2, symbol.Size, symbol.Size);
                             Document.Group.Symbols.Add(symbol);
                         }
                         a = "";
@@ -230,7 +230,7 @@ namespace GerberImport
                             s.AddLineSegment(((SchematicLine)tmp_line).EndPoint, s.origin, true);
                         else if (tmp_line is ArcShape && ((ArcShape)tmp_line).EndPoint != s.origin)
                             s.AddLineSegment(((ArcShape)tmp_line).EndPoint, s.origin, true);
-                        current_obj.BoundingBox = Equality.GeometryMath.Union(current_obj.BoundingBox, s.BoundingBox);
+                        current_obj.BoundingBox = Equality.GeometryMath.CombineBounds(current_obj.BoundingBox, s.BoundingBox);
                         current_obj.Contours.Add(s);
                         current_obj.IsPositive = isReady;
                         flag1 = true;
@@ -340,10 +340,10 @@ namespace GerberImport
                                 SchematicLine tmp_line = new SchematicLine();
                                 tmp_line.StartPoint = new MilPoint(Options.XCurr, Options.YCurr);
                                 tmp_line.EndPoint = new MilPoint(Options.X, Options.Y);
-                                s.BoundingBox = Equality.GeometryMath.Union(s.BoundingBox, Equality.GeometryMath.RectFromCorners(tmp_line.StartPoint.X, tmp_line.StartPoint.Y, tmp_line.EndPoint.X, tmp_line.EndPoint.Y));
+                                s.BoundingBox = Equality.GeometryMath.CombineBounds(s.BoundingBox, Equality.GeometryMath.RectangleFromPoints(tmp_line.StartPoint.X, tmp_line.StartPoint.Y, tmp_line.EndPoint.X, tmp_line.EndPoint.Y));
                                 // The document extents grow with every straight segment, so later
                                 // layout covers the whole region.
-                                Document.Group.Extents = Equality.GeometryMath.Union(Document.Group.Extents, s.BoundingBox);
+                                Document.Group.Extents = Equality.GeometryMath.CombineBounds(Document.Group.Extents, s.BoundingBox);
                                 s.segments.Add(tmp_line);
                             }
                         }
@@ -361,7 +361,7 @@ namespace GerberImport
                     s.AddLineSegment(((SchematicLine)tmp_line).EndPoint, s.origin, true);
                 else if (tmp_line is ArcShape && ((ArcShape)tmp_line).EndPoint != s.origin)
                     s.AddLineSegment(((ArcShape)tmp_line).EndPoint, s.origin, true);
-                current_obj.BoundingBox = Equality.GeometryMath.Union(current_obj.BoundingBox, s.BoundingBox);
+                current_obj.BoundingBox = Equality.GeometryMath.CombineBounds(current_obj.BoundingBox, s.BoundingBox);
                 current_obj.Contours.Add(s);
             }
             if (current_obj.Contours.Count > 0)

@@ -21,8 +21,8 @@ namespace GerberImport
 			shape.Contours.Add(curve);
 			// Widening the owner's bounds here keeps the group's extents covering the new outline
 			// before it is inserted.
-			shape.Owner.Bounds = Equality.GeometryMath.Union(shape.Owner.Bounds, curve.Extents);
-			shape.Extents = Equality.GeometryMath.Union(shape.Extents, curve.Extents);
+			shape.Owner.Bounds = Equality.GeometryMath.CombineBounds(shape.Owner.Bounds, curve.Extents);
+			shape.Extents = Equality.GeometryMath.CombineBounds(shape.Extents, curve.Extents);
 			// Contour order as traced above may not match what the surface expects, so orientation
 			// is normalised after the contour is added.
 			shape.OrientContours();

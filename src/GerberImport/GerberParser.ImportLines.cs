@@ -552,7 +552,7 @@ namespace GerberImport
                                 lineGraphic.LineWidth = Document.CurrentDocument.Apertures.GetDiameter(Options.lastUsedAperture);
                                 // The bounds are widened by half the trace width on each side. A
                                 // width of 10 gives a margin of 5.
-                                lineGraphic.Extent = Equality.GeometryMath.LineBounds(lineGraphic.StartPoint, lineGraphic.EndPoint, lineGraphic.LineWidth / 2.0);
+                                lineGraphic.Extent = Equality.GeometryMath.GetLineBounds(lineGraphic.StartPoint, lineGraphic.EndPoint, lineGraphic.LineWidth / 2.0);
                                 AddPatternToJob(lineGraphic, Document);
                             }
 

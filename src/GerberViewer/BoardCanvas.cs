@@ -1293,7 +1293,7 @@ namespace GerberViewer
 			double legacyYUP = this.CoordinatesForRendering.ScreenToWorldY(0);
 			double legacyXRIGHT = this.CoordinatesForRendering.ScreenToWorldX(this.CoordinatesForRendering.ViewWidth);
 			double legacyYLOW = this.CoordinatesForRendering.ScreenToWorldY(this.CoordinatesForRendering.ViewHeight);
-			return Equality.GeometryMath.RectFromCorners(legacyXLEFT, legacyYUP, legacyXRIGHT, legacyYLOW); 
+			return Equality.GeometryMath.RectangleFromPoints(legacyXLEFT, legacyYUP, legacyXRIGHT, legacyYLOW); 
 		}
 		public Geometry.RectangleD GetViewportRectangle(Viewport.ViewTransform cadobject)
 		{
@@ -1301,7 +1301,7 @@ namespace GerberViewer
 			double legacyYUP = cadobject.ScreenToWorldY(0);
 			double legacyXRIGHT = cadobject.ScreenToWorldX(cadobject.ViewWidth);
 			double legacyYLOW = cadobject.ScreenToWorldY(cadobject.ViewHeight);
-			return Equality.GeometryMath.RectFromCorners(legacyXLEFT, legacyYUP, legacyXRIGHT, legacyYLOW); 
+			return Equality.GeometryMath.RectangleFromPoints(legacyXLEFT, legacyYUP, legacyXRIGHT, legacyYLOW); 
 		}
 		public void SetViewSizes(int width, int height, int NewSizeX, int NewSizeY)
 		{

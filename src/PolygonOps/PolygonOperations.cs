@@ -184,7 +184,7 @@ namespace PolygonOps
                 MilPoint hit = MilPoint.Origin;
                 MilPoint hit2 = MilPoint.Origin;
                 LineEdge centerLine = new LineEdge(first.Center, second.Center);
-                if (first.IntersectLine(centerLine, ref hit, ref hit2) != Polygon.ERelation.None)
+                if (first.IntersectLine(centerLine, ref hit, ref hit2) != Polygon.ERelation.IsNotRelated)
                 {
                     if (hit.X != double.PositiveInfinity && hit.Y != double.PositiveInfinity)
                     {
@@ -194,7 +194,7 @@ namespace PolygonOps
                     {
                         firstPoint = hit2;
                     }
-                    if (second.IntersectLine(centerLine, ref hit, ref hit2) != Polygon.ERelation.None)
+                    if (second.IntersectLine(centerLine, ref hit, ref hit2) != Polygon.ERelation.IsNotRelated)
                     {
                         if (hit.X != double.PositiveInfinity && hit.Y != double.PositiveInfinity)
                         {
@@ -243,7 +243,7 @@ namespace PolygonOps
                 }
                 return best;
             }
-            if (first.IntersectArc(second, ref firstPoint, ref secondPoint) != Polygon.ERelation.None)
+            if (first.IntersectArc(second, ref firstPoint, ref secondPoint) != Polygon.ERelation.IsNotRelated)
             {
                 return 0.0;
             }
@@ -254,8 +254,8 @@ namespace PolygonOps
                 // Angles are converted to 360 minus the library angle so the sweep can be added to
                 // reach the end. A start plus sweep above 360 wraps past zero, which is why the
                 // other branch uses an "or" range test.
-                double firstStart = 360.0 - GeometryMath.Angle(first.Start, first.Center);
-                double secondStart = 360.0 - GeometryMath.Angle(second.Start, second.Center);
+                double firstStart = 360.0 - GeometryMath.AngleOfLine(first.Start, first.Center);
+                double secondStart = 360.0 - GeometryMath.AngleOfLine(second.Start, second.Center);
                 double firstSweep = GeometryMath.SweepAngle(first.Start, first.End, first.Center, true);
                 double secondSweep = GeometryMath.SweepAngle(second.Start, second.End, second.Center, true);
                 bool overlaps = false;
@@ -400,10 +400,10 @@ namespace PolygonOps
             // A ray from one centre toward the other, 5 units longer than both radii combined,
             // reaches across both arcs. Both directions are tried, and the endpoint distances are
             // checked afterwards.
-            LineEdge ray = new LineEdge(first.Center, GeometryMath.PointTowards(first.Center, second.Center, first.Radius + second.Radius + 5.0));
+            LineEdge ray = new LineEdge(first.Center, GeometryMath.PointAtDistance(first.Center, second.Center, first.Radius + second.Radius + 5.0));
             double shortest = double.MaxValue;
             double candidate = 0.0;
-            if (first.IntersectLine(ray, ref crossing, ref crossing2) != Polygon.ERelation.None)
+            if (first.IntersectLine(ray, ref crossing, ref crossing2) != Polygon.ERelation.IsNotRelated)
             {
                 if (crossing.X != double.PositiveInfinity && crossing.Y != double.PositiveInfinity)
                 {
@@ -413,7 +413,7 @@ namespace PolygonOps
                 {
                     firstPoint = crossing2;
                 }
-                if (second.IntersectLine(ray, ref crossing, ref crossing2) != Polygon.ERelation.None)
+                if (second.IntersectLine(ray, ref crossing, ref crossing2) != Polygon.ERelation.IsNotRelated)
                 {
                     if (crossing.X != double.PositiveInfinity && crossing.Y != double.PositiveInfinity)
                     {
@@ -426,8 +426,8 @@ namespace PolygonOps
                     shortest = GeometryMath.Distance(firstPoint, secondPoint);
                 }
             }
-            ray = new LineEdge(second.Center, GeometryMath.PointTowards(second.Center, first.Center, first.Radius + second.Radius + 5.0));
-            if (first.IntersectLine(ray, ref crossing, ref crossing2) != Polygon.ERelation.None)
+            ray = new LineEdge(second.Center, GeometryMath.PointAtDistance(second.Center, first.Center, first.Radius + second.Radius + 5.0));
+            if (first.IntersectLine(ray, ref crossing, ref crossing2) != Polygon.ERelation.IsNotRelated)
             {
                 MilPoint onFirst = MilPoint.Origin;
                 MilPoint onSecond = MilPoint.Origin;
@@ -439,7 +439,7 @@ namespace PolygonOps
                 {
                     onFirst = crossing2;
                 }
-                if (second.IntersectLine(ray, ref crossing, ref crossing2) != Polygon.ERelation.None)
+                if (second.IntersectLine(ray, ref crossing, ref crossing2) != Polygon.ERelation.IsNotRelated)
                 {
                     if (crossing.X != double.PositiveInfinity && crossing.Y != double.PositiveInfinity)
                     {
@@ -500,7 +500,7 @@ namespace PolygonOps
         {
             MilPoint nearest = MilPoint.Origin;
             MilPoint other = MilPoint.Origin;
-            if (arc.IntersectLine(line, ref firstPoint, ref secondPoint) != Polygon.ERelation.None)
+            if (arc.IntersectLine(line, ref firstPoint, ref secondPoint) != Polygon.ERelation.IsNotRelated)
             {
                 return 0.0;
             }
@@ -513,7 +513,7 @@ namespace PolygonOps
             {
                 LineEdge toLine = new LineEdge(arc.Center, nearest);
                 firstPoint = nearest;
-                if (arc.IntersectLine(toLine, ref nearest, ref other) != Polygon.ERelation.None)
+                if (arc.IntersectLine(toLine, ref nearest, ref other) != Polygon.ERelation.IsNotRelated)
                 {
                     if (nearest.X != double.PositiveInfinity && nearest.Y != double.PositiveInfinity)
                     {
@@ -607,9 +607,9 @@ namespace PolygonOps
             }
             else
             {
-                ray = new LineEdge(arc.Center, GeometryMath.PointTowards(arc.Center, point, arc.Radius + 5.0));
+                ray = new LineEdge(arc.Center, GeometryMath.PointAtDistance(arc.Center, point, arc.Radius + 5.0));
             }
-            if (arc.IntersectLine(ray, ref hit, ref hit2) != Polygon.ERelation.None)
+            if (arc.IntersectLine(ray, ref hit, ref hit2) != Polygon.ERelation.IsNotRelated)
             {
                 if (hit.X != double.PositiveInfinity && hit.Y != double.PositiveInfinity)
                 {

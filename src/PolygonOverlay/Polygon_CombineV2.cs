@@ -288,8 +288,8 @@ namespace PolygonOverlay { public class OverlayProcessor {
                   // bucket size of 100, Top = 300.0 gives a remainder of 0 and takes this path.
                   if (bnd2.Height == 0.0f &&
                      (bnd2.Y % Geometry.EdgeSets.EdgeSet.BucketSize <= Equality.GeometryMath.Epsilon || bnd2.Y % Geometry.EdgeSets.EdgeSet.BucketSize >= Geometry.EdgeSets.EdgeSet.BucketSize - Equality.GeometryMath.Epsilon) ||
-                     (bnd2.get_Top() % Geometry.EdgeSets.EdgeSet.BucketSize <= Equality.GeometryMath.Epsilon || bnd2.get_Top() % Geometry.EdgeSets.EdgeSet.BucketSize >= Geometry.EdgeSets.EdgeSet.BucketSize - Equality.GeometryMath.Epsilon ||
-                     bnd2.get_Bottom() % Geometry.EdgeSets.EdgeSet.BucketSize <= Equality.GeometryMath.Epsilon || bnd2.get_Bottom() % Geometry.EdgeSets.EdgeSet.BucketSize >= Geometry.EdgeSets.EdgeSet.BucketSize - Equality.GeometryMath.Epsilon))
+                     (bnd2.Top % Geometry.EdgeSets.EdgeSet.BucketSize <= Equality.GeometryMath.Epsilon || bnd2.Top % Geometry.EdgeSets.EdgeSet.BucketSize >= Geometry.EdgeSets.EdgeSet.BucketSize - Equality.GeometryMath.Epsilon ||
+                     bnd2.Bottom % Geometry.EdgeSets.EdgeSet.BucketSize <= Equality.GeometryMath.Epsilon || bnd2.Bottom % Geometry.EdgeSets.EdgeSet.BucketSize >= Geometry.EdgeSets.EdgeSet.BucketSize - Equality.GeometryMath.Epsilon))
                   {
                      bnd2.Inflate(0, 1.0f);
 
@@ -341,7 +341,7 @@ namespace PolygonOverlay { public class OverlayProcessor {
                                  // effect as falling through.
                                  continue;
                               }
-                              else if (((Curves.LineEdge)pessimist).IntersectLine((Curves.LineEdge)optimist, ref pt1) == Polygon.ERelation.IsIntersecting)
+                              else if (((Curves.LineEdge)pessimist).IntersectWith((Curves.LineEdge)optimist, ref pt1) == Polygon.ERelation.IsIntersecting)
                               {
                                  AddSplitPoint(ht1, pessimist, pt1);
                                  AddSplitPoint(ht2, optimist, pt1);
@@ -526,7 +526,7 @@ namespace PolygonOverlay { public class OverlayProcessor {
 
                   // After the sort, no later given edge can reach the shared edge once its left
                   // side is more than 1 past the shared edge's right side.
-                  if (bnd2.get_Left() > bndShared.get_Right() + 1.0f)
+                  if (bnd2.Left > bndShared.Right + 1.0f)
                      break;
 
                   // Each shared piece is paired with at most one given piece: the first coincident
@@ -589,7 +589,7 @@ namespace PolygonOverlay { public class OverlayProcessor {
                     
                   // The edges are sorted by extent, so once an unmarked edge starts right of p2's
                   // envelope, none after it can touch p2.
-                  if ((bndObj.get_Left() > bndP1.get_Right() + Equality.GeometryMath.Epsilon) && pr.Relation.Relation == 0)
+                  if ((bndObj.Left > bndP1.Right + Equality.GeometryMath.Epsilon) && pr.Relation.Relation == 0)
                      break;
 		  
                   // bTested stays true only when both endpoint flags were already set, by
@@ -674,7 +674,7 @@ namespace PolygonOverlay { public class OverlayProcessor {
                {
                   Geometry.RectangleD bndObj = pr.GetBounds();
 
-                  if ((bndObj.get_Left() > bndP2.get_Right() + Equality.GeometryMath.Epsilon) && pr.Relation.Relation == 0)
+                  if ((bndObj.Left > bndP2.Right + Equality.GeometryMath.Epsilon) && pr.Relation.Relation == 0)
                   {	  	
                      // Every p2 edge from here on lies right of p1's envelope, so all of them are
                      // kept in the result.
@@ -767,7 +767,7 @@ namespace PolygonOverlay { public class OverlayProcessor {
                   continue;
 
                Geometry.RectangleD bndObj = pr.GetBounds();
-               if ((bndObj.get_Left() > bnd.get_Right() + Equality.GeometryMath.Epsilon) && pr.Relation.Relation == 0)
+               if ((bndObj.Left > bnd.Right + Equality.GeometryMath.Epsilon) && pr.Relation.Relation == 0)
                   break;
 
                bool bTested = true;
@@ -813,7 +813,7 @@ namespace PolygonOverlay { public class OverlayProcessor {
                   continue;
 
                Geometry.RectangleD bndObj = pr.GetBounds();
-			   if ((bndObj.get_Left() > bnds1.get_Right() + Equality.GeometryMath.Epsilon) && pr.Relation.Relation == 0)
+			   if ((bndObj.Left > bnds1.Right + Equality.GeometryMath.Epsilon) && pr.Relation.Relation == 0)
                   break;
 
                bool bTested = true;
@@ -883,7 +883,7 @@ namespace PolygonOverlay { public class OverlayProcessor {
                {
                   Geometry.RectangleD bndObj = pr.GetBounds();
 
-                  if ((bndObj.get_Left() > bndP1.get_Right() + Equality.GeometryMath.Epsilon) && pr.Relation.Relation == 0)
+                  if ((bndObj.Left > bndP1.Right + Equality.GeometryMath.Epsilon) && pr.Relation.Relation == 0)
                      break;
 
                   bool bTested = true;
@@ -960,7 +960,7 @@ namespace PolygonOverlay { public class OverlayProcessor {
                {
                   Geometry.RectangleD bndObj = pr.GetBounds();
 
-                  if ((bndObj.get_Left() > bndP2.get_Right() + Equality.GeometryMath.Epsilon) && pr.Relation.Relation == 0)
+                  if ((bndObj.Left > bndP2.Right + Equality.GeometryMath.Epsilon) && pr.Relation.Relation == 0)
                      break;
 
                   bool bTested = true;

@@ -143,7 +143,7 @@ namespace RasterGraphics
             if (x1 < 0)
             {
                 // y = mx + c
-                intersection = Equality.GeometryMath.c16l0DUPN(new Geometry2.MilPoint(x1, y1),
+                intersection = Equality.GeometryMath.LineIntersection(new Geometry2.MilPoint(x1, y1),
                             new Geometry2.MilPoint(x2, y2),
                             new Geometry2.MilPoint(0, 0), new Geometry2.MilPoint(0, canvas.Height), false);
                 x1 = intersection.X;
@@ -152,7 +152,7 @@ namespace RasterGraphics
             if (x2 > canvas.GetWidth())
             {
                 // y = mx + c
-                intersection = Equality.GeometryMath.c16l0DUPN(new Geometry2.MilPoint(x1, y1),
+                intersection = Equality.GeometryMath.LineIntersection(new Geometry2.MilPoint(x1, y1),
                             new Geometry2.MilPoint(x2, y2),
                             new Geometry2.MilPoint(canvas.GetWidth(), canvas.Height), new Geometry2.MilPoint(canvas.GetWidth(), 0), false);
                 x2 = intersection.X;
@@ -172,10 +172,10 @@ namespace RasterGraphics
             if (startY > canvas.Height && endY > canvas.Height) return;
             // break up the line into parts in clip region
             ClipLine(canvas, ref startX, ref startY, ref endX, ref endY);
-            int m_x1 = Equality.GeometryMath.mhm6IFLwB(startX);
-            int m_y1 = Equality.GeometryMath.mhm6IFLwB(startY);
-            int m_x2 = Equality.GeometryMath.mhm6IFLwB(endX);
-            int m_y2 = Equality.GeometryMath.mhm6IFLwB(endY);
+            int m_x1 = Equality.GeometryMath.RoundToInt(startX);
+            int m_y1 = Equality.GeometryMath.RoundToInt(startY);
+            int m_x2 = Equality.GeometryMath.RoundToInt(endX);
+            int m_y2 = Equality.GeometryMath.RoundToInt(endY);
             // This second check runs after clipping, since the cut may have moved both ends above
             // the canvas.
             if (m_y1 < 0 && m_y2 < 0) return;
@@ -428,6 +428,21 @@ namespace RasterGraphics
                     y--;
                 }
             }
+        }
+        /// <summary>A circle outline; nothing is drawn when it lies wholly off the canvas.</summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void DrawCircle(Canvas.PixelCanvas canvas, double centerX, double centerY, double radius, Color color)
+        {
+            if (centerX + radius < 0 || centerY + radius < 0 || centerX - radius > canvas.GetWidth() || centerY - radius > canvas.Height)
+                return;
+            DrawCircleOutline(canvas, centerX, centerY, radius, color);
+        }
+
+        /// <summary>A square marker of the given size centred on the point.</summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal static void DrawMarker(Canvas.PixelCanvas canvas, double centerX, double centerY, double size, Color color)
+        {
+            DrawRectangle(canvas, centerX, centerY, size, size, color);
         }
         #endregion
         #region ARC_DRAWING

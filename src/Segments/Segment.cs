@@ -277,6 +277,8 @@ namespace Segments
 
         public int Id;
 
+        public object Attributes;
+
         public EdgeRelations.EdgeRelationState Relation;
 
         protected Geometry.RectangleD CachedBounds;
@@ -295,7 +297,7 @@ namespace Segments
 
         protected int EndBucket;
 
-        protected int BucketIndex;
+        public int BucketIndex;
 
         protected int XMaxInt;
 

@@ -53,7 +53,7 @@ namespace Viewport
 
 		public Rectangle ToScreenRectangle(Geometry.RectangleD bounds)
 		{
-			return Equality.GeometryMath.RectangleFromEdges(WorldToScreenX(bounds.Left), WorldToScreenY(bounds.Top), WorldToScreenX(bounds.Right), WorldToScreenY(bounds.Bottom)).ToRectangle();
+			return Equality.GeometryMath.RectangleFromPoints(WorldToScreenX(bounds.Left), WorldToScreenY(bounds.Top), WorldToScreenX(bounds.Right), WorldToScreenY(bounds.Bottom)).ToRectangle();
 		}
 
 		public Geometry2.MilPoint ScreenToWorld(Point screenPoint)

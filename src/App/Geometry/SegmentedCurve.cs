@@ -230,8 +230,8 @@ namespace App.Geometry
                             // Arcs are normalised so that start and end follow the clockwise
                             // sense. The direction flag passed on is inverted whenever the
                             // endpoints are swapped.
-                            MilPoint arcStart = Arc.Clockwise ? Arc.Start : Arc.End;
-                            MilPoint arcEnd = Arc.Clockwise ? Arc.End : Arc.Start;
+                            MilPoint arcStart = Arc.IsClockwise ? Arc.Start : Arc.End;
+                            MilPoint arcEnd = Arc.IsClockwise ? Arc.End : Arc.Start;
                             if (ab == arcEnd)
                                 ae.StartPoint = arcStart;
                             else if (af == arcStart)
@@ -256,22 +256,22 @@ namespace App.Geometry
                             if (segments.Count == 0)
                             {
                                 // The first piece of the chain; it is appended as is.
-                                ae = AddCurveSegment(Arc.Clockwise ? Arc.Start : Arc.End, Arc.Clockwise ? Arc.End : Arc.Start, Arc.Center, Arc.Clockwise, true);
+                                ae = AddCurveSegment(Arc.IsClockwise ? Arc.Start : Arc.End, Arc.IsClockwise ? Arc.End : Arc.Start, Arc.Center, Arc.IsClockwise, true);
                                 ab = ae.StartPoint;
                                 af = ae.EndPoint;
                             }
                             else
                             {
-                                MilPoint arcStart = Arc.Clockwise ? Arc.Start : Arc.End;
-                                MilPoint arcEnd = Arc.Clockwise ? Arc.End : Arc.Start;
+                                MilPoint arcStart = Arc.IsClockwise ? Arc.Start : Arc.End;
+                                MilPoint arcEnd = Arc.IsClockwise ? Arc.End : Arc.Start;
                                 if (af == arcStart)
-                                    ae = AddCurveSegment(arcStart, arcEnd, Arc.Center, Arc.Clockwise, true);
+                                    ae = AddCurveSegment(arcStart, arcEnd, Arc.Center, Arc.IsClockwise, true);
                                 else if (af == arcEnd)
-                                    ae = AddCurveSegment(arcEnd, arcStart, Arc.Center, !Arc.Clockwise, true);
+                                    ae = AddCurveSegment(arcEnd, arcStart, Arc.Center, !Arc.IsClockwise, true);
                                 else if (ab == arcStart)
-                                    ae = AddCurveSegment(arcEnd, arcStart, Arc.Center, !Arc.Clockwise, false);
+                                    ae = AddCurveSegment(arcEnd, arcStart, Arc.Center, !Arc.IsClockwise, false);
                                 else if (ab == arcEnd)
-                                    ae = AddCurveSegment(arcStart, arcEnd, Arc.Center, Arc.Clockwise, false);
+                                    ae = AddCurveSegment(arcStart, arcEnd, Arc.Center, Arc.IsClockwise, false);
                                 else
                                 {
                                     // Choose shortest link
@@ -283,10 +283,10 @@ namespace App.Geometry
                                     double dea = GeometryMath.Distance(af, arcStart);
                                     double deb = GeometryMath.Distance(af, arcEnd);
 
-                                    if (dsa <= dsb && dsa <= dea && dsa <= deb) ae = AddCurveSegment(arcEnd, ab, Arc.Center, !Arc.Clockwise, false);
-                                    else if (dsb <= dsa && dsb <= dea && dsb <= deb) ae = AddCurveSegment(arcStart, ab, Arc.Center, Arc.Clockwise, false);
-                                    else if (dea <= dsa && dea <= dsb && dea <= deb) ae = AddCurveSegment(af, arcEnd, Arc.Center, Arc.Clockwise, true);
-                                    else if (deb <= dsa && deb <= dsb && deb <= dea) ae = AddCurveSegment(af, arcStart, Arc.Center, !Arc.Clockwise, true);
+                                    if (dsa <= dsb && dsa <= dea && dsa <= deb) ae = AddCurveSegment(arcEnd, ab, Arc.Center, !Arc.IsClockwise, false);
+                                    else if (dsb <= dsa && dsb <= dea && dsb <= deb) ae = AddCurveSegment(arcStart, ab, Arc.Center, Arc.IsClockwise, false);
+                                    else if (dea <= dsa && dea <= dsb && dea <= deb) ae = AddCurveSegment(af, arcEnd, Arc.Center, Arc.IsClockwise, true);
+                                    else if (deb <= dsa && deb <= dsb && deb <= dea) ae = AddCurveSegment(af, arcStart, Arc.Center, !Arc.IsClockwise, true);
                                 }
                                 ab = ae.StartPoint;
                                 af = ae.EndPoint;
@@ -350,7 +350,7 @@ namespace App.Geometry
             seg.Id = -1;
             seg.StartPoint = p1;
             seg.EndPoint = p2;
-            Bounds = GeometryMath.Union(Bounds, GeometryMath.RectangleFromPoints(p1.X, p1.Y, p2.X, p2.Y));
+            Bounds = GeometryMath.CombineBounds(Bounds, GeometryMath.RectangleFromPoints(p1.X, p1.Y, p2.X, p2.Y));
 
             if (atend)
             {
@@ -379,7 +379,7 @@ namespace App.Geometry
             arc.ControlPoint = p3;
             arc.IsMirrored = inverse;
             arc.UpdateArcParameters();
-            Bounds = GeometryMath.Union(Bounds, arc.GetBounds());
+            Bounds = GeometryMath.CombineBounds(Bounds, arc.GetBounds());
 
             if (atend)
             {
@@ -549,39 +549,39 @@ namespace App.Geometry
                 if (Bounds == RectangleD.Empty)
                     Bounds = b.Bounds;
                 else
-                    Bounds = GeometryMath.Union(Bounds, b.Bounds);
+                    Bounds = GeometryMath.CombineBounds(Bounds, b.Bounds);
             }
 
             // Owner extents only grow here; the old area is not removed.
             if (Owner != null)
-                Owner.Extents = GeometryMath.Union(Owner.Extents, Bounds);
+                Owner.Extents = GeometryMath.CombineBounds(Owner.Extents, Bounds);
         }
 
         public override void MirrorX()
         {
             Bounds = RectangleD.Empty;
-            origin = GeometryMath.MirrorX(origin);
+            origin = GeometryMath.MirrorPointX(origin);
             foreach (Primitive b in segments)
             {
                 b.MirrorX();
                 if (Bounds == RectangleD.Empty)
                     Bounds = b.Bounds;
                 else
-                    Bounds = GeometryMath.Union(Bounds, b.Bounds);
+                    Bounds = GeometryMath.CombineBounds(Bounds, b.Bounds);
             }
         }
 
         public override void MirrorY()
         {
             Bounds = RectangleD.Empty;
-            origin = GeometryMath.MirrorY(origin);
+            origin = GeometryMath.MirrorPointY(origin);
             foreach (Primitive b in segments)
             {
                 b.MirrorY();
                 if (Bounds == RectangleD.Empty)
                     Bounds = b.Bounds;
                 else
-                    Bounds = GeometryMath.Union(Bounds, b.Bounds);
+                    Bounds = GeometryMath.CombineBounds(Bounds, b.Bounds);
             }
         }
 
@@ -596,11 +596,11 @@ namespace App.Geometry
                 if (Bounds == RectangleD.Empty)
                     Bounds = b.Bounds;
                 else
-                    Bounds = GeometryMath.Union(Bounds, b.Bounds);
+                    Bounds = GeometryMath.CombineBounds(Bounds, b.Bounds);
             }
             if (Owner != null)
             {
-                Owner.Extents = GeometryMath.Union(Owner.Extents, Bounds);
+                Owner.Extents = GeometryMath.CombineBounds(Owner.Extents, Bounds);
             }
         }
 
@@ -614,11 +614,11 @@ namespace App.Geometry
                 if (Bounds == RectangleD.Empty)
                     Bounds = b.Bounds;
                 else
-                    Bounds = GeometryMath.Union(Bounds, b.Bounds);
+                    Bounds = GeometryMath.CombineBounds(Bounds, b.Bounds);
             }
             if (Owner != null)
             {
-                Owner.Extents = GeometryMath.Union(Owner.Extents, Bounds);
+                Owner.Extents = GeometryMath.CombineBounds(Owner.Extents, Bounds);
             }
         }
 

@@ -101,7 +101,7 @@ namespace Cad.PadSymbols
             Bounds = GeometryMath.OffsetRect(Bounds, Location.X, Location.Y);
             // This only ever widens the layer extents. A pad that moves leaves its old area
             // included.
-            Layer.Extents = GeometryMath.UnionRect(Layer.Extents, Bounds);
+            Layer.Extents = GeometryMath.CombineBounds(Layer.Extents, Bounds);
         }
 
         public override GraphicsPath getGraphicPath()

@@ -14,7 +14,7 @@ using Sorting.MinimumExtentDescending;
 using LineEdge = Curves.LineEdge;
 using ArcEdge = Curves2.ArcEdge;
 using GeometryMath = Equality.GeometryMath;
-using PointComparer = PointSorting.PointComparer;
+using PointComparer = PointYOrdering.PointYComparer;
 
 namespace Geometry.Shapes
 {
@@ -151,7 +151,7 @@ namespace Geometry.Shapes
 						  AddArc(c1, a12, start, width / 2d, true);
 					 }
 				}
-				else if (roundEnds && GeometryMath.SegmentIntersection(a11, a12, a21, a22, true)
+				else if (roundEnds && GeometryMath.LineIntersection(a11, a12, a21, a22, true)
 						  != Utilities.AppHelper.NoMilPoint)
 				{
 					 ShapePath p1 = new ShapePath();
@@ -737,7 +737,7 @@ namespace Geometry.Shapes
 
 				foreach (Segment k in Edges)
 				{
-					 if (k.Type == TYPE.Line)
+					 if (k.Type == Polygon.EdgeType.Line)
 						  gpath.AddLine(k.Start.ToPointF(), k.End.ToPointF());
 					 else
 					 {
@@ -746,8 +746,8 @@ namespace Geometry.Shapes
 						  // GDI+ measures arc angles from the start point. Clockwise edges sweep
 						  // from start and others sweep from end, so both are drawn as the same
 						  // arc.
-						  double start = GeometryMath.AngleOf(k.Start, center);
-						  double end = GeometryMath.AngleOf(k.End, center);
+						  double start = GeometryMath.AngleOfLine(k.Start, center);
+						  double end = GeometryMath.AngleOfLine(k.End, center);
 						  double sweep = 0;
 
 						  if (start < 0) start += 360;
@@ -759,7 +759,7 @@ namespace Geometry.Shapes
 						  else
 								sweep = (end - start);
 
-						  if (((ArcEdge)k).Clockwise)
+						  if (((ArcEdge)k).IsClockwise)
 								gpath.AddArc((float)(center.X - radius), (float)(center.Y - radius), (float)(2 * radius),
 										  (float)(2 * radius), (float)start, (float)sweep);
 						  else
@@ -797,7 +797,7 @@ namespace Geometry.Shapes
 								indices.Add(n);
 
 						  if (k is ArcEdge
-									 && ((ArcEdge)k).IntersectWithLine((LineEdge)segment, ref p1, ref p2)
+									 && ((ArcEdge)k).IntersectLine((LineEdge)segment, ref p1, ref p2)
 									 == Polygon.ERelation.IsIntersecting)
 						  {
 								// An infinite X marks a slot that holds no intersection.
@@ -813,7 +813,7 @@ namespace Geometry.Shapes
 					 if (segment is ArcEdge)
 					 {
 						  if (k is LineEdge
-									 && ((ArcEdge)segment).IntersectWithLine((LineEdge)k, ref p1, ref p2)
+									 && ((ArcEdge)segment).IntersectLine((LineEdge)k, ref p1, ref p2)
 									 == Polygon.ERelation.IsIntersecting)
 						  {
 								if (p1.X != Double.PositiveInfinity
@@ -826,7 +826,7 @@ namespace Geometry.Shapes
 						  }
 
 						  if (k is ArcEdge
-									 && ((ArcEdge)k).IntersectWithArc((ArcEdge)segment, ref p1, ref p2)
+									 && ((ArcEdge)k).IntersectArc((ArcEdge)segment, ref p1, ref p2)
 									 == Polygon.ERelation.IsIntersecting)
 						  {
 								if (p1.X != Double.PositiveInfinity)
@@ -863,7 +863,7 @@ namespace Geometry.Shapes
 					 else if (k is ArcEdge)
 					 {
 						  ArcEdge c =
-					  new ArcEdge(k.Start, k.End, ((ArcEdge)k).Center, ((ArcEdge)k).Radius, ((ArcEdge)k).Clockwise);
+					  new ArcEdge(k.Start, k.End, ((ArcEdge)k).Center, ((ArcEdge)k).Radius, ((ArcEdge)k).IsClockwise);
 						  c.Attributes = k.Attributes;
 						  clone.AddEdge(c);
 					 }
@@ -1187,7 +1187,7 @@ namespace Geometry.Shapes
 				{
 					 if (segment is LineEdge)
 					 {
-						  if (!GeometryMath.PointsEqual(segment.Start, segment.End, 0.0001))
+						  if (!GeometryMath.AreClose(segment.Start, segment.End, 0.0001))
 						  {
 								// Origin doubles as "no pending start", so a degenerate first edge
 								// that starts at the origin is not carried over.

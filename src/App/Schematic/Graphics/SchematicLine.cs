@@ -82,8 +82,8 @@ namespace App.Schematic.Graphics
             // The bounds are the union of the tool shape placed at each end and the line inflated
             // by half its width. This covers tools wider than the stroke in either axis.
             BoundingBox = GeometryMath.OffsetRect(symbolBounds, StartPoint.X, StartPoint.Y);
-            BoundingBox = GeometryMath.Union(BoundingBox, GeometryMath.OffsetRect(symbolBounds, EndPoint.X, EndPoint.Y));
-            BoundingBox = GeometryMath.Union(BoundingBox, GeometryMath.LineBounds(StartPoint, EndPoint, LineWidth / 2));
+            BoundingBox = GeometryMath.CombineBounds(BoundingBox, GeometryMath.OffsetRect(symbolBounds, EndPoint.X, EndPoint.Y));
+            BoundingBox = GeometryMath.CombineBounds(BoundingBox, GeometryMath.GetLineBounds(StartPoint, EndPoint, LineWidth / 2));
 
 
             
@@ -91,7 +91,7 @@ namespace App.Schematic.Graphics
             {
                 // Layer extents only grow here. Moving or shrinking a trace never reduces
                 // Layer.Extents.
-                Layer.Extents = GeometryMath.Union(Layer.Extents, BoundingBox);
+                Layer.Extents = GeometryMath.CombineBounds(Layer.Extents, BoundingBox);
             }
         }
 
@@ -493,8 +493,8 @@ namespace App.Schematic.Graphics
                 pad.ApertureIndex = ApertureIndex; pad.GraphicType = Graphic_Type.Pad;
                 // A pad with the same aperture is added at each end, so macro and other tool
                 // shapes cap the trace. Each pad's bounds is a box of LineWidth around its point.
-                pad.BoundingBox = GeometryMath.LineBounds(StartPoint, StartPoint, LineWidth); polygon.AddSegmentsFrom(pad.getPolygon());
-                pad.BoundingBox = GeometryMath.LineBounds(EndPoint, EndPoint, LineWidth);
+                pad.BoundingBox = GeometryMath.GetLineBounds(StartPoint, StartPoint, LineWidth); polygon.AddSegmentsFrom(pad.getPolygon());
+                pad.BoundingBox = GeometryMath.GetLineBounds(EndPoint, EndPoint, LineWidth);
                 pad.Location = EndPoint;
                 polygon.AddSegmentsFrom(pad.getPolygon());
             }
@@ -523,8 +523,8 @@ namespace App.Schematic.Graphics
         public override void MirrorX()
         {
             BoundingBox = RectangleD.Empty;
-            StartPoint = GeometryMath.MirrorX(StartPoint);
-            EndPoint = GeometryMath.MirrorX(EndPoint);
+            StartPoint = GeometryMath.MirrorPointX(StartPoint);
+            EndPoint = GeometryMath.MirrorPointX(EndPoint);
 
             Update();
         }
@@ -532,8 +532,8 @@ namespace App.Schematic.Graphics
         public override void MirrorY()
         {
             BoundingBox = RectangleD.Empty;
-            StartPoint = GeometryMath.MirrorY(StartPoint);
-            EndPoint = GeometryMath.MirrorY(EndPoint);
+            StartPoint = GeometryMath.MirrorPointY(StartPoint);
+            EndPoint = GeometryMath.MirrorPointY(EndPoint);
             Update();
         }
 
@@ -773,10 +773,10 @@ namespace App.Schematic.Graphics
             pad.Location = StartPoint;
             pad.ApertureIndex = ApertureIndex;
             pad.GraphicType = Graphic_Type.Pad;
-            pad.BoundingBox = GeometryMath.LineBounds(StartPoint, StartPoint, LineWidth);
+            pad.BoundingBox = GeometryMath.GetLineBounds(StartPoint, StartPoint, LineWidth);
             pad.Draw(graphics, canvas, brush, pen, outlinePen,
                         drawMode, view, transform);
-            pad.BoundingBox = GeometryMath.LineBounds(EndPoint, EndPoint, LineWidth);
+            pad.BoundingBox = GeometryMath.GetLineBounds(EndPoint, EndPoint, LineWidth);
             pad.Location = EndPoint;
             pad.Draw(graphics, canvas, brush, pen, outlinePen,
                    drawMode, view, transform);
@@ -900,7 +900,7 @@ namespace App.Schematic.Graphics
                 else
                 {
                     MilPoint nearest = MilPoint.Origin;
-                    if (GeometryMath.DistanceToSegment(point, StartPoint, EndPoint, out nearest) <= LineWidth / 2)
+                    if (GeometryMath.PointSegmentDistance(point, StartPoint, EndPoint, out nearest) <= LineWidth / 2)
                         return true;
                     else
                         return false;

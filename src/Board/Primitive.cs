@@ -1,0 +1,160 @@
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using App.Items;
+using Canvas;
+using Geometry;
+using Geometry.Shapes;
+using Geometry.Transforms;
+using Geometry2;
+using SymbolShapes;
+using Viewport;
+
+namespace Board
+{
+    /// <summary>
+    /// One item of a layer: a track, an arc, a flash, a region or a region's contour. The base
+    /// holds what every kind shares; each kind draws, tests and moves itself.
+    /// </summary>
+    public class Primitive
+    {
+        /// <summary>The group of the layer that holds this item.</summary>
+        public ItemState Layer;
+
+        public RectangleD Bounds = RectangleD.Empty;
+
+        /// <summary>True for dark (adding) polarity, false for clear.</summary>
+        public bool DarkPolarity = true;
+
+        /// <summary>The aperture in the layer's table; -1 for none.</summary>
+        public int ApertureIndex = -1;
+
+        public CADClasses.Graphic_Type GraphicType;
+
+        public bool IsSelected;
+
+        public Color Color = Color.Empty;
+
+        public int AreaIndex = -1;
+
+        public bool IsVisible = true;
+
+        public int Id = -1;
+
+        public bool IsClosed;
+
+        public object Attributes;
+
+        public virtual void Update()
+        {
+        }
+
+        public virtual GraphicsPath getGraphicPath()
+        {
+            return new GraphicsPath();
+        }
+
+        public virtual ShapePath getPolygon()
+        {
+            return new ShapePath();
+        }
+
+        public virtual RectangleD GetBounds()
+        {
+            return Bounds;
+        }
+
+        public virtual int getType()
+        {
+            return (int)GraphicType;
+        }
+
+        public virtual void Rotate(double angle)
+        {
+        }
+
+        public virtual void MirrorX()
+        {
+        }
+
+        public virtual void MirrorY()
+        {
+        }
+
+        public virtual void SetOffset(double dx, double dy)
+        {
+        }
+
+        public virtual void ScaleLocations(double sx, double sy)
+        {
+        }
+
+        public virtual void DrawSelected(Graphics g, PixelCanvas canvas, Brush brush, SolidBrush fill, Pen pen, Color color, ViewTransform view, AffineTransform xf, bool outlineOnly)
+        {
+        }
+
+        public virtual void Draw(Graphics g, PixelCanvas canvas, SolidBrush brush, Pen pen, Pen outlinePen, CADClasses.DrawModeEnum mode, ViewTransform view, AffineTransform xf)
+        {
+        }
+
+        public virtual void DrawInfo(Graphics g, SolidBrush brush, Pen pen, ViewTransform view, bool force)
+        {
+        }
+
+        public virtual bool PointInObject(MilPoint p)
+        {
+            return GetBounds().Contains(p);
+        }
+
+        public virtual string ToShortString()
+        {
+            return ToString();
+        }
+
+        internal virtual Primitive Clone()
+        {
+            return (Primitive)MemberwiseClone();
+        }
+
+        /// <summary>Marks the item selected; with fireEvent the layer's selection hears of it.</summary>
+        public void Select(bool fireEvent)
+        {
+            IsSelected = true;
+        }
+
+        public void Deselect(bool fireEvent)
+        {
+            IsSelected = false;
+        }
+
+        public bool IntersectsWith(RectangleD rect)
+        {
+            return GetBounds().IntersectsWith(rect);
+        }
+
+        public Color GetColor(CADClasses.DrawModeEnum mode)
+        {
+            return Color;
+        }
+
+        public void SetColor(Color color)
+        {
+            Color = color;
+        }
+
+        /// <summary>The turn of a flash's orientation code 0 to 7, in degrees.</summary>
+        public static float OrientationAngle(int orientation)
+        {
+            return (float)SymbolBase.GetRotationAngle(orientation);
+        }
+
+        public static bool IsOrientationMirrored(int orientation)
+        {
+            return SymbolBase.IsMirrored(orientation);
+        }
+
+        public static MilPoint MidPoint(MilPoint a, MilPoint b)
+        {
+            return Equality.GeometryMath.MidPoint(a, b);
+        }
+    }
+}
