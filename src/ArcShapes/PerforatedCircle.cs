@@ -144,12 +144,12 @@ namespace ArcShapes
 				                      StartAngle+dStartAngle1,dAngleDiffOuter);
 				Outline.AddOpenArc(new MilPoint(0,0),dOR-2*DeltaR,dOR-2*DeltaR,
 				                      StartAngle+dStartAngle2,dAngleDiffInner);
-				Outline.AddEdge(new Curves.LineSegment(
+				Outline.AddEdge(new Curves.LineEdge(
 				                      new MilPoint((dOR/2)*Math.Cos((StartAngle+dStartAngle1)*Math.PI/180),
 				                                    dOR/2*Math.Sin((StartAngle+dStartAngle1)*Math.PI/180)),
 				                      new MilPoint((dOR/2-DeltaR)*Math.Cos((StartAngle+dStartAngle2)*Math.PI/180),
 				                                    (dOR/2-DeltaR)*Math.Sin((StartAngle+dStartAngle2)*Math.PI/180))));
-				Outline.AddEdge(new Curves.LineSegment(
+				Outline.AddEdge(new Curves.LineEdge(
 				                      new MilPoint((dOR/2-DeltaR)*Math.Cos((StartAngle+dStartAngle2+dAngleDiffInner)*Math.PI/180),
 				                                    (dOR/2-DeltaR)*Math.Sin((StartAngle+dStartAngle2+dAngleDiffInner)*Math.PI/180)),
 				                      new MilPoint(dOR/2*Math.Cos((StartAngle+dStartAngle1+dAngleDiffOuter)*Math.PI/180),
@@ -162,7 +162,7 @@ namespace ArcShapes
 
 		public override string ToString(int nDecimal)
 		{
-			if(AppHelper.Selection.IsMetric())
+			if(AppHelper.Selection.UseMillimeters())
 			{
 				// 25.4 converts inches to millimetres. Values are rounded after the conversion.
 				double od=Math.Round(OuterRadius*25.4f,nDecimal);

@@ -44,6 +44,27 @@ namespace Board
 
         public object Attributes;
 
+        /// <summary>The D code or tool number the item was drawn with.</summary>
+        public int ToolNumber = -1;
+
+        /// <summary>For a track of a macro: the exposure, true when it adds.</summary>
+        public bool IsFilled = true;
+
+        public bool IsActive;
+
+        public int Level;
+
+        public int ListIndex = -1;
+
+        public int SequenceNumber;
+
+        public int GroupIndex = -1;
+
+        /// <summary>The aperture of a track's start and end flash.</summary>
+        public int StartSymbolId = -1;
+
+        public int EndSymbolId = -1;
+
         public virtual void Update()
         {
         }
@@ -150,6 +171,12 @@ namespace Board
         public static bool IsOrientationMirrored(int orientation)
         {
             return SymbolBase.IsMirrored(orientation);
+        }
+
+        /// <summary>The polarity and D code as the info texts show them.</summary>
+        public string GetDescription()
+        {
+            return (DarkPolarity ? "dark" : "clear") + (ApertureIndex >= 0 ? " D" + ApertureIndex : "");
         }
 
         public static MilPoint MidPoint(MilPoint a, MilPoint b)

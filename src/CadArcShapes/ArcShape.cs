@@ -57,9 +57,9 @@ namespace CadArcShapes
 		{
 			// The width comes from the aperture list. Without a document, list or aperture index,
 			// the width is 0.
-			if(Document!=null && Document.OutlineList!=null && this.ApertureIndex>=0)
+			if(Layer!=null && Layer.Observer!=null && this.ApertureIndex>=0)
 			{
-                LineWidth = Document.OutlineList.GetWidth(this.ApertureIndex);
+                LineWidth = Layer.Observer.GetSymbolDiameter(this.ApertureIndex);
             }
             else
             {
@@ -71,8 +71,8 @@ namespace CadArcShapes
 			//find new bounds
 			Bounds = GetBounds();
 			//include new bounds
-			if(Document!=null)
-			Document.Extents = GeometryMath.CombineBounds(Document.Extents, Bounds);
+			if(Layer!=null)
+			Layer.Bounds = GeometryMath.CombineBounds(Layer.Bounds, Bounds);
 		}
         //Returns an array of X/Y coordinates
         //these coordinates form the outermost circle or approx
@@ -191,7 +191,7 @@ namespace CadArcShapes
         public override ShapePath getPolygon()
         {
             //Create a new shape path object
-            ShapePath polygon = new ShapePath() { OutlineStyle = this, IsClosed = IsPositive };
+            ShapePath polygon = new ShapePath() { OutlineStyle = this, IsClosed = DarkPolarity };
 
             polygon.AddStrokedSegment(StartPoint, EndPoint, ControlPoint, LineWidth, true, IsMirrored);
 
@@ -394,7 +394,7 @@ namespace CadArcShapes
         public override int getType()
         {
 			// Positive arcs give 1 + aperture index. Negative arcs add 10 more.
-			if(IsPositive)
+			if(DarkPolarity)
 				return 1 + ApertureIndex;
 			else
 				return 1 + ApertureIndex + 10;
@@ -463,7 +463,7 @@ namespace CadArcShapes
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void DrawSelected(Graphics surface, PixelCanvas s, Brush b, SolidBrush Ib, Pen wdp, Color overlResCol, ViewTransform view, AffineTransform transform, bool DoResView)
         {
-			if(Document.DocumentData.Options.Display.DoNotDrawTraceEnds && IsTrace)
+			if(Layer.HideSelected && IsSelected)
 				return;
             // When zoomed out below 0.1, the arc is drawn filled through Draw instead of as a GDI+
             // path.
@@ -502,7 +502,7 @@ namespace CadArcShapes
         public override void Draw(Graphics surface, PixelCanvas s, SolidBrush Ib, Pen wdp, Pen Lp, CADClasses.DrawModeEnum DrawMode, ViewTransform view, AffineTransform transform)
         {
             // The aperture width is set before getPolygon is called.
-            Document.OutlineList.SetWidth(ApertureIndex);
+            Layer.Observer.SetWidth(ApertureIndex);
             ShapePath polygon=getPolygon();
             polygon = polygon.TransformSegments(transform);
             polygon.SortEdges();
@@ -532,10 +532,10 @@ namespace CadArcShapes
             //Draw round pads at both ends of the arc
             PadSymbol pad = new PadSymbol()
             {
-                IsTrace = IsTrace,
-                Document = Document,
+                IsSelected = IsSelected,
+                Layer = Layer,
                 PadDiameter = LineWidth,
-                IsPositive = IsPositive,
+                DarkPolarity = DarkPolarity,
                 Location = StartPoint,
                 ApertureIndex = this.ApertureIndex,
                 GraphicType = CADClasses.Graphic_Type.Pad,
@@ -566,10 +566,10 @@ namespace CadArcShapes
             double x2 = EndPoint.X / 1000.0;
             double y2 = EndPoint.Y / 1000.0;
 
-			string InFilled = IsPositive ? StringTable.Get(36298) : StringTable.Get(36288);
+			string InFilled = DarkPolarity ? StringTable.Get(36298) : StringTable.Get(36288);
 			string MirrorText = IsMirrored ? StringTable.Get(59454) : StringTable.Get(59444);
 			
-			if(AppHelper.Selection.IsMetric())
+			if(AppHelper.Selection.UseMillimeters())
 			{
 				cx *= 25.4f;
 				cy *= 25.4f;
@@ -579,28 +579,28 @@ namespace CadArcShapes
 				y2 *= 25.4f;
 			}
 			
-            return Document.FilePath + StringTable.Get(59462)
-				 + getPolarity() + StringTable.Get(59470) + Math.Round(cx, 2).ToString(AppHelper.NumberFormat) +
+            return Layer.Label + StringTable.Get(59462)
+				 + GetDescription() + StringTable.Get(59470) + Math.Round(cx, 2).ToString(AppHelper.NumberFormat) +
 								  StringTable.Get(59496) + Math.Round(cy, 2).ToString(AppHelper.NumberFormat) +
 								  StringTable.Get(59512) + Math.Round(x1, 2).ToString(AppHelper.NumberFormat) +
 								  StringTable.Get(59526) + Math.Round(y1, 2).ToString(AppHelper.NumberFormat) +
 								  StringTable.Get(59542) + Math.Round(x2, 2).ToString(AppHelper.NumberFormat) +
 								  StringTable.Get(59558) + Math.Round(y2, 2).ToString(AppHelper.NumberFormat) +
-				 StringTable.Get(13996) + Document.OutlineList.GetSize(this.ApertureIndex).ToString(2)
+				 StringTable.Get(13996) + Layer.Observer.Find(this.ApertureIndex).ToString(2)
                 + StringTable.Get(13996) + InFilled + StringTable.Get(13996) + MirrorText
-                + StringTable.Get(59574) + Layer.ToString();
+                + StringTable.Get(59574) + Id.ToString();
         }
         //Detailed information about this arc
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override string ToString()
         {
-			string sInfo = StringTable.Get(42194) + Document.FilePath + StringTable.Get(13594);
+			string sInfo = StringTable.Get(42194) + Layer.Label + StringTable.Get(13594);
 			sInfo += StringTable.Get(59594) + GraphicType.ToString() + StringTable.Get(13594);
-			sInfo += StringTable.Get(59612) + getPolarity() + StringTable.Get(13594);
+			sInfo += StringTable.Get(59612) + GetDescription() + StringTable.Get(13594);
 			
 			double mul = 1.0;
 			string UnitsToMeasurements = StringTable.Get(42264);
-			if(AppHelper.Selection.IsMetric())
+			if(AppHelper.Selection.UseMillimeters())
 			{
 				// 0.0254 is 25.4/1000, which matches the conversion in ToShortString. For example,
 				// 1000 becomes 25.4.
@@ -627,16 +627,16 @@ namespace CadArcShapes
             // A clone is never a trace and is not in any list, so ListIndex is −1.
             ArcShape pArc = new ArcShape()
             {
-                Document = Document,
+                Layer = Layer,
                 StartPoint = StartPoint,
                 EndPoint = EndPoint,
                 ControlPoint = ControlPoint,
                 IsMirrored = IsMirrored,
-                Layer = Layer,
+                Id = Id,
                 IsFlagged = IsFlagged,
-                IsTrace = false,
+                IsSelected = false,
                 ListIndex = -1,
-                IsPositive = IsPositive,
+                DarkPolarity = DarkPolarity,
                 Radius = Radius,
                 ApertureIndex = ApertureIndex,
                 GraphicType = GraphicType

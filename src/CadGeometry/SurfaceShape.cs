@@ -138,12 +138,12 @@ namespace CadGeometry {
             polygon.RecalculateEnvelope();
             polygon.OutlineStyle = this;
             // The polygon counts as closed only for positive surfaces.
-            polygon.IsClosed = IsPositive;
+            polygon.IsClosed = DarkPolarity;
             return polygon;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override int getType() => IsPositive ? 4 : 14;
+        public override int getType() => DarkPolarity ? 4 : 14;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Rotate(double Angle) {
@@ -162,7 +162,7 @@ namespace CadGeometry {
                 }
             }
             // The layer's extent only grows here to cover the rotated surface.
-            Layer.Extent = GeometryMath.CombineBounds(Layer.Extent, Bounds);
+            Layer.Bounds = GeometryMath.CombineBounds(Layer.Bounds, Bounds);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -234,13 +234,13 @@ namespace CadGeometry {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void DrawSelected(Graphics graphics, PixelCanvas canvas, Brush selectionBrush, SolidBrush fillBrush, Pen pen, Color color, ViewTransform view, AffineTransform transform, bool outlineOnly) {
-            if (Layer.Document.Settings.HideSelection.Enabled && IsSelected) { return;}
+            if (Layer.HideSelected && IsSelected) { return;}
             // At very small zoom, or with highlighting turned off, a selected surface is drawn
             // like an unselected one in filled mode.
-            if (view.Scale < 0.100000001f || !AppHelper.Selection.HighlightSelection()) { Draw(graphics, canvas, fillBrush, pen, pen, CADClasses.DrawModeEnum.Filled, view, transform); return;}
+            if (view.Scale < 0.100000001f || !AppHelper.Selection.ShowSelectionDetail()) { Draw(graphics, canvas, fillBrush, pen, pen, CADClasses.DrawModeEnum.Filled, view, transform); return;}
             GraphicsPath path = getGraphicPath();
             if (outlineOnly) {
-                graphics.DrawPath(new Pen(GetDrawColor(CADClasses.DrawModeEnum.Outline), AppHelper.ScaleStep), path);
+                graphics.DrawPath(new Pen(GetColor(CADClasses.DrawModeEnum.Outline), AppHelper.ScaleStep), path);
             } else { graphics.FillPath(selectionBrush, path);}
         }
 
@@ -289,7 +289,7 @@ namespace CadGeometry {
             if (!force && Bounds.Width * view.Scale < 5d) { return;}
             if (!force && Bounds.Height * view.Scale < 5d) { return;}
             double width, height;
-            if (AppHelper.Selection.UseMetric()) {
+            if (AppHelper.Selection.UseMillimeters()) {
                 // Bounds are in mils, so multiplying by 25.4 gives micrometres; for example 1000
                 // mils wide shows as 25400.
                 width = System.Math.Round(Bounds.Width * 25.4f, 0);
@@ -355,25 +355,25 @@ namespace CadGeometry {
             double centerY = Bounds.Y / 1000d + Bounds.Height / 2d / 1000d;
             double width = Bounds.Width / 1000d;
             double height = Bounds.Height / 1000d;
-            string polarity = IsPositive ? StringTable.Get(36298) : StringTable.Get(36288);
-            if (AppHelper.Selection.UseMetric()) {
+            string polarity = DarkPolarity ? StringTable.Get(36298) : StringTable.Get(36288);
+            if (AppHelper.Selection.UseMillimeters()) {
                 centerX *= 25.4f;
                 centerY *= 25.4f;
                 width *= 25.4f;
                 height *= 25.4f;
             }
-            return Layer.Name + StringTable.Get(59462) + GetDescription() + StringTable.Get(60158) + Math.Round(centerX, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(59496) + Math.Round(centerY, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(60192) + Math.Round(width, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(60216) + Math.Round(height, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(13996) + polarity;
+            return Layer.Label + StringTable.Get(59462) + GetDescription() + StringTable.Get(60158) + Math.Round(centerX, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(59496) + Math.Round(centerY, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(60192) + Math.Round(width, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(60216) + Math.Round(height, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(13996) + polarity;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override string ToString() {
             string text = StringTable.Get(42194);
-            text = text + Layer.Name + StringTable.Get(13594);
+            text = text + Layer.Label + StringTable.Get(13594);
             text = text + StringTable.Get(59594) + GraphicType.ToString() + StringTable.Get(13594);
             text = text + StringTable.Get(59612) + GetDescription() + StringTable.Get(13594);
             double factor = 1d;
             string unit = StringTable.Get(42264);
-            if (AppHelper.Selection.UseMetric()) {
+            if (AppHelper.Selection.UseMillimeters()) {
                 // One mil is 0.0254 millimetres, so 1000 mils show as 25.4.
                 factor = 0.0254;
                 unit = StringTable.Get(42276);
@@ -499,8 +499,8 @@ namespace CadGeometry {
                 if (!contour.IsHollow) {
                     if (current != null) { surfaces.Add(current);}
                     current = new SurfaceShape();
-                    current.IsPositive = IsPositive;
-                    current.Aperture = Aperture;
+                    current.DarkPolarity = DarkPolarity;
+                    current.ApertureIndex = ApertureIndex;
                     // A new surface takes the bounds of its outer contour only, since holes lie
                     // inside it.
                     current.Bounds = contour.Bounds;
@@ -527,14 +527,14 @@ namespace CadGeometry {
         internal override Primitive Clone() {
             SurfaceShape copy = new SurfaceShape();
             copy.Layer = Layer;
-            copy.Aperture = Aperture;
+            copy.ApertureIndex = ApertureIndex;
             copy.IsSelected = false;
             foreach (SegmentedCurve contour in Contours) {
                 copy.Contours.Add((SegmentedCurve)contour.Clone());
             }
             copy.CachedPolygon = null;
             copy.CachedPath = null;
-            copy.IsPositive = IsPositive;
+            copy.DarkPolarity = DarkPolarity;
             copy.Attributes = Attributes;
             copy.GraphicType = GraphicType;
             copy.Bounds = Bounds;

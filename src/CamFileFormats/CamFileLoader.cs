@@ -89,7 +89,7 @@ namespace CamFileFormats
 				// string throws and the catch returns false.
 				spec = spec.Remove(0, spec.IndexOf('X') + 1);
 				this.Settings.Digits.IntegerDigits = int.Parse(spec[0].ToString());
-				this.Settings.Digits.DecimalDigits = int.Parse(spec[1].ToString());
+				this.Settings.Digits.FractionDigits = int.Parse(spec[1].ToString());
 				return true;
 			}
 			catch(System.Exception )
@@ -275,7 +275,7 @@ namespace CamFileFormats
 						// returns false.
 						int separatorIndex = digitsMatch.Value.IndexOf(Resources2.StringTable.Get(15514));
 						this.Settings.Digits.IntegerDigits = int.Parse(digitsMatch.Value.Substring(separatorIndex - 1, 1));
-						this.Settings.Digits.DecimalDigits = int.Parse(digitsMatch.Value.Substring(separatorIndex + 1, 1));
+						this.Settings.Digits.FractionDigits = int.Parse(digitsMatch.Value.Substring(separatorIndex + 1, 1));
 						digitsFound = true;
 					}
 					if (inchFormatMatch.Value.Length > 0)
@@ -313,7 +313,7 @@ namespace CamFileFormats
 									if (parts.Length == 2 && parts[0].Replace(Resources2.StringTable.Get(15380), "").Length == 0 && parts[1].Replace(Resources2.StringTable.Get(15380), "").Length == 0)
 									{
 									    this.Settings.Digits.IntegerDigits = parts[0].Length;
-									    this.Settings.Digits.DecimalDigits = parts[1].Length;
+									    this.Settings.Digits.FractionDigits = parts[1].Length;
 										digitsFound = true;
 									}
 								}
@@ -349,7 +349,7 @@ namespace CamFileFormats
 										if (parts.Length == 2 && parts[0].Replace(Resources2.StringTable.Get(15380), "").Length == 0 && parts[1].Replace(Resources2.StringTable.Get(15380), "").Length == 0)
 										{
 										    this.Settings.Digits.IntegerDigits = parts[0].Length;
-										    this.Settings.Digits.DecimalDigits = parts[1].Length;
+										    this.Settings.Digits.FractionDigits = parts[1].Length;
 											digitsFound = true;
 										}
 									}
@@ -374,7 +374,7 @@ namespace CamFileFormats
 					if (!digitsFound)
 					{
 					    this.Settings.Digits.IntegerDigits = 3;
-					    this.Settings.Digits.DecimalDigits = 3;
+					    this.Settings.Digits.FractionDigits = 3;
 						foreach (Match coordinate in coordinateMatches)
 						{
 							if (coordinate.Value.Length > 0)
@@ -401,7 +401,7 @@ namespace CamFileFormats
 								if (digitCount == 8)
 								{
 								    this.Settings.Digits.IntegerDigits = 3;
-								    this.Settings.Digits.DecimalDigits = 5;
+								    this.Settings.Digits.FractionDigits = 5;
 									break;
 								}
 							}
@@ -496,7 +496,7 @@ namespace CamFileFormats
 					        this.Settings.OmitZeros = InputFilter.omit_zeros_t.LEADING;
 					    }
 					    this.Settings.Digits.IntegerDigits = 2;
-					    this.Settings.Digits.DecimalDigits = 4;
+					    this.Settings.Digits.FractionDigits = 4;
 						string formatText = inchFormatMatch.Value.Trim();
 						if (formatText.IndexOf(',') > 0)
 						{
@@ -513,7 +513,7 @@ namespace CamFileFormats
 									if (parts.Length == 2 && parts[0].Replace(Resources2.StringTable.Get(15380), "").Length == 0 && parts[1].Replace(Resources2.StringTable.Get(15380), "").Length == 0)
 									{
 									    this.Settings.Digits.IntegerDigits = parts[0].Length;
-									    this.Settings.Digits.DecimalDigits = parts[1].Length;
+									    this.Settings.Digits.FractionDigits = parts[1].Length;
 									    // A complete format spec in the header clears HeaderOnly,
 									    // which was set above. Otherwise the file stays
 									    // header-only.
@@ -538,7 +538,7 @@ namespace CamFileFormats
 					        this.Settings.OmitZeros = InputFilter.omit_zeros_t.LEADING;
 					    }
 					    this.Settings.Digits.IntegerDigits = 3;
-					    this.Settings.Digits.DecimalDigits = 3;
+					    this.Settings.Digits.FractionDigits = 3;
 						bool digitsFound = false;
 						string formatText = metricFormatMatch.Value.Trim();
 						if (formatText.IndexOf(',') > 0)
@@ -556,7 +556,7 @@ namespace CamFileFormats
 									if (parts.Length == 2 && parts[0].Replace(Resources2.StringTable.Get(15380), "").Length == 0 && parts[1].Replace(Resources2.StringTable.Get(15380), "").Length == 0)
 									{
 									    this.Settings.Digits.IntegerDigits = parts[0].Length;
-									    this.Settings.Digits.DecimalDigits = parts[1].Length;
+									    this.Settings.Digits.FractionDigits = parts[1].Length;
 										digitsFound = true;
 									    this.Settings.HeaderOnly = false;
 									}
@@ -570,17 +570,17 @@ namespace CamFileFormats
 						    if (format33Matches.Count > 0)
 						    {
 						        this.Settings.Digits.IntegerDigits = 3;
-						        this.Settings.Digits.DecimalDigits = 3;
+						        this.Settings.Digits.FractionDigits = 3;
 						    }
 						    else if (format32Matches.Count > 0)
 						    {
 						        this.Settings.Digits.IntegerDigits = 3;
-						        this.Settings.Digits.DecimalDigits = 2;
+						        this.Settings.Digits.FractionDigits = 2;
 						    }
 						    else if (format42Matches.Count > 0)
 						    {
 						        this.Settings.Digits.IntegerDigits = 4;
-						        this.Settings.Digits.DecimalDigits = 2;
+						        this.Settings.Digits.FractionDigits = 2;
 						    }
 						    else
 						    {
@@ -603,11 +603,11 @@ namespace CamFileFormats
 						                // wins over any 5 seen earlier.
 						                if (digitCount == 5)
 						                {
-						                    this.Settings.Digits.DecimalDigits = 2;
+						                    this.Settings.Digits.FractionDigits = 2;
 						                }
 						                if (digitCount == 6)
 						                {
-						                    this.Settings.Digits.DecimalDigits = 3;
+						                    this.Settings.Digits.FractionDigits = 3;
 						                    break;
 						                }
 						            }
@@ -687,14 +687,14 @@ namespace CamFileFormats
 					    this.Settings.Unit = InputFilter.unit_t.INCH;
 					    this.Settings.OmitZeros = InputFilter.omit_zeros_t.TRAILING;
 					    this.Settings.Digits.IntegerDigits = 3;
-					    this.Settings.Digits.DecimalDigits = 5;
+					    this.Settings.Digits.FractionDigits = 5;
 					}
 					else
 					{
 					    this.Settings.Unit = InputFilter.unit_t.MM;
 					    this.Settings.OmitZeros = InputFilter.omit_zeros_t.TRAILING;
 					    this.Settings.Digits.IntegerDigits = 3;
-					    this.Settings.Digits.DecimalDigits = 5;
+					    this.Settings.Digits.FractionDigits = 5;
 					}
 					return true;
 				}

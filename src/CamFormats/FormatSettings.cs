@@ -14,6 +14,9 @@ namespace CamFormats
 		public InputFilter.multiquadrant_t Multiquadrant;
 		public bool HeaderOnly;
 		public bool IsExtendedFormat;
+		/// <summary>The format is detected from the file rather than set by hand.</summary>
+		public bool AutoDetect = true;
+		public System.TimeSpan? FileTime;
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public FormatSettings()
 		{
@@ -31,6 +34,11 @@ namespace CamFormats
 		/// instance.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		public System.TimeSpan? GetTimeSpan()
+		{
+			return FileTime;
+		}
+
 		public FormatSettings Clone()
 		{
 			FormatSettings clone = new FormatSettings();

@@ -120,7 +120,7 @@ namespace DrawingImport
 			this.sourceData = data;
 			this.SourcePath = path;
 			this.integerDigits = settings.Digits.IntegerDigits;
-			this.decimalDigits = settings.Digits.DecimalDigits;
+			this.decimalDigits = settings.Digits.FractionDigits;
 			this.Unit = settings.Unit;
 			this.Document = document;
 			this.isExtendedFormat = settings.IsExtendedFormat;
@@ -138,10 +138,10 @@ namespace DrawingImport
 					this.ParseLines();
 					this.lines.Clear();
 					this.Loaded = true;
-					this.Document.Group.IsModified = true;
+					this.Document.Group.IsDirty = true;
 					// Lines that only set state can leave the drawing empty. That case is reported
 					// as nothing imported.
-					if (document.Group.Primitives.Count == 0)
+					if (document.Group.Selectables.Count == 0)
 					{
 						this.Log.AppendLine(Resources2.StringTable.Get(15386));
 						this.Loaded = false;
@@ -152,7 +152,7 @@ namespace DrawingImport
 						int arcCount = 0;
 						int padCount = 0;
 						int surfaceCount = 0;
-						foreach (Board.Primitive primitive in document.Group.Primitives)
+						foreach (Board.Primitive primitive in document.Group.Selectables)
 						{
 							if (primitive is CadArcShapes.ArcShape)
 							{
@@ -203,7 +203,7 @@ namespace DrawingImport
 			this.Loaded = false;
 			this.SourcePath = path;
 			this.integerDigits = settings.Digits.IntegerDigits;
-			this.decimalDigits = settings.Digits.DecimalDigits;
+			this.decimalDigits = settings.Digits.FractionDigits;
 			this.Unit = settings.Unit;
 			this.Document = document;
 			this.isExtendedFormat = settings.IsExtendedFormat;
@@ -221,8 +221,8 @@ namespace DrawingImport
 					this.ParseLines();
 					this.lines.Clear();
 					this.Loaded = true;
-					this.Document.Group.IsModified = true;
-					if (document.Group.Primitives.Count == 0)
+					this.Document.Group.IsDirty = true;
+					if (document.Group.Selectables.Count == 0)
 					{
 						this.Log.AppendLine(Resources2.StringTable.Get(15386));
 						this.Loaded = false;
@@ -233,7 +233,7 @@ namespace DrawingImport
 						int arcCount = 0;
 						int padCount = 0;
 						int surfaceCount = 0;
-						foreach (Board.Primitive primitive in document.Group.Primitives)
+						foreach (Board.Primitive primitive in document.Group.Selectables)
 						{
 							if (primitive is CadArcShapes.ArcShape)
 							{
@@ -337,17 +337,17 @@ namespace DrawingImport
 		/// </summary>
 		private void AddPad()
 		{
-			if (!this.Document.Group.Symbols.Contains(this.currentColor))
+			if (!this.Document.Group.Observer.ContainsId(this.currentColor))
 			{
 				this.AddToolSymbol();
 				this.toolMap.Add(this.currentColor, this.currentColor);
 			}
 			Cad.PadSymbols.PadSymbol pad = new Cad.PadSymbols.PadSymbol();
-			pad.Owner = this.Document.Group;
+			pad.Layer = this.Document.Group;
 			pad.GraphicType = CADClasses.Graphic_Type.Pad;
-			pad.Layer = this.currentLayer;
+			pad.Level = this.currentLayer;
 			pad.Location = new Geometry2.MilPoint(this.currentX, this.currentY);
-			pad.Color = this.currentColor;
+			pad.ApertureIndex = this.currentColor;
 			pad.IsActive = true;
 			pad.PadDiameter = this.currentWidth;
 			pad.RecalculateLocation();
@@ -357,12 +357,12 @@ namespace DrawingImport
 		private void AddLine()
 		{
 			App.Schematic.Graphics.SchematicLine line = new App.Schematic.Graphics.SchematicLine();
-			line.Owner = this.Document.Group;
+			line.Layer = this.Document.Group;
 			line.GraphicType = CADClasses.Graphic_Type.Line;
-			line.Layer = this.currentLayer;
+			line.Level = this.currentLayer;
 			line.StartPoint = new Geometry2.MilPoint(this.previousX, this.previousY);
 			line.EndPoint = new Geometry2.MilPoint(this.currentX, this.currentY);
-			line.Color = this.currentColor;
+			line.ApertureIndex = this.currentColor;
 			line.IsActive = true;
 			line.LineWidth = this.currentWidth;
 			line.UpdateBounds();
@@ -377,7 +377,7 @@ namespace DrawingImport
 			symbol.Kind = CADClasses.Symbol_Type.r;
 			// The bounds are centred on the origin, with sides equal to the symbol size.
 			symbol.Bounds = Equality.GeometryMath.CreateRectangle(-symbol.Size / 2.0, -symbol.Size / 2.0, symbol.Size, symbol.Size);
-			this.Document.Group.Symbols.Add(symbol);
+			this.Document.Group.Observer.Add(symbol);
 		}
 
 		/// <summary>
@@ -467,10 +467,10 @@ namespace DrawingImport
 								// Symbols store the size in thousandths divided by 1000, which
 								// means inches.
 								symbol.Size = this.ParseSize(digits.ToString()) / 1000.0;
-								symbol.Id = this.Document.Group.Symbols.Items.Count;
+								symbol.Id = this.Document.Group.Observer.Symbols.Count;
 								symbol.Kind = CADClasses.Symbol_Type.r;
 								symbol.Bounds = Equality.GeometryMath.CreateRectangle(-symbol.Size / 2.0, -symbol.Size / 2.0, symbol.Size, symbol.Size);
-								this.Document.Group.Symbols.Add(symbol);
+								this.Document.Group.Observer.Add(symbol);
 							}
 						}
 					}
@@ -506,14 +506,14 @@ namespace DrawingImport
 							{
 								this.currentColor = this.toolMap[this.currentLayer];
 								this.currentLayer = this.currentColor;
-								this.currentWidth = this.Document.Group.Symbols.GetSize(this.currentColor);
+								this.currentWidth = this.Document.Group.Observer.GetSymbolDiameter(this.currentColor);
 							}
 							else
 							{
 								this.currentWidth = 1.0;
 								this.AddToolSymbol();
 								this.toolMap.Add(this.currentLayer, this.currentLayer);
-								this.currentWidth = this.Document.Group.Symbols.GetSize(this.currentLayer);
+								this.currentWidth = this.Document.Group.Observer.GetSymbolDiameter(this.currentLayer);
 							}
 							// A tool selection without a size reuses the mapped tool or creates a
 							// default-size symbol. The remaining checks are skipped.
@@ -539,7 +539,7 @@ namespace DrawingImport
 						}
 						if (!this.toolMap.ContainsKey(this.currentLayer))
 						{
-							if (!this.Document.Group.Symbols.Contains(this.currentLayer))
+							if (!this.Document.Group.Observer.ContainsId(this.currentLayer))
 							{
 								this.AddToolSymbol();
 								this.toolMap.Add(this.currentLayer, this.currentLayer);
@@ -550,18 +550,18 @@ namespace DrawingImport
 								// id one past the maximum is assigned. The mapping from the file's
 								// number is recorded.
 								int previousLayer = this.currentLayer;
-								this.currentColor = (this.currentLayer = this.Document.Group.Symbols.GetMaxId() + 1);
+								this.currentColor = (this.currentLayer = this.Document.Group.Observer.MaxId() + 1);
 								this.AddToolSymbol();
 								this.toolMap.Add(previousLayer, this.currentLayer);
 							}
 						}
-						else if (this.Document.Group.Symbols.GetSize(this.toolMap[this.currentLayer]) != this.currentWidth)
+						else if (this.Document.Group.Observer.GetSymbolDiameter(this.toolMap[this.currentLayer]) != this.currentWidth)
 						{
-							SymbolShapes.SymbolBase existing = this.Document.Group.Symbols.FindBySize(this.currentWidth);
+							SymbolShapes.SymbolBase existing = this.Document.Group.Observer.FindByDiameter(this.currentWidth);
 							if (existing == null)
 							{
 								int previousLayer = this.currentLayer;
-								this.currentColor = (this.currentLayer = this.Document.Group.Symbols.GetMaxId() + 1);
+								this.currentColor = (this.currentLayer = this.Document.Group.Observer.MaxId() + 1);
 								this.AddToolSymbol();
 								this.toolMap[previousLayer] = this.currentLayer;
 							}
@@ -713,7 +713,7 @@ namespace DrawingImport
 						Cad.PadSymbols.PadSymbol pad = (Cad.PadSymbols.PadSymbol)((Cad.PadSymbols.PadSymbol)child).Clone();
 						pad.Location = origin;
 						pad.RecalculateLocation();
-						this.Document.Group.Primitives.Add(pad);
+						this.Document.Group.Selectables.Add(pad);
 					}
 					else if (child is DrawingLoader.EntityGroup)
 					{
@@ -947,12 +947,12 @@ namespace DrawingImport
 						if (child is Cad.PadSymbols.PadSymbol)
 						{
 							Cad.PadSymbols.PadSymbol pad = (Cad.PadSymbols.PadSymbol)((Cad.PadSymbols.PadSymbol)child).Clone();
-							document.Group.Primitives.Add(pad);
+							document.Group.Selectables.Add(pad);
 						}
 						else if (child is App.Schematic.Graphics.SchematicLine)
 						{
 							App.Schematic.Graphics.SchematicLine line = (App.Schematic.Graphics.SchematicLine)((App.Schematic.Graphics.SchematicLine)child).Clone();
-							document.Group.Primitives.Add(line);
+							document.Group.Selectables.Add(line);
 						}
 						else if (child is DrawingLoader.EntityGroup)
 						{
@@ -976,7 +976,7 @@ namespace DrawingImport
 								Cad.PadSymbols.PadSymbol pad = (Cad.PadSymbols.PadSymbol)((Cad.PadSymbols.PadSymbol)child).Clone();
 								pad.Location = new Geometry2.MilPoint(x, y);
 								pad.RecalculateLocation();
-								document.Group.Primitives.Add(pad);
+								document.Group.Selectables.Add(pad);
 							}
 							else if (child is DrawingLoader.EntityGroup)
 							{
@@ -990,7 +990,7 @@ namespace DrawingImport
 										// to the group origin.
 										nestedPad.Location = new Geometry2.MilPoint(nestedPad.Location.X + this.StepX * (double)i, nestedPad.Location.Y + this.StepY * (double)i);
 										nestedPad.RecalculateLocation();
-										document.Group.Primitives.Add(nestedPad);
+										document.Group.Selectables.Add(nestedPad);
 									}
 									else if (nested is DrawingLoader.EntityGroup)
 									{

@@ -96,8 +96,8 @@ namespace DrawingLayers
 			
 			// Resetting the palettes returns every pooled colour, matching the cleared display
 			// list.
-			UserLayers.Reset();
-			DefaultLayers.Reset();
+			UserLayers.ReleaseAllColors();
+			DefaultLayers.ReleaseAllColors();
 			
 		}
 		public void SetSelected(string layerName,bool selected)
@@ -202,8 +202,8 @@ namespace DrawingLayers
 		public void ClearDisplay()
 		{		
 			//Clear Layer Property
-			UserLayers.Reset();
-			DefaultLayers.Reset();
+			UserLayers.ReleaseAllColors();
+			DefaultLayers.ReleaseAllColors();
 			displayedLayers.Clear();
 		}
 		public ArrayList GetAllNames()
@@ -214,8 +214,8 @@ namespace DrawingLayers
 		{
 						
 			//Clear Layer Property
-			UserLayers.Reset();
-			DefaultLayers.Reset();
+			UserLayers.ReleaseAllColors();
+			DefaultLayers.ReleaseAllColors();
 			//Clear The Display List
 			//Remove All Content From Display List
 			displayedLayers.Clear();

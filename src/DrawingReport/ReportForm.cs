@@ -50,7 +50,7 @@ namespace DrawingReport
             // metric.
             double num = 1.0;
             string text2 = "\"";
-            if (Utilities.AppHelper.Selection.IsMetric())
+            if (Utilities.AppHelper.Selection.UseMillimeters())
             {
                 num = 0.0254;
                 text2 = "mm";

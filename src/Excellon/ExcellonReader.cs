@@ -88,12 +88,12 @@ namespace Excellon
             this.state.ZeroSuppression = Gerber_Input.OmitZeros;
             // The Incremental flag is set to true when the settings say ABSOLUTE; ParseCoordinates
             // adds the earlier position only when Incremental is false.
-            this.state.Incremental = Gerber_Input.CoordinateMode == InputFilter.coordinates_t.ABSOLUTE;
+            this.state.Incremental = Gerber_Input.CoordinateMode == InputFilter.coordinate_t.ABSOLUTE;
             this.IsLoaded = false;
             this.fileData = stream;
             this.FilePath = filename;
-            this.state.IntegerDigits = Gerber_Input.Digits.Integer;
-            this.state.FractionDigits = Gerber_Input.Digits.Fraction;
+            this.state.IntegerDigits = Gerber_Input.Digits.IntegerDigits;
+            this.state.FractionDigits = Gerber_Input.Digits.FractionDigits;
             this.state.Units = Gerber_Input.Unit;
             this.drawing = mainsheet;
             this.state.LastX = this.state.LastY = this.state.PosX = this.state.PosY = this.state.ArcRadius = this.state.ArcCenterX = this.state.ArcCenterY = 0.0;
@@ -114,11 +114,11 @@ namespace Excellon
                 this.IsLoaded = true;
                 // The drawing is marked as modified before the check for an empty drawing below,
                 // so a load that produces nothing still leaves it marked.
-                this.drawing.Group.IsModified = true;
+                this.drawing.Group.IsDirty = true;
 
                 // The count is of every primitive on the sheet, not only the ones this file added,
                 // so a sheet that already holds shapes always passes this check.
-                if (mainsheet.Group.Primitives.Count == 0)
+                if (mainsheet.Group.Selectables.Count == 0)
                 {
                     this.Log.AppendLine(Resources2.StringTable.Get(14252));
                     this.IsLoaded = false;
@@ -131,7 +131,7 @@ namespace Excellon
                 int arcCount = 0;
                 int padCount = 0;
                 int surfaceCount = 0;
-                foreach (Board.Primitive entity in mainsheet.Group.Primitives)
+                foreach (Board.Primitive entity in mainsheet.Group.Selectables)
                 {
                     if (entity is CadArcShapes.ArcShape)
                     {
@@ -170,11 +170,11 @@ namespace Excellon
         public ExcellonReader(CamFormats.FormatSettings Gerber_Input, string filename, App.Shapes.Shape mainsheet)
         {
             this.state.ZeroSuppression = Gerber_Input.OmitZeros;
-            this.state.Incremental = Gerber_Input.CoordinateMode == InputFilter.coordinates_t.ABSOLUTE;
+            this.state.Incremental = Gerber_Input.CoordinateMode == InputFilter.coordinate_t.ABSOLUTE;
             this.IsLoaded = false;
             this.FilePath = filename;
-            this.state.IntegerDigits = Gerber_Input.Digits.Integer;
-            this.state.FractionDigits = Gerber_Input.Digits.Fraction;
+            this.state.IntegerDigits = Gerber_Input.Digits.IntegerDigits;
+            this.state.FractionDigits = Gerber_Input.Digits.FractionDigits;
             this.state.Units = Gerber_Input.Unit;
             this.drawing = mainsheet;
             this.state.LastX = this.state.LastY = this.state.PosX = this.state.PosY = this.state.ArcRadius = this.state.ArcCenterX = this.state.ArcCenterY = 0.0;
@@ -193,9 +193,9 @@ namespace Excellon
                 this.ParseLines();
                 this.lines.Clear();
                 this.IsLoaded = true;
-                this.drawing.Group.IsModified = true;
+                this.drawing.Group.IsDirty = true;
 
-                if (mainsheet.Group.Primitives.Count == 0)
+                if (mainsheet.Group.Selectables.Count == 0)
                 {
                     this.Log.AppendLine(Resources2.StringTable.Get(14252));
                     this.IsLoaded = false;
@@ -207,7 +207,7 @@ namespace Excellon
                 int num3 = 0;
                 int num4 = 0;
 
-                foreach (Board.Primitive entity in mainsheet.Group.Primitives)
+                foreach (Board.Primitive entity in mainsheet.Group.Selectables)
                 {
                     if (entity is CadArcShapes.ArcShape)
                     {
@@ -400,11 +400,11 @@ namespace Excellon
         private void AddPad()
         {
             Cad.PadSymbols.PadSymbol pad = new Cad.PadSymbols.PadSymbol();
-            pad.Owner = this.drawing.Group;
+            pad.Layer = this.drawing.Group;
             pad.GraphicType = CADClasses.Graphic_Type.Pad;
             pad.ToolNumber = this.toolNumber;
             pad.Location = new Geometry2.MilPoint(this.state.PosX + this.offset.X, this.state.PosY + this.offset.Y);
-            pad.SymbolId = this.symbolId;
+            pad.ApertureIndex = this.symbolId;
             pad.IsVisible = true;
             pad.PadDiameter = this.toolSize;
             pad.RecalculateLocation();
@@ -414,7 +414,7 @@ namespace Excellon
             }
             else
             {
-                this.drawing.Group.Primitives.Add(pad);
+                this.drawing.Group.Selectables.Add(pad);
             }
             this.lastPad = pad;
         }
@@ -422,12 +422,12 @@ namespace Excellon
         private void AddLine()
         {
             App.Schematic.Graphics.SchematicLine line = new App.Schematic.Graphics.SchematicLine();
-            line.Owner = this.drawing.Group;
+            line.Layer = this.drawing.Group;
             line.GraphicType = CADClasses.Graphic_Type.Line;
             line.ToolNumber = this.toolNumber;
             line.StartPoint = new Geometry2.MilPoint(this.state.LastX + this.offset.X, this.state.LastY + this.offset.Y);
             line.EndPoint = new Geometry2.MilPoint(this.state.PosX + this.offset.X, this.state.PosY + this.offset.Y);
-            line.SymbolId = this.symbolId;
+            line.ApertureIndex = this.symbolId;
             line.IsVisible = true;
             line.LineWidth = this.toolSize;
             line.UpdateBounds();
@@ -437,7 +437,7 @@ namespace Excellon
             }
             else
             {
-                this.drawing.Group.Primitives.Add(line);
+                this.drawing.Group.Selectables.Add(line);
             }
         }
 
@@ -478,11 +478,11 @@ namespace Excellon
                             if (array[k, j])
                             {
                                 Cad.PadSymbols.PadSymbol pad = new Cad.PadSymbols.PadSymbol();
-                                pad.Owner = this.drawing.Group;
+                                pad.Layer = this.drawing.Group;
                                 pad.GraphicType = CADClasses.Graphic_Type.Pad;
                                 pad.ToolNumber = this.toolNumber;
                                 pad.Location = new Geometry2.MilPoint(origin.X + j * num2 + num4 * num3, origin.Y + (6 - k) * num2);
-                                pad.SymbolId = this.symbolId;
+                                pad.ApertureIndex = this.symbolId;
                                 pad.IsVisible = true;
                                 pad.PadDiameter = num;
                                 pad.RecalculateLocation();
@@ -492,7 +492,7 @@ namespace Excellon
                                 }
                                 else
                                 {
-                                    this.drawing.Group.Primitives.Add(pad);
+                                    this.drawing.Group.Selectables.Add(pad);
                                 }
                             }
                         }
@@ -510,12 +510,12 @@ namespace Excellon
         private void AddArc()
         {
             CadArcShapes.ArcShape arc = new CadArcShapes.ArcShape();
-            arc.Owner = this.drawing.Group;
+            arc.Layer = this.drawing.Group;
             arc.GraphicType = CADClasses.Graphic_Type.Arc;
             arc.ToolNumber = this.toolNumber;
             arc.StartPoint = new Geometry2.MilPoint(this.state.LastX + this.offset.X, this.state.LastY + this.offset.Y);
             arc.EndPoint = new Geometry2.MilPoint(this.state.PosX + this.offset.X, this.state.PosY + this.offset.Y);
-            arc.SymbolId = this.symbolId;
+            arc.ApertureIndex = this.symbolId;
             arc.IsVisible = true;
             arc.LineWidth = this.toolSize;
             arc.IsMirrored = this.state.MoveMode == MoveType.CW;
@@ -576,7 +576,7 @@ namespace Excellon
             }
             else
             {
-                this.drawing.Group.Primitives.Add(arc);
+                this.drawing.Group.Selectables.Add(arc);
             }
         }
 
@@ -587,13 +587,13 @@ namespace Excellon
         private void AddCircle(Geometry2.MilPoint center, double num, bool flag)
         {
             CadArcShapes.ArcShape arc = new CadArcShapes.ArcShape();
-            arc.Owner = this.drawing.Group;
+            arc.Layer = this.drawing.Group;
             arc.GraphicType = CADClasses.Graphic_Type.Arc;
             arc.ToolNumber = this.toolNumber;
             arc.StartPoint = (arc.EndPoint = new Geometry2.MilPoint(center.X + num + this.offset.X, center.Y + this.offset.Y));
             arc.ControlPoint = new Geometry2.MilPoint(center.X + this.offset.X, center.Y + this.offset.Y);
             arc.IsFlagged = true;
-            arc.SymbolId = this.symbolId;
+            arc.ApertureIndex = this.symbolId;
             arc.IsVisible = true;
             arc.LineWidth = this.toolSize;
             arc.IsMirrored = flag;
@@ -604,7 +604,7 @@ namespace Excellon
             }
             else
             {
-                this.drawing.Group.Primitives.Add(arc);
+                this.drawing.Group.Selectables.Add(arc);
             }
         }
 
@@ -619,7 +619,7 @@ namespace Excellon
             symbol.Id = this.symbolId;
             symbol.Kind = CADClasses.Symbol_Type.r;
             symbol.Bounds = Equality.GeometryMath.CreateRectangle(-symbol.Size / 2.0, -symbol.Size / 2.0, symbol.Size, symbol.Size);
-            this.drawing.Group.Symbols.Add(symbol);
+            this.drawing.Group.Observer.Add(symbol);
         }
 
         /// <summary>
@@ -680,7 +680,7 @@ namespace Excellon
                                 this.toolSize = this.ParseToolSize(stringDouble);
                                 if (!this.toolMap.ContainsKey(this.toolNumber))
                                 {
-                                    if (!this.drawing.Group.Symbols.Contains(this.toolNumber))
+                                    if (!this.drawing.Group.Observer.ContainsId(this.toolNumber))
                                     {
                                         this.AddToolSymbol();
                                         this.toolMap.Add(this.toolNumber, this.toolNumber);
@@ -688,7 +688,7 @@ namespace Excellon
                                     else
                                     {
                                         int key = this.toolNumber;
-                                        this.symbolId = (this.toolNumber = this.drawing.Group.Symbols.GetMaxId() + 1);
+                                        this.symbolId = (this.toolNumber = this.drawing.Group.Observer.MaxId() + 1);
                                         this.AddToolSymbol();
                                         this.toolMap.Add(key, this.toolNumber);
                                     }
@@ -698,13 +698,13 @@ namespace Excellon
                                     // A tool number that is defined again with another size is
                                     // moved to a symbol of that size, or a new one is made, so
                                     // earlier shapes keep their size.
-                                    if (this.drawing.Group.Symbols.GetSize(this.toolMap[this.toolNumber]) != this.toolSize)
+                                    if (this.drawing.Group.Observer.GetSymbolDiameter(this.toolMap[this.toolNumber]) != this.toolSize)
                                     {
-                                        SymbolShapes.SymbolBase existing = this.drawing.Group.Symbols.FindBySize(this.toolSize);
+                                        SymbolShapes.SymbolBase existing = this.drawing.Group.Observer.FindByDiameter(this.toolSize);
                                         if (existing == null)
                                         {
                                             int key = this.toolNumber;
-                                            this.symbolId = (this.toolNumber = this.drawing.Group.Symbols.GetMaxId() + 1);
+                                            this.symbolId = (this.toolNumber = this.drawing.Group.Observer.MaxId() + 1);
                                             this.AddToolSymbol();
                                             this.toolMap[key] = this.toolNumber;
                                         }
@@ -727,14 +727,14 @@ namespace Excellon
                                 {
                                     this.symbolId = this.toolMap[this.toolNumber];
                                     this.toolNumber = this.symbolId;
-                                    this.toolSize = this.drawing.Group.Symbols.GetSize(this.symbolId);
+                                    this.toolSize = this.drawing.Group.Observer.GetSymbolDiameter(this.symbolId);
                                 }
                                 else
                                 {
                                     this.toolSize = 1.0;
                                     this.AddToolSymbol();
                                     this.toolMap.Add(this.toolNumber, this.toolNumber);
-                                    this.toolSize = this.drawing.Group.Symbols.GetSize(this.toolNumber);
+                                    this.toolSize = this.drawing.Group.Observer.GetSymbolDiameter(this.toolNumber);
                                 }
                             }
                         }
@@ -1045,7 +1045,7 @@ namespace Excellon
                                 {
                                     if (!this.inPattern)
                                     {
-                                        if (this.drawing.Group.Primitives.Count > 0 && (num4 > 0 || num5 > 0))
+                                        if (this.drawing.Group.Selectables.Count > 0 && (num4 > 0 || num5 > 0))
                                         {
                                             ShapeElement step = new ShapeElement();
                                             string offsetText = text.Substring((num4 > 0) ? num4 : num5);
@@ -1053,13 +1053,13 @@ namespace Excellon
                                             // Outside a pattern, the last primitive in the drawing
                                             // is copied step by step, and each copy is made from
                                             // the one before it.
-                                            Board.Primitive previous = (Board.Primitive)this.drawing.Group.Primitives[this.drawing.Group.Primitives.Count - 1];
+                                            Board.Primitive previous = (Board.Primitive)this.drawing.Group.Selectables[this.drawing.Group.Selectables.Count - 1];
                                             for (int j = 0; j < num3; j++)
                                             {
                                                 Board.Primitive copy = previous.Clone();
                                                 copy.SetOffset(step.Offset.X, step.Offset.Y);
                                                 previous = copy;
-                                                this.drawing.Group.Primitives.Add(copy);
+                                                this.drawing.Group.Selectables.Add(copy);
                                             }
                                         }
                                     }
@@ -1278,7 +1278,7 @@ namespace Excellon
                 {
                     Board.Primitive copy = primitive.Clone();
                     copy.SetOffset(num, num2);
-                    this.drawing.Group.Primitives.Add(copy);
+                    this.drawing.Group.Selectables.Add(copy);
                 }
             }
             else
@@ -1295,7 +1295,7 @@ namespace Excellon
                     {
                         Board.Primitive copy = primitive.Clone();
                         copy.SetOffset((double)i * element.Offset.X + num, (double)i * element.Offset.Y + num2);
-                        this.drawing.Group.Primitives.Add(copy);
+                        this.drawing.Group.Selectables.Add(copy);
                     }
                     // Records the step offset of the last copy, not of the one after it, so the
                     // caller sees where this block ended.

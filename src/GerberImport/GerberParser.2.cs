@@ -17,10 +17,10 @@ namespace GerberImport
 		private SurfaceShape BuildPolygonShape(MilPoint[] points, ItemState state, double rotation)
 		{
 			SurfaceShape shape = new SurfaceShape();
-			shape.State = state;
+			shape.Layer = state;
 
 			SegmentedCurve curve = new SegmentedCurve();
-			curve.State = state;
+			curve.Layer = state;
 			curve.IsHollow = false;
 
 			curve.origin.X = points[0].X;
@@ -34,8 +34,8 @@ namespace GerberImport
 				line = new SchematicLine();
 				line.StartPoint = new MilPoint(points[i].X, points[i].Y);
 				line.EndPoint = new MilPoint(points[i + 1].X, points[i + 1].Y);
-				curve.Extent = Equality.GeometryMath.CombineBounds(curve.Extent, Equality.GeometryMath.RectangleFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
-				shape.State.Bounds = Equality.GeometryMath.CombineBounds(shape.State.Bounds, curve.Extent);
+				curve.Bounds = Equality.GeometryMath.CombineBounds(curve.Bounds, Equality.GeometryMath.RectangleFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
+				shape.Layer.Bounds = Equality.GeometryMath.CombineBounds(shape.Layer.Bounds, curve.Bounds);
 				curve.segments.Add(line);
 			}
 			// This closes the outline from the last point back to the first. If the input already
@@ -43,17 +43,17 @@ namespace GerberImport
 			line = new SchematicLine();
 			line.StartPoint = new MilPoint(points[points.Length - 1].X, points[points.Length - 1].Y);
 			line.EndPoint = new MilPoint(points[0].X, points[0].Y);
-			curve.Extent = Equality.GeometryMath.CombineBounds(curve.Extent, Equality.GeometryMath.RectangleFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
-			shape.State.Bounds = Equality.GeometryMath.CombineBounds(shape.State.Bounds, curve.Extent);
+			curve.Bounds = Equality.GeometryMath.CombineBounds(curve.Bounds, Equality.GeometryMath.RectangleFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
+			shape.Layer.Bounds = Equality.GeometryMath.CombineBounds(shape.Layer.Bounds, curve.Bounds);
 			curve.segments.Add(line);
-			shape.Extent = Equality.GeometryMath.CombineBounds(shape.Extent, curve.Extent);
+			shape.Bounds = Equality.GeometryMath.CombineBounds(shape.Bounds, curve.Bounds);
 			shape.Contours.Add(curve);
 			if (rotation != 0d)
 			{
 				shape.Rotate(rotation);
 				// The item's bounds are replaced here, not merged. The rotated extent supersedes
 				// the bounds accumulated before rotating.
-				state.Bounds = shape.Extent;
+				state.Bounds = shape.Bounds;
 			}
 			shape.OrientContours();
 			return shape;
@@ -68,7 +68,7 @@ namespace GerberImport
 			int fillType = int.Parse(TakeToken(ref text, ','));
 			int pointCount = int.Parse(TakeToken(ref text, ','));
 			SegmentedCurve curve = new SegmentedCurve();
-			curve.State = state;
+			curve.Layer = state;
 			double previousX = 0d;
 			double previousY = 0d;
 			double currentX = 0d;
@@ -111,7 +111,7 @@ namespace GerberImport
 					SchematicLine line = new SchematicLine();
 					line.StartPoint = new MilPoint(previousX, previousY);
 					line.EndPoint = new MilPoint(currentX, currentY);
-					curve.Extent = Equality.GeometryMath.CombineBounds(curve.Extent, Equality.GeometryMath.RectangleFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
+					curve.Bounds = Equality.GeometryMath.CombineBounds(curve.Bounds, Equality.GeometryMath.RectangleFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
 					curve.segments.Add(line);
 				}
 			}
@@ -126,8 +126,8 @@ namespace GerberImport
 				}
 			}
 
-			shape.State.Bounds = Equality.GeometryMath.CombineBounds(shape.State.Bounds, curve.Extent);
-			shape.Extent = Equality.GeometryMath.CombineBounds(shape.Extent, curve.Extent);
+			shape.Layer.Bounds = Equality.GeometryMath.CombineBounds(shape.Layer.Bounds, curve.Bounds);
+			shape.Bounds = Equality.GeometryMath.CombineBounds(shape.Bounds, curve.Bounds);
 			shape.Contours.Add(curve);
 			shape.OrientContours();
 		}
@@ -139,7 +139,7 @@ namespace GerberImport
 			int fillType = int.Parse(TakeToken(ref text, ','));
 			int vertexCount = int.Parse(TakeToken(ref text, ','));
 			SegmentedCurve curve = new SegmentedCurve();
-			curve.State = state;
+			curve.Layer = state;
 
 			if (fillType == 0)
 			{
@@ -200,7 +200,7 @@ namespace GerberImport
 					line.StartPoint = previous;
 					line.EndPoint = next;
 					previous = next;
-					curve.Extent = Equality.GeometryMath.CombineBounds(curve.Extent, Equality.GeometryMath.RectangleFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
+					curve.Bounds = Equality.GeometryMath.CombineBounds(curve.Bounds, Equality.GeometryMath.RectangleFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
 					curve.segments.Add(line);
 				}
 				// The edges are built counter-clockwise from the rotation above. Reversing flips
@@ -211,8 +211,8 @@ namespace GerberImport
 					curve.Rotate(rotation);
 				}
 
-				shape.State.Bounds = Equality.GeometryMath.CombineBounds(shape.State.Bounds, curve.Extent);
-				shape.Extent = Equality.GeometryMath.CombineBounds(shape.Extent, curve.Extent);
+				shape.Layer.Bounds = Equality.GeometryMath.CombineBounds(shape.Layer.Bounds, curve.Bounds);
+				shape.Bounds = Equality.GeometryMath.CombineBounds(shape.Bounds, curve.Bounds);
 				shape.Contours.Add(curve);
 				shape.OrientContours();
 			}
@@ -222,7 +222,7 @@ namespace GerberImport
 		private SurfaceShape CreateRegularPolygon(double diameter, int vertexCount, double rotation, double holeWidth, double holeHeight, bool roundHole, ItemState state)
 		{
 			SurfaceShape shape = new SurfaceShape();
-			shape.State = state;
+			shape.Layer = state;
 			ArrayList vertices = new ArrayList();
 			// Same vertex layout as ParseRegularPolygon, with no start offset. For example, 4
 			// vertices step by 90°.
@@ -256,12 +256,12 @@ namespace GerberImport
 					line.StartPoint = previous;
 					line.EndPoint = next;
 					previous = next;
-					curve.Extent = Equality.GeometryMath.CombineBounds(curve.Extent, Equality.GeometryMath.RectangleFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
+					curve.Bounds = Equality.GeometryMath.CombineBounds(curve.Bounds, Equality.GeometryMath.RectangleFromPoints(line.StartPoint.X, line.StartPoint.Y, line.EndPoint.X, line.EndPoint.Y));
 					curve.segments.Add(line);
 				}
 				curve.ReverseSegments();
-				shape.State.Bounds = Equality.GeometryMath.CombineBounds(shape.State.Bounds, curve.Extent);
-				shape.Extent = Equality.GeometryMath.CombineBounds(shape.Extent, curve.Extent);
+				shape.Layer.Bounds = Equality.GeometryMath.CombineBounds(shape.Layer.Bounds, curve.Bounds);
+				shape.Bounds = Equality.GeometryMath.CombineBounds(shape.Bounds, curve.Bounds);
 				shape.Contours.Add(curve);
 				// Rotation is applied before the holes are added, so a hole is never rotated. A
 				// rectangular hole always stays axis-aligned.
@@ -302,7 +302,7 @@ namespace GerberImport
 		private SurfaceShape CreateRectangle(double width, double height, double holeWidth, double holeHeight, bool roundHole, ItemState state)
 		{
 			SurfaceShape shape = new SurfaceShape();
-			shape.State = state;
+			shape.Layer = state;
 
 			// Equal sides give a circle of diameter width. Otherwise the shorter side becomes the
 			// diameter of two end caps joined by straight runs. For example, width 10 and height 4
@@ -335,8 +335,8 @@ namespace GerberImport
 					curve.AddLineSegment(new MilPoint(-width / 2d, -height / 2d + width / 2d), new MilPoint(-width / 2d, height / 2d - width / 2d), true);
 				}
 			}
-			shape.State.Bounds = Equality.GeometryMath.CombineBounds(shape.State.Bounds, curve.Extent);
-			shape.Extent = Equality.GeometryMath.CombineBounds(shape.Extent, curve.Extent);
+			shape.Layer.Bounds = Equality.GeometryMath.CombineBounds(shape.Layer.Bounds, curve.Bounds);
+			shape.Bounds = Equality.GeometryMath.CombineBounds(shape.Bounds, curve.Bounds);
 			shape.Contours.Add(curve);
 			// The hole contours are marked hollow and added after the outer contour.
 			// OrientContours then runs once, after all contours are in place.

@@ -23,7 +23,7 @@ namespace GerberImport
         private SurfaceShape BuildRectangleShape(double width, double height, double holeWidth, double holeHeight, bool roundHole, ItemState state)
         {
             SurfaceShape shape = new SurfaceShape();
-            shape.Owner = state;
+            shape.Layer = state;
 
             SegmentedCurve region = new SegmentedCurve();
             region.origin = new MilPoint(-width / 2, height / 2);
@@ -36,8 +36,8 @@ namespace GerberImport
 
             // Only the outer contour widens the owner and shape bounds. The holes lie inside it
             // and cannot enlarge them.
-            shape.Owner.Bounds = GeometryMath.CombineBounds(shape.Owner.Bounds, region.BoundingBox);
-            shape.BoundingBox = GeometryMath.CombineBounds(shape.BoundingBox, region.BoundingBox);
+            shape.Layer.Bounds = GeometryMath.CombineBounds(shape.Layer.Bounds, region.Bounds);
+            shape.Bounds = GeometryMath.CombineBounds(shape.Bounds, region.Bounds);
             // A round hole needs only holeWidth, which is its diameter. holeHeight is ignored
             // here.
             if (holeWidth > 0 & roundHole)
@@ -74,7 +74,7 @@ namespace GerberImport
         private SurfaceShape BuildObroundShape(double diameter, double holeWidth, double holeHeight, bool roundHole, ItemState state)
         {
             SurfaceShape shape = new SurfaceShape();
-            shape.Owner = state;
+            shape.Layer = state;
 
             SegmentedCurve region = new SegmentedCurve();
             region.origin = new MilPoint(0, diameter / 2);
@@ -83,8 +83,8 @@ namespace GerberImport
             region.AddCurveSegment(new MilPoint(0, diameter / 2), new MilPoint(0, -diameter / 2), new MilPoint(0, 0), true, true);
             region.AddCurveSegment(new MilPoint(0, -diameter / 2), new MilPoint(0, diameter / 2), new MilPoint(0, 0), true, true);
             shape.Contours.Add(region);
-            shape.Owner.Bounds = GeometryMath.CombineBounds(shape.Owner.Bounds, region.BoundingBox);
-            shape.BoundingBox = GeometryMath.CombineBounds(shape.BoundingBox, region.BoundingBox);
+            shape.Layer.Bounds = GeometryMath.CombineBounds(shape.Layer.Bounds, region.Bounds);
+            shape.Bounds = GeometryMath.CombineBounds(shape.Bounds, region.Bounds);
 
             if (holeWidth > 0 & roundHole)
             {
@@ -125,26 +125,26 @@ namespace GerberImport
             nMacro.StartAngle = (int)double.Parse(TakeToken(ref line, ','), AppHelper.NumberFormat);
             // The hole count is always 4 and is not read from the line.
             nMacro.HoleCount = 4;
-            nMacro.Id = g.Group.Observer.GetMaxSymbolId() + 1;
+            nMacro.Id = g.Group.Observer.MaxId() + 1;
             nMacro.Kind = Symbol_Type.ths;
             // The bounds are a square centred on the origin with side OuterRadius.
             nMacro.Bounds = new RectangleD(-nMacro.OuterRadius / 2.0, -nMacro.OuterRadius / 2.0,
                                                   nMacro.OuterRadius, nMacro.OuterRadius);
-            g.Group.Observer.AddSymbol(nMacro);
+            g.Group.Observer.Add(nMacro);
 
             PadSymbol nMPad1 = new PadSymbol();
             nMPad1.GraphicType = Graphic_Type.Pad;
-            nMPad1.Owner = g.Group;
+            nMPad1.Layer = g.Group;
             nMPad1.Location.X = x;
             nMPad1.Location.Y = y;
-            nMPad1.SymbolId = nMacro.Id;
-            nMPad1.IsDark = true;
+            nMPad1.ApertureIndex = nMacro.Id;
+            nMPad1.DarkPolarity = true;
 
             nMPad1.RecalculateLocation();
             // The pad diameter is taken from the symbol bounds width, which is OuterRadius.
             nMPad1.PadDiameter = nMacro.Bounds.Width;
 
-            g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, nMPad1.BoundingBox);
+            g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, nMPad1.Bounds);
             g.Group.Selectables.Add(nMPad1);
         }
 
@@ -187,18 +187,18 @@ namespace GerberImport
             // The new id is read as the current maximum plus one and registered at once. The next
             // GetMaxSymbolId call therefore sees it, and each symbol gets a distinct id. Keep the
             // read and the AddSymbol call together.
-            ring.Id = g.Group.Observer.GetMaxSymbolId() + 1;
+            ring.Id = g.Group.Observer.MaxId() + 1;
             ring.Kind = Symbol_Type.r;
             ring.Bounds = new RectangleD(-ring.Size / 2.0, -ring.Size / 2.0,
                                                   ring.Size, ring.Size);
-            g.Group.Observer.AddSymbol(ring);
+            g.Group.Observer.Add(ring);
             CircleSymbol crossPen = new CircleSymbol();
             crossPen.Size = cross_width;
-            crossPen.Id = g.Group.Observer.GetMaxSymbolId() + 1;
+            crossPen.Id = g.Group.Observer.MaxId() + 1;
             crossPen.Kind = Symbol_Type.r;
             crossPen.Bounds = new RectangleD(-crossPen.Size / 2.0, -crossPen.Size / 2.0,
                                                   crossPen.Size, crossPen.Size);
-            g.Group.Observer.AddSymbol(crossPen);
+            g.Group.Observer.Add(crossPen);
 
             for (int n = 0; n < n_rings; n++)
             {
@@ -215,22 +215,22 @@ namespace GerberImport
                 {
                     CircleSymbol isolationPad = new CircleSymbol();
                     isolationPad.Size = len + ring.Size;
-                    isolationPad.Id = g.Group.Observer.GetMaxSymbolId() + 1;
+                    isolationPad.Id = g.Group.Observer.MaxId() + 1;
                     isolationPad.Kind = Symbol_Type.r;
                     isolationPad.Bounds = new RectangleD(-isolationPad.Size / 2.0, -isolationPad.Size / 2.0,
                                                           isolationPad.Size, isolationPad.Size);
-                    g.Group.Observer.AddSymbol(isolationPad);
+                    g.Group.Observer.Add(isolationPad);
                     PadSymbol mPad = new PadSymbol();
                     mPad.GraphicType = Graphic_Type.Pad;
-                    mPad.Owner = g.Group;
+                    mPad.Layer = g.Group;
                     mPad.Location.X = x;
                     mPad.Location.Y = y;
-                    mPad.SymbolId = isolationPad.Id;
-                    mPad.IsDark = true;
+                    mPad.ApertureIndex = isolationPad.Id;
+                    mPad.DarkPolarity = true;
                     mPad.PadDiameter = isolationPad.Size;
                     mPad.RecalculateLocation();
 
-                    g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, mPad.BoundingBox);
+                    g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, mPad.Bounds);
                     g.Group.Selectables.Add(mPad);
 
                     break;
@@ -239,7 +239,7 @@ namespace GerberImport
                 /*построим дугу*/
                 ArcShape macroArc = new ArcShape();
                 macroArc.GraphicType = Graphic_Type.Arc;
-                macroArc.Owner = g.Group;
+                macroArc.Layer = g.Group;
                 macroArc.IsFlagged = true;
                 // Start and end are the same point, half the centreline diameter to the right of
                 // the centre, with the control point at the centre. This makes a full circle drawn
@@ -248,11 +248,11 @@ namespace GerberImport
                 macroArc.EndPoint = new MilPoint(x + len / 2, y);
                 macroArc.ControlPoint = new MilPoint(x, y);
                 macroArc.LineWidth = ring.Size;
-                macroArc.PenSymbolId = ring.Id;
-                macroArc.SymbolId = ring.Id;
-                macroArc.IsDark = true;
+                macroArc.ToolNumber = ring.Id;
+                macroArc.ApertureIndex = ring.Id;
+                macroArc.DarkPolarity = true;
                 macroArc.Update();
-                g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, macroArc.BoundingBox);
+                g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, macroArc.Bounds);
                 g.Group.Selectables.Add(macroArc);
             }
 
@@ -263,13 +263,13 @@ namespace GerberImport
             {
                 SchematicLine macroLine = new SchematicLine();
                 macroLine.GraphicType = Graphic_Type.Line;
-                macroLine.Owner = g.Group;
+                macroLine.Layer = g.Group;
                 macroLine.StartPoint = new MilPoint(0, max_diameter / 2);
                 macroLine.EndPoint = new MilPoint(0, -max_diameter / 2);
                 macroLine.LineWidth = crossPen.Size;
-                macroLine.PenSymbolId = crossPen.Id;
-                macroLine.SymbolId = crossPen.Id;
-                macroLine.IsDark = true;
+                macroLine.ToolNumber = crossPen.Id;
+                macroLine.ApertureIndex = crossPen.Id;
+                macroLine.DarkPolarity = true;
                 // The rotation is applied while the line is still centred on the origin.
                 // Translating to (x, y) afterwards keeps the cross turning about its own centre,
                 // so this order must hold.
@@ -278,27 +278,27 @@ namespace GerberImport
                 macroLine.StartPoint.Y += y;
                 macroLine.EndPoint.X += x;
                 macroLine.EndPoint.Y += y;
-                macroLine.BoundingBox = GeometryMath.GetLineBounds(macroLine.StartPoint, macroLine.EndPoint, macroLine.LineWidth / 2);
-                g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, macroLine.BoundingBox);
+                macroLine.Bounds = GeometryMath.GetLineBounds(macroLine.StartPoint, macroLine.EndPoint, macroLine.LineWidth / 2);
+                g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, macroLine.Bounds);
                 g.Group.Selectables.Add(macroLine);
 
 
                 SchematicLine macroLine2 = new SchematicLine();
                 macroLine2.GraphicType = Graphic_Type.Line;
-                macroLine2.Owner = g.Group;
+                macroLine2.Layer = g.Group;
                 macroLine2.StartPoint = new MilPoint(max_diameter / 2, 0);
                 macroLine2.EndPoint = new MilPoint(-max_diameter / 2, 0);
                 macroLine2.LineWidth = crossPen.Size;
-                macroLine2.PenSymbolId = crossPen.Id;
-                macroLine2.SymbolId = crossPen.Id;
-                macroLine2.IsDark = true;
+                macroLine2.ToolNumber = crossPen.Id;
+                macroLine2.ApertureIndex = crossPen.Id;
+                macroLine2.DarkPolarity = true;
                 if (rotation != 0)  macroLine2.Rotate(rotation);
                 macroLine2.StartPoint.X += x;
                 macroLine2.StartPoint.Y += y;
                 macroLine2.EndPoint.X += x;
                 macroLine2.EndPoint.Y += y;
-                macroLine2.BoundingBox = GeometryMath.GetLineBounds(macroLine2.StartPoint, macroLine2.EndPoint, macroLine2.LineWidth / 2);
-                g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, macroLine2.BoundingBox);
+                macroLine2.Bounds = GeometryMath.GetLineBounds(macroLine2.StartPoint, macroLine2.EndPoint, macroLine2.LineWidth / 2);
+                g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, macroLine2.Bounds);
                 g.Group.Selectables.Add(macroLine2);
             }
         }
@@ -313,15 +313,15 @@ namespace GerberImport
             CircleSymbol aperture = new CircleSymbol();
             aperture.Size = ParseLength(TakeToken(ref line, ','));
 
-            aperture.Id = g.Group.Observer.GetMaxSymbolId() + 1;
+            aperture.Id = g.Group.Observer.MaxId() + 1;
             aperture.Kind = Symbol_Type.r;
             aperture.Bounds = new RectangleD(-aperture.Size / 2.0, -aperture.Size / 2.0,
                                                   aperture.Size, aperture.Size);
-            g.Group.Observer.AddSymbol(aperture);
+            g.Group.Observer.Add(aperture);
 
             PadSymbol pad = new PadSymbol();
             pad.GraphicType = Graphic_Type.Pad;
-            pad.Owner = g.Group;
+            pad.Layer = g.Group;
             pad.Location.X = ParseLength(TakeToken(ref line, ','));
             pad.Location.Y = ParseLength(TakeToken(ref line, ','));
 
@@ -337,18 +337,18 @@ namespace GerberImport
             }
 
 
-            pad.SymbolId = aperture.Id;
+            pad.ApertureIndex = aperture.Id;
             // This default applies first. Code 2 then overrides it from isReady.
-            pad.IsDark = (x == 0) ? false : true;
+            pad.DarkPolarity = (x == 0) ? false : true;
             if (x == 2)
             {
-                pad.IsDark = !isReady;
+                pad.DarkPolarity = !isReady;
             }
 
 
             pad.RecalculateLocation();
             pad.PadDiameter = aperture.Size;
-            g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, pad.BoundingBox);
+            g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, pad.Bounds);
             g.Group.Selectables.Add(pad);
         }
 
@@ -387,13 +387,13 @@ namespace GerberImport
             SurfaceShape mPad = BuildPolygonShape(pts, g.Group, rotation);
             // As with round pads, 0 means clear, 2 follows isReady, and any other value means
             // dark.
-            mPad.IsDark = (clearPolarity == 0) ? false : true;
+            mPad.DarkPolarity = (clearPolarity == 0) ? false : true;
             //Если поларность инверт ТО
             if (clearPolarity == 2)
             {
-                mPad.IsDark = !isReady;
+                mPad.DarkPolarity = !isReady;
             }
-            g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, mPad.BoundingBox);
+            g.Group.Bounds = GeometryMath.CombineBounds(g.Group.Bounds, mPad.Bounds);
             g.Group.Selectables.Add(mPad);
         }
 

@@ -6,9 +6,9 @@ using App.Outlines;
 using Geometry;
 using Geometry2;
 using Equality;
-using SymbolTypes;
+using Shapes.Square;
 using CadGeometry;
-using TextSymbols;
+using Shapes.Text;
 using CADClasses;
 using Resources2;
 using Utilities;
@@ -29,7 +29,7 @@ namespace GerberImport {
             SchematicLine line=new SchematicLine();
             line.UseRawPath=true;
             line.GraphicType=Graphic_Type.Line;
-            line.Owner=builder.Group;
+            line.Layer=builder.Group;
             line.StartPoint.X=ParseLength(TakeToken(ref data,','));
             line.StartPoint.Y=ParseLength(TakeToken(ref data,','));
             line.EndPoint.X=ParseLength(TakeToken(ref data,','));
@@ -56,10 +56,10 @@ namespace GerberImport {
 			}
 			// The symbol id is one above the highest id already in the group, so every call adds a
 			// new symbol.
-			symbol.Id=builder.Group.Symbols.GetMaxId()+1;
+			symbol.Id=builder.Group.Observer.MaxId()+1;
 			symbol.Kind=Symbol_Type.s;
 			symbol.Bounds=new RectangleD(-symbol.Size2/2d,-symbol.Size2/2d,symbol.Size2,symbol.Size2);
-			builder.Group.Symbols.AddSymbol(symbol);
+			builder.Group.Observer.Add(symbol);
 			// Each end is pushed outward along the segment by half the width, and 0.0174532925…
 			// converts degrees to radians. For example, (0,0) to (10,0) with width 2 becomes
 			// (-1,0) to (11,0).
@@ -79,7 +79,7 @@ namespace GerberImport {
 			if(exposure==2) {
 				line.IsFilled=!isReady;
 			}
-			line.Extents=GeometryMath.GetLineBounds(line.StartPoint,line.EndPoint,line.LineWidth/2d);
+			line.Bounds=GeometryMath.GetLineBounds(line.StartPoint,line.EndPoint,line.LineWidth/2d);
 			// The rotation token is optional, and a value of zero skips the rotation call.
 			if(data.Length>0) {
 				double rotation=double.Parse(TakeToken(ref data,','),AppHelper.NumberFormat);
@@ -87,8 +87,8 @@ namespace GerberImport {
 					line.Rotate(rotation);
 				}
 			}
-			builder.Group.Extents=GeometryMath.CombineBounds(builder.Group.Extents,line.Extents);
-			builder.Group.Items.Add(line);
+			builder.Group.Bounds=GeometryMath.CombineBounds(builder.Group.Bounds,line.Bounds);
+			builder.Group.Selectables.Add(line);
 		}
 
         /// <summary>
@@ -100,12 +100,12 @@ namespace GerberImport {
             data=data.Replace(Resources2.StringTable.Get(14240),"");
             int exposure=int.Parse(TakeToken(ref data,','));
             SquareSymbol symbol=new SquareSymbol();
-            symbol.Id=builder.Group.Symbols.GetMaxId()+1;
+            symbol.Id=builder.Group.Observer.MaxId()+1;
             symbol.Kind=Symbol_Type.s;
             SchematicLine line=new SchematicLine();
             line.UseRawPath=true;
             line.GraphicType=Graphic_Type.Line;
-            line.Owner=builder.Group;
+            line.Layer=builder.Group;
             double width=ParseLength(TakeToken(ref data,','));
             double height=ParseLength(TakeToken(ref data,','));
             double left=ParseLength(TakeToken(ref data,','));
@@ -131,23 +131,23 @@ namespace GerberImport {
             }
             symbol.Bounds=new RectangleD(-symbol.Size2/2d
                 ,-symbol.Size2/2d,symbol.Size2,symbol.Size2);
-            builder.Group.Symbols.AddSymbol(symbol);
+            builder.Group.Observer.Add(symbol);
             line.StartSymbolId=symbol.Id;
             line.EndSymbolId=symbol.Id;
             line.IsFilled=exposure==0 ? false : true;
 			if(exposure==2) {
                 line.IsFilled=!isReady;
             }
-			line.Extents=GeometryMath.GetLineBounds(line.StartPoint,line.EndPoint,line.LineWidth/2d);
+			line.Bounds=GeometryMath.GetLineBounds(line.StartPoint,line.EndPoint,line.LineWidth/2d);
             if(data.Length>0) {
                 double rotation=double.Parse(TakeToken(ref data,','),AppHelper.NumberFormat);
                 if(rotation!=0d) {
                     line.Rotate(rotation);
                 }
             }
-            builder.Group.Extents=GeometryMath.CombineBounds(
-                builder.Group.Extents,line.Extents);
-            builder.Group.Items.Add(line);
+            builder.Group.Bounds=GeometryMath.CombineBounds(
+                builder.Group.Bounds,line.Bounds);
+            builder.Group.Selectables.Add(line);
 		}
 
         /// <summary>
@@ -400,8 +400,8 @@ namespace GerberImport {
                     if(text.StartsWith(Resources2.StringTable.Get(16322))) {
                         if(sketchShape==null) {
                             sketchShape=new SurfaceShape();
-                            sketchShape.Owner=builder.Group;
-                            builder.Group.Items.Add(sketchShape);
+                            sketchShape.Layer=builder.Group;
+                            builder.Group.Selectables.Add(sketchShape);
                         }
                         string args=text.Substring(2);
                         ParseSketchPath(args,ref sketchShape,builder.Group);
@@ -420,8 +420,8 @@ namespace GerberImport {
                     if(text.StartsWith(Resources2.StringTable.Get(16338))) {
                         if(polygonShape==null) {
                             polygonShape=new SurfaceShape();
-                            polygonShape.Owner=builder.Group;
-                            builder.Group.Items.Add(polygonShape);
+                            polygonShape.Layer=builder.Group;
+                            builder.Group.Selectables.Add(polygonShape);
                         }
                         string args=text.Substring(2);
                         ParseRegularPolygon(args,ref polygonShape,builder.Group);
@@ -442,18 +442,18 @@ namespace GerberImport {
             // The symbol bounds come from the extents after the polygons are merged.
             MergePolygonGroups(ref builder);
             TextSymbol symbol=new TextSymbol(name,number);
-            symbol.Bounds=builder.Group.Extents;
-            Document.Group.Symbols.AddSymbol(symbol);
+            symbol.Bounds=builder.Group.Bounds;
+            Document.Group.Observer.Add(symbol);
             // If the symbol has no diameter, its size falls back to the larger side of its bounds.
             if(symbol.GetDiameter()<=0) {
                 symbol.Size=Math.Max(symbol.Bounds.Height,
                     symbol.Bounds.Width);
             }
             // A later macro with the same name replaces the earlier builder.
-            if(!Document.Group.MacroApertures.ContainsKey(name)) {
-                Document.Group.MacroApertures.Add(name,builder);
+            if(!Document.Group.Properties.ContainsKey(name)) {
+                Document.Group.Properties.Add(name,builder);
             } else {
-                Document.Group.MacroApertures[name]=builder;
+                Document.Group.Properties[name]=builder;
             }
         }
 

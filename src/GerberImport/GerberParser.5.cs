@@ -9,10 +9,9 @@ using Geometry.Shapes;
 using OvalShapes;
 using Shapes.RoundedRect;
 using Utilities;
-using Wmhu2K0RGBO0hZpL0aX;
-using kmcUmh0SLnH5v1gb4mo;
 using CADClasses;
-using ZennoLia.GerberLogix.Macros;
+using Shapes.Square;
+using Shapes.Text;
 using System.Text.RegularExpressions;
 
 namespace GerberImport
@@ -39,7 +38,7 @@ namespace GerberImport
             }
 			int numberLength;
 			string shapeText;
-			if (Document.Group.SymbolTable.SymbolsById.ContainsKey(code))
+			if (Document.Group.Observer.Symbols.ContainsKey(code))
 			{
                 // An empty previous definition means the code is new to ApertureDefinitions but
                 // already taken in the symbol table. That also forces a new id.
@@ -48,7 +47,7 @@ namespace GerberImport
                     int originalCode = code;
                     // ObjectsByCode maps the file's code to the new id, so later references to the
                     // original code can be redirected. A later clash overwrites the mapping.
-                    code = Document.Group.SymbolTable.GetMaxSymbolId() + 1;
+                    code = Document.Group.Observer.MaxId() + 1;
                     if (!ObjectsByCode.ContainsKey(originalCode))
                     {
                         ObjectsByCode.Add(originalCode, code);
@@ -91,7 +90,7 @@ namespace GerberImport
 				definition = definition.ToLowerInvariant();
 				// The key includes the macro number and the lowercased group name, so the same
 				// macro in different groups gives separate entries.
-				ProcessEntityGroup("AM-" + definition + "-" + macroNumber + "-" + Document.Group.Name.ToLowerInvariant(), "AM-" + definition, code, macroParams);
+				ProcessEntityGroup("AM-" + definition + "-" + macroNumber + "-" + Document.Group.Label.ToLowerInvariant(), "AM-" + definition, code, macroParams);
 			}
 			else
 			{
@@ -149,7 +148,7 @@ namespace GerberImport
 						circle.Size = diameter;
 						circle.Bounds = new RectangleD(-circle.Size / 2.0, -circle.Size / 2.0, circle.Size, circle.Size);
 						circle.Kind = Symbol_Type.r;
-						Document.Group.SymbolTable.AddSymbol(circle);
+						Document.Group.Observer.Add(circle);
 						return;
 					}
                     OutlineBuilder builder = new OutlineBuilder();
@@ -157,19 +156,19 @@ namespace GerberImport
 					builder.GroupName = code.ToString() + shapeText;
 					builder.GroupName = builder.GroupName.Replace(",", ",");
 					SurfaceShape surface = BuildObroundShape(diameter, holeX, holeY, roundHole, builder.Group);
-					builder.Group.Items.Add(surface);
-					surface.ApertureCode = code;
+					builder.Group.Selectables.Add(surface);
+					surface.ApertureIndex = code;
 					TextSymbol symbol = new TextSymbol(builder.GroupName, code);
 					symbol.Size = diameter;
-					Document.Group.SymbolTable.AddSymbol(symbol);
+					Document.Group.Observer.Add(symbol);
 					// A group with the same name replaces the earlier one rather than adding a
 					// duplicate.
-					if (!Document.Group.ApertureGroups.ContainsKey(builder.GroupName))
+					if (!Document.Group.Properties.ContainsKey(builder.GroupName))
 					{
-						Document.Group.ApertureGroups.Add(builder.GroupName, builder);
+						Document.Group.Properties.Add(builder.GroupName, builder);
 						return;
 					}
-					Document.Group.ApertureGroups[builder.GroupName] = builder;
+					Document.Group.Properties[builder.GroupName] = builder;
 					return;
 				}
 				else if (shapeText.StartsWith("R"))
@@ -233,7 +232,7 @@ namespace GerberImport
 							}
 							rect.Bounds = new RectangleD(-rect.Width / 2.0, -rect.Height / 2.0, rect.Width, rect.Height);
 							rect.Kind = Symbol_Type.rect;
-							Document.Group.SymbolTable.AddSymbol(rect);
+							Document.Group.Observer.Add(rect);
 							return;
 						}
                         SquareSymbol square = new SquareSymbol();
@@ -241,7 +240,7 @@ namespace GerberImport
 						square.Size2 = (square.Size = width);
 						square.Bounds = new RectangleD(-square.Size / 2.0, -square.Size / 2.0, square.Size, square.Size);
 						square.Kind = Symbol_Type.s;
-						Document.Group.SymbolTable.AddSymbol(square);
+						Document.Group.Observer.Add(square);
 						return;
 					}
 					else
@@ -250,8 +249,8 @@ namespace GerberImport
 						builder.Group.IsFilled = true;
 						builder.GroupName = code.ToString() + shapeText;
 						SurfaceShape surface = BuildRectangleShape(width, height, holeX, holeY, roundHole, builder.Group);
-						builder.Group.Items.Add(surface);
-						surface.ApertureCode = code;
+						builder.Group.Selectables.Add(surface);
+						surface.ApertureIndex = code;
 						TextSymbol symbol = new TextSymbol(builder.GroupName, code);
 						// Size is set only for square holed rectangles. Otherwise it is left to
 						// the symbol.
@@ -259,13 +258,13 @@ namespace GerberImport
 						{
 							symbol.Size = width;
 						}
-						Document.Group.SymbolTable.AddSymbol(symbol);
-						if (!Document.Group.ApertureGroups.ContainsKey(builder.GroupName))
+						Document.Group.Observer.Add(symbol);
+						if (!Document.Group.Properties.ContainsKey(builder.GroupName))
 						{
-							Document.Group.ApertureGroups.Add(builder.GroupName, builder);
+							Document.Group.Properties.Add(builder.GroupName, builder);
 							return;
 						}
-						Document.Group.ApertureGroups[builder.GroupName] = builder;
+						Document.Group.Properties[builder.GroupName] = builder;
 						return;
 					}
 				}
@@ -314,7 +313,7 @@ namespace GerberImport
 						oval.Size = Math.Max(width, height);
 						oval.Bounds = new RectangleD(-oval.Width / 2.0, -oval.Height / 2.0, oval.Width, oval.Height);
 						oval.Kind = Symbol_Type.oval;
-						Document.Group.SymbolTable.AddSymbol(oval);
+						Document.Group.Observer.Add(oval);
 						return;
 					}
 					else
@@ -323,16 +322,16 @@ namespace GerberImport
 						builder.Group.IsFilled = true;
 						builder.GroupName = code.ToString() + shapeText;
 						SurfaceShape surface = CreateRectangle(width, height, holeX, holeY, roundHole, builder.Group);
-						builder.Group.Items.Add(surface);
-						surface.ApertureCode = code;
+						builder.Group.Selectables.Add(surface);
+						surface.ApertureIndex = code;
 						TextSymbol symbol = new TextSymbol(builder.GroupName, code);
-						Document.Group.SymbolTable.AddSymbol(symbol);
-						if (!Document.Group.ApertureGroups.ContainsKey(builder.GroupName))
+						Document.Group.Observer.Add(symbol);
+						if (!Document.Group.Properties.ContainsKey(builder.GroupName))
 						{
-							Document.Group.ApertureGroups.Add(builder.GroupName, builder);
+							Document.Group.Properties.Add(builder.GroupName, builder);
 							return;
 						}
-						Document.Group.ApertureGroups[builder.GroupName] = builder;
+						Document.Group.Properties[builder.GroupName] = builder;
 						return;
 					}
                 }
@@ -392,10 +391,10 @@ namespace GerberImport
 					builder.Group.IsFilled = true;
 					builder.GroupName = code.ToString() + shapeText;
 					SurfaceShape surface = CreateRegularPolygon(diameter, vertices, rotation, holeX, holeY, roundHole, builder.Group);
-					builder.Group.Items.Add(surface);
-					surface.ApertureCode = code;
+					builder.Group.Selectables.Add(surface);
+					surface.ApertureIndex = code;
 					TextSymbol symbol = new TextSymbol(builder.GroupName, code);
-					Document.Group.SymbolTable.AddSymbol(symbol);
+					Document.Group.Observer.Add(symbol);
 					// When the symbol gives no size, it is derived from the polygon's envelope, or
 					// else from the group bounds. The larger side is used.
 					if (symbol.Size <= 0.0)
@@ -412,12 +411,12 @@ namespace GerberImport
 						}
 						symbol.Size = Math.Max(symbol.Bounds.Width, symbol.Bounds.Height);
 					}
-					if (!Document.Group.ApertureGroups.ContainsKey(builder.GroupName))
+					if (!Document.Group.Properties.ContainsKey(builder.GroupName))
 					{
-						Document.Group.ApertureGroups.Add(builder.GroupName, builder);
+						Document.Group.Properties.Add(builder.GroupName, builder);
 						return;
 					}
-					Document.Group.ApertureGroups[builder.GroupName] = builder;
+					Document.Group.Properties[builder.GroupName] = builder;
 				}
 			}
 		}

@@ -20,7 +20,7 @@ namespace GerberImport
       // The bounds come from the document group's bounds unioned with this primitive, not from the
       // shape group's own bounds.
       shape.Group.Bounds = GeometryMath.CombineBounds(Document.Group.Bounds, primitive.Bounds);
-      shape.Group.Items.Add(primitive);
+      shape.Group.Selectables.Add(primitive);
       double offsetX = 0.0;
       double offsetY = 0.0;
       // In incremental mode the origin is applied before stepping, so each clone inherits it. When
@@ -54,7 +54,7 @@ namespace GerberImport
               // Each copy is offset by its grid index times the step distance. For example, i = 2
               // with StepDistanceX = 1.5 gives an X offset of 3.0.
               copy.SetOffset(Options.StepDistanceX * (double)i, Options.StepDistanceY * (double)j);
-              shape.Group.Items.Add(copy);
+              shape.Group.Selectables.Add(copy);
               list.Add(copy);
             }
           }

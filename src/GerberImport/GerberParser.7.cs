@@ -24,26 +24,26 @@ namespace GerberImport
             bool setClockWise = true;
             if (Options.interpolation == InputFilter.interpolation_t.CW_CIRCULAR) setClockWise = true;
             else setClockWise = false;
-            if (Options.aperture_state == InputFilter.aperture_state_t.ON)
+            if (Options.apertureState == InputFilter.aperture_state_t.ON)
             {
                 ArcShape drawLine = new ArcShape();
-                drawLine.Parent = Document.Group;
+                drawLine.Layer = Document.Group;
                 drawLine.ApertureIndex = -1;
-                drawLine.StartPoint = new MilPoint(Options.XCurr, Options.YCurr);
-                drawLine.EndPoint = new MilPoint(Options.X, Options.Y);
-                if (Options.I < 0.0 || Options.J < 0.0) Options.multiquadrant = InputFilter.multiquadrant_t.ON;
+                drawLine.StartPoint = new MilPoint(Options.PreviousX, Options.PreviousY);
+                drawLine.EndPoint = new MilPoint(Options.CurrentX, Options.CurrentY);
+                if (Options.ArcOffsetI < 0.0 || Options.ArcOffsetJ < 0.0) Options.multiquadrant = InputFilter.multiquadrant_t.ON;
 
                 MilPoint point = MilPoint.Origin;//store the multi-quadrant center of arc here.
                 MilPoint linePt = MilPoint.Origin; //Store the single-quadrant center of arc here.
                 // Unknown mode computes both centres so the test below can choose between them.
                 if (Options.multiquadrant == InputFilter.multiquadrant_t.ON || Options.multiquadrant == InputFilter.multiquadrant_t.unknown)
                 {
-                    point = new MilPoint(Options.XCurr + Options.I, Options.YCurr + Options.J);
+                    point = new MilPoint(Options.PreviousX + Options.ArcOffsetI, Options.PreviousY + Options.ArcOffsetJ);
                 }
                 if (Options.multiquadrant == InputFilter.multiquadrant_t.OFF || Options.multiquadrant == InputFilter.multiquadrant_t.unknown)
                 {
-                    double I = Options.I;
-                    double J = Options.J;
+                    double I = Options.ArcOffsetI;
+                    double J = Options.ArcOffsetJ;
 
                     if (!setClockWise)
                     {
@@ -51,15 +51,15 @@ namespace GerberImport
                         J = -J;
                     }
                     if (drawLine.StartPoint.X >= drawLine.EndPoint.X && drawLine.StartPoint.Y <= drawLine.EndPoint.Y)
-                        linePt = new MilPoint(Options.XCurr + I, Options.YCurr + J);
+                        linePt = new MilPoint(Options.PreviousX + I, Options.PreviousY + J);
                     else if (drawLine.StartPoint.X <= drawLine.EndPoint.X && drawLine.StartPoint.Y >= drawLine.EndPoint.Y)
-                        linePt = new MilPoint(Options.XCurr - I, Options.YCurr - J);
+                        linePt = new MilPoint(Options.PreviousX - I, Options.PreviousY - J);
                     else if (drawLine.StartPoint.X > drawLine.EndPoint.X && drawLine.StartPoint.Y > drawLine.EndPoint.Y)
-                        linePt = new MilPoint(Options.XCurr - I, Options.YCurr + J);
+                        linePt = new MilPoint(Options.PreviousX - I, Options.PreviousY + J);
                     else if (drawLine.StartPoint.X < drawLine.EndPoint.X && drawLine.StartPoint.Y < drawLine.EndPoint.Y)
-                        linePt = new MilPoint(Options.XCurr + I, Options.YCurr - J);
+                        linePt = new MilPoint(Options.PreviousX + I, Options.PreviousY - J);
                     else
-                        linePt = new MilPoint(Options.XCurr - Options.I, Options.YCurr + Options.J);
+                        linePt = new MilPoint(Options.PreviousX - Options.ArcOffsetI, Options.PreviousY + Options.ArcOffsetJ);
 
                     // Identical start and end points give a full circle, which only multi-quadrant
                     // mode can express. In unknown mode the arc is kept and remembered in
@@ -68,8 +68,8 @@ namespace GerberImport
                     // current position advances.
                     if (drawLine.StartPoint == drawLine.EndPoint)
                     {
-                        Options.XCurr = Options.X;
-                        Options.YCurr = Options.Y;
+                        Options.PreviousX = Options.CurrentX;
+                        Options.PreviousY = Options.CurrentY;
 
                         if (Options.multiquadrant == InputFilter.multiquadrant_t.unknown) //single quadrants cannot be speculated in this way
                         {
@@ -109,7 +109,7 @@ namespace GerberImport
                 }
                 // Clockwise arcs are stored as mirrored.
                 drawLine.IsMirrored = setClockWise;
-                drawLine.IsPositive = isReady;
+                drawLine.DarkPolarity = isReady;
                 drawLine.UpdateArcParameters();
                 MilPoint p3 = drawLine.CalculateControlPoint();
 
@@ -125,14 +125,14 @@ namespace GerberImport
 
                 drawLine.Level = 0;
                 drawLine.LineWidth = 0.0;
-                drawLine.BoundingBox = drawLine.GetBounds();
-                current_obj.BoundingBox = Equality.GeometryMath.CombineBounds(current_obj.BoundingBox, drawLine.BoundingBox);
+                drawLine.Bounds = drawLine.GetBounds();
+                current_obj.Bounds = Equality.GeometryMath.CombineBounds(current_obj.Bounds, drawLine.Bounds);
 
                 current_obj.segments.Add(drawLine);
                 // The current position advances only after the segment is added, because the
                 // centre above is measured from the old position.
-                Options.XCurr = Options.X;
-                Options.YCurr = Options.Y;
+                Options.PreviousX = Options.CurrentX;
+                Options.PreviousY = Options.CurrentY;
             }
         }
 
@@ -153,7 +153,7 @@ namespace GerberImport
                 so.segments.Remove(line);
                 if (so.segments.Count == 0)
                 {
-                    so.Parent.Children.Remove(so);
+                    so.Layer.Selectables.Remove(so);
                 }
             }
         }
@@ -164,12 +164,12 @@ namespace GerberImport
         private void ParseRegion(ref IEnumerator lines)
         {
             SurfaceShape current_obj = new SurfaceShape();
-            current_obj.Parent = Document.Group;
+            current_obj.Layer = Document.Group;
             lines.MoveNext();
             string a = lines.Current.ToString();
 
             SegmentedCurve s = new SegmentedCurve();
-            s.Parent = Document.Group;
+            s.Layer = Document.Group;
             s.IsHollow = false;
             // flag1 means the next drawing move must first record the contour origin. It is set
             // again whenever a contour is closed.
@@ -187,20 +187,20 @@ namespace GerberImport
                     if (!a.EndsWith("D01*") && !a.EndsWith("D1*") && !a.EndsWith("D03*") && !a.EndsWith("D3*"))
                     {
                         a = a.Substring(a.IndexOf("G01") + 1);
-                        Options.aperture_current = int.Parse(a);
-                        if (ObjectsByCode.ContainsKey(Options.aperture_current))
+                        Options.lastUsedAperture = int.Parse(a);
+                        if (ObjectsByCode.ContainsKey(Options.lastUsedAperture))
                         {
-                            Options.aperture_current = (int)ObjectsByCode[Options.aperture_current];
+                            Options.lastUsedAperture = (int)ObjectsByCode[Options.lastUsedAperture];
                         }
 
-                        if (!Document.Group.Symbols.ContainsId(Options.aperture_current))
+                        if (!Document.Group.Observer.ContainsId(Options.lastUsedAperture))
                         {
                             CircleSymbol symbol = new CircleSymbol();
                             symbol.Size = 1.0;
-                            symbol.Id = Options.aperture_current;
+                            symbol.Id = Options.lastUsedAperture;
                             symbol.Kind = CADClasses.Symbol_Type.r;
                             symbol.Bounds = Equality.GeometryMath.CreateRectangle(-symbol.Size / 2, -symbol.Size / 2, symbol.Size, symbol.Size);
-                            Document.Group.Symbols.Add(symbol);
+                            Document.Group.Observer.Add(symbol);
                         }
                         a = "";
                         continue;
@@ -214,13 +214,13 @@ namespace GerberImport
 
                 if (a.EndsWith("D01*") || a.EndsWith("D1*"))
                 {
-                    Options.aperture_state = InputFilter.aperture_state_t.ON;
+                    Options.apertureState = InputFilter.aperture_state_t.ON;
                     if (a.Trim() == "D01*")
                         ParseCoordinates(a);
                 }
                 else if (a.EndsWith("D03*") | a.EndsWith("D3*"))
                 {
-                    Options.aperture_state = InputFilter.aperture_state_t.OFF;
+                    Options.apertureState = InputFilter.aperture_state_t.OFF;
                     if (s.segments.Count > 0)
                     {
                         Board.Primitive tmp_line = (Board.Primitive)(s.segments[s.segments.Count - 1]);
@@ -230,9 +230,9 @@ namespace GerberImport
                             s.AddLineSegment(((SchematicLine)tmp_line).EndPoint, s.origin, true);
                         else if (tmp_line is ArcShape && ((ArcShape)tmp_line).EndPoint != s.origin)
                             s.AddLineSegment(((ArcShape)tmp_line).EndPoint, s.origin, true);
-                        current_obj.BoundingBox = Equality.GeometryMath.CombineBounds(current_obj.BoundingBox, s.BoundingBox);
+                        current_obj.Bounds = Equality.GeometryMath.CombineBounds(current_obj.Bounds, s.Bounds);
                         current_obj.Contours.Add(s);
-                        current_obj.IsPositive = isReady;
+                        current_obj.DarkPolarity = isReady;
                         flag1 = true;
                         s = new SegmentedCurve();
                     }
@@ -255,13 +255,13 @@ namespace GerberImport
                 }
                 else if (a.StartsWith("MOIN"))
                 {
-                    Options.unit = InputFilter.unit_t.INCH;
+                    Options.Units = InputFilter.unit_t.INCH;
                     lines.MoveNext();
                     a = lines.Current.ToString();
                 }
                 else if (a.StartsWith("MOMM"))
                 {
-                    Options.unit = InputFilter.unit_t.MM;
+                    Options.Units = InputFilter.unit_t.MM;
                     lines.MoveNext();
                     a = lines.Current.ToString();
                 }
@@ -318,10 +318,10 @@ namespace GerberImport
 
                     // The origin is taken before the move is applied, so it is the starting point
                     // of the contour's first segment.
-                    if (flag1 && Options.aperture_state == InputFilter.aperture_state_t.ON)
+                    if (flag1 && Options.apertureState == InputFilter.aperture_state_t.ON)
                     {
-                        s.origin.X = Options.XCurr;
-                        s.origin.Y = Options.YCurr;
+                        s.origin.X = Options.PreviousX;
+                        s.origin.Y = Options.PreviousY;
                         flag1 = false;
                     }
                     if (Options.interpolation == InputFilter.interpolation_t.CW_CIRCULAR | Options.interpolation == InputFilter.interpolation_t.CCW_CIRCULAR)
@@ -332,18 +332,18 @@ namespace GerberImport
                     }
                     else
                     {
-                        if (Options.aperture_state == InputFilter.aperture_state_t.ON)
+                        if (Options.apertureState == InputFilter.aperture_state_t.ON)
                         {
                             // Zero-length moves add no segment.
-                            if (Options.XCurr != Options.X || Options.YCurr != Options.Y)
+                            if (Options.PreviousX != Options.CurrentX || Options.PreviousY != Options.CurrentY)
                             {
                                 SchematicLine tmp_line = new SchematicLine();
-                                tmp_line.StartPoint = new MilPoint(Options.XCurr, Options.YCurr);
-                                tmp_line.EndPoint = new MilPoint(Options.X, Options.Y);
-                                s.BoundingBox = Equality.GeometryMath.CombineBounds(s.BoundingBox, Equality.GeometryMath.RectangleFromPoints(tmp_line.StartPoint.X, tmp_line.StartPoint.Y, tmp_line.EndPoint.X, tmp_line.EndPoint.Y));
+                                tmp_line.StartPoint = new MilPoint(Options.PreviousX, Options.PreviousY);
+                                tmp_line.EndPoint = new MilPoint(Options.CurrentX, Options.CurrentY);
+                                s.Bounds = Equality.GeometryMath.CombineBounds(s.Bounds, Equality.GeometryMath.RectangleFromPoints(tmp_line.StartPoint.X, tmp_line.StartPoint.Y, tmp_line.EndPoint.X, tmp_line.EndPoint.Y));
                                 // The document extents grow with every straight segment, so later
                                 // layout covers the whole region.
-                                Document.Group.Extents = Equality.GeometryMath.CombineBounds(Document.Group.Extents, s.BoundingBox);
+                                Document.Group.Bounds = Equality.GeometryMath.CombineBounds(Document.Group.Bounds, s.Bounds);
                                 s.segments.Add(tmp_line);
                             }
                         }
@@ -361,12 +361,12 @@ namespace GerberImport
                     s.AddLineSegment(((SchematicLine)tmp_line).EndPoint, s.origin, true);
                 else if (tmp_line is ArcShape && ((ArcShape)tmp_line).EndPoint != s.origin)
                     s.AddLineSegment(((ArcShape)tmp_line).EndPoint, s.origin, true);
-                current_obj.BoundingBox = Equality.GeometryMath.CombineBounds(current_obj.BoundingBox, s.BoundingBox);
+                current_obj.Bounds = Equality.GeometryMath.CombineBounds(current_obj.Bounds, s.Bounds);
                 current_obj.Contours.Add(s);
             }
             if (current_obj.Contours.Count > 0)
             {
-                current_obj.IsPositive = isReady;
+                current_obj.DarkPolarity = isReady;
                 List<SurfaceShape> list_of_shapes = new List<SurfaceShape>();
                 // Only multi-contour regions are split. A single contour is passed through as it
                 // is.
@@ -417,7 +417,7 @@ namespace GerberImport
             // a point gets one inserted after IntegerDigits, or one place later if a sign is
             // present. For example, with 2 integer and 4 fraction digits, "123456" becomes 12.3456
             // in, which gives 12345.6 mil.
-            if (strIG.Contains(".") || Options.omit_zeros == InputFilter.omit_zeros_t.EXPLICIT)
+            if (strIG.Contains(".") || Options.OmitZeros == InputFilter.omit_zeros_t.EXPLICIT)
             {
                 if (!strIG.Contains("."))
                 {
@@ -430,7 +430,7 @@ namespace GerberImport
                 double inches_IG = double.Parse(strIG, AppHelper.NumberFormat);
                 // Millimetre input is turned into inches before scaling to mil. For example, 25.4
                 // mm becomes 1 in, which gives 1000 mil.
-                if (Options.unit == InputFilter.unit_t.MM)
+                if (Options.Units == InputFilter.unit_t.MM)
                     inches_IG = inches_IG / 25.4f;
 
                 return inches_IG * 1000;
@@ -438,17 +438,17 @@ namespace GerberImport
             // With leading zeros omitted, the digits are read as an integer and shifted by
             // FractionDigits. For example, "12345" with 4 fraction digits is 1.2345 in, which
             // gives 1234.5 mil.
-            if (Options.omit_zeros == InputFilter.omit_zeros_t.LEADING)
+            if (Options.OmitZeros == InputFilter.omit_zeros_t.LEADING)
             {
                 double d = double.Parse(strIG, AppHelper.NumberFormat);
-                if (Options.unit == InputFilter.unit_t.MM)
+                if (Options.Units == InputFilter.unit_t.MM)
                     d = d / 25.4f;
                 return d / (double)Math.Pow(10, FractionDigits) * 1000;
             }
             // With trailing zeros omitted, the field is padded with zeros to the full digit count
             // before being shifted. For example, "12" with 2 integer and 4 fraction digits becomes
             // "120000", which is 12 in or 12000 mil.
-            if (Options.omit_zeros == InputFilter.omit_zeros_t.TRAILING)
+            if (Options.OmitZeros == InputFilter.omit_zeros_t.TRAILING)
             {
                 int i = GetSignAdjustedLength(strIG);
                 if (i < (IntegerDigits + FractionDigits))
@@ -457,7 +457,7 @@ namespace GerberImport
                         strIG += "0";
                 }
                 double inches = double.Parse(strIG, AppHelper.NumberFormat);
-                if (Options.unit == InputFilter.unit_t.MM)
+                if (Options.Units == InputFilter.unit_t.MM)
                     inches = inches / 25.4f;
                 return inches / (double)Math.Pow(10, FractionDigits) * 1000;
             }

@@ -11,7 +11,7 @@ namespace GerberImport
 			// lower-left corner, traced left edge up, top edge right, right edge down, bottom edge
 			// left.
 			CadGeometry.SurfaceShape shape = new CadGeometry.SurfaceShape();
-			shape.Owner = group;
+			shape.Layer = group;
 			App.Geometry.SegmentedCurve curve = new App.Geometry.SegmentedCurve();
 			curve.origin = new Geometry2.MilPoint(rect.Left, rect.Bottom);
 			curve.AddLineSegment(new Geometry2.MilPoint(rect.Left, rect.Bottom), new Geometry2.MilPoint(rect.Left, rect.Top), true);
@@ -21,8 +21,8 @@ namespace GerberImport
 			shape.Contours.Add(curve);
 			// Widening the owner's bounds here keeps the group's extents covering the new outline
 			// before it is inserted.
-			shape.Owner.Bounds = Equality.GeometryMath.CombineBounds(shape.Owner.Bounds, curve.Extents);
-			shape.Extents = Equality.GeometryMath.CombineBounds(shape.Extents, curve.Extents);
+			shape.Layer.Bounds = Equality.GeometryMath.CombineBounds(shape.Layer.Bounds, curve.Bounds);
+			shape.Bounds = Equality.GeometryMath.CombineBounds(shape.Bounds, curve.Bounds);
 			// Contour order as traced above may not match what the surface expects, so orientation
 			// is normalised after the contour is added.
 			shape.OrientContours();
@@ -44,7 +44,7 @@ namespace GerberImport
 			// since clearing before any dark area removes nothing.
 			foreach (Board.Primitive primitive in builder.Group.Selectables)
 			{
-				if (primitive.IsDark) { hasDark = true; candidates.Add(primitive); }
+				if (primitive.DarkPolarity) { hasDark = true; candidates.Add(primitive); }
 				else { hasClear = true; if (hasDark) { candidates.Add(primitive); } }
 			}
 			// A merge only happens when the group mixes dark and clear primitives; all-dark or
@@ -58,12 +58,12 @@ namespace GerberImport
 					// Clear polygons are reversed when descending so their winding differs from
 					// the dark ones and the union treats them as holes; empty polygons are
 					// skipped.
-					if (polygon != null && polygon.Edges.Count > 0) { polygon.RebuildIndex(true); if (!primitive.IsDark && polygon.IsNearestSegmentDescending()) { polygon.ReverseEdges(); } polygons.Add(polygon); }
+					if (polygon != null && polygon.Edges.Count > 0) { polygon.RebuildIndex(true); if (!primitive.DarkPolarity && polygon.IsNearestSegmentDescending()) { polygon.ReverseEdges(); } polygons.Add(polygon); }
 				}
 				Geometry.Shapes.ShapePath merged = PolygonOps.PolygonOperations.UnionContours(polygons, false);
 				// The group's primitives are replaced only when the union yields edges, so a
 				// failed or empty merge leaves the original primitives in place.
-				if (merged != null && merged.Edges.Count > 0) { builder.Group.Selectables.Clear(); foreach (CadGeometry.SurfaceShape shape in CadGeometry.SurfaceShape.CreateSurfacesFromPolygon(merged)) { shape.Owner = builder.Group; builder.Group.Selectables.Add(shape); } }
+				if (merged != null && merged.Edges.Count > 0) { builder.Group.Selectables.Clear(); foreach (CadGeometry.SurfaceShape shape in CadGeometry.SurfaceShape.CreateSurfacesFromPolygon(merged)) { shape.Layer = builder.Group; builder.Group.Selectables.Add(shape); } }
 			}
 		}
 	}

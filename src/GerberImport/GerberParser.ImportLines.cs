@@ -31,8 +31,8 @@ namespace GerberImport
             Options.compactExp = false; Options.absoluteConv = false;
             Options.exponent = 0; Options.modifier = 1;
             Options.apertureCaptionLocation = 1;
-            Options.originX = 0; Options.originY = 0;
-            Options.xc = Options.yc = Double.MinValue;
+            Options.OriginX = 0; Options.OriginY = 0;
+            Options.CurrentX = Options.CurrentY = Double.MinValue;
             Options.lastUsedAperture = -1;
             string data = "";
             bool stopParsing = false;
@@ -86,8 +86,8 @@ namespace GerberImport
                         // The current position is saved before any coordinates are parsed. Traces
                         // and arcs drawn below start at this saved point and end at the newly
                         // parsed one.
-                        Options.last_xc = Options.xc;
-                        Options.last_yc = Options.yc;
+                        Options.PreviousX = Options.CurrentX;
+                        Options.PreviousY = Options.CurrentY;
 
                         if(data.StartsWith(Resources2.StringTable.Get(16766)))
                             data = data.Replace(Resources2.StringTable.Get(16766), "");
@@ -146,14 +146,14 @@ namespace GerberImport
                                     // A code that has no defined aperture gets a round placeholder
                                     // of size 1, centred on the origin. This keeps later width and
                                     // diameter lookups working. Its bounds are (-0.5, -0.5, 1, 1).
-                                    if (!Document.CurrentDocument.Apertures.Contains(Options.lastUsedAperture))
+                                    if (!Document.Group.Observer.ContainsId(Options.lastUsedAperture))
                                     {
                                         CircleShapes.CircleSymbol symbol = new CircleShapes.CircleSymbol();
                                         symbol.Size = 1;
                                         symbol.Id = Options.lastUsedAperture;
                                         symbol.Kind = Symbol_Type.r;
                                         symbol.Bounds = Equality.GeometryMath.CreateRectangle(-symbol.Size / 2, -symbol.Size / 2, symbol.Size, symbol.Size);
-                                        Document.CurrentDocument.Apertures.Add(symbol);
+                                        Document.Group.Observer.Add(symbol);
                                     }
                                     data = afterD;
                                     if (data.Length == 0)
@@ -194,7 +194,7 @@ namespace GerberImport
 
                         if (data.StartsWith(Resources2.StringTable.Get(16840)))
                         {
-                            Options.unit = InputFilter.unit_t.INCH;
+                            Options.Units = InputFilter.unit_t.INCH;
                             data = data.Replace(Resources2.StringTable.Get(16840), "");
                             if (data.Length == 0) break;
                             continue;
@@ -202,7 +202,7 @@ namespace GerberImport
 
                         if (data.StartsWith(Resources2.StringTable.Get(16850)))
                         {
-                            Options.unit = InputFilter.unit_t.MM;
+                            Options.Units = InputFilter.unit_t.MM;
                             data = data.Replace(Resources2.StringTable.Get(16850), "");
                             if (data.Length == 0) break;
                             continue;
@@ -210,7 +210,7 @@ namespace GerberImport
 
                         if (data.StartsWith(Resources2.StringTable.Get(14592)))
                         {
-                            Options.coordinate = InputFilter.coordinate_t.ABSOLUTE;
+                            Options.CoordinateMode = InputFilter.coordinate_t.ABSOLUTE;
                             data = data.Replace(Resources2.StringTable.Get(14592), "");
                             if (data.Length == 0) break;
                             continue;
@@ -218,7 +218,7 @@ namespace GerberImport
 
                         if (data.StartsWith(Resources2.StringTable.Get(14602)))
                         {
-                            Options.coordinate = InputFilter.coordinate_t.INCREMENTAL;
+                            Options.CoordinateMode = InputFilter.coordinate_t.INCREMENTAL;
                             data = data.Replace(Resources2.StringTable.Get(14602), "");
                             if (data.Length == 0) break;
                             continue;
@@ -283,7 +283,7 @@ namespace GerberImport
                         if (data == Resources2.StringTable.Get(17070) || data == Resources2.StringTable.Get(17080))
                         {
                             Options.apertureState = InputFilter.aperture_state_t.FLASH;
-                            if (Options.lastUsedAperture != -1 && Options.xc != Double.MinValue && Options.yc != Double.MinValue)
+                            if (Options.lastUsedAperture != -1 && Options.CurrentX != Double.MinValue && Options.CurrentY != Double.MinValue)
                                 applyModifiersToAperture = true;
                             data = "";
                         }
@@ -358,23 +358,23 @@ namespace GerberImport
                                 // An arc is drawn only when at least one offset is non-zero. With
                                 // both offsets at 0 the code falls through to the straight trace
                                 // below, because the aperture state is still ON.
-                                if (Options.lastI != 0 || Options.lastJ != 0)
+                                if (Options.ArcOffsetI != 0 || Options.ArcOffsetJ != 0)
                                 {
                                     CadArcShapes.ArcShape arcGraphic = new CadArcShapes.ArcShape();
-                                    arcGraphic.Owner = Document.CurrentDocument;
-                                    arcGraphic.ApertureCode = Options.lastUsedAperture;
-                                    arcGraphic.StartPoint = new MilPoint(Options.last_xc, Options.last_yc);
-                                    arcGraphic.EndPoint = new MilPoint(Options.xc, Options.yc);
+                                    arcGraphic.Layer = Document.Group;
+                                    arcGraphic.ApertureIndex = Options.lastUsedAperture;
+                                    arcGraphic.StartPoint = new MilPoint(Options.PreviousX, Options.PreviousY);
+                                    arcGraphic.EndPoint = new MilPoint(Options.CurrentX, Options.CurrentY);
                                     InputFilter.multiquadrant_t current_multiquadrant = Options.multiquadrant;
                                     // A negative offset forces multi-quadrant handling for this
                                     // one arc only. The saved setting is restored after the
                                     // control point is chosen.
-                                    if (Options.lastI < 0 || Options.lastJ < 0) Options.multiquadrant = InputFilter.multiquadrant_t.ON;
+                                    if (Options.ArcOffsetI < 0 || Options.ArcOffsetJ < 0) Options.multiquadrant = InputFilter.multiquadrant_t.ON;
                                     if (Options.multiquadrant == InputFilter.multiquadrant_t.ON)
                                     {
                                         // In multi-quadrant mode the control point is the start
                                         // point plus the signed offsets.
-                                        arcGraphic.ControlPoint = new MilPoint(Options.last_xc + Options.lastI, Options.last_yc + Options.lastJ);
+                                        arcGraphic.ControlPoint = new MilPoint(Options.PreviousX + Options.ArcOffsetI, Options.PreviousY + Options.ArcOffsetJ);
                                     }
                                     else
                                     {
@@ -384,12 +384,12 @@ namespace GerberImport
                                         if (arcGraphic.StartPoint == arcGraphic.EndPoint)	// Change to full circle!!
                                         {
                                             Cad.PadSymbols.PadSymbol circle = new Cad.PadSymbols.PadSymbol();
-                                            circle.Owner = Document.CurrentDocument;
-                                            circle.ApertureCode = Options.lastUsedAperture;
-                                            circle.Location = new MilPoint(Options.last_xc, Options.last_yc);
-                                            circle.IsReady = isReady;
+                                            circle.Layer = Document.Group;
+                                            circle.ApertureIndex = Options.lastUsedAperture;
+                                            circle.Location = new MilPoint(Options.PreviousX, Options.PreviousY);
+                                            circle.DarkPolarity = isReady;
                                             circle.ToolNumber = Options.lastUsedAperture;
-                                            circle.PadDiameter = Document.CurrentDocument.Apertures.GetDiameter(arcGraphic.ApertureCode);
+                                            circle.PadDiameter = Document.Group.Observer.GetSymbolDiameter(arcGraphic.ApertureIndex);
                                             circle.RecalculateLocation();
                                             AddPatternToJob(circle, Document);
                                             break;
@@ -404,23 +404,23 @@ namespace GerberImport
                                             // ones.
                                             if (arcGraphic.StartPoint.X >= arcGraphic.EndPoint.X && arcGraphic.StartPoint.Y <= arcGraphic.EndPoint.Y)
                                             {
-                                                arcGraphic.ControlPoint = new MilPoint(Options.last_xc + Options.lastI, Options.last_yc + Options.lastJ);
+                                                arcGraphic.ControlPoint = new MilPoint(Options.PreviousX + Options.ArcOffsetI, Options.PreviousY + Options.ArcOffsetJ);
                                             }
                                             else if (arcGraphic.StartPoint.X <= arcGraphic.EndPoint.X && arcGraphic.StartPoint.Y >= arcGraphic.EndPoint.Y)
                                             {
-                                                arcGraphic.ControlPoint = new MilPoint(Options.last_xc - Options.lastI, Options.last_yc - Options.lastJ);
+                                                arcGraphic.ControlPoint = new MilPoint(Options.PreviousX - Options.ArcOffsetI, Options.PreviousY - Options.ArcOffsetJ);
                                             }
                                             else if (arcGraphic.StartPoint.X > arcGraphic.EndPoint.X && arcGraphic.StartPoint.Y > arcGraphic.EndPoint.Y)
                                             {
-                                                arcGraphic.ControlPoint = new MilPoint(Options.last_xc - Options.lastI, Options.last_yc + Options.lastJ);
+                                                arcGraphic.ControlPoint = new MilPoint(Options.PreviousX - Options.ArcOffsetI, Options.PreviousY + Options.ArcOffsetJ);
                                             }
                                             else if (arcGraphic.StartPoint.X < arcGraphic.EndPoint.X && arcGraphic.StartPoint.Y < arcGraphic.EndPoint.Y)
                                             {
-                                                arcGraphic.ControlPoint = new MilPoint(Options.last_xc + Options.lastI, Options.last_yc - Options.lastJ);
+                                                arcGraphic.ControlPoint = new MilPoint(Options.PreviousX + Options.ArcOffsetI, Options.PreviousY - Options.ArcOffsetJ);
                                             }
                                             else
                                             {
-                                                arcGraphic.ControlPoint = new MilPoint(Options.last_xc - Options.lastI, Options.last_yc + Options.lastJ);
+                                                arcGraphic.ControlPoint = new MilPoint(Options.PreviousX - Options.ArcOffsetI, Options.PreviousY + Options.ArcOffsetJ);
                                             }
                                         }
                                     }
@@ -429,7 +429,7 @@ namespace GerberImport
                                     // The clockwise arc is marked as mirrored, and the
                                     // counter-clockwise branch below sets this flag to false.
                                     arcGraphic.IsMirrored = true;
-                                    arcGraphic.IsReady = isReady;
+                                    arcGraphic.DarkPolarity = isReady;
                                     // The control point must be set before these calls. The extent
                                     // is read only after the arc parameters have been updated.
                                     arcGraphic.RecomputeControlPoint();
@@ -437,8 +437,8 @@ namespace GerberImport
                                     arcGraphic.ToolNumber = Options.lastUsedAperture;
                                     // The trace width is the diameter of the current aperture. For
                                     // a placeholder aperture this is its size of 1.
-                                    arcGraphic.LineWidth = Document.CurrentDocument.Apertures.GetDiameter(arcGraphic.ApertureCode);
-                                    arcGraphic.Extent = arcGraphic.GetBounds();
+                                    arcGraphic.LineWidth = Document.Group.Observer.GetSymbolDiameter(arcGraphic.ApertureIndex);
+                                    arcGraphic.Bounds = arcGraphic.GetBounds();
                                     AddPatternToJob(arcGraphic, Document);
                                     // Once an arc is added, the rest of the line is skipped, so no
                                     // straight trace is drawn for the same move.
@@ -448,30 +448,30 @@ namespace GerberImport
 
                             if (Options.interpolation == InputFilter.interpolation_t.CCW_CIRCULAR && Options.apertureState == InputFilter.aperture_state_t.ON)
                             {
-                                if (Options.lastI != 0 || Options.lastJ != 0)
+                                if (Options.ArcOffsetI != 0 || Options.ArcOffsetJ != 0)
                                 {
                                     CadArcShapes.ArcShape arcGraphic = new CadArcShapes.ArcShape();
-                                    arcGraphic.Owner = Document.CurrentDocument;
-                                    arcGraphic.ApertureCode = Options.lastUsedAperture;
-                                    arcGraphic.StartPoint = new MilPoint(Options.last_xc, Options.last_yc);
-                                    arcGraphic.EndPoint = new MilPoint(Options.xc, Options.yc);
+                                    arcGraphic.Layer = Document.Group;
+                                    arcGraphic.ApertureIndex = Options.lastUsedAperture;
+                                    arcGraphic.StartPoint = new MilPoint(Options.PreviousX, Options.PreviousY);
+                                    arcGraphic.EndPoint = new MilPoint(Options.CurrentX, Options.CurrentY);
                                     InputFilter.multiquadrant_t current_multiquadrant = Options.multiquadrant;
-                                    if (Options.lastI < 0 || Options.lastJ < 0) Options.multiquadrant = InputFilter.multiquadrant_t.ON;
+                                    if (Options.ArcOffsetI < 0 || Options.ArcOffsetJ < 0) Options.multiquadrant = InputFilter.multiquadrant_t.ON;
                                     if (Options.multiquadrant == InputFilter.multiquadrant_t.ON)
                                     {
-                                        arcGraphic.ControlPoint = new MilPoint(Options.last_xc + Options.lastI, Options.last_yc + Options.lastJ);
+                                        arcGraphic.ControlPoint = new MilPoint(Options.PreviousX + Options.ArcOffsetI, Options.PreviousY + Options.ArcOffsetJ);
                                     }
                                     else
                                     {
                                         if (arcGraphic.StartPoint == arcGraphic.EndPoint)	// Change to full circle!!
                                         {
                                             Cad.PadSymbols.PadSymbol circle = new Cad.PadSymbols.PadSymbol();
-                                            circle.Owner = Document.CurrentDocument;
-                                            circle.ApertureCode = Options.lastUsedAperture;
-                                            circle.Location = new MilPoint(Options.last_xc, Options.last_yc);
-                                            circle.IsReady = isReady;
+                                            circle.Layer = Document.Group;
+                                            circle.ApertureIndex = Options.lastUsedAperture;
+                                            circle.Location = new MilPoint(Options.PreviousX, Options.PreviousY);
+                                            circle.DarkPolarity = isReady;
                                             circle.ToolNumber = Options.lastUsedAperture;
-                                            circle.PadDiameter = Document.CurrentDocument.Apertures.GetDiameter(arcGraphic.ApertureCode);
+                                            circle.PadDiameter = Document.Group.Observer.GetSymbolDiameter(arcGraphic.ApertureIndex);
                                             circle.RecalculateLocation();
                                             AddPatternToJob(circle, Document);
                                             break;
@@ -483,23 +483,23 @@ namespace GerberImport
                                             // and J=3, the control point is (5,-3).
                                             if (arcGraphic.StartPoint.X >= arcGraphic.EndPoint.X && arcGraphic.StartPoint.Y <= arcGraphic.EndPoint.Y)
                                             {
-                                                arcGraphic.ControlPoint = new MilPoint(Options.last_xc - Options.lastI, Options.last_yc - Options.lastJ);
+                                                arcGraphic.ControlPoint = new MilPoint(Options.PreviousX - Options.ArcOffsetI, Options.PreviousY - Options.ArcOffsetJ);
                                             }
                                             else if (arcGraphic.StartPoint.X <= arcGraphic.EndPoint.X && arcGraphic.StartPoint.Y >= arcGraphic.EndPoint.Y)
                                             {
-                                                arcGraphic.ControlPoint = new MilPoint(Options.last_xc + Options.lastI, Options.last_yc + Options.lastJ);
+                                                arcGraphic.ControlPoint = new MilPoint(Options.PreviousX + Options.ArcOffsetI, Options.PreviousY + Options.ArcOffsetJ);
                                             }
                                             else if (arcGraphic.StartPoint.X > arcGraphic.EndPoint.X && arcGraphic.StartPoint.Y > arcGraphic.EndPoint.Y)
                                             {
-                                                arcGraphic.ControlPoint = new MilPoint(Options.last_xc + Options.lastI, Options.last_yc - Options.lastJ);
+                                                arcGraphic.ControlPoint = new MilPoint(Options.PreviousX + Options.ArcOffsetI, Options.PreviousY - Options.ArcOffsetJ);
                                             }
                                             else if (arcGraphic.StartPoint.X < arcGraphic.EndPoint.X && arcGraphic.StartPoint.Y < arcGraphic.EndPoint.Y)
                                             {
-                                                arcGraphic.ControlPoint = new MilPoint(Options.last_xc - Options.lastI, Options.last_yc + Options.lastJ);
+                                                arcGraphic.ControlPoint = new MilPoint(Options.PreviousX - Options.ArcOffsetI, Options.PreviousY + Options.ArcOffsetJ);
                                             }
                                             else
                                             {
-                                                arcGraphic.ControlPoint = new MilPoint(Options.last_xc + Options.lastI, Options.last_yc - Options.lastJ);
+                                                arcGraphic.ControlPoint = new MilPoint(Options.PreviousX + Options.ArcOffsetI, Options.PreviousY - Options.ArcOffsetJ);
                                             }
                                         }
 
@@ -507,12 +507,12 @@ namespace GerberImport
                                     Options.multiquadrant = current_multiquadrant; // reset to current setting after drawing the arc
 
                                     arcGraphic.IsMirrored = false;
-                                    arcGraphic.IsReady = isReady;
+                                    arcGraphic.DarkPolarity = isReady;
                                     arcGraphic.RecomputeControlPoint();
                                     arcGraphic.UpdateArcParameters();
                                     arcGraphic.ToolNumber = Options.lastUsedAperture;
-                                    arcGraphic.LineWidth = Document.CurrentDocument.Apertures.GetDiameter(arcGraphic.ApertureCode);
-                                    arcGraphic.Extent = arcGraphic.GetBounds();
+                                    arcGraphic.LineWidth = Document.Group.Observer.GetSymbolDiameter(arcGraphic.ApertureIndex);
+                                    arcGraphic.Bounds = arcGraphic.GetBounds();
                                     AddPatternToJob(arcGraphic, Document);
                                     break;
                                 }
@@ -524,35 +524,35 @@ namespace GerberImport
                             if (Options.apertureState == InputFilter.aperture_state_t.FLASH)
                             {
                                 Cad.PadSymbols.PadSymbol flash = new Cad.PadSymbols.PadSymbol();
-                                flash.Owner = Document.CurrentDocument;
+                                flash.Layer = Document.Group;
                                 flash.GraphicType = Graphic_Type.Pad;
-                                flash.Location = new MilPoint(Options.xc, Options.yc);
-                                flash.ApertureCode = Options.lastUsedAperture;
+                                flash.Location = new MilPoint(Options.CurrentX, Options.CurrentY);
+                                flash.ApertureIndex = Options.lastUsedAperture;
                                 flash.ToolNumber = Options.lastUsedAperture;
-                                flash.IsReady = isReady;
+                                flash.DarkPolarity = isReady;
                                 flash.RecalculateLocation();
                                 // The pad diameter is taken from the extent, so
                                 // RecalculateLocation must run first.
-                                flash.PadDiameter = flash.Extent.Width;
+                                flash.PadDiameter = flash.Bounds.Width;
                                 AddPatternToJob(flash, Document);
                             }
                             else if (Options.apertureState == InputFilter.aperture_state_t.ON)
                             {
                                 App.Schematic.Graphics.SchematicLine lineGraphic = new App.Schematic.Graphics.SchematicLine();
-                                lineGraphic.Owner = Document.CurrentDocument;
+                                lineGraphic.Layer = Document.Group;
                                 lineGraphic.ToolNumber = Options.lastUsedAperture;
                                 lineGraphic.GraphicType = Graphic_Type.Line;
                                 // A straight trace runs from the position saved before parsing to
                                 // the new one. When the coordinates did not change, this gives a
                                 // zero-length line.
-                                lineGraphic.StartPoint = new MilPoint(Options.last_xc, Options.last_yc);
-                                lineGraphic.EndPoint = new MilPoint(Options.xc, Options.yc);
-                                lineGraphic.ApertureCode = Options.lastUsedAperture;
-                                lineGraphic.IsReady = isReady;
-                                lineGraphic.LineWidth = Document.CurrentDocument.Apertures.GetDiameter(Options.lastUsedAperture);
+                                lineGraphic.StartPoint = new MilPoint(Options.PreviousX, Options.PreviousY);
+                                lineGraphic.EndPoint = new MilPoint(Options.CurrentX, Options.CurrentY);
+                                lineGraphic.ApertureIndex = Options.lastUsedAperture;
+                                lineGraphic.DarkPolarity = isReady;
+                                lineGraphic.LineWidth = Document.Group.Observer.GetSymbolDiameter(Options.lastUsedAperture);
                                 // The bounds are widened by half the trace width on each side. A
                                 // width of 10 gives a margin of 5.
-                                lineGraphic.Extent = Equality.GeometryMath.GetLineBounds(lineGraphic.StartPoint, lineGraphic.EndPoint, lineGraphic.LineWidth / 2.0);
+                                lineGraphic.Bounds = Equality.GeometryMath.GetLineBounds(lineGraphic.StartPoint, lineGraphic.EndPoint, lineGraphic.LineWidth / 2.0);
                                 AddPatternToJob(lineGraphic, Document);
                             }
 

@@ -137,14 +137,14 @@ namespace GerberImport
 
             // Interpolation starts as linear and the aperture state starts as OFF. This way a
             // stray coordinate before any D-code or G-code does not draw.
-            Options._omitZeros = baseDatabase.OmitZeros;
-            Options._interpolation = InputFilter.interpolation_t.LINEARx1;
-            Options._units = baseDatabase.Unit;
-            Options._omitZeros = baseDatabase.OmitZeros;
-            Options._currentApertureState = InputFilter.aperture_state_t.OFF;
+            Options.OmitZeros = baseDatabase.OmitZeros;
+            Options.interpolation = InputFilter.interpolation_t.LINEARx1;
+            Options.Units = baseDatabase.Unit;
+            Options.OmitZeros = baseDatabase.OmitZeros;
+            Options.apertureState = InputFilter.aperture_state_t.OFF;
             IntegerDigits = baseDatabase.Digits.IntegerDigits;
             FractionDigits = baseDatabase.Digits.FractionDigits;
-            Options._multiquadrant = baseDatabase.Multiquadrant;
+            Options.multiquadrant = baseDatabase.Multiquadrant;
 
             try
             {
@@ -169,7 +169,7 @@ namespace GerberImport
 
 
                 IsLoaded = true;
-                if (Document.Group.finalObjectList.Count == 0)
+                if (Document.Group.Selectables.Count == 0)
                 {
                     Log.AppendLine("No data found");
                     IsLoaded = false;
@@ -181,8 +181,8 @@ namespace GerberImport
                 // The bounding rectangle is added only when the polarity flag is false and the
                 // first object does not have its inverted surface-fill flag set. Bounds are
                 // refreshed first so that the rectangle covers every imported object.
-                if ((!Options._currentObjectPolarProperty) && Document.Group.finalObjectList.Count > 0 &&
-                    !((Board.Primitive) Document.Group.finalObjectList[0]).
+                if ((!Options._currentObjectPolarProperty) && Document.Group.Selectables.Count > 0 &&
+                    !((Board.Primitive) Document.Group.Selectables[0]).
                         _surfaceFillapertureInv)
                 {
                     AddRectangle(Document.GetBounds(),
@@ -194,7 +194,7 @@ namespace GerberImport
                 // Each object is counted under the first type it matches. The order of these
                 // checks decides which counter an object lands in, so reordering them changes the
                 // report.
-                foreach (Board.Primitive obj in Document.Group.finalObjectList)
+                foreach (Board.Primitive obj in Document.Group.Selectables)
                 {
                     if (obj is ArcShape)
                     {
@@ -250,14 +250,14 @@ namespace GerberImport
             Document = database;
             MacroBlocks = new Hashtable();
 
-            Options._omitZeros = baseDatabase.OmitZeros;
-            Options._interpolation = InputFilter.interpolation_t.LINEARx1;
-            Options._units = baseDatabase.Unit;
-            Options._omitZeros = baseDatabase.OmitZeros;
-            Options._currentApertureState = InputFilter.aperture_state_t.OFF;
+            Options.OmitZeros = baseDatabase.OmitZeros;
+            Options.interpolation = InputFilter.interpolation_t.LINEARx1;
+            Options.Units = baseDatabase.Unit;
+            Options.OmitZeros = baseDatabase.OmitZeros;
+            Options.apertureState = InputFilter.aperture_state_t.OFF;
             IntegerDigits = baseDatabase.Digits.IntegerDigits;
             FractionDigits = baseDatabase.Digits.FractionDigits;
-            Options._multiquadrant = baseDatabase.Multiquadrant;
+            Options.multiquadrant = baseDatabase.Multiquadrant;
 
             try
             {
@@ -278,7 +278,7 @@ namespace GerberImport
 
 
                 IsLoaded = true;
-                if (Document.Group.finalObjectList.Count == 0)
+                if (Document.Group.Selectables.Count == 0)
                 {
                     Log.AppendLine("No data found");
                     IsLoaded = false;
@@ -287,8 +287,8 @@ namespace GerberImport
 
                 Document.UpdateGroupBounds();
 
-                if ((!Options._currentObjectPolarProperty) && Document.Group.finalObjectList.Count > 0 &&
-                    !((Board.Primitive) Document.Group.finalObjectList[0]).
+                if ((!Options._currentObjectPolarProperty) && Document.Group.Selectables.Count > 0 &&
+                    !((Board.Primitive) Document.Group.Selectables[0]).
                         _surfaceFillapertureInv)
                 {
                     AddRectangle(Document.GetBounds(),
@@ -297,7 +297,7 @@ namespace GerberImport
 
                 int padCount = 0, macroPadCount = 0, trackCount = 0, arcCount = 0;
 
-                foreach (Board.Primitive obj in Document.Group.finalObjectList)
+                foreach (Board.Primitive obj in Document.Group.Selectables)
                 {
                     if (obj is ArcShape)
                     {
@@ -591,7 +591,7 @@ namespace GerberImport
                 // decimal point whatever the machine locale.
                 string apDef = TakeToken(ref currentLine, 'B');
 
-                Options._formatScaleFactorA = double.Parse(TakeToken(ref currentLine, '*'),
+                Options.ScaleX = double.Parse(TakeToken(ref currentLine, '*'),
                                                            AppHelper.NumberFormat);
 
                 TakeToken(ref apDef, 'A');
@@ -609,22 +609,22 @@ namespace GerberImport
 
                 if (currentLine.StartsWith("X"))
                 {
-                    Options._isAscalableX = true;
+                    Options.MirrorX = true;
                 }
                 else
                 {
-                    Options._isAscalableX = false;
+                    Options.MirrorX = false;
                 }
 
                 TakeToken(ref aperDef, 'A');
 
                 if (aperDef.StartsWith("X"))
                 {
-                    Options._isAScalableY = true;
+                    Options.MirrorY = true;
                 }
                 else
                 {
-                    Options._isAScalableY = false;
+                    Options.MirrorY = false;
                 }
 
                 return true;
@@ -639,7 +639,7 @@ namespace GerberImport
                 TakeToken(ref inScale, 'A');
                 if (inScale.Length > 0)
                 {
-                    Options._imageSclFactorY = ParseLength(inScale);
+                    Options.ScaleY = ParseLength(inScale);
                 }
                 return true;
             }
@@ -671,12 +671,12 @@ namespace GerberImport
                 string inOffset = TakeToken(ref currentLine, 'B');
                 if (currentLine.Length > 0)
                 {
-                    Options._imageOffsetA = ParseLength(TakeToken(ref currentLine, '*'));
+                    Options.OffsetX = ParseLength(TakeToken(ref currentLine, '*'));
                 }
                 TakeToken(ref inOffset, 'A');
                 if (inOffset.Length > 0)
                 {
-                    Options._imageOffsetB = ParseLength(inOffset);
+                    Options.OffsetY = ParseLength(inOffset);
                 }
                 return true;
             }
@@ -685,8 +685,8 @@ namespace GerberImport
                 // A step-and-repeat command with no parameters resets both repeat counts to 1.
                 if (currentLine == "%AMRO*%")
                 {
-                    Options._imageRepeatYPos = 1;
-                    Options._imageRepeatXPos = 1;
+                    Options.StepCountY = 1;
+                    Options.StepCountX = 1;
                     currentLine = "";
                 }
                 else
@@ -696,34 +696,34 @@ namespace GerberImport
                     string repYpos = TakeToken(ref currentLine, 'J');
                     if (currentLine.Length > 0)
                     {
-                        Options._stepAndRepeatTranslateY = double.Parse(
+                        Options.StepDistanceY = double.Parse(
                             TakeToken(ref currentLine, '*'), AppHelper.NumberFormat);
 
-                        if (Options._units == InputFilter.unit_t.MM)
+                        if (Options.Units == InputFilter.unit_t.MM)
                         {
                             // Steps are stored in thousandths of an inch. A millimetre step is
                             // divided by 25.4 and multiplied by 1000, so 2.54 mm becomes 100. An
                             // inch step is multiplied by 1000, so 0.1 in also becomes 100.
-                            Options._stepAndRepeatTranslateY = Options._stepAndRepeatTranslateY/25.4f*1000;
+                            Options.StepDistanceY = Options.StepDistanceY/25.4f*1000;
                         }
                         else
                         {
-                            Options._stepAndRepeatTranslateY = Options._stepAndRepeatTranslateY*1000;
+                            Options.StepDistanceY = Options.StepDistanceY*1000;
                         }
                     }
 
                     string repXpos = TakeToken(ref repYpos, 'I');
                     if (repYpos.Length > 0)
                     {
-                        Options._stepAndRepeatTranslateX = double.Parse(repYpos,
+                        Options.StepDistanceX = double.Parse(repYpos,
                                                                         AppHelper.NumberFormat);
-                        if (Options._units == InputFilter.unit_t.MM)
+                        if (Options.Units == InputFilter.unit_t.MM)
                         {
-                            Options._stepAndRepeatTranslateX = Options._stepAndRepeatTranslateX/25.4f*1000;
+                            Options.StepDistanceX = Options.StepDistanceX/25.4f*1000;
                         }
                         else
                         {
-                            Options._stepAndRepeatTranslateX = Options._stepAndRepeatTranslateX*1000;
+                            Options.StepDistanceX = Options.StepDistanceX*1000;
                         }
                     }
 
@@ -732,22 +732,22 @@ namespace GerberImport
                     // 0.
                     if (repXpos.Length > 0)
                     {
-                        Options._imageRepeatXPos = int.Parse(TakeToken(ref repXpos, '*'),
+                        Options.StepCountX = int.Parse(TakeToken(ref repXpos, '*'),
                                                              AppHelper.NumberFormat);
                     }
                     else
                     {
-                        Options._imageRepeatXPos = 1;
+                        Options.StepCountX = 1;
                     }
                     TakeToken(ref repYpos, 'X');
                     if (repYpos.Length > 0)
                     {
-                        Options._imageRepeatYPos = int.Parse(TakeToken(ref repYpos, '*'),
+                        Options.StepCountY = int.Parse(TakeToken(ref repYpos, '*'),
                                                              AppHelper.NumberFormat);
                     }
                     else
                     {
-                        Options._imageRepeatYPos = 1;
+                        Options.StepCountY = 1;
                     }
                 }
                 return true;

@@ -44,7 +44,7 @@ namespace GerberViewer
 			this.PreviewView = new Viewport.ViewTransform(width, height);
 			this.Layers = new DrawingLayers.DrawingDocument(this);
 			this.Selection = new App.Selection.SelectionManager(this);
-			this.Selection.AddSelectionChangedHandler(new App.Selection.SelectionManager.SelectionChangedHandler(this.OnSelectionChanged));
+			this.Selection.AddSelectionChanged(new App.Selection.SelectionManager.SelectionChangedHandler(this.OnSelectionChanged));
 		}
 		#region Drawing
 		/// <summary>
@@ -57,7 +57,7 @@ namespace GerberViewer
 			try
 			{
                 double ratio = 1;
-                if (Utilities.AppHelper.Selection.IsInchDisplay())
+                if (!Utilities.AppHelper.Selection.UseMillimeters())
                 {
                     ratio = 25.4;
                 }
@@ -148,7 +148,7 @@ namespace GerberViewer
 					// 80, 160, 240, 320, 400.
 					String strReal = Math.Round((1 * i * RealRealLen / Sect),1).ToString();
                     stringsize = Graph.GetGraphics().MeasureString(strReal, f);
-                    if (Utilities.AppHelper.Selection.IsInchDisplay())
+                    if (!Utilities.AppHelper.Selection.UseMillimeters())
                     {
                         // Only the last tick gets the unit suffix. The inch-display and metric
                         // branches each choose between two suffixes by IsInch.
@@ -374,7 +374,7 @@ namespace GerberViewer
 			}
 			try
 			{
-				this.PreviewView.FitToRect(gerb_display);
+				this.PreviewView.FitToBounds(gerb_display);
 				Canvas.PixelCanvas oBufGraph = new Canvas.PixelCanvas(width, height);
 				oBufGraph.GetGraphics().Clear(Utilities.AppHelper.TextColor);
 				GraphicsContainer graph_part2 = null;
@@ -483,7 +483,7 @@ namespace GerberViewer
 						if (Rect_x.IntersectsWith(gerb_display))
 						 {
 							TSelectedObject2.Add(CobjectS);
-							Color TColor = CobjectS.Parent.Shape.GetColor();
+							Color TColor = CobjectS.Layer.Owner.GetColor();
 							if (TColor == Utilities.AppHelper.BackColor || TColor == Color.White)
 							{
 								continue;
@@ -502,7 +502,7 @@ namespace GerberViewer
 					// layer is currently selected, and it is shown next to the total.
 					if (this.SelectionCountOnly)
 					{
-						if (MatrixObject.Contains(CobjectS.Parent.Shape))
+						if (MatrixObject.Contains(CobjectS.Layer.Owner))
 						{
 							nSelected += 1;
 						}
@@ -548,7 +548,7 @@ namespace GerberViewer
 			{
 				file.FileName = Path.GetFileName(file.FilePath);
 			}
-			if (file.Settings.Format == InputFilter.FormatTypes.Gerber)
+			if (file.Settings.Format == InputFilter.FormatTypes.Gerber274x)
 			{
 				App.Shapes.Shape gerber = new App.Shapes.Shape(file.FileName, this.Layers, file.FilePath, file.Settings.GetTimeSpan());
 				GerberImport.GerberParser FilterGer = null;
@@ -653,15 +653,15 @@ namespace GerberViewer
 							{
 								if (j == 1)
 								{
-									file.Settings.ZeroOmission = InputFilter.omit_zeros_t.LEADING;
+									file.Settings.OmitZeros = InputFilter.omit_zeros_t.LEADING;
 								}
 								else if (j == 2)
 								{
-									file.Settings.ZeroOmission = InputFilter.omit_zeros_t.TRAILING;
+									file.Settings.OmitZeros = InputFilter.omit_zeros_t.TRAILING;
 								}
 								else if (j == 3)
 								{
-									file.Settings.ZeroOmission = InputFilter.omit_zeros_t.EXPLICIT;
+									file.Settings.OmitZeros = InputFilter.omit_zeros_t.EXPLICIT;
 								}
 							}
 							for (int k = 0; k < 10; k++)
@@ -672,48 +672,48 @@ namespace GerberViewer
 								{
 									if (k == 1)
 									{
-										file.Settings.NumberFormat.IntegerDigits = 3;
-										file.Settings.NumberFormat.DecimalDigits = 3;
+										file.Settings.Digits.IntegerDigits = 3;
+										file.Settings.Digits.FractionDigits = 3;
 									}
 									else if (k == 2)
 									{
-										file.Settings.NumberFormat.IntegerDigits = 2;
-										file.Settings.NumberFormat.DecimalDigits = 4;
+										file.Settings.Digits.IntegerDigits = 2;
+										file.Settings.Digits.FractionDigits = 4;
 									}
 									else if (k == 3)
 									{
-										file.Settings.NumberFormat.IntegerDigits = 3;
-										file.Settings.NumberFormat.DecimalDigits = 5;
+										file.Settings.Digits.IntegerDigits = 3;
+										file.Settings.Digits.FractionDigits = 5;
 									}
 									else if (k == 4)
 									{
-										file.Settings.NumberFormat.IntegerDigits = 4;
-										file.Settings.NumberFormat.DecimalDigits = 4;
+										file.Settings.Digits.IntegerDigits = 4;
+										file.Settings.Digits.FractionDigits = 4;
 									}
 									else if (k == 5)
 									{
-										file.Settings.NumberFormat.IntegerDigits = 5;
-										file.Settings.NumberFormat.DecimalDigits = 3;
+										file.Settings.Digits.IntegerDigits = 5;
+										file.Settings.Digits.FractionDigits = 3;
 									}
 									else if (k == 6)
 									{
-										file.Settings.NumberFormat.IntegerDigits = 2;
-										file.Settings.NumberFormat.DecimalDigits = 3;
+										file.Settings.Digits.IntegerDigits = 2;
+										file.Settings.Digits.FractionDigits = 3;
 									}
 									else if (k == 7)
 									{
-										file.Settings.NumberFormat.IntegerDigits = 1;
-										file.Settings.NumberFormat.DecimalDigits = 3;
+										file.Settings.Digits.IntegerDigits = 1;
+										file.Settings.Digits.FractionDigits = 3;
 									}
 									else if (k == 8)
 									{
-										file.Settings.NumberFormat.IntegerDigits = 1;
-										file.Settings.NumberFormat.DecimalDigits = 4;
+										file.Settings.Digits.IntegerDigits = 1;
+										file.Settings.Digits.FractionDigits = 4;
 									}
 									else if (k == 9)
 									{
-										file.Settings.NumberFormat.IntegerDigits = 4;
-										file.Settings.NumberFormat.DecimalDigits = 6;
+										file.Settings.Digits.IntegerDigits = 4;
+										file.Settings.Digits.FractionDigits = 6;
 									}
 								}
 								// A fresh Shape is parsed each time. HBlast keeps the first one as
@@ -736,24 +736,24 @@ namespace GerberViewer
 								}
 								// Rejects a format whose total digit count is smaller than the
 								// longest number seen. Example: a 7-digit value rules out 3.3.
-								if (FilterDrillf1.MaxDecimals > 0 && FilterDrillf1.MaxDecimals > file.Settings.NumberFormat.IntegerDigits + file.Settings.NumberFormat.DecimalDigits)
+								if (FilterDrillf1.MaxDigitCount > 0 && FilterDrillf1.MaxDigitCount > file.Settings.Digits.IntegerDigits + file.Settings.Digits.FractionDigits)
 								{
 									continue;
 								}
 								// Rejects the zero-omission mode that contradicts where the parser
 								// found decimal points.
-								if (FilterDrillf1.HasLeadingPoint && !FilterDrillf1.HasTrailingPoint && file.Settings.ZeroOmission == InputFilter.omit_zeros_t.LEADING)
+								if (FilterDrillf1.HasLeadingPoint && !FilterDrillf1.HasTrailingPoint && file.Settings.OmitZeros == InputFilter.omit_zeros_t.LEADING)
 								{
 									continue;
 								}
-								else if (!FilterDrillf1.HasLeadingPoint && FilterDrillf1.HasTrailingPoint && file.Settings.ZeroOmission == InputFilter.omit_zeros_t.TRAILING)
+								else if (!FilterDrillf1.HasLeadingPoint && FilterDrillf1.HasTrailingPoint && file.Settings.OmitZeros == InputFilter.omit_zeros_t.TRAILING)
 								{
 									continue;
 								}
 
 								int normalnumber = 0;
 								int edgenumber = 0;
-								foreach (KeyValuePair<int, SymbolShapes.SymbolBase> kvp in gerber.Group.Apertures.Symbols)
+								foreach (KeyValuePair<int, SymbolShapes.SymbolBase> kvp in gerber.Group.Observer.Symbols)
 								{
 									// Tools of size exactly 1 are treated as edge tools and left
 									// out. The rest count as implausible when size × 25.4 is under
@@ -773,7 +773,7 @@ namespace GerberViewer
 									}
 								}
 								// When every non-edge tool is implausible, this unit is abandoned.
-								if (normalnumber > 0 && normalnumber >= gerber.Group.Apertures.Symbols.Count-edgenumber)
+								if (normalnumber > 0 && normalnumber >= gerber.Group.Observer.Symbols.Count-edgenumber)
 								{
 									Terminal = true;
 									continue;
@@ -940,15 +940,15 @@ namespace GerberViewer
 							{
 								if (j == 1)
 								{
-									file.Settings.ZeroOmission = InputFilter.omit_zeros_t.LEADING;
+									file.Settings.OmitZeros = InputFilter.omit_zeros_t.LEADING;
 								}
 								else if (j == 2)
 								{
-									file.Settings.ZeroOmission = InputFilter.omit_zeros_t.TRAILING;
+									file.Settings.OmitZeros = InputFilter.omit_zeros_t.TRAILING;
 								}
 								else if (j == 3)
 								{
-									file.Settings.ZeroOmission = InputFilter.omit_zeros_t.EXPLICIT;
+									file.Settings.OmitZeros = InputFilter.omit_zeros_t.EXPLICIT;
 								}
 							}
 							for (int k = 0; k < 10; k++)
@@ -959,48 +959,48 @@ namespace GerberViewer
 								{
 									if (k == 1)
 									{
-										file.Settings.NumberFormat.IntegerDigits = 3;
-										file.Settings.NumberFormat.DecimalDigits = 3;
+										file.Settings.Digits.IntegerDigits = 3;
+										file.Settings.Digits.FractionDigits = 3;
 									}
 									else if (k == 2)
 									{
-										file.Settings.NumberFormat.IntegerDigits = 2;
-										file.Settings.NumberFormat.DecimalDigits = 4;
+										file.Settings.Digits.IntegerDigits = 2;
+										file.Settings.Digits.FractionDigits = 4;
 									}
 									else if (k == 3)
 									{
-										file.Settings.NumberFormat.IntegerDigits = 3;
-										file.Settings.NumberFormat.DecimalDigits = 5;
+										file.Settings.Digits.IntegerDigits = 3;
+										file.Settings.Digits.FractionDigits = 5;
 									}
 									else if (k == 4)
 									{
-										file.Settings.NumberFormat.IntegerDigits = 4;
-										file.Settings.NumberFormat.DecimalDigits = 4;
+										file.Settings.Digits.IntegerDigits = 4;
+										file.Settings.Digits.FractionDigits = 4;
 									}
 									else if (k == 5)
 									{
-										file.Settings.NumberFormat.IntegerDigits = 5;
-										file.Settings.NumberFormat.DecimalDigits = 3;
+										file.Settings.Digits.IntegerDigits = 5;
+										file.Settings.Digits.FractionDigits = 3;
 									}
 									else if (k == 6)
 									{
-										file.Settings.NumberFormat.IntegerDigits = 2;
-										file.Settings.NumberFormat.DecimalDigits = 3;
+										file.Settings.Digits.IntegerDigits = 2;
+										file.Settings.Digits.FractionDigits = 3;
 									}
 									else if (k == 7)
 									{
-										file.Settings.NumberFormat.IntegerDigits = 1;
-										file.Settings.NumberFormat.DecimalDigits = 3;
+										file.Settings.Digits.IntegerDigits = 1;
+										file.Settings.Digits.FractionDigits = 3;
 									}
 									else if (k == 8)
 									{
-										file.Settings.NumberFormat.IntegerDigits = 1;
-										file.Settings.NumberFormat.DecimalDigits = 4;
+										file.Settings.Digits.IntegerDigits = 1;
+										file.Settings.Digits.FractionDigits = 4;
 									}
 									else if (k == 9)
 									{
-										file.Settings.NumberFormat.IntegerDigits = 4;
-										file.Settings.NumberFormat.DecimalDigits = 6;
+										file.Settings.Digits.IntegerDigits = 4;
+										file.Settings.Digits.FractionDigits = 6;
 									}
 								}
 								gerber = new App.Shapes.Shape(file.FileName, this.Layers, file.FilePath, file.Settings.GetTimeSpan());
@@ -1019,22 +1019,22 @@ namespace GerberViewer
 								{
 									HBlast = gerber;
 								}
-								if (FilterDrillf2.MaxDecimals > 0 && FilterDrillf2.MaxDecimals > file.Settings.NumberFormat.IntegerDigits + file.Settings.NumberFormat.DecimalDigits)
+								if (FilterDrillf2.MaxDecimals > 0 && FilterDrillf2.MaxDecimals > file.Settings.Digits.IntegerDigits + file.Settings.Digits.FractionDigits)
 								{
 									continue;
 								}
-								if (FilterDrillf2.HasDecimalPoint && !FilterDrillf2.HasTrailingPoint && file.Settings.ZeroOmission == InputFilter.omit_zeros_t.LEADING)
+								if (FilterDrillf2.HasDecimalPoint && !FilterDrillf2.HasTrailingPoint && file.Settings.OmitZeros == InputFilter.omit_zeros_t.LEADING)
 								{
 									continue;
 								}
-								else if (!FilterDrillf2.HasDecimalPoint && FilterDrillf2.HasTrailingPoint && file.Settings.ZeroOmission == InputFilter.omit_zeros_t.TRAILING)
+								else if (!FilterDrillf2.HasDecimalPoint && FilterDrillf2.HasTrailingPoint && file.Settings.OmitZeros == InputFilter.omit_zeros_t.TRAILING)
 								{
 									continue;
 								}
 
 								int normalnumber = 0;
 								int edgenumber = 0;
-								foreach (KeyValuePair<int, SymbolShapes.SymbolBase> kvp in gerber.Group.Apertures.Symbols)
+								foreach (KeyValuePair<int, SymbolShapes.SymbolBase> kvp in gerber.Group.Observer.Symbols)
 								{
 									// This reader's sizes are rounded to 3 decimals before the
 									// edge-tool test.
@@ -1052,7 +1052,7 @@ namespace GerberViewer
 										normalnumber++;
 									}
 								}
-								if (normalnumber > 0 && normalnumber >= gerber.Group.Apertures.Symbols.Count - edgenumber)
+								if (normalnumber > 0 && normalnumber >= gerber.Group.Observer.Symbols.Count - edgenumber)
 								{
 									Terminal = true;
 									continue;
@@ -1260,7 +1260,7 @@ namespace GerberViewer
 			Geometry.RectangleD RealLimit = Layers.GetExtents();
 			// Adds a 2% margin. Example: 100×50 extents inflate by 2×1.
 			RealLimit.Inflate(RealLimit.Width * 0.02, RealLimit.Height * 0.02);
-			CoordinatesForRendering.FitToRect(RealLimit);
+			CoordinatesForRendering.FitToBounds(RealLimit);
 			if (CallBack && this.needRedraw != null)
 			{
 				this.needRedraw(CoordinatesForRendering.IsDirty, this.PrintView.IsDirty);
@@ -1269,7 +1269,7 @@ namespace GerberViewer
 		}
 		public void ZoomToRect(Geometry.RectangleD p, bool CallBack)
 		{
-			this.CoordinatesForRendering.FitToRect(p);
+			this.CoordinatesForRendering.FitToBounds(p);
 			if (CallBack && this.needRedraw != null)
 			{
 				this.needRedraw(CoordinatesForRendering.IsDirty, this.PrintView.IsDirty);
@@ -1343,7 +1343,7 @@ namespace GerberViewer
 			ArrayList SelectedObject = new ArrayList();
 			foreach (App.Shapes.Shape gerber in this.Layers.GetSelectedEntities())
 			{
-				foreach (Board.Primitive CADObject in gerber.Group.Primitives)
+				foreach (Board.Primitive CADObject in gerber.Group.Selectables)
 				{
 					if (!CADObject.IsSelected)
 					{
@@ -1369,7 +1369,7 @@ namespace GerberViewer
                 // Without Shift or Ctrl, the old selection is replaced. If the rectangle catches
                 // nothing, previous items are reselected when fully inside it or, when nothing is
                 // modified, when their outline intersects it.
-                if (!Utilities.AppHelper.IsShiftDown() && !Utilities.AppHelper.IsCtrlDown())
+                if (!Utilities.AppHelper.IsShiftDown && !Utilities.AppHelper.IsCtrlDown)
 				{
 					SelectedObject = this.Selection.GetSelectedItems();
 					this.Selection.ClearSelection(false);
@@ -1378,7 +1378,7 @@ namespace GerberViewer
 				{
 					gerber.SelectInPolygon(p, true);
 				}
-                if (!Utilities.AppHelper.IsShiftDown() && !Utilities.AppHelper.IsCtrlDown())
+                if (!Utilities.AppHelper.IsShiftDown && !Utilities.AppHelper.IsCtrlDown)
 				{
 					if (this.Selection.Count == 0)
 					{
@@ -1387,7 +1387,7 @@ namespace GerberViewer
 						Geometry2.MilPoint InstancePoint = Geometry2.MilPoint.Origin;
 						foreach (Board.Primitive CobjectS in SelectedObject)
 						{
-							if (CobjectS.IntersectsRect(p))
+							if (CobjectS.IntersectsWith(p))
 							{
 								try
 								{
@@ -1436,7 +1436,7 @@ namespace GerberViewer
 				{
 					gerber.SelectAtPoint(p, true);
 				}
-                if (!Utilities.AppHelper.IsShiftDown() && !Utilities.AppHelper.IsCtrlDown())
+                if (!Utilities.AppHelper.IsShiftDown && !Utilities.AppHelper.IsCtrlDown)
 				{
 					if (this.Selection.Count == 0)
 					{
@@ -1551,7 +1551,7 @@ namespace GerberViewer
 		{
 			try
 			{
-				bool NotWithSelect = (!Utilities.AppHelper.IsShiftDown() && !Utilities.AppHelper.IsCtrlDown());
+				bool NotWithSelect = (!Utilities.AppHelper.IsShiftDown && !Utilities.AppHelper.IsCtrlDown);
 				App.Shapes.Shape onlyGerber = null;
 				ArrayList SelectedObject = this.Selection.GetSelectedItems();
 				this.Selection.ClearSelection(false);
@@ -1571,7 +1571,7 @@ namespace GerberViewer
 					{
 						if (CobjectS.PointInObject(p))
 						{
-							Highlighting.ObjectHighlighter.SetCurrentLayer(CobjectS.Parent.Shape.Label, true);
+							Highlighting.ObjectHighlighter.SetCurrentLayer(CobjectS.Layer.Owner.Label, true);
 							CobjectS.Select(false);
 							break;
 						}
@@ -1632,7 +1632,7 @@ namespace GerberViewer
 						return;
 					}
 					this.Selection.ClearSelection(false);
-					foreach (Board.Primitive CADObj in onlyGerber.Group.Primitives)
+					foreach (Board.Primitive CADObj in onlyGerber.Group.Selectables)
 					{
 						if (CADObj.AreaIndex == SelectedArea)
 						{ 
@@ -1752,7 +1752,7 @@ namespace GerberViewer
 			}
             if (Utilities.AppHelper.MainWindow.SelectionListForm != null && !Utilities.AppHelper.MainWindow.SelectionListForm.IsDisposed && Utilities.AppHelper.MainWindow.SelectionListForm.Visible)
 			{
-                Utilities.AppHelper.MainWindow.SelectionListForm.RefreshItems();
+                Utilities.AppHelper.MainWindow.SelectionListForm.Refresh();
 			}
 			// The info box shows a fixed text when nothing is selected and is cleared when more
 			// than one item is selected. A single selection keeps the text set by the caller.

@@ -326,6 +326,42 @@ namespace GerberViewerSettings
         /// The licence codes: the full code that activation stores, and the dated code of a test or
         /// non-commercial licence. Empty when none is stored.
         /// </summary>
+        /// <summary>Sizes and positions are shown in millimetres rather than inches.</summary>
+        public bool UseMillimeters()
+        {
+            return this.ReadBool("View", "Millimeters", false);
+        }
+
+        public void SetUseMillimeters(bool value)
+        {
+            this.WriteBool("View", "Millimeters", value);
+        }
+
+        /// <summary>Info labels on tracks, pads and regions, as the overlay draws them.</summary>
+        public bool ShowLineInfo
+        {
+            get { return this.ReadBool("View", "LineInfo", false); }
+            set { this.WriteBool("View", "LineInfo", value); }
+        }
+
+        public bool ShowPadInfo
+        {
+            get { return this.ReadBool("View", "PadInfo", false); }
+            set { this.WriteBool("View", "PadInfo", value); }
+        }
+
+        public bool ShowSurfaceInfo
+        {
+            get { return this.ReadBool("View", "SurfaceInfo", false); }
+            set { this.WriteBool("View", "SurfaceInfo", value); }
+        }
+
+        /// <summary>Selected items are drawn in full detail rather than as a plain fill.</summary>
+        public bool ShowSelectionDetail()
+        {
+            return this.ReadBool("View", "SelectionDetail", true);
+        }
+
         public string GetFullLicenceCode()
         {
             return this.ReadString("Licence", "FullCode", "");

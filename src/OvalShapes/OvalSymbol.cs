@@ -93,23 +93,23 @@ namespace OvalShapes
             if (this.Width > this.Height)
             {
                 this.Outline.AddOpenArc(new MilPoint(-this.Width / 2.0 + this.Height / 2.0, 0.0), this.Height, this.Height, 270.0, -180.0);
-                this.Outline.AddEdge(new LineSegment(new MilPoint(-this.Width / 2.0 + this.Height / 2.0, this.Height / 2.0), new MilPoint(this.Width / 2.0 - this.Height / 2.0, this.Height / 2.0)));
+                this.Outline.AddEdge(new LineEdge(new MilPoint(-this.Width / 2.0 + this.Height / 2.0, this.Height / 2.0), new MilPoint(this.Width / 2.0 - this.Height / 2.0, this.Height / 2.0)));
                 this.Outline.AddOpenArc(new MilPoint(this.Width / 2.0 - this.Height / 2.0, 0.0), this.Height, this.Height, 90.0, -180.0);
-                this.Outline.AddEdge(new LineSegment(new MilPoint(this.Width / 2.0 - this.Height / 2.0, -this.Height / 2.0), new MilPoint(-this.Width / 2.0 + this.Height / 2.0, -this.Height / 2.0)));
+                this.Outline.AddEdge(new LineEdge(new MilPoint(this.Width / 2.0 - this.Height / 2.0, -this.Height / 2.0), new MilPoint(-this.Width / 2.0 + this.Height / 2.0, -this.Height / 2.0)));
                 return;
             }
             // This is the tall case: the caps are at the top and bottom, centred at y = ±(Height -
             // Width) / 2.
             this.Outline.AddOpenArc(new MilPoint(0.0, this.Height / 2.0 - this.Width / 2.0), this.Width, this.Width, 180.0, -180.0);
-            this.Outline.AddEdge(new LineSegment(new MilPoint(this.Width / 2.0, this.Height / 2.0 - this.Width / 2.0), new MilPoint(this.Width / 2.0, -this.Height / 2.0 + this.Width / 2.0)));
+            this.Outline.AddEdge(new LineEdge(new MilPoint(this.Width / 2.0, this.Height / 2.0 - this.Width / 2.0), new MilPoint(this.Width / 2.0, -this.Height / 2.0 + this.Width / 2.0)));
             this.Outline.AddOpenArc(new MilPoint(0.0, -this.Height / 2.0 + this.Width / 2.0), this.Width, this.Width, 0.0, -180.0);
-            this.Outline.AddEdge(new LineSegment(new MilPoint(-this.Width / 2.0, -this.Height / 2.0 + this.Width / 2.0), new MilPoint(-this.Width / 2.0, this.Height / 2.0 - this.Width / 2.0)));
+            this.Outline.AddEdge(new LineEdge(new MilPoint(-this.Width / 2.0, -this.Height / 2.0 + this.Width / 2.0), new MilPoint(-this.Width / 2.0, this.Height / 2.0 - this.Width / 2.0)));
         }
 
         public override string ToString(int places)
         {
             string str = "";
-            if (Utilities.AppHelper.Selection.IsMetric())
+            if (Utilities.AppHelper.Selection.UseMillimeters())
             {
                 double ddd1 = Math.Round(Width * 25.4f, places);
                 double ddd2 = Math.Round(Height * 25.4f, places);

@@ -50,10 +50,10 @@ namespace Overlays
 				graphics.ScaleTransform((float)options.Scale, (float)(-(float)options.Scale));
 				foreach (object obj in this.canvas.Layers.GetItems())
 				{
-					foreach (Primitive primitive in ((Shape)obj).Group.Primitives)
+					foreach (Primitive primitive in ((Shape)obj).Group.Selectables)
 					{
 						// With SelectionCountOnly set, only selected primitives get labels.
-						if (!this.canvas.SelectionCountOnly || primitive.Selected)
+						if (!this.canvas.SelectionCountOnly || primitive.IsSelected)
 						{
 							// Bounds are tested against the visible window first so off-view
 							// primitives are never drawn.
@@ -90,9 +90,9 @@ namespace Overlays
 			{
 				foreach (object obj in this.canvas.Layers.GetItems())
 				{
-					foreach (Primitive primitive in ((Shape)obj).Group.Primitives)
+					foreach (Primitive primitive in ((Shape)obj).Group.Selectables)
 					{
-						if (!this.canvas.SelectionCountOnly || primitive.Selected)
+						if (!this.canvas.SelectionCountOnly || primitive.IsSelected)
 						{
 							if (primitive.Bounds.IntersectsWith(exportDisplayWindow) && this.ShouldDrawInfo(primitive))
 							{

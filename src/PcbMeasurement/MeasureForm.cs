@@ -107,7 +107,7 @@ namespace PcbMeasurement
 			this.mainForm = mainForm;
 			InitializeComponent();
 
-			isAutoMetric = AppHelper.Selection.IsMetric();
+			isAutoMetric = AppHelper.Selection.UseMillimeters();
 			if (!isAutoMetric)
 			{
 				lblAutoMesTxt.Text = StringTable.Get(42264);
@@ -947,7 +947,7 @@ namespace PcbMeasurement
 		/// </summary>
 		public void UpdateReadout(bool addToReport)
 		{
-            bool isMetric = AppHelper.Selection.IsMetric();
+            bool isMetric = AppHelper.Selection.UseMillimeters();
 			if(start != AppHelper.NoMilPoint && end != AppHelper.NoMilPoint)
 			{
 				// Metric uses one more decimal, 5 places against 4.
@@ -1128,7 +1128,7 @@ namespace PcbMeasurement
             // and the drawn distances follow the current setting.
             if (s == rbMethodAuto)
             {
-                this.isAutoMetric = AppHelper.Selection.IsMetric();
+                this.isAutoMetric = AppHelper.Selection.UseMillimeters();
                 if (!this.isAutoMetric)
                     lblAutoMesTxt.Text = StringTable.Get(42264);
                 else

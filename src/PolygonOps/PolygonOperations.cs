@@ -2052,7 +2052,7 @@ namespace PolygonOps
                 // Contours are split into alternating dark and clear phases. Each dark phase is
                 // divided into horizontal lines, vertical lines and other shapes, so the phases
                 // keep their relative order.
-                if (contour.OutlineStyle.IsDark)
+                if (contour.OutlineStyle.DarkPolarity)
                 {
                     if (state == 1)
                     {
@@ -2066,13 +2066,13 @@ namespace PolygonOps
                     state = 0;
                     if (contour.OutlineStyle is SchematicLine)
                     {
-                        if (!apertureCounts.ContainsKey(contour.OutlineStyle.ApertureId))
+                        if (!apertureCounts.ContainsKey(contour.OutlineStyle.ApertureIndex))
                         {
-                            apertureCounts.Add(contour.OutlineStyle.ApertureId, 1);
+                            apertureCounts.Add(contour.OutlineStyle.ApertureIndex, 1);
                         }
                         else
                         {
-                            apertureCounts[contour.OutlineStyle.ApertureId] = (int)apertureCounts[contour.OutlineStyle.ApertureId] + 1;
+                            apertureCounts[contour.OutlineStyle.ApertureIndex] = (int)apertureCounts[contour.OutlineStyle.ApertureIndex] + 1;
                         }
                         SchematicLine line = (SchematicLine)contour.OutlineStyle;
                         if (line.StartPoint.Y == line.EndPoint.Y)
@@ -2247,7 +2247,7 @@ namespace PolygonOps
                 {
                     ShapePath current = (ShapePath)pending[0];
                     SchematicLine currentLine = (SchematicLine)current.OutlineStyle;
-                    if (current.OutlineStyle.ApertureId != apertureId)
+                    if (current.OutlineStyle.ApertureIndex != apertureId)
                     {
                         result.Add(current);
                         pending.RemoveAt(0);
@@ -2264,7 +2264,7 @@ namespace PolygonOps
                             {
                                 continue;
                             }
-                            if (item.OutlineStyle.ApertureId != apertureId)
+                            if (item.OutlineStyle.ApertureIndex != apertureId)
                             {
                                 deferred.Add(item);
                             }
@@ -2329,7 +2329,7 @@ namespace PolygonOps
                 {
                     ShapePath current = (ShapePath)pending[0];
                     SchematicLine currentLine = (SchematicLine)current.OutlineStyle;
-                    if (current.OutlineStyle.ApertureId != apertureId)
+                    if (current.OutlineStyle.ApertureIndex != apertureId)
                     {
                         result.Add(current);
                         pending.RemoveAt(0);
@@ -2346,7 +2346,7 @@ namespace PolygonOps
                             {
                                 continue;
                             }
-                            if (item.OutlineStyle.ApertureId != apertureId)
+                            if (item.OutlineStyle.ApertureIndex != apertureId)
                             {
                                 deferred.Add(item);
                             }

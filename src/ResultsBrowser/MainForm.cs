@@ -119,7 +119,7 @@ namespace ResultsBrowser
                 Geometry2.MilPoint pt = netListing.p2YLqZmIyZ.GetCenter();
                 // Positions are held in mils. With the setting on they are turned into
                 // millimetres: 1 mil is 0.0254 mm, so 1000 mil shows as 25.4.
-                if (Utilities.AppHelper.Selection.dQJiOW5mVb())
+                if (Utilities.AppHelper.Selection.UseMillimeters())
                 {
                     pt.X *= 0.02539999969303608;
                     pt.Y *= 0.02539999969303608;

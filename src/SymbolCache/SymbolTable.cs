@@ -5,7 +5,7 @@ using System.Drawing.Drawing2D;
 using SymbolShapes;
 using CADClasses;
 using App.Items;
-using TextShapes;
+using Shapes.Text;
 
 namespace SymbolCache
 {

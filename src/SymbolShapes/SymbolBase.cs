@@ -114,7 +114,7 @@ namespace SymbolShapes
         public virtual string ToString(int places)
         {
             double temp = Size;
-            if (Utilities.AppHelper.Selection.IsMetric())
+            if (Utilities.AppHelper.Selection.UseMillimeters())
             {
                 temp *= 25.4f;
             }

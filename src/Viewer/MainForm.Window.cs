@@ -13,6 +13,24 @@ namespace Viewer
     {
         private MenuStrip mainMenu;
 
+        private StatusStrip statusBar;
+
+        public ToolStripProgressBar progressBar;
+
+        public ToolStripStatusLabel StatusLabel;
+
+        /// <summary>The number of selected items.</summary>
+        public ToolStripStatusLabel SelectedCountBox;
+
+        /// <summary>The short text of the one selected item, with the item in its Tag.</summary>
+        public ToolStripStatusLabel SelectionInfoBox;
+
+        /// <summary>True when the licence check found no activated licence.</summary>
+        public bool IsUnregistered
+        {
+            get { return !AppHelper.IsActivated; }
+        }
+
         public MainForm(string[] args)
         {
             AppHelper.MainWindow = this;
@@ -31,6 +49,14 @@ namespace Viewer
             mainMenu.Items.AddRange(new ToolStripItem[] { fileMenu, helpMenu });
             MainMenuStrip = mainMenu;
             Controls.Add(mainMenu);
+
+            statusBar = new StatusStrip();
+            progressBar = new ToolStripProgressBar { Visible = false };
+            StatusLabel = new ToolStripStatusLabel { Spring = true, TextAlign = ContentAlignment.MiddleLeft };
+            SelectedCountBox = new ToolStripStatusLabel();
+            SelectionInfoBox = new ToolStripStatusLabel();
+            statusBar.Items.AddRange(new ToolStripItem[] { StatusLabel, progressBar, SelectedCountBox, SelectionInfoBox });
+            Controls.Add(statusBar);
         }
 
         private void ShowDialogOf(Form dialog)

@@ -553,8 +553,8 @@ namespace App.Geometry
             }
 
             // Owner extents only grow here; the old area is not removed.
-            if (Owner != null)
-                Owner.Extents = GeometryMath.CombineBounds(Owner.Extents, Bounds);
+            if (Layer != null)
+                Layer.Bounds = GeometryMath.CombineBounds(Layer.Bounds, Bounds);
         }
 
         public override void MirrorX()
@@ -598,9 +598,9 @@ namespace App.Geometry
                 else
                     Bounds = GeometryMath.CombineBounds(Bounds, b.Bounds);
             }
-            if (Owner != null)
+            if (Layer != null)
             {
-                Owner.Extents = GeometryMath.CombineBounds(Owner.Extents, Bounds);
+                Layer.Bounds = GeometryMath.CombineBounds(Layer.Bounds, Bounds);
             }
         }
 
@@ -616,9 +616,9 @@ namespace App.Geometry
                 else
                     Bounds = GeometryMath.CombineBounds(Bounds, b.Bounds);
             }
-            if (Owner != null)
+            if (Layer != null)
             {
-                Owner.Extents = GeometryMath.CombineBounds(Owner.Extents, Bounds);
+                Layer.Bounds = GeometryMath.CombineBounds(Layer.Bounds, Bounds);
             }
         }
 
@@ -630,21 +630,21 @@ namespace App.Geometry
         {
             SegmentedCurve p2 = new SegmentedCurve();
 
-            p2.Owner = Owner;
+            p2.Layer = Layer;
 
             foreach (Primitive b in segments)
             {
                 p2.segments.Add(b.Clone());
             }
 
-            p2.Polarity = Polarity;
+            p2.DarkPolarity = DarkPolarity;
             p2.Bounds = Bounds;
             p2.IsHollow = IsHollow;
-            p2.Selected = false;
+            p2.IsSelected = false;
             p2.IsClosed = IsClosed;
             p2.Id = Id;
             p2.origin = origin;
-            p2.Aperture = Aperture;
+            p2.ApertureIndex = ApertureIndex;
 
             return p2;
         }

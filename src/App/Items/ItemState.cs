@@ -37,6 +37,11 @@ namespace App.Items
 		public bool IsDirty;
 		public bool IsLocked;
 		public bool IsVisible;
+		public bool IsFilled;
+		public bool IsMacro;
+		public bool ShowPadCenters;
+		/// <summary>Selected items are left out when the layer is drawn.</summary>
+		public bool HideSelected;
 
 		public ItemState()
 		{

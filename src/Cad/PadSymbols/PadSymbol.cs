@@ -43,7 +43,7 @@ namespace Cad.PadSymbols
             {
                 return "";
             }
-            return Layer.Apertures.GetBlockName(ApertureNumber);
+            return Layer.Observer.GetText(ApertureIndex);
         }
 
         public PadSymbol()
@@ -57,7 +57,7 @@ namespace Cad.PadSymbols
         {
             // RecalculateLocation dereferences Layer and its Apertures, so it runs only when both
             // are present.
-            if (Layer != null && Layer.Apertures != null)
+            if (Layer != null && Layer.Observer != null)
             {
                 RecalculateLocation();
             }
@@ -69,9 +69,9 @@ namespace Cad.PadSymbols
             // below act on whatever Bounds already held.
             if (CellName().Length > 0)
             {
-                if (Layer.Blocks.Contains(CellName()))
+                if (Layer.Properties.Contains(CellName()))
                 {
-                    OutlineBuilder outlineBuilder = (OutlineBuilder)Layer.Blocks[CellName()];
+                    OutlineBuilder outlineBuilder = (OutlineBuilder)Layer.Properties[CellName()];
                     Bounds = outlineBuilder.GetGroupBounds();
                 }
             }
@@ -79,7 +79,7 @@ namespace Cad.PadSymbols
             {
                 try
                 {
-                    Bounds = Layer.Apertures.GetAperture(ApertureNumber).Bounds;
+                    Bounds = Layer.Observer.Find(ApertureIndex).Bounds;
                 }
                 catch (Exception value)
                 {
@@ -101,7 +101,7 @@ namespace Cad.PadSymbols
             Bounds = GeometryMath.OffsetRect(Bounds, Location.X, Location.Y);
             // This only ever widens the layer extents. A pad that moves leaves its old area
             // included.
-            Layer.Extents = GeometryMath.CombineBounds(Layer.Extents, Bounds);
+            Layer.Bounds = GeometryMath.CombineBounds(Layer.Bounds, Bounds);
         }
 
         public override GraphicsPath getGraphicPath()
@@ -109,11 +109,11 @@ namespace Cad.PadSymbols
             GraphicsPath graphicsPath;
             if (CellName().Length > 0)
             {
-                graphicsPath = ((!Layer.Blocks.Contains(CellName())) ? new GraphicsPath(FillMode.Winding) : ((OutlineBuilder)Layer.Blocks[CellName()]).BuildOutlinePath());
+                graphicsPath = ((!Layer.Properties.Contains(CellName())) ? new GraphicsPath(FillMode.Winding) : ((OutlineBuilder)Layer.Properties[CellName()]).BuildOutlinePath());
             }
             else
             {
-                graphicsPath = Layer.Apertures.GetGraphicsPath(ApertureNumber);
+                graphicsPath = Layer.Observer.GetPath(ApertureIndex);
             }
             Matrix matrix = new Matrix();
             // With MatrixOrder.Prepend the steps apply to points in reverse order: rotate first,
@@ -139,17 +139,17 @@ namespace Cad.PadSymbols
             ShapePath shapePath = null;
             if (CellName().Length == 0)
             {
-                shapePath = Layer.Apertures.GetAperture(ApertureNumber).GetPolygon();
+                shapePath = Layer.Observer.Find(ApertureIndex).GetPolygon();
             }
             else
             {
-                shapePath = ((OutlineBuilder)Layer.Blocks[CellName()]).BuildPolygon();
+                shapePath = ((OutlineBuilder)Layer.Properties[CellName()]).BuildPolygon();
             }
             // A missing polygon is logged with the aperture number, and null is returned to the
             // caller.
             if (shapePath == null)
             {
-                Console.WriteLine(StringTable.Get(59888) + ApertureNumber);
+                Console.WriteLine(StringTable.Get(59888) + ApertureIndex);
                 return null;
             }
             AffineTransform transform = new AffineTransform();
@@ -166,7 +166,7 @@ namespace Cad.PadSymbols
             shapePath = shapePath.TransformSegments(transform);
             shapePath.OutlineStyle = this;
             // Dark pads produce closed paths and clear pads produce open ones.
-            shapePath.IsClosed = IsDark;
+            shapePath.IsClosed = DarkPolarity;
             return shapePath;
         }
 
@@ -174,11 +174,11 @@ namespace Cad.PadSymbols
         {
             // Dark pads map to 3 + aperture number and clear pads add a further 10. For example,
             // aperture 5 gives 8 when dark and 18 when clear.
-            if (IsDark)
+            if (DarkPolarity)
             {
-                return 3 + ApertureNumber;
+                return 3 + ApertureIndex;
             }
-            return 3 + ApertureNumber + 10;
+            return 3 + ApertureIndex + 10;
         }
 
         /// <summary>
@@ -385,7 +385,7 @@ namespace Cad.PadSymbols
 
         public override void DrawSelected(Graphics g, PixelCanvas canvas, Brush brush, SolidBrush dark_brush, Pen dark_highlight_pen, Color c, ViewTransform item, AffineTransform matrix, bool invert)
         {
-            if (Layer.Document.Viewer.Options.HideHighlighted && IsHighlighted)
+            if (Layer.HideSelected && IsSelected)
             {
                 return;
             }
@@ -419,7 +419,7 @@ namespace Cad.PadSymbols
                         // the centre mark.
                         if (Layer != null && Layer.ShowPadCenters && Layer.IsVisible && item.Scale * PadDiameter >= 5.0)
                         {
-                            PadDiameter = Layer.Apertures.GetAperture(ApertureNumber).Diameter;
+                            PadDiameter = Layer.Observer.Find(ApertureIndex).Size;
                             // The factor 0.71 (about 1/√2) puts the ends of the cross on the
                             // circle at 45°. For example, a diameter of 20 at scale 1 gives a
                             // radius of 10 and cross ends offset by ±7.1 on each axis.
@@ -434,9 +434,9 @@ namespace Cad.PadSymbols
                 }
                 return;
             }
-            if (Layer.Blocks.Contains(CellName()))
+            if (Layer.Properties.Contains(CellName()))
             {
-                OutlineBuilder outlineBuilder = (OutlineBuilder)Layer.Blocks[CellName()];
+                OutlineBuilder outlineBuilder = (OutlineBuilder)Layer.Properties[CellName()];
                 // The Graphics transform and the cloned AffineTransform receive the same
                 // translate, mirror and rotate steps. The container restores the Graphics state
                 // afterwards.
@@ -473,9 +473,9 @@ namespace Cad.PadSymbols
         {
             if (CellName().Length > 0)
             {
-                if (Layer.Blocks.Contains(CellName()))
+                if (Layer.Properties.Contains(CellName()))
                 {
-                    OutlineBuilder outlineBuilder = (OutlineBuilder)Layer.Blocks[CellName()];
+                    OutlineBuilder outlineBuilder = (OutlineBuilder)Layer.Properties[CellName()];
                     AffineTransform transform = matrix.Clone();
                     GraphicsContainer container = g.BeginContainer();
                     transform.Offset(Location.X, Location.Y, true);
@@ -491,14 +491,14 @@ namespace Cad.PadSymbols
                         g.RotateTransform(angle, MatrixOrder.Prepend);
                         transform.Rotate(angle, true);
                     }
-                    outlineBuilder.DrawChildren(g, canvas, SolidBrush, pen1, pen2, DrawMode, item, transform, IsDark);
+                    outlineBuilder.DrawChildren(g, canvas, SolidBrush, pen1, pen2, DrawMode, item, transform, DarkPolarity);
                     g.EndContainer(container);
                 }
                 return;
             }
             // A round symbol is rasterised directly as a circle of radius PadDiameter × scale / 2.
             // Other apertures go through the polygon scanline path below.
-            if (Layer.Apertures.GetSymbolType(ApertureNumber) == Symbol_Type.r)
+            if (Layer.Observer.GetSymbolKind(ApertureIndex) == Symbol_Type.r)
             {
                 MilPoint pointD = Location;
                 matrix.TransformPoint(ref pointD);
@@ -520,7 +520,7 @@ namespace Cad.PadSymbols
                 {
                     if (Layer != null && Layer.ShowPadCenters && Layer.IsVisible && item.Scale * PadDiameter >= 5.0)
                     {
-                        PadDiameter = Layer.Apertures.GetAperture(ApertureNumber).Diameter;
+                        PadDiameter = Layer.Observer.Find(ApertureIndex).Size;
                         // The centre marks take pen1's alpha so they fade together with the layer.
                         Rasterizer.DrawLine(canvas, pointD.X - PadDiameter / 2.0 * item.Scale * 0.71f, pointD.Y - PadDiameter / 2.0 * item.Scale * 0.71f, pointD.X + PadDiameter / 2.0 * item.Scale * 0.71f, pointD.Y + PadDiameter / 2.0 * item.Scale * 0.71f, Color.FromArgb(pen1.Color.A, Color.Gold));
                         Rasterizer.DrawLine(canvas, pointD.X + PadDiameter / 2.0 * item.Scale * 0.71f, pointD.Y - PadDiameter / 2.0 * item.Scale * 0.71f, pointD.X - PadDiameter / 2.0 * item.Scale * 0.71f, pointD.Y + PadDiameter / 2.0 * item.Scale * 0.71f, Color.FromArgb(pen1.Color.A, Color.Gold));
@@ -566,7 +566,7 @@ namespace Cad.PadSymbols
             {
                 return;
             }
-            if (Layer.Apertures.GetSymbolType(ApertureNumber) == Symbol_Type.r)
+            if (Layer.Observer.GetSymbolKind(ApertureIndex) == Symbol_Type.r)
             {
                 GraphicsPath graphicsPath = new GraphicsPath();
                 GraphicsPath graphicsPath2 = new GraphicsPath();
@@ -655,7 +655,7 @@ namespace Cad.PadSymbols
             }
             // Round symbols have already returned above, so in effect only block-based pads stop
             // here.
-            if (Layer.Apertures.GetSymbolType(ApertureNumber) == Symbol_Type.r || CellName().Length >= 1)
+            if (Layer.Observer.GetSymbolKind(ApertureIndex) == Symbol_Type.r || CellName().Length >= 1)
             {
                 return;
             }
@@ -724,7 +724,7 @@ namespace Cad.PadSymbols
             // from the centre, and other shapes use the polygon.
             if (Bounds.Contains(mouse))
             {
-                if (Layer.Apertures.GetAperture(ApertureNumber).SymbolType == Symbol_Type.r)
+                if (Layer.Observer.Find(ApertureIndex).Kind == Symbol_Type.r)
                 {
                     if (GeometryMath.Distance(mouse, Location) <= PadDiameter / 2.0)
                     {
@@ -750,23 +750,23 @@ namespace Cad.PadSymbols
             }
             else
             {
-                empty2 = Layer.Apertures.GetAperture(ApertureNumber).ToString(2);
+                empty2 = Layer.Observer.Find(ApertureIndex).ToString(2);
             }
-            string text = (IsDark ? StringTable.Get(36298) : StringTable.Get(36288));
+            string text = (DarkPolarity ? StringTable.Get(36298) : StringTable.Get(36288));
             if (AppHelper.Selection.UseMillimeters())
             {
                 num *= 25.4f;
                 num2 *= 25.4f;
             }
-            return Layer.Name + StringTable.Get(59462) + GetId() + StringTable.Get(59946) + OrientationIndex.ToString() + StringTable.Get(59978) + Math.Round(num, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(59526) + Math.Round(num2, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(13996) + empty2 + StringTable.Get(13996) + text + StringTable.Get(59996) + Order.ToString(AppHelper.NumberFormat);
+            return Layer.Label + StringTable.Get(59462) + GetDescription() + StringTable.Get(59946) + OrientationIndex.ToString() + StringTable.Get(59978) + Math.Round(num, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(59526) + Math.Round(num2, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(13996) + empty2 + StringTable.Get(13996) + text + StringTable.Get(59996) + Id.ToString(AppHelper.NumberFormat);
         }
 
         public override string ToString()
         {
-            string text = StringTable.Get(42194) + Layer.Name + StringTable.Get(13594);
+            string text = StringTable.Get(42194) + Layer.Label + StringTable.Get(13594);
             text = text + StringTable.Get(59594) + GraphicType.ToString() + StringTable.Get(13594);
-            text = text + StringTable.Get(59612) + GetId() + StringTable.Get(13594);
-            text = ((CellName().Length <= 0) ? (text + StringTable.Get(59866) + Layer.Apertures.GetAperture(ApertureNumber).ToString(5) + StringTable.Get(13594)) : (text + StringTable.Get(59866) + CellName() + StringTable.Get(13594)));
+            text = text + StringTable.Get(59612) + GetDescription() + StringTable.Get(13594);
+            text = ((CellName().Length <= 0) ? (text + StringTable.Get(59866) + Layer.Observer.Find(ApertureIndex).ToString(5) + StringTable.Get(13594)) : (text + StringTable.Get(59866) + CellName() + StringTable.Get(13594)));
             if (AppHelper.Selection.UseMillimeters())
             {
                 // In millimetres the coordinates are shown as Location × 25.4 / 1000. Otherwise
@@ -790,14 +790,14 @@ namespace Cad.PadSymbols
             PadSymbol padSymbol = new PadSymbol
             {
                 Layer = Layer,
-                Order = Order,
+                Id = Id,
                 PadDiameter = PadDiameter,
-                IsHighlighted = false,
+                IsSelected = false,
                 IsMirrored = IsMirrored,
                 Location = Location,
-                IsDark = IsDark,
+                DarkPolarity = DarkPolarity,
                 Rotation = Rotation,
-                ApertureNumber = ApertureNumber,
+                ApertureIndex = ApertureIndex,
                 GraphicType = GraphicType
             };
             padSymbol.Update();

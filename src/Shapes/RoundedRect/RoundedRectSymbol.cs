@@ -241,18 +241,18 @@ namespace Shapes.RoundedRect
                     }
                     else
                     {
-                        base.Outline.AddEdge(new Curves.dRowNtpOpl9kF5gGiCt(new Geometry2.MilPoint(num2, num3), new Geometry2.MilPoint(num, num4)));
+                        base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(num2, num3), new Geometry2.MilPoint(num, num4)));
                     }
 
-                    base.Outline.AddEdge(new Curves.dRowNtpOpl9kF5gGiCt(new Geometry2.MilPoint(-num2, num3), new Geometry2.MilPoint(num2, num3)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-num2, num3), new Geometry2.MilPoint(num2, num3)));
                 }
                 else
                 {
                     // An unselected corner is drawn square: the side is extended to the full
                     // half-extent and then a short run leads to the inset point that the next side
                     // starts from.
-                    base.Outline.AddEdge(new Curves.dRowNtpOpl9kF5gGiCt(new Geometry2.MilPoint(num, num3), new Geometry2.MilPoint(num, num4)));
-                    base.Outline.AddEdge(new Curves.dRowNtpOpl9kF5gGiCt(new Geometry2.MilPoint(-num2, num3), new Geometry2.MilPoint(num, num3)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(num, num3), new Geometry2.MilPoint(num, num4)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-num2, num3), new Geometry2.MilPoint(num, num3)));
                 }
 
                 if (Corners.IndexOf(Resources2.StringTable.Get(60338)) > -1)
@@ -263,15 +263,15 @@ namespace Shapes.RoundedRect
                     }
                     else
                     {
-                        base.Outline.AddEdge(new Curves.dRowNtpOpl9kF5gGiCt(new Geometry2.MilPoint(-num, num4), new Geometry2.MilPoint(-num2, num3)));
+                        base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-num, num4), new Geometry2.MilPoint(-num2, num3)));
                     }
 
-                    base.Outline.AddEdge(new Curves.dRowNtpOpl9kF5gGiCt(new Geometry2.MilPoint(-num, -num4), new Geometry2.MilPoint(-num, num4)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-num, -num4), new Geometry2.MilPoint(-num, num4)));
                 }
                 else
                 {
-                    base.Outline.AddEdge(new Curves.dRowNtpOpl9kF5gGiCt(new Geometry2.MilPoint(-num, -num4), new Geometry2.MilPoint(-num, num3)));
-                    base.Outline.AddEdge(new Curves.dRowNtpOpl9kF5gGiCt(new Geometry2.MilPoint(-num, num3), new Geometry2.MilPoint(-num2, num3)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-num, -num4), new Geometry2.MilPoint(-num, num3)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-num, num3), new Geometry2.MilPoint(-num2, num3)));
                 }
 
                 if (Corners.IndexOf(Resources2.StringTable.Get(60344)) > -1)
@@ -282,15 +282,15 @@ namespace Shapes.RoundedRect
                     }
                     else
                     {
-                        base.Outline.AddEdge(new Curves.dRowNtpOpl9kF5gGiCt(new Geometry2.MilPoint(-num2, -num3), new Geometry2.MilPoint(-num, -num4)));
+                        base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-num2, -num3), new Geometry2.MilPoint(-num, -num4)));
                     }
 
-                    base.Outline.AddEdge(new Curves.dRowNtpOpl9kF5gGiCt(new Geometry2.MilPoint(num2, -num3), new Geometry2.MilPoint(-num2, -num3)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(num2, -num3), new Geometry2.MilPoint(-num2, -num3)));
                 }
                 else
                 {
-                    base.Outline.AddEdge(new Curves.dRowNtpOpl9kF5gGiCt(new Geometry2.MilPoint(-num, -num3), new Geometry2.MilPoint(-num, -num4)));
-                    base.Outline.AddEdge(new Curves.dRowNtpOpl9kF5gGiCt(new Geometry2.MilPoint(num2, -num3), new Geometry2.MilPoint(-num, -num3)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-num, -num3), new Geometry2.MilPoint(-num, -num4)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(num2, -num3), new Geometry2.MilPoint(-num, -num3)));
                 }
 
                 if (Corners.IndexOf(Resources2.StringTable.Get(60350)) > -1)
@@ -301,17 +301,17 @@ namespace Shapes.RoundedRect
                     }
                     else
                     {
-                        base.Outline.AddEdge(new Curves.dRowNtpOpl9kF5gGiCt(new Geometry2.MilPoint(num, -num4), new Geometry2.MilPoint(num2, -num3)));
+                        base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(num, -num4), new Geometry2.MilPoint(num2, -num3)));
                     }
 
-                    base.Outline.AddEdge(new Curves.dRowNtpOpl9kF5gGiCt(new Geometry2.MilPoint(num, num4), new Geometry2.MilPoint(num, -num4)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(num, num4), new Geometry2.MilPoint(num, -num4)));
                     // Returning here skips the square-corner edges below, which belong to the
                     // other branch.
                     return;
                 }
 
-                base.Outline.AddEdge(new Curves.dRowNtpOpl9kF5gGiCt(new Geometry2.MilPoint(num, -num3), new Geometry2.MilPoint(num2, -num3)));
-                base.Outline.AddEdge(new Curves.dRowNtpOpl9kF5gGiCt(new Geometry2.MilPoint(num, num4), new Geometry2.MilPoint(num, -num3)));
+                base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(num, -num3), new Geometry2.MilPoint(num2, -num3)));
+                base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(num, num4), new Geometry2.MilPoint(num, -num3)));
             }
         }
 
@@ -320,7 +320,7 @@ namespace Shapes.RoundedRect
             string result;
             // When the user-setting check is true, the dimensions are written in millimetres.
             // Example: width 0.5 gives 12.7.
-            if (Utilities.AppHelper.Selection.dQJiOW5mVb())
+            if (Utilities.AppHelper.Selection.UseMillimeters())
             {
                 double num = Math.Round(Width * 25.399999618530273, decimals);
                 double num2 = Math.Round(Height * 25.399999618530273, decimals);

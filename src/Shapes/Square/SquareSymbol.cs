@@ -61,7 +61,7 @@ namespace Shapes.Square
         public override string ToString(int decimals)
         {
             string result;
-            if (Utilities.AppHelper.Selection.dQJiOW5mVb())
+            if (Utilities.AppHelper.Selection.UseMillimeters())
             {
                 // 25.4 as a float constant, used to convert inches to millimetres. Example: 0.1
                 // gives 2.54.

@@ -5,8 +5,8 @@ namespace Sorting.IndexAscending {
 	public class IndexComparer : System.Collections.IComparer {
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		int System.Collections.IComparer.Compare(object x, object y) {
-			int index = ((Segments.Segment)x).Index;
-			int index2 = ((Segments.Segment)y).Index;
+			int index = ((Segments.Segment)x).Id;
+			int index2 = ((Segments.Segment)y).Id;
 			if (index < index2) {
 				return -1;
 			}

@@ -35,12 +35,12 @@ namespace App.Schematic.Graphics
 
         public override void Update()
         {
-            if ((Layer != null) && (Layer.Apertures != null) && (ApertureIndex >= 0))
+            if ((Layer != null) && (Layer.Observer != null) && (ApertureIndex >= 0))
             {
-                LineWidth = Layer.Apertures.GetSize(ApertureIndex);
+                LineWidth = Layer.Observer.GetSymbolDiameter(ApertureIndex);
                 // A macro aperture with size 0 gets width 1, so it still gets a non-zero stroke
                 // and bounds.
-                if ((Layer.Apertures.GetSymbolType(ApertureIndex) == Symbol_Type.special) && (LineWidth == 0))
+                if ((Layer.Observer.GetSymbolKind(ApertureIndex) == Symbol_Type.special) && (LineWidth == 0))
                     LineWidth = 1;
             }
             else
@@ -53,16 +53,16 @@ namespace App.Schematic.Graphics
         {
             RectangleD symbolBounds = RectangleD.Empty;
             if (Layer != null)
-                if (Layer.Apertures != null)
+                if (Layer.Observer != null)
                 {
                     // Macro apertures take their bounds from the macro group. A macro name that is
                     // not in Layer.Macros leaves symbolBounds empty, and then only the stroke box
                     // below adds to the bounds.
-                    if (Layer.Apertures.GetMacroName(ApertureIndex).Length > 0)
+                    if (Layer.Observer.GetText(ApertureIndex).Length > 0)
                     {
-                        if (Layer.Macros.Contains(Layer.Apertures.GetMacroName(ApertureIndex)))
+                        if (Layer.Properties.Contains(Layer.Observer.GetText(ApertureIndex)))
                         {
-                            symbolBounds = ((OutlineBuilder)(Layer.Macros[Layer.Apertures.GetMacroName(ApertureIndex)])).GetGroupBounds();
+                            symbolBounds = ((OutlineBuilder)(Layer.Properties[Layer.Observer.GetText(ApertureIndex)])).GetGroupBounds();
                         }
                     }
                     else
@@ -71,7 +71,7 @@ namespace App.Schematic.Graphics
                         // fall back to the stroke box.
                         try
                         {
-                            symbolBounds.SetFrom(Layer.Apertures.GetSymbol(ApertureIndex).getGraphicPath().GetBounds());
+                            symbolBounds.SetFrom(Layer.Observer.Find(ApertureIndex).getGraphicPath().GetBounds());
                         }
                         catch (Exception exc)
                         {
@@ -81,9 +81,9 @@ namespace App.Schematic.Graphics
                 }
             // The bounds are the union of the tool shape placed at each end and the line inflated
             // by half its width. This covers tools wider than the stroke in either axis.
-            BoundingBox = GeometryMath.OffsetRect(symbolBounds, StartPoint.X, StartPoint.Y);
-            BoundingBox = GeometryMath.CombineBounds(BoundingBox, GeometryMath.OffsetRect(symbolBounds, EndPoint.X, EndPoint.Y));
-            BoundingBox = GeometryMath.CombineBounds(BoundingBox, GeometryMath.GetLineBounds(StartPoint, EndPoint, LineWidth / 2));
+            Bounds = GeometryMath.OffsetRect(symbolBounds, StartPoint.X, StartPoint.Y);
+            Bounds = GeometryMath.CombineBounds(Bounds, GeometryMath.OffsetRect(symbolBounds, EndPoint.X, EndPoint.Y));
+            Bounds = GeometryMath.CombineBounds(Bounds, GeometryMath.GetLineBounds(StartPoint, EndPoint, LineWidth / 2));
 
 
             
@@ -91,7 +91,7 @@ namespace App.Schematic.Graphics
             {
                 // Layer extents only grow here. Moving or shrinking a trace never reduces
                 // Layer.Extents.
-                Layer.Extents = GeometryMath.CombineBounds(Layer.Extents, BoundingBox);
+                Layer.Bounds = GeometryMath.CombineBounds(Layer.Bounds, Bounds);
             }
         }
 
@@ -120,7 +120,7 @@ namespace App.Schematic.Graphics
 
                 if (symbolType == Symbol_Type.rect)
                 {
-                    SymbolBase symbol = Layer.Apertures.GetSymbol(ApertureIndex);
+                    SymbolBase symbol = Layer.Observer.Find(ApertureIndex);
                     if (symbol is RoundedRectSymbol)
                     {
                         halfWidth = ((RoundedRectSymbol)(symbol)).Width / 2;
@@ -219,7 +219,7 @@ namespace App.Schematic.Graphics
             // GraphicsPath and never null.
             try
             {
-                Symbol_Type symbolType = Layer.Apertures.GetSymbolType(ApertureIndex);
+                Symbol_Type symbolType = Layer.Observer.GetSymbolKind(ApertureIndex);
                 if (!UseRawPath)
                 {
                     if ((symbolType == Symbol_Type.s) ||
@@ -254,10 +254,10 @@ namespace App.Schematic.Graphics
 
                 if (symbolType == Symbol_Type.special)
                 {
-                    string macroName = Layer.Apertures.GetMacroName(ApertureIndex);
-                    if (Layer.Macros.Contains(macroName))
+                    string macroName = Layer.Observer.GetText(ApertureIndex);
+                    if (Layer.Properties.Contains(macroName))
                     {
-                        MilPoint center = ((OutlineBuilder)(Layer.Macros[macroName])).GetGroupBounds().GetCenter();
+                        MilPoint center = ((OutlineBuilder)(Layer.Properties[macroName])).GetGroupBounds().GetCenter();
 
                         // The macro's group centre is added to both ends, so the stroke follows
                         // the macro's centre offset rather than the raw points.
@@ -346,7 +346,7 @@ namespace App.Schematic.Graphics
                 double halfHeight = width / 2;
                 if (symbolType == Symbol_Type.rect)
                 {
-                    SymbolBase symbol = Layer.Apertures.GetSymbol(ApertureIndex);
+                    SymbolBase symbol = Layer.Observer.Find(ApertureIndex);
                     if (symbol is RoundedRectSymbol)
                     {
                         halfWidth = ((RoundedRectSymbol)(symbol)).Width / 2;
@@ -436,7 +436,7 @@ namespace App.Schematic.Graphics
         public override ShapePath getPolygon()
         {
             ShapePath polygon = null;
-            Symbol_Type symbolType = Layer.Apertures.GetSymbolType(ApertureIndex);
+            Symbol_Type symbolType = Layer.Observer.GetSymbolKind(ApertureIndex);
             if (!UseRawPath)
             {
                 if ((symbolType == Symbol_Type.s) ||
@@ -460,7 +460,7 @@ namespace App.Schematic.Graphics
 
             if (symbolType == Symbol_Type.r)
                 polygon.AddStrokeCap(StartPoint, EndPoint, LineWidth, 'r');
-            else if (Layer.Apertures.GetSymbolType(ApertureIndex) == Symbol_Type.s)
+            else if (Layer.Observer.GetSymbolKind(ApertureIndex) == Symbol_Type.s)
                 polygon.AddStrokeCap(StartPoint, EndPoint, LineWidth, 's');
             else
             {
@@ -475,7 +475,7 @@ namespace App.Schematic.Graphics
                     // This indexes Macros with no Contains check, unlike getGraphicPath. The
                     // special branch therefore expects the aperture's macro name to be present in
                     // Layer.Macros.
-                    MilPoint center = ((OutlineBuilder)(Layer.Macros[Layer.Apertures.GetMacroName(ApertureIndex)])).GetGroupBounds().GetCenter();
+                    MilPoint center = ((OutlineBuilder)(Layer.Properties[Layer.Observer.GetText(ApertureIndex)])).GetGroupBounds().GetCenter();
                     StartPoint = new MilPoint(center.X + StartPoint.X, center.Y + StartPoint.Y);
                     EndPoint = new MilPoint(center.X + EndPoint.X, center.Y + EndPoint.Y);
                 }
@@ -493,8 +493,8 @@ namespace App.Schematic.Graphics
                 pad.ApertureIndex = ApertureIndex; pad.GraphicType = Graphic_Type.Pad;
                 // A pad with the same aperture is added at each end, so macro and other tool
                 // shapes cap the trace. Each pad's bounds is a box of LineWidth around its point.
-                pad.BoundingBox = GeometryMath.GetLineBounds(StartPoint, StartPoint, LineWidth); polygon.AddSegmentsFrom(pad.getPolygon());
-                pad.BoundingBox = GeometryMath.GetLineBounds(EndPoint, EndPoint, LineWidth);
+                pad.Bounds = GeometryMath.GetLineBounds(StartPoint, StartPoint, LineWidth); polygon.AddSegmentsFrom(pad.getPolygon());
+                pad.Bounds = GeometryMath.GetLineBounds(EndPoint, EndPoint, LineWidth);
                 pad.Location = EndPoint;
                 polygon.AddSegmentsFrom(pad.getPolygon());
             }
@@ -514,7 +514,7 @@ namespace App.Schematic.Graphics
         {
             // Bounds are cleared before each transform, because UpdateBounds unions into
             // Layer.Extents and the old box must not carry over.
-            BoundingBox = RectangleD.Empty;
+            Bounds = RectangleD.Empty;
             StartPoint = GeometryMath.Rotate(StartPoint, Angle);
             EndPoint = GeometryMath.Rotate(EndPoint, Angle);
             Update();
@@ -522,7 +522,7 @@ namespace App.Schematic.Graphics
 
         public override void MirrorX()
         {
-            BoundingBox = RectangleD.Empty;
+            Bounds = RectangleD.Empty;
             StartPoint = GeometryMath.MirrorPointX(StartPoint);
             EndPoint = GeometryMath.MirrorPointX(EndPoint);
 
@@ -531,7 +531,7 @@ namespace App.Schematic.Graphics
 
         public override void MirrorY()
         {
-            BoundingBox = RectangleD.Empty;
+            Bounds = RectangleD.Empty;
             StartPoint = GeometryMath.MirrorPointY(StartPoint);
             EndPoint = GeometryMath.MirrorPointY(EndPoint);
             Update();
@@ -539,7 +539,7 @@ namespace App.Schematic.Graphics
 
         public override void SetOffset(double x, double y)
         {
-            BoundingBox = RectangleD.Empty;
+            Bounds = RectangleD.Empty;
             StartPoint.X += x; StartPoint.Y += y;
             EndPoint.X += x; EndPoint.Y += y;
             Update();
@@ -547,7 +547,7 @@ namespace App.Schematic.Graphics
 
         public override void ScaleLocations(double x, double y)
         {
-            BoundingBox = RectangleD.Empty;
+            Bounds = RectangleD.Empty;
             StartPoint.X *= x; StartPoint.Y *= y;
             EndPoint.X *= x;
             EndPoint.Y *= y;
@@ -558,14 +558,14 @@ namespace App.Schematic.Graphics
             System.Drawing.SolidBrush brush, System.Drawing.Pen pen, Color color,
             ViewTransform view, AffineTransform transform, bool outlineOnly)
         {
-            if ((Layer.Document.Settings.Display.HideMarked) &&
-                (IsMarked))
+            if ((Layer.HideSelected) &&
+                (IsSelected))
                 return;
 
             // At small zoom or with high quality off, selection is drawn by the fast raster path
             // rather than GDI+.
             if ((view.Scale < 0.1f) ||
-                (!AppHelper.Selection.HighQuality()))
+                (!AppHelper.Selection.ShowSelectionDetail()))
             {
                 Draw(graphics, canvas, brush, pen, pen, DrawModeEnum.Filled, view, transform);
                 return;
@@ -591,9 +591,9 @@ namespace App.Schematic.Graphics
                     // Tools other than square ones also fill their own symbol shape at both ends.
                     // The graphics containers keep each translation from leaking into the next
                     // fill.
-                    if (Layer.Apertures.GetSymbolType(ApertureIndex) != Symbol_Type.s)
+                    if (Layer.Observer.GetSymbolKind(ApertureIndex) != Symbol_Type.s)
                     {
-                        GraphicsPath symbolPath = Layer.Apertures.GetSymbol(ApertureIndex).getGraphicPath();
+                        GraphicsPath symbolPath = Layer.Observer.Find(ApertureIndex).getGraphicPath();
                         GraphicsContainer startContainer = graphics.BeginContainer();
                         graphics.TranslateTransform((float)StartPoint.X, (float)StartPoint.Y, MatrixOrder.Append);
                         graphics.FillPath(fillBrush, symbolPath);
@@ -617,7 +617,7 @@ namespace App.Schematic.Graphics
             Pen pen, Pen outlinePen, DrawModeEnum drawMode, ViewTransform view, AffineTransform transform)
         {
             MilPoint[] ends = new MilPoint[2];
-            Symbol_Type symbolType = Layer.Apertures.GetSymbolType(ApertureIndex);
+            Symbol_Type symbolType = Layer.Observer.GetSymbolKind(ApertureIndex);
             if ((symbolType == Symbol_Type.s) || (symbolType == Symbol_Type.rect))
             {
                 if (StartPoint != EndPoint)
@@ -663,7 +663,7 @@ namespace App.Schematic.Graphics
             }
             else if (symbolType == Symbol_Type.special)
             {
-                MilPoint center = Layer.Apertures.GetSymbol(ApertureIndex).Bounds.GetCenter();
+                MilPoint center = Layer.Observer.Find(ApertureIndex).Bounds.GetCenter();
                 ends[0] = new MilPoint(center.X + StartPoint.X, center.Y + StartPoint.Y);
                 ends[1] = new MilPoint(center.X + EndPoint.X, center.Y + EndPoint.Y);
             }
@@ -765,7 +765,7 @@ namespace App.Schematic.Graphics
 
             PadSymbol pad = new PadSymbol()
             {
-                IsMarked = IsMarked, PadDiameter = LineWidth, Layer = Layer
+                IsSelected = IsSelected, PadDiameter = LineWidth, Layer = Layer
             };
 
             pad.SetColor(pen.Color);
@@ -773,10 +773,10 @@ namespace App.Schematic.Graphics
             pad.Location = StartPoint;
             pad.ApertureIndex = ApertureIndex;
             pad.GraphicType = Graphic_Type.Pad;
-            pad.BoundingBox = GeometryMath.GetLineBounds(StartPoint, StartPoint, LineWidth);
+            pad.Bounds = GeometryMath.GetLineBounds(StartPoint, StartPoint, LineWidth);
             pad.Draw(graphics, canvas, brush, pen, outlinePen,
                         drawMode, view, transform);
-            pad.BoundingBox = GeometryMath.GetLineBounds(EndPoint, EndPoint, LineWidth);
+            pad.Bounds = GeometryMath.GetLineBounds(EndPoint, EndPoint, LineWidth);
             pad.Location = EndPoint;
             pad.Draw(graphics, canvas, brush, pen, outlinePen,
                    drawMode, view, transform);
@@ -813,11 +813,11 @@ namespace App.Schematic.Graphics
             if ((!alwaysShow) && (LineWidth * view.Scale < 5))
                 return;
 
-            if (Layer.Apertures.GetSymbolType(ApertureIndex) == Symbol_Type.r)
+            if (Layer.Observer.GetSymbolKind(ApertureIndex) == Symbol_Type.r)
             {
                 string text = "";
 
-                if (AppHelper.Selection.UseMetric())
+                if (AppHelper.Selection.UseMillimeters())
                     text = Math.Round(LineWidth * 25.4f, 0).
                         ToString(AppHelper.NumberFormat);
                 else
@@ -886,11 +886,11 @@ namespace App.Schematic.Graphics
 
         public override bool PointInObject(MilPoint point)
         {
-            if (BoundingBox.Contains(point))
+            if (Bounds.Contains(point))
             {
                 // Round tools are hit-tested by distance to the centre line, which matches the
                 // round caps exactly. Other tools test against the full polygon.
-                if (Layer.Apertures.GetSymbolType(ApertureIndex) != Symbol_Type.r)
+                if (Layer.Observer.GetSymbolKind(ApertureIndex) != Symbol_Type.r)
                 {
                     if (PolygonOperations.IsPointInRegion(getPolygon(), point, false))
                         return true;
@@ -921,7 +921,7 @@ namespace App.Schematic.Graphics
             string polarity = StringTable.Get(36298);
             if (!DarkPolarity)
                 polarity = StringTable.Get(36288);
-            if (AppHelper.Selection.UseMetric())
+            if (AppHelper.Selection.UseMillimeters())
             {
                 startX *= 25.4f;
                 startY *= 25.4f;
@@ -929,29 +929,29 @@ namespace App.Schematic.Graphics
                 endY *= 25.4f;
             }
 
-            return Layer.Name + StringTable.Get(59462) + GetApertureName()
+            return Layer.Label + StringTable.Get(59462) + GetDescription()
             + StringTable.Get(59838) + Math.Round(startX, 2).ToString(AppHelper.NumberFormat)
             + StringTable.Get(59526) + Math.Round(startY, 2).ToString(AppHelper.NumberFormat)
             + StringTable.Get(59542) + Math.Round(endX, 2).ToString(AppHelper.NumberFormat)
             + StringTable.Get(59558) + Math.Round(endY, 2).ToString(AppHelper.NumberFormat)
-            + StringTable.Get(13996) + Layer.Apertures.GetSymbol(ApertureIndex).ToString(2) + StringTable.Get(13996) + polarity
+            + StringTable.Get(13996) + Layer.Observer.Find(ApertureIndex).ToString(2) + StringTable.Get(13996) + polarity
             + StringTable.Get(59574) + Id.ToString();
 
         }
 
         public override string ToString()
         {
-            string tmp = StringTable.Get(42194) + Layer.Name + StringTable.Get(13594);
+            string tmp = StringTable.Get(42194) + Layer.Label + StringTable.Get(13594);
 
             tmp += StringTable.Get(59594) + GraphicType.ToString() + StringTable.Get(13594);
 
-            tmp += StringTable.Get(59612) + GetApertureName() + StringTable.Get(13594);
+            tmp += StringTable.Get(59612) + GetDescription() + StringTable.Get(13594);
 
-            tmp += StringTable.Get(59866) + Layer.Apertures.GetSymbol(ApertureIndex).ToString(5) + StringTable.Get(13594);
+            tmp += StringTable.Get(59866) + Layer.Observer.Find(ApertureIndex).ToString(5) + StringTable.Get(13594);
             double factor = 1;
 
             string unit = StringTable.Get(42264);
-            if (AppHelper.Selection.UseMetric())
+            if (AppHelper.Selection.UseMillimeters())
             {
                 // A factor of 0.0254 turns mils into mm. Example: 100 mil gives 2.54.
                 factor = 0.0254;
@@ -987,7 +987,7 @@ namespace App.Schematic.Graphics
             copy.EndPoint = EndPoint;
             // A copy always starts unmarked. UseRawPath is not copied, so the clone builds its
             // outline from the tool.
-            copy.IsMarked = false;
+            copy.IsSelected = false;
             copy.DarkPolarity = DarkPolarity;
             copy.ApertureIndex = ApertureIndex;
             copy.StartPoint = StartPoint;
