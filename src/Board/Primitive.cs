@@ -65,6 +65,9 @@ namespace Board
 
         public int EndSymbolId = -1;
 
+        /// <summary>Set on a region whose fill inverts the image polarity.</summary>
+        public bool _surfaceFillapertureInv;
+
         public virtual void Update()
         {
         }

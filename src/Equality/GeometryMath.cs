@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Drawing;
 using Geometry;
-using Geometry.Transforms;
 using Geometry2;
 
 namespace Equality
@@ -202,9 +201,16 @@ namespace Equality
             return new RectangleD(-rect.Right, rect.Y, rect.Width, rect.Height);
         }
 
-        public static RectangleF TransformRect(RectangleF rect, AffineTransform transform)
+        /// <summary>The bounds of the rectangle's corners through the matrix.</summary>
+        public static RectangleF TransformRect(RectangleF rect, System.Drawing.Drawing2D.Matrix transform)
         {
-            return transform.TransformBounds(new RectangleD(rect)).ToRectangleF();
+            PointF[] corners = { new PointF(rect.Left, rect.Top), new PointF(rect.Right, rect.Top), new PointF(rect.Right, rect.Bottom), new PointF(rect.Left, rect.Bottom) };
+            transform.TransformPoints(corners);
+            float left = Math.Min(Math.Min(corners[0].X, corners[1].X), Math.Min(corners[2].X, corners[3].X));
+            float top = Math.Min(Math.Min(corners[0].Y, corners[1].Y), Math.Min(corners[2].Y, corners[3].Y));
+            float right = Math.Max(Math.Max(corners[0].X, corners[1].X), Math.Max(corners[2].X, corners[3].X));
+            float bottom = Math.Max(Math.Max(corners[0].Y, corners[1].Y), Math.Max(corners[2].Y, corners[3].Y));
+            return RectangleF.FromLTRB(left, top, right, bottom);
         }
 
         public static bool RectsOverlap(RectangleD a, RectangleD b)
