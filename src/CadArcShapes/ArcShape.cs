@@ -501,8 +501,8 @@ namespace CadArcShapes
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Draw(Graphics surface, PixelCanvas s, SolidBrush Ib, Pen wdp, Pen Lp, CADClasses.DrawModeEnum DrawMode, ViewTransform view, AffineTransform transform)
         {
-            // The aperture width is set before getPolygon is called.
-            Layer.Observer.SetWidth(ApertureIndex);
+            // The line width is taken from the aperture before getPolygon is called.
+            LineWidth = Layer.Observer.GetSymbolDiameter(ApertureIndex);
             ShapePath polygon=getPolygon();
             polygon = polygon.TransformSegments(transform);
             polygon.SortEdges();

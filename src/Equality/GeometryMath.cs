@@ -10,7 +10,7 @@ namespace Equality
     /// Shared geometry helpers. Angles are in degrees, counted counter-clockwise from the X axis;
     /// clockwise means a falling angle.
     /// </summary>
-    public static class GeometryMath
+    public static partial class GeometryMath
     {
         /// <summary>Below this, two coordinates are the same.</summary>
         public static double Epsilon = 1E-06;
