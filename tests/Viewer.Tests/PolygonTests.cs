@@ -3,6 +3,8 @@ using Geometry;
 using Geometry.Shapes;
 using Geometry2;
 using PolygonOps;
+using Curves;
+using Curves2;
 using Xunit;
 
 namespace Viewer.Tests
@@ -38,6 +40,27 @@ namespace Viewer.Tests
             MilPoint a = MilPoint.Origin, b = MilPoint.Origin;
             double distance = PolygonOperations.ContourDistance(Square(0, 0, 10), Square(30, 0, 10), ref a, ref b);
             Assert.Equal(20, distance, 6);
+        }
+    
+        [Fact]
+        public void LinesAndArcsMeetWhereTheyCross()
+        {
+            MilPoint a = MilPoint.Origin, b = MilPoint.Origin;
+            var horizontal = new LineEdge(new MilPoint(-20, 0), new MilPoint(20, 0));
+            Assert.Equal(Polygon.ERelation.IsIntersecting, horizontal.IntersectWith(new LineEdge(new MilPoint(5, -10), new MilPoint(5, 10)), ref a));
+            Assert.Equal(new MilPoint(5, 0), a);
+
+            var upperHalf = new ArcEdge(new MilPoint(10, 0), new MilPoint(-10, 0), MilPoint.Origin, 10, false);
+            var vertical = new LineEdge(new MilPoint(0, -20), new MilPoint(0, 20));
+            Assert.Equal(Polygon.ERelation.IsIntersecting, upperHalf.IntersectLine(vertical, ref a, ref b));
+            Assert.Equal(0, a.X, 6);
+            Assert.Equal(10, a.Y, 6);
+            Assert.Equal(double.PositiveInfinity, b.X);
+
+            var other = new ArcEdge(new MilPoint(20, 0), new MilPoint(0, 0), new MilPoint(10, 0), 10, false);
+            Assert.Equal(Polygon.ERelation.IsIntersecting, upperHalf.IntersectArc(other, ref a, ref b));
+            Assert.Equal(5, a.X, 6);
+            Assert.Equal(System.Math.Sqrt(75), a.Y, 6);
         }
     }
 }
