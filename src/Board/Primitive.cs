@@ -139,15 +139,44 @@ namespace Board
             return (Primitive)MemberwiseClone();
         }
 
-        /// <summary>Marks the item selected; with fireEvent the layer's selection hears of it.</summary>
+        /// <summary>
+        /// Adds the item to the board's selection, which raises its change event when fireEvent is
+        /// set. An item of no loaded layer only has its flag set.
+        /// </summary>
         public void Select(bool fireEvent)
         {
-            IsSelected = true;
+            App.Selection.SelectionManager selection = BoardSelection();
+            if (selection != null)
+            {
+                selection.Select(this, fireEvent);
+            }
+            else
+            {
+                IsSelected = true;
+            }
         }
 
         public void Deselect(bool fireEvent)
         {
-            IsSelected = false;
+            App.Selection.SelectionManager selection = BoardSelection();
+            if (selection != null)
+            {
+                selection.Deselect(this, fireEvent);
+            }
+            else
+            {
+                IsSelected = false;
+            }
+        }
+
+        /// <summary>The selection of the board that shows this item's layer, if there is one.</summary>
+        private App.Selection.SelectionManager BoardSelection()
+        {
+            if (Layer == null || Layer.Owner == null || Layer.Owner.Document == null || Layer.Owner.Document.Host == null)
+            {
+                return null;
+            }
+            return Layer.Owner.Document.Host.Selection;
         }
 
         public bool IntersectsWith(RectangleD rect)

@@ -31,8 +31,9 @@ namespace Curves2
         /// <summary>The arc from start through control to end.</summary>
         public ArcEdge(MilPoint start, MilPoint end, MilPoint control)
         {
-            MilPoint center = GeometryMath.CircleCenter(start, control, control, end);
-            Initialize(start, end, center, GeometryMath.Distance(start, center), GeometryMath.IsClockwise(start, control, center));
+            MilPoint center = GeometryMath.CircleCenter(start, control, end);
+            // Three points on a circle are passed clockwise when the turn start, control, end is.
+            Initialize(start, end, center, GeometryMath.Distance(start, center), GeometryMath.IsClockwise(control, end, start));
         }
 
         public ArcEdge(MilPoint start, MilPoint end, MilPoint center, double radius, bool clockwise)
@@ -48,6 +49,12 @@ namespace Curves2
             Radius = radius;
             IsClockwise = clockwise;
             Control = PointAtSweep(Sweep() / 2.0);
+            SetBoundsFromArc();
+        }
+
+        /// <summary>Sets the Segment extents from the arc's bounds, its top and bottom included.</summary>
+        private void SetBoundsFromArc()
+        {
             RectangleD bounds = GetBounds();
             SetBounds(new MilPoint(bounds.Left, bounds.Top), new MilPoint(bounds.Right, bounds.Bottom));
         }
@@ -109,8 +116,7 @@ namespace Curves2
 
         public override void PreProcess()
         {
-            RectangleD bounds = GetBounds();
-            SetBounds(new MilPoint(bounds.Left, bounds.Top), new MilPoint(bounds.Right, bounds.Bottom));
+            SetBoundsFromArc();
             StartBucket = (int)Math.Ceiling(MinY);
             EndBucket = (int)Math.Ceiling(MaxY);
             XMaxInt = (int)Math.Ceiling(MaxXExact);

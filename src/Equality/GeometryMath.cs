@@ -102,15 +102,21 @@ namespace Equality
         public static MilPoint CircleCenter(MilPoint start, MilPoint control1, MilPoint control2, MilPoint end)
         {
             MilPoint middle = new MilPoint((start.X + 3.0 * control1.X + 3.0 * control2.X + end.X) / 8.0, (start.Y + 3.0 * control1.Y + 3.0 * control2.Y + end.Y) / 8.0);
-            double d = 2.0 * (start.X * (middle.Y - end.Y) + middle.X * (end.Y - start.Y) + end.X * (start.Y - middle.Y));
+            return CircleCenter(start, middle, end);
+        }
+
+        /// <summary>The centre of the circle through three points; Origin when they are in line.</summary>
+        public static MilPoint CircleCenter(MilPoint a, MilPoint b, MilPoint c)
+        {
+            double d = 2.0 * (a.X * (b.Y - c.Y) + b.X * (c.Y - a.Y) + c.X * (a.Y - b.Y));
             if (Math.Abs(d) < Epsilon)
             {
                 return MilPoint.Origin;
             }
-            double s1 = start.X * start.X + start.Y * start.Y;
-            double s2 = middle.X * middle.X + middle.Y * middle.Y;
-            double s3 = end.X * end.X + end.Y * end.Y;
-            return new MilPoint((s1 * (middle.Y - end.Y) + s2 * (end.Y - start.Y) + s3 * (start.Y - middle.Y)) / d, (s1 * (end.X - middle.X) + s2 * (start.X - end.X) + s3 * (middle.X - start.X)) / d);
+            double s1 = a.X * a.X + a.Y * a.Y;
+            double s2 = b.X * b.X + b.Y * b.Y;
+            double s3 = c.X * c.X + c.Y * c.Y;
+            return new MilPoint((s1 * (b.Y - c.Y) + s2 * (c.Y - a.Y) + s3 * (a.Y - b.Y)) / d, (s1 * (c.X - b.X) + s2 * (a.X - c.X) + s3 * (b.X - a.X)) / d);
         }
 
         public static MilPoint Rotate(MilPoint point, double angle)

@@ -51,9 +51,12 @@ namespace App.Outlines
         /// <summary>Draws the children; a clear flash draws its dark children in the clear brush.</summary>
         public void DrawChildren(Graphics g, PixelCanvas canvas, SolidBrush brush, Pen pen, Pen outlinePen, CADClasses.DrawModeEnum mode, ViewTransform view, AffineTransform xf, bool isDark)
         {
-            foreach (Primitive child in Group.Selectables)
+            using (SolidBrush clearBrush = new SolidBrush(Utilities.AppHelper.TextColor))
             {
-                child.Draw(g, canvas, child.DarkPolarity == isDark ? brush : new SolidBrush(Utilities.AppHelper.TextColor), pen, outlinePen, mode, view, xf);
+                foreach (Primitive child in Group.Selectables)
+                {
+                    child.Draw(g, canvas, child.DarkPolarity == isDark ? brush : clearBrush, pen, outlinePen, mode, view, xf);
+                }
             }
         }
     }

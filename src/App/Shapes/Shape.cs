@@ -19,13 +19,14 @@ namespace App.Shapes
     {
         public ItemState Group;
 
-        public string Label;
-
-        public string FilePath;
+        /// <summary>The layer's name, kept in its group where the items read it.</summary>
+        public string Label
+        {
+            get { return Group.Label; }
+            set { Group.Label = value; }
+        }
 
         public DrawingDocument Document;
-
-        public TimeSpan? FileTime;
 
         /// <summary>False while an image polarity or a layer step hides the layer's fill.</summary>
         public bool IsMasked;
@@ -34,10 +35,7 @@ namespace App.Shapes
 
         public Shape(string name, DrawingDocument document, string path, TimeSpan? fileTime)
         {
-            Label = name;
             Document = document;
-            FilePath = path;
-            FileTime = fileTime;
             Group = new ItemState();
             Group.Owner = this;
             Group.Label = name;
