@@ -46,7 +46,12 @@ namespace Canvas
 			this.bufferHandle = GCHandle.Alloc(this.buffer, GCHandleType.Pinned);
 			IntPtr scan0 = this.bufferHandle.AddrOfPinnedObject();
 
-			this.bitmap = new Bitmap(width, height, stride, PixelFormat.Format32bppArgb, scan0);
+			// Premultiplied, so that under Mono's GDI+ the bitmap keeps drawing from and into this
+			// buffer once a Graphics is made on it; opaque pixels read the same in both formats.
+			this.bitmap = new Bitmap(width, height, stride, PixelFormat.Format32bppPArgb, scan0);
+			// Windows gives a new bitmap the screen's 96 dpi; Mono leaves it at 0, which DrawBitmap
+			// and ImageLayer's scale cannot use.
+			this.bitmap.SetResolution(96, 96);
 			
 			this.Pixels = (byte*)scan0.ToPointer();
 

@@ -181,16 +181,6 @@ namespace DrawingLayers
 			}
 			return l;
 		}
-		/// <summary>The primitives of every displayed layer.</summary>
-		public ArrayList GetItems()
-		{
-			ArrayList items=new ArrayList();
-			foreach(Shape layer in GetSelectedEntities())
-			{
-				items.AddRange(layer.Group.Selectables);
-			}
-			return items;
-		}
 		public int SelectedCount()
 		{
 			return displayedLayers.Count;

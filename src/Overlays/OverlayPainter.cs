@@ -48,7 +48,7 @@ namespace Overlays
 				// Negative Y scale flips board coordinates, where Y grows upward, into screen
 				// coordinates.
 				graphics.ScaleTransform((float)options.Scale, (float)(-(float)options.Scale));
-				foreach (object obj in this.canvas.Layers.GetItems())
+				foreach (object obj in this.canvas.Layers.GetSelectedEntities())
 				{
 					foreach (Primitive primitive in ((Shape)obj).Group.Selectables)
 					{
@@ -88,7 +88,7 @@ namespace Overlays
 			Pen pen = new Pen(Color.Gray, 0.0001f);
 			try
 			{
-				foreach (object obj in this.canvas.Layers.GetItems())
+				foreach (object obj in this.canvas.Layers.GetSelectedEntities())
 				{
 					foreach (Primitive primitive in ((Shape)obj).Group.Selectables)
 					{

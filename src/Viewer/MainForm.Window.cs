@@ -46,13 +46,18 @@ namespace Viewer
             ClientSize = new Size(1000, 700);
             StartPosition = FormStartPosition.CenterScreen;
 
+            BuildBoardView();
+
             mainMenu = new MenuStrip();
             ToolStripMenuItem fileMenu = new ToolStripMenuItem("&File");
+            fileMenu.DropDownItems.Add("Open &image...", null, OpenImageClicked);
             fileMenu.DropDownItems.Add("E&xit", null, (s, e) => Close());
             ToolStripMenuItem helpMenu = new ToolStripMenuItem("&Help");
             helpMenu.DropDownItems.Add("&About", null, (s, e) => ShowDialogOf(new Dialogs.About.AboutForm()));
             helpMenu.DropDownItems.Add("&Licence agreement", null, (s, e) => ShowDialogOf(new LicenseDialogs.LicenseForm(true)));
-            mainMenu.Items.AddRange(new ToolStripItem[] { fileMenu, helpMenu });
+            mainMenu.Items.Add(fileMenu);
+            mainMenu.Items.AddRange(BoardMenus());
+            mainMenu.Items.Add(helpMenu);
             MainMenuStrip = mainMenu;
             Controls.Add(mainMenu);
 
@@ -63,6 +68,8 @@ namespace Viewer
             SelectionInfoBox = new ToolStripStatusLabel();
             statusBar.Items.AddRange(new ToolStripItem[] { StatusLabel, progressBar, SelectedCountBox, SelectionInfoBox });
             Controls.Add(statusBar);
+
+            LoadStartFiles(args);
         }
 
         private void ShowDialogOf(Form dialog)

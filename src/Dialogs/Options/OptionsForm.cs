@@ -17,10 +17,10 @@ namespace Dialogs.Options
 		{
 			// Owner must be a MainForm set before showing, or the cast fails; the panel opens at
 			// the drawing panel's top-left corner.
-			this.Location = ((MainForm)Owner).DrawingPanel.PointToScreen(Point.Empty);
-			secondOptionCheckBox.Checked = AppHelper.Selection.SecondViewOption;
-			firstOptionCheckBox.Checked = AppHelper.Selection.FirstViewOption;
-			thirdOptionCheckBox.Checked = AppHelper.Selection.ThirdViewOption;
+			this.Location = ((MainForm)Owner).RenderPanel.PointToScreen(Point.Empty);
+			secondOptionCheckBox.Checked = AppHelper.Selection.ShowPadInfo;
+			firstOptionCheckBox.Checked = AppHelper.Selection.ShowLineInfo;
+			thirdOptionCheckBox.Checked = AppHelper.Selection.ShowSurfaceInfo;
 			// Handlers are attached only after the stored values are loaded, so setting Checked
 			// here does not write back or redraw.
 			firstOptionCheckBox.CheckedChanged += new EventHandler(optionCheckBox_CheckedChanged);
@@ -33,9 +33,9 @@ namespace Dialogs.Options
 		/// </summary>
 		private void optionCheckBox_CheckedChanged(object sender, EventArgs e)
 		{
-			AppHelper.Selection.SecondViewOption = secondOptionCheckBox.Checked;
-			AppHelper.Selection.FirstViewOption = firstOptionCheckBox.Checked;
-			AppHelper.Selection.ThirdViewOption = thirdOptionCheckBox.Checked;
+			AppHelper.Selection.ShowPadInfo = secondOptionCheckBox.Checked;
+			AppHelper.Selection.ShowLineInfo = firstOptionCheckBox.Checked;
+			AppHelper.Selection.ShowSurfaceInfo = thirdOptionCheckBox.Checked;
 			((MainForm)Owner).RefreshView(true, false);
 		}
 	}
