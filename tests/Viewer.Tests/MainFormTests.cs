@@ -116,6 +116,33 @@ namespace Viewer.Tests
             }
         }
 
+        private static int GoldPixels(MainForm window)
+        {
+            Bitmap painted = Painted(window);
+            int count = 0;
+            for (int x = 0; x < painted.Width; x++)
+                for (int y = 0; y < painted.Height; y++)
+                {
+                    Color c = painted.GetPixel(x, y);
+                    if (c.R > 150 && c.G > 100 && c.B < 80)
+                        count++;
+                }
+            return count;
+        }
+
+        [Fact]
+        public void InfoLabelsShowATracksWidthOnlyWhileTheirSettingIsOn()
+        {
+            using (var board = new BoardWindow())
+            {
+                Assert.Equal(0, GoldPixels(board.Window));
+
+                Utilities.AppHelper.Selection.ShowLineInfo = true;
+                board.Window.RefreshView(true, false);
+                Assert.True(GoldPixels(board.Window) > 0);
+            }
+        }
+
         [Fact]
         public void AWheelStepZoomsInAndKeepsThePointUnderTheCursor()
         {

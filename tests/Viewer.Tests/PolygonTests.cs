@@ -32,6 +32,11 @@ namespace Viewer.Tests
             Assert.True(PolygonOperations.IsPointInRegion(union, new MilPoint(125, 125), false));
             Assert.False(PolygonOperations.IsPointInRegion(union, new MilPoint(125, 25), false));
             Assert.False(PolygonOperations.IsPointInRegion(union, new MilPoint(200, 200), false));
+
+            ArrayList crossings = PolygonOperations.IntersectContours(Square(0, 0, 100), Square(50, 50, 100), false);
+            Assert.Equal(2, crossings.Count);
+            Assert.Contains(new MilPoint(100, 50), crossings.ToArray());
+            Assert.Contains(new MilPoint(50, 100), crossings.ToArray());
         }
 
         [Fact]
@@ -40,6 +45,16 @@ namespace Viewer.Tests
             MilPoint a = MilPoint.Origin, b = MilPoint.Origin;
             double distance = PolygonOperations.ContourDistance(Square(0, 0, 10), Square(30, 0, 10), ref a, ref b);
             Assert.Equal(20, distance, 6);
+        }
+
+        [Fact]
+        public void TheNearestPointOnAContourIsTheFootOnItsClosestEdge()
+        {
+            MilPoint nearest;
+            double distance = PolygonOperations.FindNearestOnContour(new MilPoint(25, 4), Square(0, 0, 10), out nearest);
+            Assert.Equal(15, distance, 6);
+            Assert.Equal(10, nearest.X, 6);
+            Assert.Equal(4, nearest.Y, 6);
         }
     
         [Fact]
