@@ -695,7 +695,7 @@ namespace CalibrationTools
 		/// </summary>
 		private void PickPoint(int x, int y)
 		{
-			ViewTransform transform=AppHelper.MainWindow.Selection.Transform;
+			ViewTransform transform=AppHelper.MainWindow.Document.CoordinatesForRendering;
 			if(pickStep==0) 
 			{
 				sourcePoint1=new MilPoint(transform.ScreenToWorldX(x),transform.ScreenToWorldY( y));
@@ -803,7 +803,7 @@ namespace CalibrationTools
 
 		public bool PreFilterMessage(ref Message m)
 		{
-			if(m.HWnd==AppHelper.MainWindow.Canvas.Handle)
+			if(m.HWnd==AppHelper.MainWindow.RenderPanel.Handle)
 			{
 				// Mouse moves are only watched to draw the rubber band from the first point of
 				// each pair; returning false always lets the canvas still receive the message.
@@ -811,11 +811,11 @@ namespace CalibrationTools
 				{
 					if(pickStep==1 || pickStep==3)
 					{
-						ViewTransform transform=AppHelper.MainWindow.Selection.Transform;
+						ViewTransform transform=AppHelper.MainWindow.Document.CoordinatesForRendering;
 						MilPoint anchor;
 						if(pickStep==1) anchor=sourcePoint1;
 						else anchor=sourcePoint2;
-						Graphics cg=AppHelper.MainWindow.Canvas.CreateGraphics();
+						Graphics cg=AppHelper.MainWindow.RenderPanel.CreateGraphics();
 						IntPtr hdc=cg.GetHdc();
 						// R2 mode 6 XORs the pen with the screen, so drawing the same line a
 						// second time erases it; this lets the rubber band be moved without

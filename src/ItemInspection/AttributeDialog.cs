@@ -134,9 +134,9 @@ namespace ItemInspection
 
 			// With nothing selected the list stays empty, Tag keeps any earlier element, and the
 			// text box keeps its earlier text.
-			if (Utilities.AppHelper.MainWindow.SelectionModel.Selection.Count > 0)
+			if (Utilities.AppHelper.MainWindow.Document.Selection.Count > 0)
 			{
-				Board.Primitive dElem0 = Utilities.AppHelper.MainWindow.SelectionModel.Selection.GetAt(0);
+				Board.Primitive dElem0 = Utilities.AppHelper.MainWindow.Document.Selection.GetSelectedAt(0);
 
 				// The element is kept in Tag so the double-click handler works on the element
 				// shown, even if the main selection changes afterwards.
@@ -234,7 +234,7 @@ namespace ItemInspection
 						if (ddt.DCode == dElem0.DCode)
 							ddt.Select (false);
 
-					Utilities.AppHelper.MainWindow.SelectionModel.Selection.Refresh();
+					Utilities.AppHelper.MainWindow.Document.Selection.RaiseChanged();
 					Utilities.AppHelper.MainWindow.Redraw (true, true);
 				}
 				else if (ttag.Kind == AttrType.Polarity)
@@ -243,7 +243,7 @@ namespace ItemInspection
 						if (ddt.IsPositive == dElem0.IsPositive)
 							ddt.Select (false);
 
-					Utilities.AppHelper.MainWindow.SelectionModel.Selection.Refresh();
+					Utilities.AppHelper.MainWindow.Document.Selection.RaiseChanged();
 					Utilities.AppHelper.MainWindow.Redraw (true, true);
 				}
 				else if (ttag.Kind == AttrType.Symbol)
@@ -252,7 +252,7 @@ namespace ItemInspection
 						if (ddt.SymbolIndex == dElem0.SymbolIndex)
 							ddt.Select (false);
 
-					Utilities.AppHelper.MainWindow.SelectionModel.Selection.Refresh();
+					Utilities.AppHelper.MainWindow.Document.Selection.RaiseChanged();
 					Utilities.AppHelper.MainWindow.Redraw (true, true);
 				}
 				else if (ttag.Kind == AttrType.Type)
@@ -261,7 +261,7 @@ namespace ItemInspection
 						if (ddt.ElementType == dElem0.ElementType)
 							ddt.Select (false);
 
-					Utilities.AppHelper.MainWindow.SelectionModel.Selection.Refresh();
+					Utilities.AppHelper.MainWindow.Document.Selection.RaiseChanged();
 					Utilities.AppHelper.MainWindow.Redraw (true, true);
 				}
 

@@ -143,7 +143,7 @@ namespace PcbMeasurement
                 // word. For example, 0x00C80064 gives x = 100 and y = 200 in panel pixels.
                 startPoint.X = (int)m.LParam & 0xFFFF;
                 startPoint.Y = (int)(((int)m.LParam & 0xFFFF0000L) >> 16);
-                startPoint = this.mainForm.Document.Transform.ScreenToBoard(startPoint.ToPoint());
+                startPoint = this.mainForm.Document.CoordinatesForRendering.ScreenToWorld(startPoint.ToPoint());
                 // Asks Windows to post WM_MOUSELEAVE. The up/leave branch below treats leaving the
                 // panel like a button release, so a measurement in progress is finalised.
                 TurnOnTracking();
@@ -173,10 +173,10 @@ namespace PcbMeasurement
                         // form stays with no first object and the next click is again treated as
                         // the first.
                         this.lastShowPolygon = this.currentShowPolygon = null;
-                        Primitive polygon = this.mainForm.Document.SelectPrimitiveAt(startPoint, false);
+                        Primitive polygon = this.mainForm.Document.FindSmallestItemAt(startPoint, false);
                         if (polygon != null)
                         {
-                            this.mainForm.Document.Selection.ClearAll(false);
+                            this.mainForm.Document.Selection.ClearSelection(false);
                             polygon.Select(true);
 
                             this.isMouseDown = true;
@@ -187,7 +187,7 @@ namespace PcbMeasurement
                     //second object
                     else
                     {
-                        Primitive polygon = this.mainForm.Document.SelectPrimitiveAt(startPoint, false);
+                        Primitive polygon = this.mainForm.Document.FindSmallestItemAt(startPoint, false);
                         if (polygon != null)
                         {
                             polygon.Select(true);
@@ -224,7 +224,7 @@ namespace PcbMeasurement
                     this.end = AppHelper.NoMilPoint;
                     this.isMouseDown = true;
                     Hashtable hashtable = null;
-                    hashtable = this.mainForm.Document.FindPrimitivesAt(startPoint, false);
+                    hashtable = this.mainForm.Document.GetItemsByLayer(startPoint, false);
                     // With two or more primitives under the cursor, every pair becomes a candidate
                     // link. With one or none, the readout falls back to the blank text because
                     // start and end were just set to NullPoint.
@@ -256,7 +256,7 @@ namespace PcbMeasurement
 						// modes keep the contour or centre points computed on the click.
 						this.end.X = (int)m.LParam & 0xFFFF;
 						this.end.Y = (int)(((int)m.LParam & 0xFFFF0000L) >> 16);
-						this.end = this.mainForm.Document.Transform.ScreenToBoard(this.end.ToPoint());
+						this.end = this.mainForm.Document.CoordinatesForRendering.ScreenToWorld(this.end.ToPoint());
 					}
 					UpdateReadout(true);
 					this.isMouseDown = this.hasEndPoint = false;
@@ -274,7 +274,7 @@ namespace PcbMeasurement
 				MilPoint point = MilPoint.Origin;
 				point.X = (int)m.LParam & 0xFFFF;
 				point.Y = (int)(((int)m.LParam & 0xFFFF0000L) >> 16);
-				point = this.mainForm.Document.Transform.ScreenToBoard(point.ToPoint());
+				point = this.mainForm.Document.CoordinatesForRendering.ScreenToWorld(point.ToPoint());
 				this.tempPoint = point;
 
 				// Keeping focus on the render panel lets the Escape key reach this filter while
@@ -308,7 +308,7 @@ namespace PcbMeasurement
 				// and the whole view redrawn. Other modes only need the overlay repainted.
 				if(nowMeasureState == MeasureType.Object || nowMeasureState == MeasureType.ObjectCenter)
 				{
-					this.mainForm.Document.Selection.ClearAll(false);
+					this.mainForm.Document.Selection.ClearSelection(false);
 					this.mainForm.RefreshView(true, true);
 				}
 				else
@@ -1048,7 +1048,7 @@ namespace PcbMeasurement
 				// Adds a 50-unit margin on each side so both end points are not drawn on the edge
 				// of the zoomed view.
 				r.Inflate(50, 50);
-				this.mainForm.Document.ZoomToRegion(r, true);
+				this.mainForm.Document.ZoomToRect(r, true);
 			} 
 			catch{}
 
@@ -1109,7 +1109,7 @@ namespace PcbMeasurement
             this.nearAreaHashTb = new Hashtable();
             this.start = MilPoint.Origin;
             this.end = MilPoint.Origin;
-            this.mainForm.Document.Selection.ClearAll(true);
+            this.mainForm.Document.Selection.ClearSelection(true);
 
             this.pnlAutoMouse.Visible = false;
             this.pnlPoint.Visible = true;
@@ -1159,7 +1159,7 @@ namespace PcbMeasurement
             UpdateReadout(false);
             RectangleD r = GeometryMath.RectangleFromPoints(start.X, start.Y, end.X, end.Y);
             r.Inflate(50, 50);
-            this.mainForm.Document.ZoomToRegion(r, true);
+            this.mainForm.Document.ZoomToRect(r, true);
         }
 
         /// <summary>
@@ -1223,7 +1223,7 @@ namespace PcbMeasurement
                 ShapePath selPoly = null;
                 if (nowMeasureState == MeasureType.AutoSelObject)
                 {
-                    Primitive polygon = this.mainForm.Document.SelectPrimitiveAt(tempPoint, true);
+                    Primitive polygon = this.mainForm.Document.FindSmallestItemAt(tempPoint, true);
                     if (polygon != null && GCheckObject(polygon))
                     {
                         selPoly = polygon.getPolygon();
@@ -1243,7 +1243,7 @@ namespace PcbMeasurement
                     iZone = selPoly.EnsureEnvelope();
                     iZone.Inflate(iaperture, iaperture);
                 }
-                foreach (Shape shape in this.mainForm.Document.Layers.GetVisible())
+                foreach (Shape shape in this.mainForm.Document.Layers.GetSelectedEntities())
                 {
                     if (abortDrawing)
                         break;
@@ -1275,7 +1275,7 @@ namespace PcbMeasurement
                             distance2 = PolygonOperations.FindNearestOnContour(tempPoint, path, out startPoint2);
                             // In cursor mode the line runs from the nearest contour point to the
                             // cursor. The cursor end is stored already in screen coordinates.
-                            endPoint2.SetFromPoint(this.mainForm.Document.Transform.BoardToScreen(tempPoint));
+                            endPoint2.SetFromPoint(this.mainForm.Document.CoordinatesForRendering.WorldToScreen(tempPoint));
                         }
                         else if (nowMeasureState == MeasureType.AutoSelObject)
                         {
@@ -1293,7 +1293,7 @@ namespace PcbMeasurement
                                     startPoint2 = endPoint2;
                                     endPoint2 = swap;
                                 }
-                                endPoint2.SetFromPoint(this.mainForm.Document.Transform.BoardToScreen(endPoint2));
+                                endPoint2.SetFromPoint(this.mainForm.Document.CoordinatesForRendering.WorldToScreen(endPoint2));
                             }
                         }
                         // Only clearances that are positive and smaller than the aperture are
@@ -1301,7 +1301,7 @@ namespace PcbMeasurement
                         if (distance2 < iaperture && distance2 > 0)
                         {
                             PointF ptEnd2 = endPoint2.ToPointF();
-                            PointF ptStart2 = this.mainForm.Document.Transform.BoardToScreen(startPoint2);
+                            PointF ptStart2 = this.mainForm.Document.CoordinatesForRendering.WorldToScreen(startPoint2);
 
                             g.DrawLine(p, ptEnd2, ptStart2);
 
@@ -1319,8 +1319,8 @@ namespace PcbMeasurement
                 {
                     // Converts the aperture to screen pixels by multiplying by the view scale, so
                     // the circle matches the search zone.
-                    float radius = (float)(iaperture * this.mainForm.Document.Transform.Scale);
-                    Point ptCenter = this.mainForm.Document.Transform.BoardToScreen(tempPoint);
+                    float radius = (float)(iaperture * this.mainForm.Document.CoordinatesForRendering.Scale);
+                    Point ptCenter = this.mainForm.Document.CoordinatesForRendering.WorldToScreen(tempPoint);
                     g.DrawArc(plGoldenPen, new RectangleF(ptCenter.X - radius, ptCenter.Y - radius, radius * 2, radius * 2), 0, 360);
                 }
 
@@ -1330,15 +1330,15 @@ namespace PcbMeasurement
                     {
                         if (i is LineEdge)
                         {
-                            Point ptFrom = this.mainForm.Document.Transform.BoardToScreen(i.Start);
-                            Point ptTo = this.mainForm.Document.Transform.BoardToScreen(i.End);
+                            Point ptFrom = this.mainForm.Document.CoordinatesForRendering.WorldToScreen(i.Start);
+                            Point ptTo = this.mainForm.Document.CoordinatesForRendering.WorldToScreen(i.End);
                             g.DrawLine(plGoldenPen, ptFrom, ptTo);
                         }
                         else if (i is ArcEdge)
                         {
                             ArcEdge arc = (ArcEdge)i;
-                            Point ptFrom = this.mainForm.Document.Transform.BoardToScreen(i.Start);
-                            Point ptCenter = this.mainForm.Document.Transform.BoardToScreen(arc.Center);
+                            Point ptFrom = this.mainForm.Document.CoordinatesForRendering.WorldToScreen(i.Start);
+                            Point ptCenter = this.mainForm.Document.CoordinatesForRendering.WorldToScreen(arc.Center);
                             double radius = GeometryMath.Distance(ptCenter, ptFrom);
                             // Angles are mirrored to 360 minus the angle and kept in the range 0
                             // to 360, because screen Y runs downward. The sweep wraps into the
@@ -1379,8 +1379,8 @@ namespace PcbMeasurement
                     GraphicsContainer state = g.BeginContainer();
                     // The offset plus a negative Y scale maps board coordinates, with Y up, onto
                     // the screen, with Y down. The overlay is then drawn directly in board units.
-                    g.TranslateTransform((float)this.mainForm.Document.Transform.Offset.X, (float)this.mainForm.Document.Transform.Offset.Y);
-                    g.ScaleTransform((float)this.mainForm.Document.Transform.Scale, -(float)this.mainForm.Document.Transform.Scale);
+                    g.TranslateTransform((float)this.mainForm.Document.CoordinatesForRendering.Offset.X, (float)this.mainForm.Document.CoordinatesForRendering.Offset.Y);
+                    g.ScaleTransform((float)this.mainForm.Document.CoordinatesForRendering.Scale, -(float)this.mainForm.Document.CoordinatesForRendering.Scale);
                     try
                     {
                         if (this.start != AppHelper.NoMilPoint && this.end != AppHelper.NoMilPoint)

@@ -191,9 +191,9 @@ namespace ResultsBrowser
             // inflated by 50 so the item is shown with some room around it.
             Geometry.RectangleD zoomBounds = w.GetBounds();
             zoomBounds.Inflate(50.0, 50.0);
-            this.selectionManager.Host.HhAtXaRWLU(zoomBounds, true);
-            Utilities.AppHelper.MainWindow.ODN2iq9OZT.Text = w.ToShortString();
-            Utilities.AppHelper.MainWindow.ODN2iq9OZT.Tag = w;
+            this.selectionManager.Host.ZoomToRect(zoomBounds, true);
+            Utilities.AppHelper.MainWindow.SelectionInfoBox.Text = w.ToShortString();
+            Utilities.AppHelper.MainWindow.SelectionInfoBox.Tag = w;
         }
 	    
         void MainForm_FormClosing(object a, FormClosingEventArgs g)
@@ -203,14 +203,14 @@ namespace ResultsBrowser
             // list stays shown.
             if (selectionManager.Count == 1L)
             {
-                Utilities.AppHelper.MainWindow.ODN2iq9OZT.Text = selectionManager.GetSelectedAt(0).ToShortString();
-        	    Utilities.AppHelper.MainWindow.ODN2iq9OZT.Tag = selectionManager.GetSelectedAt(0);
+                Utilities.AppHelper.MainWindow.SelectionInfoBox.Text = selectionManager.GetSelectedAt(0).ToShortString();
+        	    Utilities.AppHelper.MainWindow.SelectionInfoBox.Tag = selectionManager.GetSelectedAt(0);
         	}
             else
             {
-                Utilities.AppHelper.MainWindow.ODN2iq9OZT.Text = "";
+                Utilities.AppHelper.MainWindow.SelectionInfoBox.Text = "";
             }
-            Utilities.AppHelper.MainWindow.pToJatyHpN(true, true);
+            Utilities.AppHelper.MainWindow.RefreshView(true, true);
         }
       
         void MainForm_Load(object a, EventArgs g)
@@ -230,7 +230,7 @@ namespace ResultsBrowser
 
             if (this.highlightBounds != Geometry.RectangleD.Empty)
             {
-                Rectangle rectangle = selectionManager.Host.Ti7tVemtTF.g9hOXn87G4(this.highlightBounds);
+                Rectangle rectangle = selectionManager.Host.CoordinatesForRendering.ToScreenRectangle(this.highlightBounds);
                 G.DrawRectangle(pen, rectangle);
             }
         }

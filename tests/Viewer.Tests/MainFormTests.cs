@@ -104,6 +104,22 @@ namespace Viewer.Tests
         }
 
         [Fact]
+        public void InvertSelectionAndSelectAreaAtTheLastClickFromTheEditMenu()
+        {
+            using (var board = new BoardWindow())
+            {
+                Click(board.Window.RenderPanel, board.OnScreen(500, 0));
+                var edit = board.Window.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(m => m.Text == "&Edit");
+
+                edit.DropDownItems.OfType<ToolStripMenuItem>().Single(m => m.Text == "&Invert selection").PerformClick();
+                Assert.Equal(0, board.Window.Document.Selection.Count);
+
+                edit.DropDownItems.OfType<ToolStripMenuItem>().Single(m => m.Text == "Select &area").PerformClick();
+                Assert.True(board.Track.IsSelected);
+            }
+        }
+
+        [Fact]
         public void UntickingTheLayerClearsItsPixels()
         {
             using (var board = new BoardWindow())
