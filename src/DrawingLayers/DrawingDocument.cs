@@ -37,18 +37,18 @@ namespace DrawingLayers
 			
 			// A palette file next to the executable takes precedence over the one in the app-data
 			// folder.
-			if(File.Exists(Path.GetDirectoryName(Application.ExecutablePath)+"\\DefaultColor.mpc"))
+			if(File.Exists(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath),"DefaultColor.mpc")))
 			{
-				UserLayers=new ColorPalette2(Path.GetDirectoryName(Application.ExecutablePath)+"\\DefaultColor.mpc");
+				UserLayers=new ColorPalette2(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath),"DefaultColor.mpc"));
 			}
 			else
 			{
 				UserLayers=new ColorPalette2(Path.Combine(AppHelper.GetAppDataFolder(),"DefaultColor.mpc"));
 			}				
 			
-			if(File.Exists(Path.GetDirectoryName(Application.ExecutablePath)+"\\LayerColor.mpc"))
+			if(File.Exists(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath),"LayerColor.mpc")))
 			{
-				DefaultLayers=new ColorPalette2(Path.GetDirectoryName(Application.ExecutablePath)+"\\LayerColor.mpc");
+				DefaultLayers=new ColorPalette2(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath),"LayerColor.mpc"));
 			}
 			else
 			{

@@ -753,21 +753,21 @@ namespace GerberViewer
 
 								int normalnumber = 0;
 								int edgenumber = 0;
-								foreach (KeyValuePair<int, SymbolShapes.SymbolBase> kvp in gerber.Group.Observer.Symbols)
+								foreach (SymbolShapes.SymbolBase symbol in gerber.Group.Observer.Symbols.Values)
 								{
 									// Tools of size exactly 1 are treated as edge tools and left
 									// out. The rest count as implausible when size × 25.4 is under
 									// 75 or over 15000. Example: 0.5 gives 12.7.
-									if (kvp.Value.Size == 1)
+									if (symbol.Size == 1)
 									{
 										edgenumber++;
 										continue;
 									}
-									if (kvp.Value.Size * 25.4 < 75)
+									if (symbol.Size * 25.4 < 75)
 									{
 										normalnumber++;
 									}
-									else if (kvp.Value.Size * 25.4 > 15000)
+									else if (symbol.Size * 25.4 > 15000)
 									{
 										normalnumber++;
 									}
@@ -1034,20 +1034,20 @@ namespace GerberViewer
 
 								int normalnumber = 0;
 								int edgenumber = 0;
-								foreach (KeyValuePair<int, SymbolShapes.SymbolBase> kvp in gerber.Group.Observer.Symbols)
+								foreach (SymbolShapes.SymbolBase symbol in gerber.Group.Observer.Symbols.Values)
 								{
 									// This reader's sizes are rounded to 3 decimals before the
 									// edge-tool test.
-									if (System.Math.Round(kvp.Value.Size,3) == 1)
+									if (System.Math.Round(symbol.Size,3) == 1)
 									{
 										edgenumber++;
 										continue;
 									}
-									if (kvp.Value.Size * 25.4 < 75)
+									if (symbol.Size * 25.4 < 75)
 									{
 										normalnumber++;
 									}
-									else if (kvp.Value.Size * 25.4 > 15000)
+									else if (symbol.Size * 25.4 > 15000)
 									{
 										normalnumber++;
 									}
