@@ -51,9 +51,9 @@ namespace FileImport {
                 foreach (string filename in ofd.FileNames) {
                     InputFileControl gfp = new InputFileControl (filename);
                     if (
-                        gfp.Document.Settings.FileFormat == InputFilter.FormatTypes.Excellon1 || 
-                        gfp.Document.Settings.FileFormat == InputFilter.FormatTypes.Excellon2 ||
-                        gfp.Document.Settings.FileFormat == InputFilter.FormatTypes.Milling) {
+                        gfp.Document.Settings.Format == InputFilter.FormatTypes.Excellon1 || 
+                        gfp.Document.Settings.Format == InputFilter.FormatTypes.Excellon2 ||
+                        gfp.Document.Settings.Format == InputFilter.FormatTypes.Milling) {
                             DelayedAddition.Add(gfp);
                     }
                     else {
@@ -119,12 +119,12 @@ namespace FileImport {
                 foreach (string file in files) {
                     try {
                         InputFileControl gfp = new InputFileControl(file);
-                        if (gfp.Document.Settings.FileFormat == InputFilter.FormatTypes.ASCII || gfp.Document.Settings.FileFormat == InputFilter.FormatTypes.Undefined ) {
+                        if (gfp.Document.Settings.Format == InputFilter.FormatTypes.ASCII || gfp.Document.Settings.Format == InputFilter.FormatTypes.Undefined ) {
                             ListGerberFiles.Add(gfp);
                         } else if (
-                            gfp.Document.Settings.FileFormat == InputFilter.FormatTypes.Excellon1 ||
-                            gfp.Document.Settings.FileFormat == InputFilter.FormatTypes.Excellon2 ||
-                            gfp.Document.Settings.FileFormat == InputFilter.FormatTypes.Milling) {
+                            gfp.Document.Settings.Format == InputFilter.FormatTypes.Excellon1 ||
+                            gfp.Document.Settings.Format == InputFilter.FormatTypes.Excellon2 ||
+                            gfp.Document.Settings.Format == InputFilter.FormatTypes.Milling) {
                                 ListDrillFiles.Add(gfp);
                         }
                     } catch { };
@@ -175,8 +175,8 @@ namespace FileImport {
             // Zoom-to-fit and the forced redraw run once after all files are parsed, even when
             // none were checked, so the view frames the whole loaded board rather than each file
             // in turn.
-            Drawing.Background.Settings.bZoomToFit = true;
-            Drawing.Background.UpdateViewForce (true);
+            Drawing.Document.ZoomBoardOut(false);
+            Drawing.RefreshView(true, true);
         }
 
         protected override void Dispose(bool disposing) {

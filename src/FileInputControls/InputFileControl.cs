@@ -73,14 +73,14 @@ namespace FileInputControls
 			// Excellon variants and Milling start with the option ticked; ASCII keeps the format
 			// shown but the option locked off; any other format disables the whole row except the
 			// status icon.
-			if(Document.Settings.hlDqiOYMXJ == InputFilter.FormatTypes.Excellon1 ||
-			   Document.Settings.hlDqiOYMXJ == InputFilter.FormatTypes.Excellon2 ||
-			   Document.Settings.hlDqiOYMXJ == InputFilter.FormatTypes.Excellon ||
-			   Document.Settings.hlDqiOYMXJ == InputFilter.FormatTypes.Milling) {
+			if(Document.Settings.Format == InputFilter.FormatTypes.Excellon1 ||
+			   Document.Settings.Format == InputFilter.FormatTypes.Excellon2 ||
+			   Document.Settings.Format == InputFilter.FormatTypes.Excellon ||
+			   Document.Settings.Format == InputFilter.FormatTypes.Milling) {
 				optionCheckBox.Checked = true;
 				formatTextBox.Text = Document.Settings.ToString();
 			}
-			else if(Document.Settings.hlDqiOYMXJ == InputFilter.FormatTypes.ASCII) {
+			else if(Document.Settings.Format == InputFilter.FormatTypes.ASCII) {
 				optionCheckBox.Checked = false;
 				optionCheckBox.Enabled = false;
 				formatTextBox.Text = Document.Settings.ToString();
@@ -101,10 +101,10 @@ namespace FileInputControls
 			// The dialog edits Document.Settings in place, so the text and checkbox are refreshed
 			// from it after the dialog closes, whatever button closed it.
 			formatTextBox.Text = Document.Settings.ToString();
-			if(Document.Settings.hlDqiOYMXJ == InputFilter.FormatTypes.Excellon1 ||
-			   Document.Settings.hlDqiOYMXJ == InputFilter.FormatTypes.Excellon2 ||
-			   Document.Settings.hlDqiOYMXJ == InputFilter.FormatTypes.Excellon ||
-			   Document.Settings.hlDqiOYMXJ == InputFilter.FormatTypes.Milling) {
+			if(Document.Settings.Format == InputFilter.FormatTypes.Excellon1 ||
+			   Document.Settings.Format == InputFilter.FormatTypes.Excellon2 ||
+			   Document.Settings.Format == InputFilter.FormatTypes.Excellon ||
+			   Document.Settings.Format == InputFilter.FormatTypes.Milling) {
 				// Enable before checking so a file switched to a drill or milling format becomes
 				// selectable again.
 				optionCheckBox.Enabled = true;

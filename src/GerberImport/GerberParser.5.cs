@@ -90,7 +90,8 @@ namespace GerberImport
 				definition = definition.ToLowerInvariant();
 				// The key includes the macro number and the lowercased group name, so the same
 				// macro in different groups gives separate entries.
-				ProcessEntityGroup("AM-" + definition + "-" + macroNumber + "-" + Document.Group.Label.ToLowerInvariant(), "AM-" + definition, code, macroParams);
+				// The macro's body is stored under "M" and its lowercased name, the text after the code.
+				ProcessEntityGroup("AM-" + definition + "-" + macroNumber + "-" + Document.Group.Label.ToLowerInvariant(), "M" + shapeText.Split(',', '*')[0].ToLowerInvariant(), code, macroParams);
 			}
 			else
 			{

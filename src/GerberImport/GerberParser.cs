@@ -231,8 +231,7 @@ namespace GerberImport
 
 
         /// <summary>
-        /// Builds the parser from a file on disk. The path is lowercased before it is stored and
-        /// opened. The rest matches the byte-stream constructor.
+        /// Builds the parser from a file on disk. The rest matches the byte-stream constructor.
         /// </summary>
         public GerberParser(FormatSettings baseDatabase, string filename,
                             Shape database)
@@ -246,7 +245,7 @@ namespace GerberImport
             ObjectsByCode = new Hashtable();
             ApertureDefinitions = new Dictionary<int, string>();
             IsLoaded = false;
-            FilePath = filename.ToLower();
+            FilePath = filename;
             Document = database;
             MacroBlocks = new Hashtable();
 
@@ -366,17 +365,12 @@ namespace GerberImport
                         if (line.EndsWith("*") || line.EndsWith("%"))
                         {
                             line = allDataInOneLine;
-                            // Repeated terminators collapse to one, and "*%" collapses to "%". The
-                            // '*' split below then yields no empty tokens, and extended commands
-                            // end in a single '%'.
+                            // Repeated terminators collapse to one, so the '*' split below yields
+                            // no empty tokens. Extended commands keep their closing "*%", which
+                            // the aperture and polarity handlers look for.
                             while (line.Contains("**"))
                             {
                                 line = line.Replace("**", "*");
-                            }
-
-                            while (line.Contains("*%"))
-                            {
-                                line = line.Replace("*%", "%");
                             }
 
                             var lines = new ArrayList();
@@ -514,23 +508,23 @@ namespace GerberImport
 
             currentLine = lines.Current.ToString();
 
-            if (currentLine.StartsWith("%AM") && currentLine.Length > 5)
+            if (currentLine.StartsWith("%ADD"))
             {
                 ParseAperture(currentLine);
                 return true;
             }
-            if (currentLine.StartsWith("%ADD"))
+            if (currentLine.StartsWith("%FS"))
             {
                 ParseFormat(currentLine);
                 return true;
             }
-            if (currentLine.StartsWith("%SR"))
+            if (currentLine.StartsWith("%MO"))
             {
                 ParseUnits(currentLine);
 
                 return true;
             }
-            if (currentLine.StartsWith("%LP"))
+            if (currentLine.StartsWith("%AM"))
             {
                 // Macro body lines are either the '*'-separated parts after the ID on the same
                 // line, or, when that line holds no inner '%', the following commands up to the
@@ -584,7 +578,7 @@ namespace GerberImport
 
                 return true;
             }
-            if (currentLine.StartsWith("%FSLA"))
+            if (currentLine.StartsWith("%SF"))
             {
                 // The text before 'B' holds the A factor after the 'A'. The text after 'B' up to
                 // '*' is the B factor. Both are parsed with US English culture, so '.' is the
@@ -680,10 +674,10 @@ namespace GerberImport
                 }
                 return true;
             }
-            if (currentLine.StartsWith("%AMRO"))
+            if (currentLine.StartsWith("%SR"))
             {
                 // A step-and-repeat command with no parameters resets both repeat counts to 1.
-                if (currentLine == "%AMRO*%")
+                if (currentLine == "%SR*%")
                 {
                     Options.StepCountY = 1;
                     Options.StepCountX = 1;

@@ -318,8 +318,8 @@ namespace ImportOptionsUI
 			multiquadrantComboBox.Text   = settings.Multiquadrant.ToString     ();
 			// The integer digits control only allows 1 to 9, so a stored value outside that range
 			// makes this assignment throw.
-			integerDigitsUpDown.Value   = settings.Digits.IntegerPlaces;
-			decimalDigitsUpDown.Value   = settings.Digits.DecimalPlaces;
+			integerDigitsUpDown.Value   = settings.Digits.IntegerDigits;
+			decimalDigitsUpDown.Value   = settings.Digits.FractionDigits;
 			// The checkbox is hidden and unchecked first, and only the Excellon1, Excellon2 and
 			// Milling branches show it again with the stored HeaderOnly value. For every other
 			// format, SaveSettings therefore writes HeaderOnly as false.
@@ -373,8 +373,8 @@ namespace ImportOptionsUI
 		private void SaveSettings()
 		{
 			settings.Format = CamFormats.FormatSettings.ParseFormatType (formatComboBox.Text);
-			settings.Digits.IntegerPlaces = (int)integerDigitsUpDown.Value;
-			settings.Digits.DecimalPlaces   = (int)decimalDigitsUpDown.Value;
+			settings.Digits.IntegerDigits = (int)integerDigitsUpDown.Value;
+			settings.Digits.FractionDigits   = (int)decimalDigitsUpDown.Value;
 			settings.Unit    = CamFormats.FormatSettings.ParseUnit (unitComboBox.Text);
 			settings.OmitZeros  = CamFormats.FormatSettings.ParseOmitZeros (omitZerosComboBox.Text);
 			settings.CoordinateMode     = CamFormats.FormatSettings.ParseCoordinateMode (coordinateComboBox.Text);

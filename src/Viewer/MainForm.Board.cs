@@ -280,27 +280,36 @@ namespace Viewer
             return layer;
         }
 
-        private App.Shapes.Shape OpenImage(string path)
+        /// <summary>
+        /// Reads a Gerber or drill file as a layer, else a bitmap as an image layer; shows the
+        /// reader's log when it is neither.
+        /// </summary>
+        private App.Shapes.Shape OpenFile(string path)
         {
-            try
+            StringBuilder log = new StringBuilder();
+            App.Shapes.Shape layer = (App.Shapes.Shape)TryParseGerberFile(new CamFileFormats.CamFileLoader(path), ref log, true);
+            if (layer == null)
             {
-                App.Shapes.Shape layer = new App.Imaging.ImageLayer(path, "", Document.Layers);
-                AddLayer(layer);
-                return layer;
+                try
+                {
+                    layer = new App.Imaging.ImageLayer(path, "", Document.Layers);
+                    AddLayer(layer);
+                }
+                catch (ArgumentException)
+                {
+                    MessageBox.Show(this, "Not read: " + path + Environment.NewLine + log, Path.GetFileName(path), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                }
             }
-            catch (ArgumentException)
-            {
-                MessageBox.Show(this, "The file " + path + " is not an image.", Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                return null;
-            }
+            return layer;
         }
 
-        private void OpenImageClicked(object sender, EventArgs e)
+        private void OpenClicked(object sender, EventArgs e)
         {
-            using (OpenFileDialog dialog = new OpenFileDialog { Filter = "Images|*.bmp;*.png;*.jpg;*.jpeg;*.gif;*.tif;*.tiff|All files|*.*" })
+            using (OpenFileDialog dialog = new OpenFileDialog { Multiselect = true, Filter = "All files|*.*|Images|*.bmp;*.png;*.jpg;*.jpeg;*.gif;*.tif;*.tiff" })
             {
                 if (dialog.ShowDialog(this) == DialogResult.OK)
-                    OpenImage(dialog.FileName);
+                    foreach (string path in dialog.FileNames)
+                        OpenFile(path);
             }
         }
 
@@ -326,10 +335,15 @@ namespace Viewer
                 }
                 else if (File.Exists(arg))
                 {
-                    StringBuilder log = new StringBuilder();
-                    App.Shapes.Shape layer = (App.Shapes.Shape)TryParseGerberFile(new CamFileFormats.CamFileLoader(arg), ref log, true) ?? OpenImage(arg);
+                    App.Shapes.Shape layer = OpenFile(arg);
                     if (layer != null)
                         loaded.Add(layer);
+                }
+                else if (Directory.Exists(arg))
+                {
+                    FileImport.MainForm import = new FileImport.MainForm(this);
+                    import.LoadFolder(arg, false);
+                    Shown += (s, e) => ShowDialogOf(import);
                 }
             }
             foreach (StartContext context in options)

@@ -50,7 +50,8 @@ namespace Viewer
 
             mainMenu = new MenuStrip();
             ToolStripMenuItem fileMenu = new ToolStripMenuItem("&File");
-            fileMenu.DropDownItems.Add("Open &image...", null, OpenImageClicked);
+            fileMenu.DropDownItems.Add("&Open...", null, OpenClicked);
+            fileMenu.DropDownItems.Add("&Import drill files...", null, (s, e) => ShowDialogOf(new FileImport.MainForm(this)));
             fileMenu.DropDownItems.Add("E&xit", null, (s, e) => Close());
             ToolStripMenuItem helpMenu = new ToolStripMenuItem("&Help");
             helpMenu.DropDownItems.Add("&About", null, (s, e) => ShowDialogOf(new Dialogs.About.AboutForm()));

@@ -234,7 +234,7 @@ namespace Viewer.Tests
             }
         }
 
-        private static System.Collections.Generic.IEnumerable<Control> AllControls(Control parent)
+        internal static System.Collections.Generic.IEnumerable<Control> AllControls(Control parent)
         {
             foreach (Control child in parent.Controls)
             {
