@@ -32,6 +32,9 @@ namespace Board
 
         public bool IsSelected;
 
+        /// <summary>Marked by the board's filter; see BoardCanvas.IsFiltered.</summary>
+        public bool IsHighlighted;
+
         public Color Color = Color.Empty;
 
         public int AreaIndex = -1;

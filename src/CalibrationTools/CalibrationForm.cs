@@ -58,19 +58,6 @@ namespace CalibrationTools
 		public ImageLayer document;
 		private GroupBox visualGroup;
 
-		[DllImport("gdi32.dll")]
-		private static extern IntPtr GetStockObject(int i);
-		[DllImport("gdi32.dll")]
-		public static extern int MoveToEx(IntPtr i, int i2, int i3, ref NativePoint i4);
-		[DllImport("gdi32.dll")]
-		public static extern int LineTo(IntPtr i, int i2, int i3);
-		[DllImport("gdi32.dll")]
-		private static extern int SetROP2(IntPtr i, int i2);
-		[DllImport("gdi32.dll")]
-		private static extern IntPtr SelectObject(IntPtr i, IntPtr i2);
-		[DllImport("kernel32")]
-		private static extern int Beep(int p, int d);
-
 		public struct NativePoint
 		{
 			public int X;
@@ -88,7 +75,7 @@ namespace CalibrationTools
 			// The check boxes are loaded from the layer after InitializeComponent, overriding the
 			// designer defaults.
 			disableCheckBox.Checked = document.IsFlipped;
-			dataCheckBox.Checked = document.ShowData;
+			dataCheckBox.Checked = document.Smooth;
 			selectionCheckBox.Checked = document.Antialias;
 			targetCheckBox.Checked = document.Clip;
 		}
@@ -543,7 +530,7 @@ namespace CalibrationTools
 				if(e.KeyChar!=8 && e.KeyChar!='.' && e.KeyChar!='-' && e.KeyChar!=',') 
 				{ 
 					e.Handled=true;
-					Beep(3000, 200);
+					System.Media.SystemSounds.Beep.Play();
 				}
 			}
 		}
@@ -791,7 +778,7 @@ namespace CalibrationTools
 			{
 				this.Cursor=Cursors.WaitCursor;
 				document.IsFlipped=disableCheckBox.Checked;
-				document.ShowData=dataCheckBox.Checked;
+				document.Smooth=dataCheckBox.Checked;
 				document.Antialias=selectionCheckBox.Checked;
 				document.Clip=targetCheckBox.Checked;
 				document.UseSharpen=arrowCheckBox.Checked;
@@ -815,35 +802,23 @@ namespace CalibrationTools
 						MilPoint anchor;
 						if(pickStep==1) anchor=sourcePoint1;
 						else anchor=sourcePoint2;
-						Graphics cg=AppHelper.MainWindow.RenderPanel.CreateGraphics();
-						IntPtr hdc=cg.GetHdc();
-						// R2 mode 6 XORs the pen with the screen, so drawing the same line a
+						Control canvas=AppHelper.MainWindow.RenderPanel;
+						// A reversible line XORs with the screen, so drawing the same line a
 						// second time erases it; this lets the rubber band be moved without
 						// redrawing the canvas.
-						int OldMode=SetROP2(hdc,6);
-
-						IntPtr p=SelectObject(hdc, GetStockObject(5));
-						NativePoint org=new NativePoint();
-						org.X=0;
-						org.Y=0;
+						Point from=canvas.PointToScreen(new Point((int) transform.WorldToScreenX(anchor.X),(int) transform.WorldToScreenY(anchor.Y)));
 						// The previous rubber-band line is drawn again first to erase it; an empty
 						// lastMousePoint means no line is on screen and nothing must be erased.
 						if(lastMousePoint!=Point.Empty)
 						{
-							MoveToEx(hdc,(int) transform.WorldToScreenX(anchor.X),(int) transform.WorldToScreenY(anchor.Y), ref org);
-							LineTo(hdc,lastMousePoint.X,lastMousePoint.Y);
+							ControlPaint.DrawReversibleLine(from,canvas.PointToScreen(lastMousePoint),Color.Black);
 						}
-						MoveToEx(hdc,(int) transform.WorldToScreenX(anchor.X),(int) transform.WorldToScreenY(anchor.Y), ref org);
 						// The low 16 bits of LParam hold the client X and the high bits Y; a
 						// negative coordinate outside the client area is not sign-extended for X.
 						int X=(int)m.LParam & 0xffff;
 						int Y=(int)m.LParam >> 16;
-						LineTo(hdc,X,Y);
+						ControlPaint.DrawReversibleLine(from,canvas.PointToScreen(new Point(X,Y)),Color.Black);
 						lastMousePoint=new Point(X,Y);
-						SelectObject(hdc, p);
-						SetROP2(hdc, OldMode);
-						cg.ReleaseHdc(hdc);
-						cg.Dispose();
 					}
 					return false;
 				}

@@ -40,11 +40,11 @@ namespace DrawingReport
             // follows.
             if (gerberImage.Context != null)
             {
-                text += "Document Format: " + gerberImage.Context.DocumentIntComponentCount.ToString() + " x "
-                    + gerberImage.Context.DocumentChannelsCount.ToString() +
-                    " x " + gerberImage.Context.DocumentBitDepth.ToString() +
-                    " x " + gerberImage.Context.Format.DigitsLeft + "." +
-                    gerberImage.Context.Format.DigitsRight + Environment.NewLine;
+                text += "Document Format: " + gerberImage.Context.Unit.ToString() + " x "
+                    + gerberImage.Context.OmitZeros.ToString() +
+                    " x " + gerberImage.Context.CoordinateMode.ToString() +
+                    " x " + gerberImage.Context.Digits.IntegerDigits + "." +
+                    gerberImage.Context.Digits.FractionDigits + Environment.NewLine;
             }
             // Values are scaled by 1.0 and marked with an inch sign unless the user setting is
             // metric.
@@ -61,10 +61,10 @@ namespace DrawingReport
             // Area is scaled by the factor squared because both sides are scaled, e.g. 2 by 3 with
             // factor 1.0 gives 6 "^2.
             text = text + "Size: " + Math.Round(gerberImage.GetBounds().Height * gerberImage.GetBounds().Width * num * num, 4).ToString() + " " + text2 + "^2" + Environment.NewLine;
-            text = text + "Bounds left: " + Math.Round(gerberImage.GetBounds().GetLeft() * num, 4).ToString() + " " + text2 + Environment.NewLine;
-            text = text + "Bounds right: " + Math.Round(gerberImage.GetBounds().GetRight() * num, 4).ToString() + " " + text2 + Environment.NewLine;
-            text = text + "Bounds bottom: " + Math.Round(gerberImage.GetBounds().GetBottom() * num, 4).ToString() + " " + text2 + Environment.NewLine;
-            text = text + "Bounds top: " + Math.Round(gerberImage.GetBounds().GetTop() * num, 4).ToString() + " " + text2 + Environment.NewLine;
+            text = text + "Bounds left: " + Math.Round(gerberImage.GetBounds().Left * num, 4).ToString() + " " + text2 + Environment.NewLine;
+            text = text + "Bounds right: " + Math.Round(gerberImage.GetBounds().Right * num, 4).ToString() + " " + text2 + Environment.NewLine;
+            text = text + "Bounds bottom: " + Math.Round(gerberImage.GetBounds().Bottom * num, 4).ToString() + " " + text2 + Environment.NewLine;
+            text = text + "Bounds top: " + Math.Round(gerberImage.GetBounds().Top * num, 4).ToString() + " " + text2 + Environment.NewLine;
             text = text + Environment.NewLine + "Objects: " + Environment.NewLine;
             int num2 = 0;
             int num3 = 0;
@@ -73,7 +73,7 @@ namespace DrawingReport
             // The type tests run in order and the first match wins, so an item matching several
             // types is counted once. Items matching none add to no category, which is why Total
             // can exceed the sum of the four counts.
-            foreach (Board.Primitive gerberLayer in gerberImage.Group.Items)
+            foreach (Board.Primitive gerberLayer in gerberImage.Group.Selectables)
             {
                 if (gerberLayer is CadArcShapes.ArcShape)
                 {
@@ -103,7 +103,7 @@ namespace DrawingReport
             text = text + "\tSteps: " + num4.ToString() + Environment.NewLine;
             text += Environment.NewLine;
             // Total is the full item count, not the sum of the category counts.
-            text = text + "\tTotal: " + gerberImage.Group.Items.Count.ToString() + Environment.NewLine;
+            text = text + "\tTotal: " + gerberImage.Group.Selectables.Count.ToString() + Environment.NewLine;
             textBox1.Text = text;
             // Puts the caret at the start with nothing selected.
             textBox1.Select(0, 0);

@@ -25,6 +25,11 @@ namespace Equality
             return Math.Sqrt(dx * dx + dy * dy);
         }
 
+        public static double Distance(System.Drawing.Point a, System.Drawing.Point b)
+        {
+            return Distance(new MilPoint(a.X, a.Y), new MilPoint(b.X, b.Y));
+        }
+
         public static double RoundedDistance(MilPoint a, MilPoint b)
         {
             return Math.Round(Distance(a, b), 4);

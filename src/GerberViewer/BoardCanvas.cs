@@ -35,6 +35,9 @@ namespace GerberViewer
 		public bool IsEnabled;
 		public Overlays.OverlayPainter PCBAnalysis;
 		public bool DrawOverlay;
+		/// <summary>While set with MirrorMode Invert, the measure window skips the items that are not highlighted.</summary>
+		public bool IsFiltered;
+		public GerberLanlerix.Dialogs.MirrorType MirrorMode;
 		public BoardCanvas(int width, int height, int printWidth, int printHeight)
 		{
 			this.IsEnabled = true;

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using GerberLogix.Dialogs;
+using GerberLanlerix.Dialogs;
 using App.Shapes;
 using App.Schematic.Graphics;
 using Board;
@@ -92,9 +92,6 @@ namespace PcbMeasurement
 		private ShapePath currentShowPolygon;
 		private Boolean isMouseDown = false;
 		private bool hasEndPoint = false;
-
-		[DllImport("user32", EntryPoint = "TrackMouseEvent")]
-		public static extern bool TrackMouseEvent(ref TrackMouseInfo info);
 
 		public MeasureForm(MainForm mainForm)
 		{
@@ -320,15 +317,19 @@ namespace PcbMeasurement
 			return false;
 		}
 
-		// to tell windows to send leave notification
+		// the render panel's MouseLeave delivers the leave notification to the filter once
 		private void TurnOnTracking()
 		{
-			TrackMouseInfo tme = new TrackMouseInfo();
-			tme.TrackWindow = (int)this.mainForm.RenderPanel.Handle;
-			// TrackMouseEvent requires Size to hold the structure's byte size.
-			tme.Size = Marshal.SizeOf(tme);
-			tme.Flags = 2; // TME_LEAVE
-			TrackMouseEvent(ref tme);                                                   
+			this.mainForm.RenderPanel.MouseLeave -= RenderPanel_MouseLeave;
+			this.mainForm.RenderPanel.MouseLeave += RenderPanel_MouseLeave;
+		}
+
+		private void RenderPanel_MouseLeave(object sender, EventArgs e)
+		{
+			this.mainForm.RenderPanel.MouseLeave -= RenderPanel_MouseLeave;
+			Point p = this.mainForm.RenderPanel.PointToClient(Cursor.Position);
+			Message m = Message.Create(this.mainForm.RenderPanel.Handle, WM_MOUSELEAVE, IntPtr.Zero, (IntPtr)((p.Y << 16) | (p.X & 0xFFFF)));
+			PreFilterMessage(ref m);
 		}
         #endregion
 
@@ -1247,7 +1248,7 @@ namespace PcbMeasurement
                 {
                     if (abortDrawing)
                         break;
-                    foreach (Primitive psp in shape.Group.Primitives)
+                    foreach (Primitive psp in shape.Group.Selectables)
                     {
                         if (abortDrawing)
                             break;

@@ -105,7 +105,46 @@ namespace Viewer
             view.DropDownItems.Add("&Both", null, (s, e) => Document.SetDrawMode(CADClasses.DrawModeEnum.Both, true));
             view.DropDownItems.Add(new ToolStripSeparator());
             view.DropDownItems.Add("Info &labels", null, (s, e) => new Dialogs.Options.OptionsForm { Owner = this }.Show());
-            return new ToolStripMenuItem[] { edit, view };
+
+            ToolStripMenuItem layers = new ToolStripMenuItem("&Layers");
+            layers.DropDownItems.Add("&Report", null, (s, e) => ShowReport());
+
+            ToolStripMenuItem tools = new ToolStripMenuItem("&Tools");
+            tools.DropDownItems.Add("&Measure", null, (s, e) => ShowMeasure());
+            tools.DropDownItems.Add("&Calibrate image", null, (s, e) => ShowCalibration());
+            return new ToolStripMenuItem[] { edit, view, layers, tools };
+        }
+
+        /// <summary>The layer chosen in the list, or null.</summary>
+        private App.Shapes.Shape ChosenLayer()
+        {
+            return layerList.SelectedItem == null ? null : Document.Layers.FindEntity((string)layerList.SelectedItem);
+        }
+
+        private void ShowReport()
+        {
+            if (ChosenLayer() == null)
+                return;
+            DrawingReport.ReportForm report = new DrawingReport.ReportForm();
+            report.DisplayReport(ChosenLayer());
+            report.Show(this);
+        }
+
+        /// <summary>The measure window, open beside the board; it draws its lines over the board.</summary>
+        private void ShowMeasure()
+        {
+            PcbMeasurement.MeasureForm measure = new PcbMeasurement.MeasureForm(this);
+            PaintOverlay += measure.OnPaintOverlay;
+            measure.FormClosed += (s, e) => PaintOverlay -= measure.OnPaintOverlay;
+            measure.Show(this);
+        }
+
+        /// <summary>Places the image layer chosen in the list.</summary>
+        private void ShowCalibration()
+        {
+            App.Imaging.ImageLayer image = ChosenLayer() as App.Imaging.ImageLayer;
+            if (image != null)
+                new CalibrationTools.CalibrationForm(image).Show(this);
         }
 
         /// <summary>

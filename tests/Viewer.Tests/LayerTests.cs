@@ -12,7 +12,7 @@ namespace Viewer.Tests
     public class LayerTests
     {
         /// <summary>A layer with a 20 mil round aperture, D10.</summary>
-        private static App.Shapes.Shape NewLayer(string name, DrawingLayers.DrawingDocument document)
+        internal static App.Shapes.Shape NewLayer(string name, DrawingLayers.DrawingDocument document)
         {
             var layer = new App.Shapes.Shape(name, document, name + ".gbr", null);
             var aperture = new CircleSymbol { Id = 10, Size = 20 };

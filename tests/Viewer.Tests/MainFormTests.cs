@@ -62,7 +62,7 @@ namespace Viewer.Tests
             }
         }
 
-        private static Bitmap Painted(MainForm window)
+        internal static Bitmap Painted(MainForm window)
         {
             var bitmap = new Bitmap(window.RenderPanel.Width, window.RenderPanel.Height);
             window.RenderPanel.DrawToBitmap(bitmap, new Rectangle(Point.Empty, bitmap.Size));
@@ -193,7 +193,7 @@ namespace Viewer.Tests
             }
         }
 
-        private static string RedImage()
+        internal static string RedImage()
         {
             string path = Path.Combine(Path.GetTempPath(), "viewer-test-image.png");
             using (var bitmap = new Bitmap(96, 48))

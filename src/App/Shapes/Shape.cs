@@ -28,6 +28,12 @@ namespace App.Shapes
 
         public DrawingDocument Document;
 
+        /// <summary>The kind of layer, as the layer report shows it.</summary>
+        public string Description = "";
+
+        /// <summary>The format the layer's file was read with; null when it was not read from a file.</summary>
+        public CamFormats.FormatSettings Context;
+
         /// <summary>False while an image polarity or a layer step hides the layer's fill.</summary>
         public bool IsMasked;
 

@@ -1,0 +1,133 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Geometry2;
+using Xunit;
+
+namespace Viewer.Tests
+{
+    public class ToolTests
+    {
+        /// <summary>Scale 1/2 with world (0,0) at screen (0,1200): world (x,y) is screen (x/2, 1200 - y/2).</summary>
+        private static void FixView(MainForm window)
+        {
+            window.Document.CoordinatesForRendering.Scale = 0.5;
+            window.Document.CoordinatesForRendering.Offset = new MilPoint(0, 1200);
+        }
+
+        private static Message At(MainForm window, int msg, double x, double y)
+        {
+            int sx = (int)(x / 2), sy = (int)(1200 - y / 2);
+            return Message.Create(window.RenderPanel.Handle, msg, IntPtr.Zero, (IntPtr)((sy << 16) | sx));
+        }
+
+        private static T Open<T>(MainForm window, string menu, string item) where T : Form
+        {
+            var top = window.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(m => m.Text == menu);
+            top.DropDownItems.OfType<ToolStripMenuItem>().Single(m => m.Text == item).PerformClick();
+            return window.OwnedForms.OfType<T>().Last();
+        }
+
+        private static void AddPad(App.Shapes.Shape layer, double x, double y)
+        {
+            var pad = new Cad.PadSymbols.PadSymbol { Layer = layer.Group, ApertureIndex = 10, PadDiameter = 20, Location = new MilPoint(x, y) };
+            pad.RecalculateLocation();
+            layer.Group.Selectables.Add(pad);
+        }
+
+        private static double Number(string text)
+        {
+            return double.Parse(new string(text.TakeWhile(c => char.IsDigit(c) || c == '.' || c == '-').ToArray()), System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        [Fact]
+        public void MeasuringTwoPointsGivesTheirDistanceInMilsAndInMillimetres()
+        {
+            using (new TestSettings())
+            using (var window = new MainForm(new string[0]))
+            {
+                window.Show();
+                FixView(window);
+                var measure = Open<PcbMeasurement.MeasureForm>(window, "&Tools", "&Measure");
+                Message first = At(window, 0x0201, 0, 0), second = At(window, 0x0201, 300, 400);
+
+                measure.PreFilterMessage(ref first);
+                measure.PreFilterMessage(ref second);
+                Assert.Equal(500, Number(measure.distanceValue.Text), 4);
+
+                Utilities.AppHelper.Selection.SetUseMillimeters(true);
+                measure.UpdateReadout(false);
+                Assert.Equal(12.7, Number(measure.distanceValue.Text), 4);
+                measure.Close();
+            }
+        }
+
+        [Fact]
+        public void MeasuringTwoPadsGivesTheClearanceBetweenTheirEdges()
+        {
+            using (new TestSettings())
+            using (var window = new MainForm(new string[0]))
+            {
+                window.Show();
+                var layer = LayerTests.NewLayer("top", window.Document.Layers);
+                AddPad(layer, 0, 0);
+                AddPad(layer, 100, 0);
+                layer.UpdateGroupBounds();
+                layer.Label = window.Document.Layers.AddEntity("top", layer);
+                window.AddLayer(layer);
+                FixView(window);
+                var measure = Open<PcbMeasurement.MeasureForm>(window, "&Tools", "&Measure");
+                measure.nowMeasureState = GerberLanlerix.Dialogs.MeasureType.Object;
+                Message first = At(window, 0x0201, 0, 0), second = At(window, 0x0201, 100, 0);
+
+                measure.PreFilterMessage(ref first);
+                measure.PreFilterMessage(ref second);
+                Assert.Equal(80, Number(measure.distanceValue.Text), 1);
+                measure.Close();
+            }
+        }
+
+        [Fact]
+        public void ATwoPointRegistrationScalesAndMovesTheImageOntoItsTargets()
+        {
+            using (new TestSettings())
+            using (var window = new MainForm(new[] { MainFormTests.RedImage() }))
+            {
+                window.Show();
+                FixView(window);
+                var calibration = Open<CalibrationTools.CalibrationForm>(window, "&Tools", "&Calibrate image");
+                ((Button)typeof(CalibrationTools.CalibrationForm).GetField("startButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(calibration)).PerformClick();
+
+                foreach (var point in new[] { new MilPoint(0, 0), new MilPoint(100, 100), new MilPoint(1000, 500), new MilPoint(2100, 1100) })
+                {
+                    Message click = At(window, 0x0203, point.X, point.Y);
+                    calibration.PreFilterMessage(ref click);
+                }
+
+                var bounds = calibration.document.GetBounds();
+                Assert.Equal(100, bounds.Left, 1);
+                Assert.Equal(100, bounds.Top, 1);
+                Assert.Equal(2100, bounds.Right, 1);
+                Assert.Equal(1100, bounds.Bottom, 1);
+                calibration.Close();
+            }
+        }
+
+        [Fact]
+        public void TheLayerReportGivesTheLayersSizeInTheUnitSetting()
+        {
+            using (new TestSettings())
+            using (var window = new MainForm(new[] { MainFormTests.RedImage() }))
+            {
+                Utilities.AppHelper.Selection.SetUseMillimeters(true);
+                var report = Open<DrawingReport.ReportForm>(window, "&Layers", "&Report");
+                string text = MainFormTests.AllControls(report).OfType<TextBox>().Single().Text;
+
+                Assert.Contains("Width: 25.4 mm", text);
+                Assert.Contains("Height: 12.7 mm", text);
+                report.Close();
+            }
+        }
+    }
+}
