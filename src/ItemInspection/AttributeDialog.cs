@@ -3,13 +3,12 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 
-using GerberLogix;
+using GerberLanlerix;
 
 namespace ItemInspection
 {
 	public class AttributeDialog : System.Windows.Forms.Form, Dialogs.IDialogRefresher
 	{
-		[System.Runtime.InteropServices.DllImport("user32.dll")] public static extern int GetCursorPos([MarshalAs(UnmanagedType.Struct)] ref Point p0);
 		private System.Windows.Forms.ColumnHeader attrColumn;
 		private System.Windows.Forms.ColumnHeader valueColumn;
 
@@ -98,7 +97,7 @@ namespace ItemInspection
 			this.splitContainer.Size = new System.Drawing.Size(216, 218);
 			this.splitContainer.SplitterDistance = 109;
 			this.splitContainer.TabIndex = 1;
-			this.splitContainer.VisualStyle = GerberLogix.CustomControls.VisualStyles.Flat;
+			this.splitContainer.VisualStyle = GerberLanlerix.CustomControls.VisualStyles.Flat;
 			// 
 			// richTextBox1
 			// 
@@ -150,52 +149,52 @@ namespace ItemInspection
 				item = new ListViewItem();
 				ttag = new AttributeTag();
 				ttag.Kind = AttrType.Type;
-				ttag.Value = dElem0.ElementType;
+				ttag.Value = dElem0.GraphicType;
 
 				item.Text = "Type";
-				item.SubItems.Add (dElem0.ElementType.ToString());
+				item.SubItems.Add (dElem0.GraphicType.ToString());
 				item.Tag = ttag;
 				listViewInfo.Items.Add (item);
 
 				// A negative SymbolIndex or DCode leaves that row out, so the list has two to four
 				// rows in a fixed order.
-				if (dElem0.SymbolIndex >= 0)
+				if (dElem0.ApertureIndex >= 0)
 				{
 					ttag = new AttributeTag();
 					ttag.Kind = AttrType.Symbol;
-					ttag.Value = dElem0.SymbolIndex;
+					ttag.Value = dElem0.ApertureIndex;
 
 					item = new ListViewItem();
 
 					item.Text = "Symbol";
-					item.SubItems.Add (dElem0.Layer.Symbols.GetSymbol(dElem0.SymbolIndex).ToString(2));
+					item.SubItems.Add (dElem0.Layer.Observer.Find(dElem0.ApertureIndex).ToString(2));
 					item.Tag = ttag;
 					listViewInfo.Items.Add (item);
 				}
 
-				if (dElem0.DCode >= 0)
+				if (dElem0.ToolNumber >= 0)
 				{
 					ttag = new AttributeTag();
 					ttag.Kind = AttrType.DCode;
-					ttag.Value = dElem0.DCode;
+					ttag.Value = dElem0.ToolNumber;
 
 					item = new ListViewItem();
 
 					item.Text = "DCode";
 					// Shows the code with a D prefix, for example 10 shown as D10.
-					item.SubItems.Add ("D" + dElem0.DCode.ToString());
+					item.SubItems.Add ("D" + dElem0.ToolNumber.ToString());
 					item.Tag = ttag;
 					listViewInfo.Items.Add (item);
 				}
 
 				ttag = new AttributeTag();
 				ttag.Kind = AttrType.Polarity;
-				ttag.Value = dElem0.IsPositive;
+				ttag.Value = dElem0.DarkPolarity;
 
 				item = new ListViewItem();
 
 				item.Text = "Polarity";
-				item.SubItems.Add (dElem0.IsPositive ? "Positive" : "Negative");
+				item.SubItems.Add (dElem0.DarkPolarity ? "Positive" : "Negative");
 				item.Tag = ttag;
 				listViewInfo.Items.Add (item);
 			}
@@ -203,8 +202,7 @@ namespace ItemInspection
 
 		private void AttributeDialog_Load(object sender, System.EventArgs e)
 		{
-			Point p = new Point();
-			GetCursorPos(ref p);
+			Point p = Cursor.Position;
 			// Shifts the window up and left of the cursor by fixed offsets, so the form opens near
 			// the click point and Load overrides the CenterParent start position.
 			p.X -= 10;
@@ -230,39 +228,39 @@ namespace ItemInspection
 					// Selection covers the same layer only; the loop changes each element's state,
 					// then Selection.Refresh rebuilds the shared selection before the redraw reads
 					// it.
-					foreach (Board.Primitive ddt in dElem0.Layer.Primitives)
-						if (ddt.DCode == dElem0.DCode)
+					foreach (Board.Primitive ddt in dElem0.Layer.Selectables)
+						if (ddt.ToolNumber == dElem0.ToolNumber)
 							ddt.Select (false);
 
 					Utilities.AppHelper.MainWindow.Document.Selection.RaiseChanged();
-					Utilities.AppHelper.MainWindow.Redraw (true, true);
+					Utilities.AppHelper.MainWindow.RefreshView (true, true);
 				}
 				else if (ttag.Kind == AttrType.Polarity)
 				{
-					foreach (Board.Primitive ddt in dElem0.Layer.Primitives)
-						if (ddt.IsPositive == dElem0.IsPositive)
+					foreach (Board.Primitive ddt in dElem0.Layer.Selectables)
+						if (ddt.DarkPolarity == dElem0.DarkPolarity)
 							ddt.Select (false);
 
 					Utilities.AppHelper.MainWindow.Document.Selection.RaiseChanged();
-					Utilities.AppHelper.MainWindow.Redraw (true, true);
+					Utilities.AppHelper.MainWindow.RefreshView (true, true);
 				}
 				else if (ttag.Kind == AttrType.Symbol)
 				{
-					foreach (Board.Primitive ddt in dElem0.Layer.Primitives)
-						if (ddt.SymbolIndex == dElem0.SymbolIndex)
+					foreach (Board.Primitive ddt in dElem0.Layer.Selectables)
+						if (ddt.ApertureIndex == dElem0.ApertureIndex)
 							ddt.Select (false);
 
 					Utilities.AppHelper.MainWindow.Document.Selection.RaiseChanged();
-					Utilities.AppHelper.MainWindow.Redraw (true, true);
+					Utilities.AppHelper.MainWindow.RefreshView (true, true);
 				}
 				else if (ttag.Kind == AttrType.Type)
 				{
-					foreach (Board.Primitive ddt in dElem0.Layer.Primitives)
-						if (ddt.ElementType == dElem0.ElementType)
+					foreach (Board.Primitive ddt in dElem0.Layer.Selectables)
+						if (ddt.GraphicType == dElem0.GraphicType)
 							ddt.Select (false);
 
 					Utilities.AppHelper.MainWindow.Document.Selection.RaiseChanged();
-					Utilities.AppHelper.MainWindow.Redraw (true, true);
+					Utilities.AppHelper.MainWindow.RefreshView (true, true);
 				}
 
 

@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 using System.Drawing;
-using GerberLogix.CustomControls;
+using GerberLanlerix.CustomControls;
 
 namespace SplitContainerStyles
 {

@@ -87,6 +87,7 @@ namespace Viewer
 
             Document = new GerberViewer.BoardCanvas(Math.Max(1, RenderPanel.Width), Math.Max(1, RenderPanel.Height), Math.Max(1, overviewPanel.Width), Math.Max(1, overviewPanel.Height));
             Document.AddRedrawHandler(RefreshView);
+            Document.Selection.AddSelectionChanged(UpdateDialogs);
         }
 
         private ToolStripMenuItem[] BoardMenus()
@@ -94,6 +95,7 @@ namespace Viewer
             ToolStripMenuItem edit = new ToolStripMenuItem("&Edit");
             edit.DropDownItems.Add("&Invert selection", null, (s, e) => Document.InvertSelection());
             edit.DropDownItems.Add("Select &area", null, (s, e) => Document.CycleSelectionAtPoint(lastClick));
+            edit.DropDownItems.Add("A&ttributes", null, (s, e) => new ItemInspection.AttributeDialog(Cursor.Position).Show(this));
 
             ToolStripMenuItem view = new ToolStripMenuItem("&View");
             view.DropDownItems.Add("Zoom &in", null, (s, e) => Document.ZoomIn(true));
@@ -145,6 +147,17 @@ namespace Viewer
             App.Imaging.ImageLayer image = ChosenLayer() as App.Imaging.ImageLayer;
             if (image != null)
                 new CalibrationTools.CalibrationForm(image).Show(this);
+        }
+
+        /// <summary>The open dialogs that show the selection follow it.</summary>
+        private void UpdateDialogs()
+        {
+            foreach (Form dialog in OwnedForms)
+            {
+                Dialogs.IDialogRefresher refresher = dialog as Dialogs.IDialogRefresher;
+                if (refresher != null)
+                    refresher.UpdateDlg();
+            }
         }
 
         /// <summary>

@@ -115,6 +115,37 @@ namespace Viewer.Tests
         }
 
         [Fact]
+        public void AttributesListASelectedPadAndItsDCodeRowSelectsTheLayersItemsWithThatCode()
+        {
+            using (new TestSettings())
+            using (var window = new MainForm(new string[0]))
+            {
+                window.Show();
+                var layer = LayerTests.NewLayer("top", window.Document.Layers);
+                AddPad(layer, 0, 0);
+                AddPad(layer, 100, 0);
+                AddPad(layer, 200, 0);
+                var pads = layer.Group.Selectables.Cast<Board.Primitive>().ToArray();
+                pads[0].ToolNumber = pads[1].ToolNumber = 10;
+                pads[2].ToolNumber = 11;
+                layer.Label = window.Document.Layers.AddEntity("top", layer);
+                window.AddLayer(layer);
+                pads[0].Select(true);
+
+                var dialog = Open<ItemInspection.AttributeDialog>(window, "&Edit", "A&ttributes");
+                var rows = MainFormTests.AllControls(dialog).OfType<ListView>().Single();
+                Assert.Equal(new[] { "Type", "Symbol", "DCode", "Polarity" }, rows.Items.Cast<ListViewItem>().Select(i => i.Text));
+                Assert.Equal("D10", rows.Items[2].SubItems[1].Text);
+                Assert.Equal("Positive", rows.Items[3].SubItems[1].Text);
+
+                rows.Items[2].Selected = true;
+                typeof(Control).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(rows, new object[] { EventArgs.Empty });
+                Assert.True(pads[1].IsSelected);
+                Assert.False(pads[2].IsSelected);
+            }
+        }
+
+        [Fact]
         public void TheLayerReportGivesTheLayersSizeInTheUnitSetting()
         {
             using (new TestSettings())
