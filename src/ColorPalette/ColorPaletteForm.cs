@@ -13,7 +13,7 @@ namespace ColorPalette
 		private ColorPalette2 apertureColors;
 		private DrawingDocument document;
 		private IContainer components;
-		private VVhloaXETye5hQdJdj7.PaletteListView layerListView;
+		private System.Windows.Forms.ListView layerListView;
 		private ColumnHeader layerNameColumn;
 		private ColumnHeader layerColorColumn;
 		private Button layerColorButton;
@@ -27,7 +27,7 @@ namespace ColorPalette
 		private Button backgroundPickButton;
 		private Panel layerDefaultPanel;
 		private Panel layerColorPanel;
-		private VVhloaXETye5hQdJdj7.PaletteListView apertureListView;
+		private System.Windows.Forms.ListView apertureListView;
 		private ColumnHeader apertureColorColumn;
 		private ColumnHeader apertureNameColumn;
 		private ToolTip toolTip;
@@ -330,10 +330,10 @@ namespace ColorPalette
 			defaultsButton = new System.Windows.Forms.Button();
 			colorDialog = new System.Windows.Forms.ColorDialog();
 			toolTip = new System.Windows.Forms.ToolTip(components);
-			apertureListView = new VVhloaXETye5hQdJdj7.PaletteListView();
+			apertureListView = new System.Windows.Forms.ListView();
 			apertureColorColumn = new System.Windows.Forms.ColumnHeader();
 			apertureNameColumn = new System.Windows.Forms.ColumnHeader();
-			layerListView = new VVhloaXETye5hQdJdj7.PaletteListView();
+			layerListView = new System.Windows.Forms.ListView();
 			layerColorColumn = new System.Windows.Forms.ColumnHeader();
 			layerNameColumn = new System.Windows.Forms.ColumnHeader();
 			layersGroupBox = new System.Windows.Forms.GroupBox();

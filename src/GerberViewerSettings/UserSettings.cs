@@ -362,6 +362,17 @@ namespace GerberViewerSettings
             return this.ReadBool("View", "SelectionDetail", true);
         }
 
+        /// <summary>The colour dialog's choice between a clean and a draft background.</summary>
+        public bool GetCleanBackground()
+        {
+            return this.ReadBool("View", "CleanBackground", true);
+        }
+
+        public void SetCleanBackground(bool value)
+        {
+            this.WriteBool("View", "CleanBackground", value);
+        }
+
         public string GetFullLicenceCode()
         {
             return this.ReadString("Licence", "FullCode", "");

@@ -107,6 +107,7 @@ namespace Viewer
             view.DropDownItems.Add("&Both", null, (s, e) => Document.SetDrawMode(CADClasses.DrawModeEnum.Both, true));
             view.DropDownItems.Add(new ToolStripSeparator());
             view.DropDownItems.Add("Info &labels", null, (s, e) => new Dialogs.Options.OptionsForm { Owner = this }.Show());
+            view.DropDownItems.Add("&Colours", null, (s, e) => ShowColours());
 
             ToolStripMenuItem layers = new ToolStripMenuItem("&Layers");
             layers.DropDownItems.Add("&Report", null, (s, e) => ShowReport());
@@ -130,6 +131,21 @@ namespace Viewer
             DrawingReport.ReportForm report = new DrawingReport.ReportForm();
             report.DisplayReport(ChosenLayer());
             report.Show(this);
+        }
+
+        /// <summary>The palettes; the shown layers take their colours again once it closes.</summary>
+        private void ShowColours()
+        {
+            ColorPalette.ColorPaletteForm colours = new ColorPalette.ColorPaletteForm(Document.Layers);
+            colours.FormClosed += (s, e) =>
+            {
+                System.Collections.ArrayList shown = Document.Layers.GetSelectedNames();
+                Document.Layers.ClearDisplay();
+                foreach (string name in shown)
+                    Document.Layers.SetSelected(name, true);
+                RefreshView(true, true);
+            };
+            colours.Show(this);
         }
 
         /// <summary>The measure window, open beside the board; it draws its lines over the board.</summary>

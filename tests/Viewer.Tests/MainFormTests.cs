@@ -23,7 +23,7 @@ namespace Viewer.Tests
         }
 
         /// <summary>A shown window with one layer: a 20 mil track from (0,0) to (1000,0).</summary>
-        private sealed class BoardWindow : System.IDisposable
+        internal sealed class BoardWindow : System.IDisposable
         {
             private readonly TestSettings settings = new TestSettings();
             public readonly MainForm Window;

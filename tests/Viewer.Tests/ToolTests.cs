@@ -146,6 +146,22 @@ namespace Viewer.Tests
         }
 
         [Fact]
+        public void AColourChangedInThePaletteIsTheColourTheLayerDrawsInOnceTheWindowCloses()
+        {
+            using (var board = new MainFormTests.BoardWindow())
+            {
+                var colours = Open<ColorPalette.ColorPaletteForm>(board.Window, "&View", "&Colours");
+                // The palette's first colour as a colour button would leave it; SetColor would
+                // also save the palette, whose element names are hidden texts (README).
+                var palette = (System.Drawing.Color[])typeof(Palettes.ColorPalette2).GetField("colors", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(board.Window.Document.Layers.UserLayers);
+                palette[0] = System.Drawing.Color.Orange;
+                colours.Close();
+
+                Assert.Equal(System.Drawing.Color.Orange.ToArgb(), board.PixelAt(board.OnScreen(500, 0)).ToArgb());
+            }
+        }
+
+        [Fact]
         public void TheLayerReportGivesTheLayersSizeInTheUnitSetting()
         {
             using (new TestSettings())
