@@ -17,9 +17,6 @@ namespace Screenshot {
         private Pen selectionPen;
         private RegionSelection.SelectionTracker tracker;
 
-        [DllImport("user32.dll", EntryPoint = "GetSystemMetrics")]
-        public static extern int GetSystemMetrics(int nIndex);
-
         /// <summary>
         /// The constructor shows the form modally and only returns after it closes. By then
         /// CapturedImage holds the crop, or the full copy if the selection had no area.
@@ -76,8 +73,8 @@ namespace Screenshot {
         /// coordinates, which the crop in OnMouseUp relies on.
         /// </summary>
         private void OnFormLoad(object sender, EventArgs e) {
-            int left = GetSystemMetrics(76);
-            int top = GetSystemMetrics(77);
+            int left = System.Windows.Forms.SystemInformation.VirtualScreen.Left;
+            int top = System.Windows.Forms.SystemInformation.VirtualScreen.Top;
             this.Location = new Point(left, top);
         }
 

@@ -115,6 +115,7 @@ namespace Viewer
             ToolStripMenuItem tools = new ToolStripMenuItem("&Tools");
             tools.DropDownItems.Add("&Measure", null, (s, e) => ShowMeasure());
             tools.DropDownItems.Add("&Calibrate image", null, (s, e) => ShowCalibration());
+            tools.DropDownItems.Add("&Screenshot", null, (s, e) => TakeScreenshot());
             return new ToolStripMenuItem[] { edit, view, layers, tools };
         }
 

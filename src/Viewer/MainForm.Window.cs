@@ -52,8 +52,11 @@ namespace Viewer
             ToolStripMenuItem fileMenu = new ToolStripMenuItem("&File");
             fileMenu.DropDownItems.Add("&Open...", null, OpenClicked);
             fileMenu.DropDownItems.Add("&Import drill files...", null, (s, e) => ShowDialogOf(new FileImport.MainForm(this)));
+            fileMenu.DropDownItems.Add("Export &picture...", null, (s, e) => ExportPicture());
+            fileMenu.DropDownItems.Add("&Print...", null, (s, e) => PrintBoard());
             fileMenu.DropDownItems.Add("E&xit", null, (s, e) => Close());
             ToolStripMenuItem helpMenu = new ToolStripMenuItem("&Help");
+            helpMenu.DropDownItems.Add("L&egend", null, (s, e) => new MenuApp.MainForm().Show(this));
             helpMenu.DropDownItems.Add("&About", null, (s, e) => ShowDialogOf(new Dialogs.About.AboutForm()));
             helpMenu.DropDownItems.Add("&Licence agreement", null, (s, e) => ShowDialogOf(new LicenseDialogs.LicenseForm(true)));
             mainMenu.Items.Add(fileMenu);
