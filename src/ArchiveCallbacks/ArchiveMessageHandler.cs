@@ -3,5 +3,5 @@ namespace ArchiveCallbacks
     /// <summary>
     /// Receives the archive, the entry concerned and the message text for that entry.
     /// </summary>
-    public delegate void ArchiveMessageHandler(VF38frk0dDNVu59KIf.PackageArchive archive, IWn8BQrdnoQcnvmgrc.PackageEntry entry, string message);
+    public delegate void ArchiveMessageHandler(ICSharpCode.SharpZipLib.Zip.ZipFile archive, ICSharpCode.SharpZipLib.Zip.ZipEntry entry, string message);
 }

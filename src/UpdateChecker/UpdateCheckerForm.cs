@@ -323,7 +323,7 @@ namespace UpdateChecker
 						{
 							continue;
 						}
-						string text2 = text + entry.Name.Replace('/', '\\');
+						string text2 = Path.Combine(tempDir, entry.Name.Replace('/', Path.DirectorySeparatorChar));
 						if (!Directory.Exists(Path.GetDirectoryName(text2)))
 						{
 							Directory.CreateDirectory(Path.GetDirectoryName(text2));
@@ -336,7 +336,7 @@ namespace UpdateChecker
 						}
 						fileStream.Flush();
 						fileStream.Close();
-						string text3 = Path.Combine(targetDir, entry.Name.Replace('/', '\\'));
+						string text3 = Path.Combine(targetDir, entry.Name.Replace('/', Path.DirectorySeparatorChar));
 						if (!Directory.Exists(Path.GetDirectoryName(text3)))
 						{
 							commands = commands + Resources2.StringTable.Get(33750) + Path.GetDirectoryName(text3) + Resources2.StringTable.Get(33762);
