@@ -253,6 +253,15 @@ namespace FilteredListView {
             }
             return offset;
         }
+        /// <summary>
+        /// LVM_SUBITEMHITTEST through the managed hit test: the row and the column at
+        /// hitTest.Location, -1 where there is none.
+        /// </summary>
+        private void SubItemHitTest(ref FilterSettings.HitTestInfo hitTest) {
+            System.Windows.Forms.ListViewHitTestInfo info = this.HitTest(hitTest.Location.X, hitTest.Location.Y);
+            hitTest.Item = info.Item != null ? info.Item.Index : -1;
+            hitTest.SubItem = info.Item != null && info.SubItem != null ? info.Item.SubItems.IndexOf(info.SubItem) : -1;
+        }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public virtual unsafe string GetLastClickedSubItem() {
             FilterSettings.HitTestInfo hitTest = default(FilterSettings.HitTestInfo);
@@ -263,7 +272,7 @@ namespace FilteredListView {
             // LVM_SUBITEMHITTEST, which writes the row and subitem into Item and SubItem before
             // SendMessage returns. The checks below reject any index outside the list.
             System.IntPtr hitTestPointer = (System.IntPtr)(void*)(&hitTest);
-            SendMessage(this.Handle, 4153, System.IntPtr.Zero, hitTestPointer);
+            SubItemHitTest(ref hitTest);
             if (hitTest.Item >= 0 && hitTest.Item < this.Items.Count && hitTest.SubItem >= 0 && hitTest.SubItem < this.Columns.Count) {
                 return this.Items[hitTest.Item].SubItems[hitTest.SubItem].Text;
             }
@@ -276,7 +285,7 @@ namespace FilteredListView {
             hitTest.Location.Y = this.lastClickY;
             hitTest.Flags = 14u;
             System.IntPtr hitTestPointer = (System.IntPtr)(void*)(&hitTest);
-            SendMessage(this.Handle, 4153, System.IntPtr.Zero, hitTestPointer);
+            SubItemHitTest(ref hitTest);
             if (hitTest.Item >= 0 && hitTest.Item < this.Items.Count && hitTest.SubItem >= 0 && hitTest.SubItem < this.Columns.Count) {
                 return this.Items[hitTest.Item].SubItems[hitTest.SubItem];
             }
@@ -289,7 +298,7 @@ namespace FilteredListView {
             hitTest.Location.Y = y;
             hitTest.Flags = 14u;
             System.IntPtr hitTestPointer = (System.IntPtr)(void*)(&hitTest);
-            SendMessage(this.Handle, 4153, System.IntPtr.Zero, hitTestPointer);
+            SubItemHitTest(ref hitTest);
             if (hitTest.Item >= 0 && hitTest.Item < this.Items.Count && hitTest.SubItem >= 0 && hitTest.SubItem < this.Columns.Count) {
                 return this.Items[hitTest.Item].SubItems[hitTest.SubItem];
             }
@@ -302,7 +311,7 @@ namespace FilteredListView {
             hitTest.Location.Y = this.lastClickY;
             hitTest.Flags = 14u;
             System.IntPtr hitTestPointer = (System.IntPtr)(void*)(&hitTest);
-            SendMessage(this.Handle, 4153, System.IntPtr.Zero, hitTestPointer);
+            SubItemHitTest(ref hitTest);
             row = hitTest.Item;
             column = hitTest.SubItem;
         }
@@ -393,7 +402,7 @@ namespace FilteredListView {
             hitTest.Location.Y = point.Y;
             hitTest.Flags = 14u;
             System.IntPtr hitTestPointer = (System.IntPtr)(void*)(&hitTest);
-            SendMessage(this.Handle, 4153, System.IntPtr.Zero, hitTestPointer);
+            SubItemHitTest(ref hitTest);
             if (hitTest.Item < 0 || hitTest.Item >= this.Items.Count) {
                 return "";
             }
@@ -719,7 +728,7 @@ namespace FilteredListView {
             // 78 is WM_NOTIFY; only notifications sent by the header window are handled.
             case 78:
                 Frames.FrameInfo headerNotify = (Frames.FrameInfo)m.GetLParam(typeof(Frames.FrameInfo));
-                if (this.Header != null && headerNotify.Origin.HwndFrom == this.Header.Handle) {
+                if (this.Header != null && headerNotify.Origin.Handle == this.Header.Handle) {
                     this.NotifyHeaderMessage(headerNotify);
                 }
                 break;
@@ -728,7 +737,7 @@ namespace FilteredListView {
             // notifications to send.
             case 8270:
                 Frames.FrameInfo reflectedNotify = (Frames.FrameInfo)m.GetLParam(typeof(Frames.FrameInfo));
-                if (reflectedNotify.Origin.HwndFrom == this.Handle && reflectedNotify.Origin.Code == -12) {
+                if (reflectedNotify.Origin.Handle == this.Handle && reflectedNotify.Origin.Depth == -12) {
                     ItemMetrics.ItemStateInfo customDraw = (ItemMetrics.ItemStateInfo)m.GetLParam(typeof(ItemMetrics.ItemStateInfo));
                     m.Result = (System.IntPtr)(int)this.NotifyCustomDraw(customDraw);
                 }
@@ -890,7 +899,7 @@ namespace FilteredListView {
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected virtual ListViewFilter.W32_CDRF NotifyCustomDraw(ItemMetrics.ItemStateInfo info) {
-            switch (info.Area.DrawStage) {
+            switch (info.Area.Index) {
             case 1:
                 // Item notifications are requested only in Details view.
                 if (this.View == System.Windows.Forms.View.Details) {
@@ -898,8 +907,8 @@ namespace FilteredListView {
                 }
                 break;
             case 65537:
-                if (info.Area.ItemSpec < this.Items.Count) {
-                    System.Windows.Forms.ListViewItem item = this.Items[info.Area.ItemSpec];
+                if (info.Area.Row < this.Items.Count) {
+                    System.Windows.Forms.ListViewItem item = this.Items[info.Area.Row];
                     // More notifications for this item are requested only while
                     // HighlightUnselectedItems is set and the item is not selected.
                     if (this.HighlightUnselectedItems && !item.Selected) {
@@ -917,21 +926,21 @@ namespace FilteredListView {
                 // subitem's text is red, the row is deselected for painting and the subitem gets
                 // the highlight background. selectionSuppressed records this, so a later subitem
                 // paint selects the row again.
-                if (this.Items[info.Area.ItemSpec].SubItems.Count > info.Right + 1) {
-                    if (this.Focused && this.Items[info.Area.ItemSpec].SubItems[info.Right + 1].ForeColor == System.Drawing.Color.Red) {
-                        if (this.Items[info.Area.ItemSpec].Selected || this.selectionSuppressed) {
-                            this.Items[info.Area.ItemSpec].Selected = false;
+                if (this.Items[info.Area.Row].SubItems.Count > info.Right + 1) {
+                    if (this.Focused && this.Items[info.Area.Row].SubItems[info.Right + 1].ForeColor == System.Drawing.Color.Red) {
+                        if (this.Items[info.Area.Row].Selected || this.selectionSuppressed) {
+                            this.Items[info.Area.Row].Selected = false;
                             this.selectionSuppressed = true;
-                            this.Items[info.Area.ItemSpec].SubItems[info.Right + 1].BackColor = System.Drawing.SystemColors.Highlight;
+                            this.Items[info.Area.Row].SubItems[info.Right + 1].BackColor = System.Drawing.SystemColors.Highlight;
                             break;
                         }
                     }
                     if (this.selectionSuppressed) {
-                        this.Items[info.Area.ItemSpec].Selected = true;
+                        this.Items[info.Area.Row].Selected = true;
                         this.selectionSuppressed = false;
                     }
                 } else if (this.selectionSuppressed) {
-                    this.Items[info.Area.ItemSpec].Selected = true;
+                    this.Items[info.Area.Row].Selected = true;
                     this.selectionSuppressed = false;
                 }
                 break;
@@ -940,7 +949,7 @@ namespace FilteredListView {
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected virtual void NotifyHeaderMessage(Frames.FrameInfo info) {
-            switch (info.Origin.Code) {
+            switch (info.Origin.Depth) {
             // -302 and -322 are the ANSI and Unicode header item-click codes. A click sorts by
             // that column in the order the header reports.
             case -322:

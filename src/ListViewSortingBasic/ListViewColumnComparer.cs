@@ -1,6 +1,6 @@
 using Resources2;
-using Columns;
-using ListViewFilter;
+using FilteredListView;
+using static ListViewFilter;
 using System;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -17,11 +17,11 @@ namespace ListViewSortingBasic
 
 		private bool ascending;
 
-		private Columns.FilterSettings settings;
+		private FilteredListView.FilterSettings settings;
 
 		private ListViewFilter.LVFDataType dataType;
 
-		public ListViewColumnComparer(int column, bool sortAscending, Columns.FilterSettings filterSettings)
+		public ListViewColumnComparer(int column, bool sortAscending, FilteredListView.FilterSettings filterSettings)
 		{
 			Bootstrap.Bootstrap.EnsureInitialized();
 			// Ascending stays true if anything below throws, so a bad settings object still yields
@@ -32,9 +32,9 @@ namespace ListViewSortingBasic
 				columnIndex = column;
 				ascending = sortAscending;
 				settings = filterSettings;
-				if (columnIndex >= 0 && columnIndex < settings.Host.Columns.Count)
+				if (columnIndex >= 0 && columnIndex < settings.Header.DataTypes.Count)
 				{
-					dataType = settings.Host.Columns.GetDataType(columnIndex);
+					dataType = settings.Header.DataTypes.GetDataType(columnIndex);
 				}
 				else
 				{

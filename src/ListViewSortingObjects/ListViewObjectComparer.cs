@@ -1,6 +1,6 @@
 using Resources2;
-using Columns;
-using ListViewFilter;
+using FilteredListView;
+using static ListViewFilter;
 using System;
 using System.Text.RegularExpressions;
 
@@ -14,19 +14,19 @@ namespace ListViewSortingObjects
 	{
 		private int columnIndex;
 
-		private Columns.FilterSettings settings;
+		private FilteredListView.FilterSettings settings;
 
 		private ListViewFilter.LVFDataType dataType;
 
-		public ListViewObjectComparer(int column, Columns.FilterSettings filterSettings)
+		public ListViewObjectComparer(int column, FilteredListView.FilterSettings filterSettings)
 		{
 			Bootstrap.Bootstrap.EnsureInitialized();
 			settings = filterSettings;
 			columnIndex = column;
 			// Out-of-range columns compare as plain text.
-			if (columnIndex >= 0 && columnIndex < settings.Host.Columns.Count)
+			if (columnIndex >= 0 && columnIndex < settings.Header.DataTypes.Count)
 			{
-				dataType = settings.Host.Columns.GetDataType(columnIndex);
+				dataType = settings.Header.DataTypes.GetDataType(columnIndex);
 			}
 			else
 			{

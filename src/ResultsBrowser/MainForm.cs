@@ -26,13 +26,13 @@ namespace ResultsBrowser
             highlightBounds = Geometry.RectangleD.Empty;
             InitializeComponent();
             selectionManager = manager;
-            this.listView.M3A6xgSuTR(Resources2.StringTable.Get(0x9742), 30, HorizontalAlignment.Left, ListViewFilter.LVFDataType.Number, false);
-            this.listView.M3A6xgSuTR(Resources2.StringTable.Get(0x8EB0), 100, HorizontalAlignment.Left, ListViewFilter.LVFDataType.Auto, false);
-            this.listView.M3A6xgSuTR(Resources2.StringTable.Get(0x974A), 80, HorizontalAlignment.Left, ListViewFilter.LVFDataType.Auto, false);
-            this.listView.M3A6xgSuTR(Resources2.StringTable.Get(0x8D82), 50, HorizontalAlignment.Left, ListViewFilter.LVFDataType.Auto, false);
-            this.listView.M3A6xgSuTR(Resources2.StringTable.Get(0x975A), 100, HorizontalAlignment.Left, ListViewFilter.LVFDataType.Auto, false);
+            this.listView.AddFilterColumn(Resources2.StringTable.Get(0x9742), 30, HorizontalAlignment.Left, ListViewFilter.LVFDataType.Number, false);
+            this.listView.AddFilterColumn(Resources2.StringTable.Get(0x8EB0), 100, HorizontalAlignment.Left, ListViewFilter.LVFDataType.Auto, false);
+            this.listView.AddFilterColumn(Resources2.StringTable.Get(0x974A), 80, HorizontalAlignment.Left, ListViewFilter.LVFDataType.Auto, false);
+            this.listView.AddFilterColumn(Resources2.StringTable.Get(0x8D82), 50, HorizontalAlignment.Left, ListViewFilter.LVFDataType.Auto, false);
+            this.listView.AddFilterColumn(Resources2.StringTable.Get(0x975A), 100, HorizontalAlignment.Left, ListViewFilter.LVFDataType.Auto, false);
 
-            this.listView.wDxYYDtUnq(new Columns.FilterSettings.ColumnSorter(this.UpdateCountLabel));
+            this.listView.AddFilterUpdatedHandler(new FilteredListView.FilterSettings.ColumnSorter(this.UpdateCountLabel));
         }
 
         public new void Refresh()
@@ -74,9 +74,9 @@ namespace ResultsBrowser
                     this.listView.Enabled = false;
                     this.listView.BeginUpdate();
                     this.listView.DeleteAllItems();
-                    this.listView.wlL6W2BmO0();
-                    this.listView.U0hY2waAAL.AddRange(a.ToArray());
-                    this.listView.TSpYcKKp49();
+                    this.listView.ClearFilters();
+                    this.listView.Items.AddRange(a.ToArray());
+                    this.listView.UpdateStatusText();
                     this.listView.EndUpdate();
                     this.listView.Enabled = true;
                 }
@@ -104,19 +104,19 @@ namespace ResultsBrowser
                 ListViewItem item = new ListViewItem();
                 item.Tag = netListing;
                 item.Text = num.ToString();
-                item.SubItems.Add(netListing.NKSLWagL9S.kydtz7iE9v.Q5HrWJ0OGU);
+                item.SubItems.Add(netListing.Layer.Label);
                 // A negative value means the item has no layer, and its layer column is left blank
                 // so that every row keeps the same number of columns.
-                if (netListing.CdULV0WbEA >= 0)
+                if (netListing.ApertureIndex >= 0)
                 {
-                    item.SubItems.Add(netListing.NKSLWagL9S.aTnrmBSYue.kob50Srrgn(netListing.CdULV0WbEA).ToString(2));
+                    item.SubItems.Add(netListing.Layer.Observer.Find(netListing.ApertureIndex).ToString(2));
                 }
                 else
                 {
                     item.SubItems.Add("");
                 }
-                item.SubItems.Add(netListing.CX1LxgR4xa.ToString());
-                Geometry2.MilPoint pt = netListing.p2YLqZmIyZ.GetCenter();
+                item.SubItems.Add(netListing.GraphicType.ToString());
+                Geometry2.MilPoint pt = netListing.Bounds.GetCenter();
                 // Positions are held in mils. With the setting on they are turned into
                 // millimetres: 1 mil is 0.0254 mm, so 1000 mil shows as 25.4.
                 if (Utilities.AppHelper.Selection.UseMillimeters())
@@ -138,14 +138,14 @@ namespace ResultsBrowser
 
         void UpdateCountLabel()
         {
-            countLabel.Text = Resources2.StringTable.Get(0x97A4) + this.listView.U0hY2waAAL.Count;
+            countLabel.Text = Resources2.StringTable.Get(0x97A4) + this.listView.Items.Count;
         }
 
         void DeselectMenuItem_Click(object a, EventArgs g)
         {
             foreach (int num in this.listView.SelectedIndices)
             {
-                ((Board.Primitive)this.listView.U0hY2waAAL[num].Tag).s3uLhbLR4b(false);
+                ((Board.Primitive)this.listView.Items[num].Tag).Deselect(false);
             }
             // The highlight may have belonged to an item that was just dropped. Raising Changed
             // lets the owner refresh, which rebuilds this list.
@@ -173,7 +173,7 @@ namespace ResultsBrowser
                 return;
             }
 
-            Board.Primitive w = (Board.Primitive)this.listView.U0hY2waAAL[this.listView.SelectedIndices[0]].Tag;
+            Board.Primitive w = (Board.Primitive)this.listView.Items[this.listView.SelectedIndices[0]].Tag;
 
             highlightBounds = w.GetBounds();
             // A zero-sized box, such as a point item or a straight track, would draw as nothing.
@@ -301,29 +301,29 @@ namespace ResultsBrowser
             // 
             // listView
             // 
-            this.listView.yOqcbyDsVd(true);
-            this.listView.bMrceggqOG(true);
-            this.listView.tUOc0K2Xup(true);
-            this.listView.GVFcK9ju14(true);
-            this.listView.z1Hc4qHQLo(true);
-            this.listView.kys6asdBUf(true);
-            this.listView.lUQ6zQNiKl(true);
-            this.listView.Hr2chQ6FVq(true);
+            this.listView.CanClearFilter = true;
+            this.listView.CanCopy = true;
+            this.listView.CanExcludeFilter = true;
+            this.listView.CanExport = true;
+            this.listView.CanIncludeFilter = true;
+            this.listView.CanPageSetup = true;
+            this.listView.CanPrint = true;
+            this.listView.CanPrintPreview = true;
             this.listView.ContextMenuStrip = this.contextMenu;
             this.listView.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.listView.mjlc6uJLqm = true;
-            this.listView.KuLcRalva9((System.Collections.ArrayList)resources.GetObject(Resources2.StringTable.Get(0x987E)));
+            this.listView.ShowFilterControls = true;
+            this.listView.Filters = ((System.Collections.ArrayList)resources.GetObject(Resources2.StringTable.Get(0x987E)));
             this.listView.FullRowSelect = true;
             this.listView.GridLines = true;
             this.listView.HideSelection = false;
-            this.listView.dvQcYSlSGZ = true;
-            this.listView.qpj6OtUE7T(Resources2.StringTable.Get(0x8C70));
+            this.listView.IgnoreCase = true;
+            this.listView.EmptyMessage = Resources2.StringTable.Get(0x8C70);
             this.listView.Location = new System.Drawing.Point(0, 0);
             this.listView.Name = Resources2.StringTable.Get(0x98CE);
-            this.listView.w8OciCBxA4 = System.Drawing.Color.WhiteSmoke;
-            this.listView.Ur5c3NQcjw = false;
+            this.listView.ShadeColor = System.Drawing.Color.WhiteSmoke;
+            this.listView.ShadeSortedColumn = false;
             this.listView.Size = new System.Drawing.Size(316, 398);
-            this.listView.ISyc8HsTv1 = true;
+            this.listView.SortAscending = true;
             this.listView.TabIndex = 1;
             this.listView.UseCompatibleStateImageBehavior = false;
             this.listView.View = System.Windows.Forms.View.Details;

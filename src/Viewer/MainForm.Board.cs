@@ -96,6 +96,7 @@ namespace Viewer
             edit.DropDownItems.Add("&Invert selection", null, (s, e) => Document.InvertSelection());
             edit.DropDownItems.Add("Select &area", null, (s, e) => Document.CycleSelectionAtPoint(lastClick));
             edit.DropDownItems.Add("A&ttributes", null, (s, e) => new ItemInspection.AttributeDialog(Cursor.Position).Show(this));
+            edit.DropDownItems.Add("Selection &list", null, (s, e) => ShowSelectionList());
 
             ToolStripMenuItem view = new ToolStripMenuItem("&View");
             view.DropDownItems.Add("Zoom &in", null, (s, e) => Document.ZoomIn(true));
@@ -132,6 +133,22 @@ namespace Viewer
             DrawingReport.ReportForm report = new DrawingReport.ReportForm();
             report.DisplayReport(ChosenLayer());
             report.Show(this);
+        }
+
+        /// <summary>The selected items in a list; the one picked in it is outlined on the board.</summary>
+        private void ShowSelectionList()
+        {
+            if (SelectionListForm != null && !SelectionListForm.IsDisposed)
+            {
+                SelectionListForm.Activate();
+                return;
+            }
+            ResultsBrowser.MainForm list = new ResultsBrowser.MainForm(Document.Selection);
+            SelectionListForm = list;
+            PaintOverlay += list.DrawHighlight;
+            list.FormClosed += (s, e) => PaintOverlay -= list.DrawHighlight;
+            list.Show(this);
+            list.Refresh();
         }
 
         /// <summary>The palettes; the shown layers take their colours again once it closes.</summary>
@@ -172,7 +189,8 @@ namespace Viewer
             foreach (Form dialog in OwnedForms)
             {
                 Dialogs.IDialogRefresher refresher = dialog as Dialogs.IDialogRefresher;
-                if (refresher != null)
+                // The board canvas refreshes the selection list itself.
+                if (refresher != null && dialog != SelectionListForm)
                     refresher.UpdateDlg();
             }
         }

@@ -25,11 +25,8 @@ namespace Viewer
         /// <summary>The short text of the one selected item, with the item in its Tag.</summary>
         public ToolStripStatusLabel SelectionInfoBox;
 
-        /// <summary>
-        /// The list of selected items while it is open. It is a ResultsBrowser.MainForm, which
-        /// comes into the build with the list views it is made of.
-        /// </summary>
-        public Form SelectionListForm;
+        /// <summary>The list of selected items while it is open.</summary>
+        public ResultsBrowser.MainForm SelectionListForm;
 
         /// <summary>True when the licence check found no activated licence.</summary>
         public bool IsUnregistered

@@ -162,6 +162,39 @@ namespace Viewer.Tests
         }
 
         [Fact]
+        public void TheSelectionListListsTheSelectedItemsFiltersAColumnAndSortsNumbersByValue()
+        {
+            using (new TestSettings())
+            using (var window = new MainForm(new string[0]))
+            {
+                window.Show();
+                var layer = LayerTests.NewLayer("top", window.Document.Layers);
+                for (int i = 0; i < 12; i++)
+                    AddPad(layer, 100 * i, 0);
+                layer.Label = window.Document.Layers.AddEntity("top", layer);
+                window.AddLayer(layer);
+                foreach (Board.Primitive pad in layer.Group.Selectables)
+                    pad.Select(false);
+
+                var browser = Open<ResultsBrowser.MainForm>(window, "&Edit", "Selection &list");
+                var rows = MainFormTests.AllControls(browser).OfType<Controls.ResultListView>().Single();
+                for (int wait = 0; wait < 100 && rows.Items.Count < 12; wait++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Assert.Equal(12, rows.Items.Count);
+
+                rows.SortByColumn(0, true);
+                Assert.Equal(new[] { "1", "2", "3" }, rows.Items.Cast<ListViewItem>().Take(3).Select(i => i.Text));
+
+                rows.SetColumnFilter(0, ">10");
+                Assert.Equal(new[] { "11", "12" }, rows.Items.Cast<ListViewItem>().Select(i => i.Text));
+                browser.Close();
+            }
+        }
+
+        [Fact]
         public void TheLayerReportGivesTheLayersSizeInTheUnitSetting()
         {
             using (new TestSettings())
