@@ -10,8 +10,6 @@ namespace NumericTextBoxes
 	public class NumericTextBox : TextBox {
 		public bool AllowDecimal;
 		public bool AllowNegative;
-		[System.Runtime.InteropServices.DllImport("kernel32", EntryPoint = "Beep")]
-		private static extern int Beep(int frequency, int duration);
 		
 		public NumericTextBox() {
 			AllowDecimal = true;
@@ -23,12 +21,12 @@ namespace NumericTextBoxes
 		private void NumericTextBox_KeyPress(object sender, KeyPressEventArgs e) {
 			if((!AllowDecimal && e.KeyChar == '.')) {
 				e.Handled = true;
-				Beep(500, 120);
+				System.Media.SystemSounds.Beep.Play();
 			}
 			else {
 				if((!AllowNegative && e.KeyChar == '-')) {
 					e.Handled = true;
-					Beep(500, 120);
+					System.Media.SystemSounds.Beep.Play();
 				}
 				else {
 					// Character 8 is backspace. Only single keys are filtered, so pasted text and
@@ -36,7 +34,7 @@ namespace NumericTextBoxes
 					if((e.KeyChar < '0' || e.KeyChar > '9')) {
 						if((e.KeyChar != 8 && e.KeyChar != '.' && e.KeyChar != '-')) {
 							e.Handled = true;
-							Beep(500, 120);
+							System.Media.SystemSounds.Beep.Play();
 						}
 					}
 				}
