@@ -362,6 +362,15 @@ namespace GerberViewerSettings
             return this.ReadBool("View", "SelectionDetail", true);
         }
 
+        /// <summary>
+        /// Where the update check asks for the newest version, its release notes and its package;
+        /// by default the addresses that the update checker holds.
+        /// </summary>
+        public string GetUpdateAddress(string name, string codeAddress)
+        {
+            return this.ReadString("Update", name, codeAddress);
+        }
+
         /// <summary>The colour dialog's choice between a clean and a draft background.</summary>
         public bool GetCleanBackground()
         {

@@ -15,6 +15,9 @@ namespace UpdateChecker
 	{
 		public UpdateCheckerForm()
 		{
+			UpdateCheckerForm.versionUrl = Utilities.AppHelper.Selection.GetUpdateAddress("VersionAddress", Resources2.StringTable.Get(34486));
+			UpdateCheckerForm.releaseNotesUrl = Utilities.AppHelper.Selection.GetUpdateAddress("NotesAddress", Resources2.StringTable.Get(34590));
+			UpdateCheckerForm.packageUrl = Utilities.AppHelper.Selection.GetUpdateAddress("PackageAddress", Resources2.StringTable.Get(34698));
 			this.checkRunning = true;
 			this.InitializeComponent();
 			try

@@ -9,6 +9,40 @@ namespace Viewer.Tests
 {
     public class UpdateTests
     {
+        /// <summary>The update check against the stand-in server serving the version text given; the form's title and notes after it.</summary>
+        private static bool CheckAgainst(string version, out string notes)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "viewer-test-server");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "version.txt"), version);
+            File.WriteAllText(Path.Combine(folder, "notes.rtf"), @"{\rtf1 Faster import\par}");
+            using (var settings = new TestSettings())
+            using (var server = new Stubs.UpdateServer(folder, 18765))
+            {
+                File.WriteAllText(settings.Path, "[Update]\nVersionAddress=" + server.Address + "version.txt\nNotesAddress=" + server.Address + "notes.rtf\n");
+                Utilities.AppHelper.Selection = new GerberViewerSettings.UserSettings(settings.Path);
+                using (var form = new UpdateChecker.UpdateCheckerForm())
+                {
+                    var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+                    for (int wait = 0; wait < 100 && (bool)typeof(UpdateChecker.UpdateCheckerForm).GetField("checkRunning", flags).GetValue(form); wait++)
+                        System.Threading.Thread.Sleep(50);
+                    ((System.Windows.Forms.Timer)typeof(UpdateChecker.UpdateCheckerForm).GetField("pollTimer", flags).GetValue(form)).Dispose();
+                    typeof(UpdateChecker.UpdateCheckerForm).GetMethod("UpdateCheckerForm_Load", flags).Invoke(form, new object[] { null, null });
+                    notes = ((System.Windows.Forms.RichTextBox)typeof(UpdateChecker.UpdateCheckerForm).GetField("releaseNotesTextBox", flags).GetValue(form)).Text;
+                    return (bool)typeof(UpdateChecker.UpdateCheckerForm).GetField("updateAvailable", flags).GetValue(form);
+                }
+            }
+        }
+
+        [Fact]
+        public void TheUpdateCheckFindsANewerVersionOnTheStandInServerWithItsNotesAndNoneForAnEqualOne()
+        {
+            string separator = Resources2.StringTable.Get(13600), notes;
+            Assert.True(CheckAgainst("2" + separator + "00", out notes));
+            Assert.Contains("Faster import", notes);
+            Assert.False(CheckAgainst("1" + separator + "00", out notes));
+        }
+
         [Fact]
         public void ThePackageUnpacksANestedFolderIntoTheTemporaryFolderAndSkipsAClimbingEntry()
         {
