@@ -245,7 +245,7 @@ namespace Activation
 				BasicHttpBinding basicHttpBinding = new BasicHttpBinding();
 				basicHttpBinding.Security.Mode = BasicHttpSecurityMode.Transport;
 				basicHttpBinding.Security.Transport.ClientCredentialType = HttpClientCredentialType.None;
-				EndpointAddress remoteAddress = new EndpointAddress(Resources2.StringTable.Get(51212));
+				EndpointAddress remoteAddress = new EndpointAddress(Utilities.AppHelper.Selection.GetActivationAddress(Resources2.StringTable.Get(51212)));
 				ChannelFactory<IActivationService> channelFactory;
 				IActivationService activationService = (channelFactory = new ChannelFactory<IActivationService>(basicHttpBinding, remoteAddress)).CreateChannel();
 				ActivateData activateData = new ActivateData();

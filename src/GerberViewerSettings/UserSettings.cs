@@ -371,6 +371,12 @@ namespace GerberViewerSettings
             return this.ReadString("Update", name, codeAddress);
         }
 
+        /// <summary>The activation service's address; by default the one that the activation form holds.</summary>
+        public string GetActivationAddress(string codeAddress)
+        {
+            return this.ReadString("Activation", "Address", codeAddress);
+        }
+
         /// <summary>The colour dialog's choice between a clean and a draft background.</summary>
         public bool GetCleanBackground()
         {
