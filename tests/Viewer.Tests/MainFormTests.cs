@@ -153,9 +153,14 @@ namespace Viewer.Tests
             {
                 Assert.Equal(0, GoldPixels(board.Window));
 
-                Utilities.AppHelper.Selection.ShowLineInfo = true;
-                board.Window.RefreshView(true, false);
+                var view = board.Window.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(m => m.Text == "&View");
+                view.DropDownItems.OfType<ToolStripMenuItem>().Single(m => m.Text == "Info &labels").PerformClick();
+                var options = board.Window.OwnedForms.OfType<Dialogs.Options.OptionsForm>().Single();
+                AllControls(options).OfType<CheckBox>().Single(c => c.Name == Resources2.StringTable.Get(41906)).Checked = true;
+
+                Assert.True(Utilities.AppHelper.Selection.ShowLineInfo);
                 Assert.True(GoldPixels(board.Window) > 0);
+                options.Close();
             }
         }
 
