@@ -115,7 +115,8 @@ namespace FilteredListView
                 int left = 0;
                 for (int i = 0; i < column; i++)
                     left += list.Columns[i].Width;
-                return new Rectangles.Bounds { Left = left, Top = 0, Right = left + list.Columns[column].Width, Bottom = list.Font.Height + 4 };
+                Size size = GetColumnSize(column);
+                return new Rectangles.Bounds { Left = left, Top = 0, Right = left + size.Width, Bottom = size.Height };
             }
         }
     }

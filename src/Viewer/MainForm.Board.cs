@@ -128,11 +128,20 @@ namespace Viewer
 
         private void ShowReport()
         {
-            if (ChosenLayer() == null)
+            App.Shapes.Shape layer = ChosenLayer();
+            if (layer == null)
                 return;
             DrawingReport.ReportForm report = new DrawingReport.ReportForm();
-            report.DisplayReport(ChosenLayer());
+            report.DisplayReport(layer);
             report.Show(this);
+        }
+
+        /// <summary>Shows a tool window whose overlay is drawn over the board while it is open.</summary>
+        private void ShowWithOverlay(Form tool, PaintHandler overlay)
+        {
+            PaintOverlay += overlay;
+            tool.FormClosed += (s, e) => PaintOverlay -= overlay;
+            tool.Show(this);
         }
 
         /// <summary>The selected items in a list; the one picked in it is outlined on the board.</summary>
@@ -145,9 +154,7 @@ namespace Viewer
             }
             ResultsBrowser.MainForm list = new ResultsBrowser.MainForm(Document.Selection);
             SelectionListForm = list;
-            PaintOverlay += list.DrawHighlight;
-            list.FormClosed += (s, e) => PaintOverlay -= list.DrawHighlight;
-            list.Show(this);
+            ShowWithOverlay(list, list.DrawHighlight);
             list.Refresh();
         }
 
@@ -170,9 +177,7 @@ namespace Viewer
         private void ShowMeasure()
         {
             PcbMeasurement.MeasureForm measure = new PcbMeasurement.MeasureForm(this);
-            PaintOverlay += measure.OnPaintOverlay;
-            measure.FormClosed += (s, e) => PaintOverlay -= measure.OnPaintOverlay;
-            measure.Show(this);
+            ShowWithOverlay(measure, measure.OnPaintOverlay);
         }
 
         /// <summary>Places the image layer chosen in the list.</summary>
