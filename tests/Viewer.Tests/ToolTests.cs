@@ -29,11 +29,20 @@ namespace Viewer.Tests
             return window.OwnedForms.OfType<T>().Last();
         }
 
-        private static void AddPad(App.Shapes.Shape layer, double x, double y)
+        /// <summary>Shows a layer "top" of 20 mil pads on the x axis, 100 mil apart from the origin.</summary>
+        private static Board.Primitive[] ShowPads(MainForm window, int count)
         {
-            var pad = new Cad.PadSymbols.PadSymbol { Layer = layer.Group, ApertureIndex = 10, PadDiameter = 20, Location = new MilPoint(x, y) };
-            pad.RecalculateLocation();
-            layer.Group.Selectables.Add(pad);
+            var layer = LayerTests.NewLayer("top", window.Document.Layers);
+            for (int i = 0; i < count; i++)
+            {
+                var pad = new Cad.PadSymbols.PadSymbol { Layer = layer.Group, ApertureIndex = 10, PadDiameter = 20, Location = new MilPoint(100 * i, 0) };
+                pad.RecalculateLocation();
+                layer.Group.Selectables.Add(pad);
+            }
+            layer.UpdateGroupBounds();
+            layer.Label = window.Document.Layers.AddEntity("top", layer);
+            window.AddLayer(layer);
+            return layer.Group.Selectables.Cast<Board.Primitive>().ToArray();
         }
 
         private static double Number(string text)
@@ -70,12 +79,7 @@ namespace Viewer.Tests
             using (var window = new MainForm(new string[0]))
             {
                 window.Show();
-                var layer = LayerTests.NewLayer("top", window.Document.Layers);
-                AddPad(layer, 0, 0);
-                AddPad(layer, 100, 0);
-                layer.UpdateGroupBounds();
-                layer.Label = window.Document.Layers.AddEntity("top", layer);
-                window.AddLayer(layer);
+                ShowPads(window, 2);
                 FixView(window);
                 var measure = Open<PcbMeasurement.MeasureForm>(window, "&Tools", "&Measure");
                 measure.nowMeasureState = GerberLanlerix.Dialogs.MeasureType.Object;
@@ -121,15 +125,9 @@ namespace Viewer.Tests
             using (var window = new MainForm(new string[0]))
             {
                 window.Show();
-                var layer = LayerTests.NewLayer("top", window.Document.Layers);
-                AddPad(layer, 0, 0);
-                AddPad(layer, 100, 0);
-                AddPad(layer, 200, 0);
-                var pads = layer.Group.Selectables.Cast<Board.Primitive>().ToArray();
+                var pads = ShowPads(window, 3);
                 pads[0].ToolNumber = pads[1].ToolNumber = 10;
                 pads[2].ToolNumber = 11;
-                layer.Label = window.Document.Layers.AddEntity("top", layer);
-                window.AddLayer(layer);
                 pads[0].Select(true);
 
                 var dialog = Open<ItemInspection.AttributeDialog>(window, "&Edit", "A&ttributes");
@@ -168,12 +166,7 @@ namespace Viewer.Tests
             using (var window = new MainForm(new string[0]))
             {
                 window.Show();
-                var layer = LayerTests.NewLayer("top", window.Document.Layers);
-                for (int i = 0; i < 12; i++)
-                    AddPad(layer, 100 * i, 0);
-                layer.Label = window.Document.Layers.AddEntity("top", layer);
-                window.AddLayer(layer);
-                foreach (Board.Primitive pad in layer.Group.Selectables)
+                foreach (Board.Primitive pad in ShowPads(window, 12))
                     pad.Select(false);
 
                 var browser = Open<ResultsBrowser.MainForm>(window, "&Edit", "Selection &list");
