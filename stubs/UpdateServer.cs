@@ -35,8 +35,9 @@ namespace Stubs
                 {
                     context = listener.GetContext();
                 }
-                catch (HttpListenerException)
+                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is InvalidOperationException)
                 {
+                    // Dispose closed the listener while it waited.
                     return;
                 }
                 string path = Path.Combine(folder, Path.GetFileName(context.Request.Url.AbsolutePath));
