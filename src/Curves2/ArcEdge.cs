@@ -69,7 +69,12 @@ namespace Curves2
 
         private MilPoint PointAtSweep(double sweep)
         {
-            double angle = GeometryMath.AngleOfLine(Start, Center) + (IsClockwise ? -sweep : sweep);
+            return PointAtAngle(GeometryMath.AngleOfLine(Start, Center) + (IsClockwise ? -sweep : sweep));
+        }
+
+        /// <summary>The point of the arc's circle at the angle.</summary>
+        private MilPoint PointAtAngle(double angle)
+        {
             MilPoint offset = GeometryMath.PolarPoint(Radius, angle);
             return new MilPoint(Center.X + offset.X, Center.Y + offset.Y);
         }
@@ -99,8 +104,7 @@ namespace Curves2
             RectangleD bounds = GeometryMath.RectangleFromPoints(Start.X, Start.Y, End.X, End.Y);
             for (int angle = 0; angle < 360; angle += 90)
             {
-                MilPoint offset = GeometryMath.PolarPoint(Radius, angle);
-                MilPoint point = new MilPoint(Center.X + offset.X, Center.Y + offset.Y);
+                MilPoint point = PointAtAngle(angle);
                 if (SweepTo(point) < Sweep())
                 {
                     bounds = RectangleD.Union(bounds, GeometryMath.RectangleFromPoints(point.X, point.Y, point.X, point.Y));
@@ -162,13 +166,7 @@ namespace Curves2
         public override void Transform(AffineTransform xform, ref ShapePath o)
         {
             ArcEdge moved = (ArcEdge)TransformNoRotate(xform);
-            ArrayList pieces = new ArrayList();
-            CreateArc(moved.Start, moved.End, moved.Center, moved.Radius, moved.IsClockwise, pieces);
-            if (!moved.IsClockwise)
-            {
-                pieces.Reverse();
-            }
-            o.Edges.AddRange(pieces);
+            o.AddArc(moved.Start, moved.End, moved.Center, moved.Radius, moved.IsClockwise);
         }
 
         /// <summary>The transformed arc; a mirroring transform turns its direction round.</summary>
@@ -358,11 +356,11 @@ namespace Curves2
             SortedList cuts = new SortedList();
             foreach (int angle in new int[] { 90, 270 })
             {
-                MilPoint offset = GeometryMath.PolarPoint(r, angle);
-                MilPoint point = new MilPoint(c.X + offset.X, c.Y + offset.Y);
-                if (!cuts.ContainsKey(whole.SweepTo(point)))
+                MilPoint point = whole.PointAtAngle(angle);
+                double sweep = whole.SweepTo(point);
+                if (!cuts.ContainsKey(sweep))
                 {
-                    cuts.Add(whole.SweepTo(point), point);
+                    cuts.Add(sweep, point);
                 }
             }
             ArrayList pieces = new ArrayList();

@@ -199,11 +199,9 @@ namespace Equality
         /// <summary>The bounds of the rectangle turned by the angle about the origin.</summary>
         public static RectangleD RotateRect(RectangleD rect, double angle)
         {
-            MilPoint a = Rotate(new MilPoint(rect.Left, rect.Top), angle);
-            MilPoint b = Rotate(new MilPoint(rect.Right, rect.Top), angle);
-            MilPoint c = Rotate(new MilPoint(rect.Right, rect.Bottom), angle);
-            MilPoint d = Rotate(new MilPoint(rect.Left, rect.Bottom), angle);
-            return BoundsFromExtents(Math.Max(Math.Max(a.X, b.X), Math.Max(c.X, d.X)), Math.Max(Math.Max(a.Y, b.Y), Math.Max(c.Y, d.Y)), Math.Min(Math.Min(a.X, b.X), Math.Min(c.X, d.X)), Math.Min(Math.Min(a.Y, b.Y), Math.Min(c.Y, d.Y)));
+            Geometry.Transforms.AffineTransform rotation = new Geometry.Transforms.AffineTransform();
+            rotation.Rotate(angle);
+            return rotation.TransformBounds(rect);
         }
 
         /// <summary>Mirrors the rectangle across the Y axis, as MirrorPointX does a point.</summary>
