@@ -322,10 +322,6 @@ namespace GerberViewerSettings
             }
         }
 
-        /// <summary>
-        /// The licence codes: the full code that activation stores, and the dated code of a test or
-        /// non-commercial licence. Empty when none is stored.
-        /// </summary>
         /// <summary>Sizes and positions are shown in millimetres rather than inches.</summary>
         public bool UseMillimeters()
         {
@@ -388,6 +384,10 @@ namespace GerberViewerSettings
             this.WriteBool("View", "CleanBackground", value);
         }
 
+        /// <summary>
+        /// The licence codes: the full code that activation stores, and the dated code of a test or
+        /// non-commercial licence. Empty when none is stored.
+        /// </summary>
         public string GetFullLicenceCode()
         {
             return this.ReadString("Licence", "FullCode", "");
