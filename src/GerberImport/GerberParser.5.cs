@@ -427,9 +427,9 @@ namespace GerberImport
 		{
 			text = text.Replace("*", "");
 			text = text.Replace("%", "");
-			// Only a text ending in "USUALLYMM" selects millimetres. Every other unit string,
-			// including an empty one, falls back to inches.
-			if (text.EndsWith("USUALLYMM"))
+			// Only a text ending in "MM" selects millimetres. Every other unit string, including
+			// an empty one, falls back to inches.
+			if (text.EndsWith("MM"))
 			{
 				Options.Units = InputFilter.unit_t.MM;
 				return;

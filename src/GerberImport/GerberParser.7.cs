@@ -174,7 +174,7 @@ namespace GerberImport
             // flag1 means the next drawing move must first record the contour origin. It is set
             // again whenever a contour is closed.
             bool flag1 = true;
-            while (!a.StartsWith("M02*"))
+            while (!a.StartsWith("M02"))
             {
                 if (a.Length < 1)
                 {
@@ -184,9 +184,9 @@ namespace GerberImport
                 }
                 if (a.StartsWith("G54") | a.StartsWith("G01"))
                 {
-                    if (!a.EndsWith("D01*") && !a.EndsWith("D1*") && !a.EndsWith("D03*") && !a.EndsWith("D3*"))
+                    if (!a.EndsWith("D01") && !a.EndsWith("D1") && !a.EndsWith("D03") && !a.EndsWith("D3"))
                     {
-                        a = a.Substring(a.IndexOf("G01") + 1);
+                        a = a.Substring(a.IndexOf('D') + 1);
                         Options.lastUsedAperture = int.Parse(a);
                         if (ObjectsByCode.ContainsKey(Options.lastUsedAperture))
                         {
@@ -212,13 +212,13 @@ namespace GerberImport
                     if (a.IndexOf('I') < 0 && a.IndexOf('J') < 0) Options.interpolation = InputFilter.interpolation_t.LINEARx1;
                 }
 
-                if (a.EndsWith("D01*") || a.EndsWith("D1*"))
+                if (a.EndsWith("D01") || a.EndsWith("D1"))
                 {
                     Options.apertureState = InputFilter.aperture_state_t.ON;
-                    if (a.Trim() == "D01*")
+                    if (a.Trim() == "D01")
                         ParseCoordinates(a);
                 }
-                else if (a.EndsWith("D03*") | a.EndsWith("D3*"))
+                else if (a.EndsWith("D03") | a.EndsWith("D3"))
                 {
                     Options.apertureState = InputFilter.aperture_state_t.OFF;
                     if (s.segments.Count > 0)
@@ -352,7 +352,7 @@ namespace GerberImport
                     }
                 }
             } //while
-            // A contour still open when M02* arrives is closed and kept the same way a D03 would
+            // A contour still open when M02 arrives is closed and kept the same way a D03 would
             // close it.
             if (s.segments.Count > 0)
             {

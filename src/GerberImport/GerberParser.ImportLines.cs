@@ -27,6 +27,7 @@ namespace GerberImport
             // means no aperture is selected yet.
             Options.armFP = true; Options.armFL = true;
             Options.scale = 1; Options.deltaScale = 1;
+            Options.ScaleX = 1; Options.ScaleY = 1;
             Options.midX = 0; Options.midY = 0;
             Options.compactExp = false; Options.absoluteConv = false;
             Options.exponent = 0; Options.modifier = 1;

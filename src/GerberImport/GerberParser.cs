@@ -198,19 +198,19 @@ namespace GerberImport
                 {
                     if (obj is ArcShape)
                     {
-                        trackCount++;
+                        arcCount++;
                     }
                     else if (obj is SchematicLine)
                     {
-                        padCount++;
+                        trackCount++;
                     }
                     else if (obj is SurfaceShape)
                     {
-                        arcCount++;
+                        macroPadCount++;
                     }
                     else if (obj is PadSymbol)
                     {
-                        macroPadCount++;
+                        padCount++;
                     }
                 }
                 Log.AppendLine("Track (+8/+D1) :  " + trackCount.ToString());
@@ -300,19 +300,19 @@ namespace GerberImport
                 {
                     if (obj is ArcShape)
                     {
-                        trackCount++;
+                        arcCount++;
                     }
                     else if (obj is SchematicLine)
                     {
-                        padCount++;
+                        trackCount++;
                     }
                     else if (obj is SurfaceShape)
                     {
-                        arcCount++;
+                        macroPadCount++;
                     }
                     else if (obj is PadSymbol)
                     {
-                        macroPadCount++;
+                        padCount++;
                     }
                 }
                 Log.AppendLine("Track (+8/+D1) :  " + trackCount.ToString());
@@ -377,14 +377,14 @@ namespace GerberImport
 
                             if (line.Contains("M02"))
                             {
-                                // Each chunk ends two characters into the matched "M02", and the
-                                // remainder keeps everything after that point.
+                                // Each chunk ends with the matched "M02", and the remainder
+                                // keeps everything after it.
                                 while (line.Contains("M02"))
                                 {
                                     int mPos = line.IndexOf("M02");
-                                    var chunk = line.Substring(0, mPos + 2);
+                                    var chunk = line.Substring(0, mPos + 3);
                                     lines.Add(chunk);
-                                    line = line.Remove(0, mPos + 2);
+                                    line = line.Remove(0, mPos + 3);
                                 }
 
                             }
@@ -396,8 +396,7 @@ namespace GerberImport
                             var tempLines = new ArrayList();
                             // Splits a line at its first "D01*" and repeats the whole pass until a
                             // pass changes nothing. This is needed because one pass splits each
-                            // line only once. Ordinary lines are cut one character into the match,
-                            // and lines starting with '%' are cut two characters in.
+                            // line only once. Each piece ends after its "D01*".
                             do
                             {
                                 done = false;
@@ -408,9 +407,9 @@ namespace GerberImport
                                         ((string) l).IndexOf("D01*") != ((string) l).LastIndexOf("D01*"))
                                     {
                                         int pos = ((string) l).IndexOf("D01*");
-                                        var chunk = ((string) l).Substring(0, pos + 1);
+                                        var chunk = ((string) l).Substring(0, pos + 4);
                                         tempLines.Add(chunk);
-                                        tempLines.Add(((string) l).Remove(0, pos + 1));
+                                        tempLines.Add(((string) l).Remove(0, pos + 4));
                                         done = true;
                                         continue;
                                     }
@@ -418,9 +417,9 @@ namespace GerberImport
                                         ((string) l).IndexOf("D01*") > 0)
                                     {
                                         int pos = ((string) l).IndexOf("D01*");
-                                        var chunk = ((string) l).Substring(0, pos + 1);
+                                        var chunk = ((string) l).Substring(0, pos + 4);
                                         tempLines.Add(chunk);
-                                        tempLines.Add(((string) l).Remove(0, pos + 1));
+                                        tempLines.Add(((string) l).Remove(0, pos + 4));
                                         done = true;
                                         continue;
                                     }
@@ -428,9 +427,9 @@ namespace GerberImport
                                         ((string) l).IndexOf("D01*") > 0)
                                     {
                                         int pos = ((string) l).IndexOf("D01*");
-                                        var chunk = ((string) l).Substring(0, pos + 2);
+                                        var chunk = ((string) l).Substring(0, pos + 4);
                                         tempLines.Add(chunk);
-                                        tempLines.Add(((string) l).Remove(0, pos + 2));
+                                        tempLines.Add(((string) l).Remove(0, pos + 4));
                                         done = true;
                                         continue;
                                     }
@@ -444,9 +443,9 @@ namespace GerberImport
                                         while (newLine.StartsWith("%") && newLine.Contains("D01*"))
                                         {
                                             var pos = newLine.IndexOf("D01*");
-                                            var chunk = newLine.Substring(0, pos + 2);
+                                            var chunk = newLine.Substring(0, pos + 4);
                                             tempLines.Add(chunk);
-                                            newLine = newLine.Remove(0, pos + 2);
+                                            newLine = newLine.Remove(0, pos + 4);
                                         }
                                         if (newLine.Length > 0)
                                             tempLines.Add(newLine);
@@ -585,13 +584,13 @@ namespace GerberImport
                 // decimal point whatever the machine locale.
                 string apDef = TakeToken(ref currentLine, 'B');
 
-                Options.ScaleX = double.Parse(TakeToken(ref currentLine, '*'),
+                Options.ScaleY = double.Parse(TakeToken(ref currentLine, '*'),
                                                            AppHelper.NumberFormat);
 
                 TakeToken(ref apDef, 'A');
 
 
-                Options._formatFactorA = double.Parse(apDef, AppHelper.NumberFormat);
+                Options.ScaleX = double.Parse(apDef, AppHelper.NumberFormat);
 
                 return true;
             }

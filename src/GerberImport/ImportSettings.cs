@@ -42,7 +42,6 @@ namespace GerberImport
         /// <summary>True while the level polarity is dark.</summary>
         public bool _currentObjectPolarProperty;
         public bool _isImageNegative;
-        public double _formatFactorA;
         public double _imageRotAngle;
         public int _imagePolar;
 

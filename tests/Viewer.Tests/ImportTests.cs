@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Text;
 using CamFileFormats;
@@ -33,6 +34,97 @@ namespace Viewer.Tests
                 Assert.Equal(30, apertures.Find(11).Bounds.Height, 6);
                 Assert.False(parser.IsLoaded);
                 Assert.EndsWith("No data found", parser.Log.ToString().TrimEnd());
+            }
+        }
+
+        // Gerber files that carry the stand-in table's texts where the reader compares with
+        // StringTable.Get(N), so that the literal code after those comparisons is reached.
+        const string GerberHeader = "#16740 #17718 #17740 #17806*\n%FSLAX24Y24*%\n%MOIN*%\n%ADD1673410C,0.010*%\n%ADD1673411R,0.020X0.030*%\n%LPD*%\n#1673410*\n";
+        const string TrackLines = "#14464Y0#14470#17052*\n#14464Y10000#14470#17034*\n";
+
+        static App.Shapes.Shape LoadGerber(MainForm window, string text, out string log)
+        {
+            var file = new CamFileLoader("top.gbr", Encoding.ASCII.GetBytes(text));
+            Assert.Equal(InputFilter.FormatTypes.Gerber274x, file.Settings.Format);
+            var builder = new StringBuilder();
+            App.Shapes.Shape layer = window.Document.LoadFile(file, ref builder);
+            log = builder.ToString();
+            return layer;
+        }
+
+        [Fact]
+        public void AGerberFileGivesItsTrackAndFlashAtTheirCoordinatesAndCountsEachUnderItsLabel()
+        {
+            using (new TestSettings())
+            using (var window = new MainForm(new string[0]))
+            {
+                string log;
+                var layer = LoadGerber(window, GerberHeader + TrackLines + "#1673411*\n#14464Y20000#14470#17070*\nM02*\n", out log);
+
+                var track = layer.Group.Selectables.OfType<App.Schematic.Graphics.SchematicLine>().Single();
+                Assert.Equal(new[] { 1446.4, 0, 1446.4, 1000 }, new[] { track.StartPoint.X, track.StartPoint.Y, track.EndPoint.X, track.EndPoint.Y }.Select(v => Math.Round(v, 6)));
+                Assert.Equal(10, track.Bounds.Width, 6);
+                var flash = layer.Group.Selectables.OfType<Cad.PadSymbols.PadSymbol>().Single();
+                Assert.Equal(new[] { 1446.4, 2000 }, new[] { flash.Location.X, flash.Location.Y }.Select(v => Math.Round(v, 6)));
+                Assert.Equal(20, flash.Bounds.Width, 6);
+                Assert.Equal(30, flash.Bounds.Height, 6);
+                Assert.Contains("Track (+8/+D1) :  1\n", log.Replace("\r", ""));
+                Assert.Contains("Arc (+D2):  0\n", log.Replace("\r", ""));
+                Assert.Contains("Pad (+D3): 1\n", log.Replace("\r", ""));
+                Assert.Contains("Macro Pad:0\n", log.Replace("\r", ""));
+            }
+        }
+
+        [Fact]
+        public void AMillimetreFileGivesItsApertureAndCoordinatesInMil()
+        {
+            using (new TestSettings())
+            using (var window = new MainForm(new string[0]))
+            {
+                string log;
+                var layer = LoadGerber(window, GerberHeader.Replace("%MOIN*%", "%MOMM*%").Replace("C,0.010", "C,0.254") + TrackLines + "M02*\n", out log);
+
+                var track = layer.Group.Selectables.OfType<App.Schematic.Graphics.SchematicLine>().Single();
+                Assert.Equal(10, layer.Group.Observer.GetSymbolDiameter(1673410), 4);
+                Assert.Equal(1446.4 / 25.4, track.EndPoint.X, 4);
+                Assert.Equal(1000 / 25.4, track.EndPoint.Y, 4);
+            }
+        }
+
+        [Fact]
+        public void ARegionAfterATrackGivesOneLayerWithTheTrackAndTheRegionThroughItsPoints()
+        {
+            using (new TestSettings())
+            using (var window = new MainForm(new string[0]))
+            {
+                string log;
+                var layer = LoadGerber(window, GerberHeader + TrackLines + "#16810*\nG54D1673410*\nG55#14464Y0#14470*\nG55#14464Y10000#14470*\nG55#14464\n0Y10000#14470*\nG37*\nM02*\n", out log);
+
+                Assert.NotNull(layer);
+                Assert.Single(layer.Group.Selectables.OfType<App.Schematic.Graphics.SchematicLine>());
+                var region = layer.Group.Selectables.OfType<CadGeometry.SurfaceShape>().Single();
+                var points = ((App.Geometry.SegmentedCurve) region.Contours[0]).segments.Cast<App.Schematic.Graphics.SchematicLine>().Select(l => FormattableString.Invariant($"{Math.Round(l.StartPoint.X, 6)},{Math.Round(l.StartPoint.Y, 6)}")).ToList();
+                Assert.Contains("1446.4,0", points);
+                Assert.Contains("1446.4,1000", points);
+                Assert.Contains("14464,1000", points);
+            }
+        }
+
+        [Fact]
+        public void SeveralCommandsOnOneLineGiveTheSameAsThoseCommandsOnSeparateLines()
+        {
+            using (new TestSettings())
+            using (var window = new MainForm(new string[0]))
+            {
+                string[] commands = { "#14464Y0#14470#17052*", "#14464Y10000#14470#17034*", "#14464Y20000#14470D01*", "#14464Y30000#14470D01*" };
+                string separateLog, oneLineLog;
+                var separate = LoadGerber(window, GerberHeader + string.Join("\n", commands) + "\nM02*\n", out separateLog);
+                var oneLine = LoadGerber(window, GerberHeader + string.Join("", commands) + "\nM02*\n", out oneLineLog);
+
+                Assert.Equal(separateLog, oneLineLog);
+                Assert.Equal(3, oneLine.Group.Selectables.Count);
+                Assert.Equal(separate.Group.Selectables.OfType<App.Schematic.Graphics.SchematicLine>().Select(l => l.EndPoint),
+                             oneLine.Group.Selectables.OfType<App.Schematic.Graphics.SchematicLine>().Select(l => l.EndPoint));
             }
         }
 
