@@ -202,10 +202,13 @@ namespace Viewer
 
         /// <summary>
         /// The board canvas's redraw handler: renders the board and the overview again as asked,
-        /// then repaints the panels, which draws the tool windows' overlays on top.
+        /// then repaints the panels, which draws the tool windows' overlays on top. A board redraw
+        /// takes the extents from the layers again, as a tool window may have moved one.
         /// </summary>
         public void RefreshView(bool needCadRedraw, bool needPreviewRedraw)
         {
+            if (needCadRedraw)
+                Document.Layers.RecalculateExtents();
             Document.DrawOverlay = AppHelper.Selection.ShowLineInfo || AppHelper.Selection.ShowPadInfo || AppHelper.Selection.ShowSurfaceInfo;
             if (needCadRedraw || boardImage == null)
             {
@@ -321,7 +324,6 @@ namespace Viewer
                     return;
                 string name = (string)layerList.SelectedItem;
                 action(name);
-                Document.Layers.RecalculateExtents();
                 ShowLayerNames(name);
             };
             return button;
@@ -417,13 +419,14 @@ namespace Viewer
             {
                 StartParameterEnum option;
                 double value;
-                if ((arg.StartsWith("-") || arg.StartsWith("/")) && Enum.TryParse(arg.Substring(1), true, out option) && Enum.IsDefined(typeof(StartParameterEnum), option))
-                {
-                    options.Add(new StartContext(option));
-                }
-                else if (options.Count > 0 && double.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+                // A number after an option is its value, even one that names an option ("-2").
+                if (options.Count > 0 && double.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
                 {
                     options[options.Count - 1].Items.Add(value);
+                }
+                else if ((arg.StartsWith("-") || arg.StartsWith("/")) && Enum.TryParse(arg.Substring(1), true, out option) && Enum.IsDefined(typeof(StartParameterEnum), option))
+                {
+                    options.Add(new StartContext(option));
                 }
                 else if (File.Exists(arg))
                 {

@@ -79,12 +79,15 @@ namespace Viewer
             return page;
         }
 
-        /// <summary>Tools→Screenshot: a region of the screen dragged out in CropForm goes to the clipboard.</summary>
+        /// <summary>
+        /// Tools→Screenshot: a region of the screen dragged out in CropForm goes to the clipboard,
+        /// as a copy, since the form disposes its image and Mono's clipboard reads it only when asked.
+        /// </summary>
         private void TakeScreenshot()
         {
             using (Bitmap screen = ScreenCapture.ScreenGrabber.CaptureScreen())
             using (Screenshot.CropForm crop = new Screenshot.CropForm(screen))
-                Clipboard.SetImage(crop.CapturedImage());
+                Clipboard.SetImage(new Bitmap(crop.CapturedImage()));
         }
     }
 }

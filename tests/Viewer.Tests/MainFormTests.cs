@@ -227,15 +227,16 @@ namespace Viewer.Tests
         }
 
         [Fact]
-        public void MirrorXOnTheCommandLineMirrorsTheLoadedLayer()
+        public void MirrorXAndAnOffsetOfNegativeNumbersOnTheCommandLineMirrorAndMoveTheLoadedLayer()
         {
             using (new TestSettings())
-            using (var window = new MainForm(new[] { "-MirrorX", RedImage() }))
+            using (var window = new MainForm(new[] { "-MirrorX", "-Offset", "-100", "-2", RedImage() }))
             {
                 var bounds = window.Document.Layers.FindEntity("viewer-test-image").GetBounds();
 
-                Assert.Equal(-1000, bounds.Left, 1);
-                Assert.Equal(0, bounds.Right, 1);
+                Assert.Equal(-1100, bounds.Left, 1);
+                Assert.Equal(-100, bounds.Right, 1);
+                Assert.Equal(-2, bounds.Top, 1);
             }
         }
 

@@ -78,25 +78,43 @@ namespace Viewer.Tests
             }
         }
 
+        /// <summary>Drags from (10,10) to (60,40) on the next crop window that opens.</summary>
+        private static Timer DragOnTheCropWindow()
+        {
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                var crop = Application.OpenForms.OfType<Screenshot.CropForm>().FirstOrDefault();
+                if (crop == null)
+                    return;
+                timer.Stop();
+                foreach (var step in new[] { Tuple.Create("OnMouseDown", 10, 10), Tuple.Create("OnMouseMove", 60, 40), Tuple.Create("OnMouseUp", 60, 40) })
+                    typeof(Screenshot.CropForm).GetMethod(step.Item1, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(crop, new object[] { new MouseEventArgs(MouseButtons.Left, 1, step.Item2, step.Item3, 0) });
+            };
+            timer.Start();
+            return timer;
+        }
+
         [Fact]
         public void TheCropWindowReturnsTheDraggedRegion()
         {
             using (var source = new Bitmap(200, 100))
+            using (DragOnTheCropWindow())
+            using (var crop = new Screenshot.CropForm(source))
+                Assert.Equal(new Size(50, 30), crop.CapturedImage().Size);
+        }
+
+        [Fact]
+        public void AScreenshotLeavesTheDraggedRegionOnTheClipboardAfterItsWindowCloses()
+        {
+            using (new TestSettings())
+            using (var window = new MainForm(new string[0]))
+            using (DragOnTheCropWindow())
             {
-                var timer = new Timer { Interval = 200 };
-                timer.Tick += (s, e) =>
-                {
-                    var crop = Application.OpenForms.OfType<Screenshot.CropForm>().FirstOrDefault();
-                    if (crop == null)
-                        return;
-                    timer.Stop();
-                    foreach (var step in new[] { Tuple.Create("OnMouseDown", 10, 10), Tuple.Create("OnMouseMove", 60, 40), Tuple.Create("OnMouseUp", 60, 40) })
-                        typeof(Screenshot.CropForm).GetMethod(step.Item1, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(crop, new object[] { new MouseEventArgs(MouseButtons.Left, 1, step.Item2, step.Item3, 0) });
-                };
-                timer.Start();
-                using (var crop = new Screenshot.CropForm(source))
-                    Assert.Equal(new Size(50, 30), crop.CapturedImage().Size);
-                timer.Dispose();
+                window.MainMenuStrip.Items.OfType<ToolStripMenuItem>().Single(m => m.Text == "&Tools").DropDownItems.OfType<ToolStripMenuItem>().Single(m => m.Text == "&Screenshot").PerformClick();
+
+                // Mono's clipboard reads the image only now; GetImage gives null within one process.
+                Assert.True(Clipboard.ContainsImage());
             }
         }
 

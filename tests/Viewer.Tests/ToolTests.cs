@@ -119,6 +119,21 @@ namespace Viewer.Tests
         }
 
         [Fact]
+        public void AfterTheCalibrationWindowMirrorsAnImageTheDocumentsExtentsAreTheMirroredImages()
+        {
+            using (new TestSettings())
+            using (var window = new MainForm(new[] { MainFormTests.RedImage() }))
+            {
+                var calibration = Open<CalibrationTools.CalibrationForm>(window, "&Tools", "&Calibrate image");
+                ((Button)typeof(CalibrationTools.CalibrationForm).GetField("mirrorHorizontalButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(calibration)).PerformClick();
+
+                Assert.Equal(-1000, window.Document.Layers.GetExtents().Left, 1);
+                Assert.Equal(calibration.document.GetBounds(), window.Document.Layers.GetExtents());
+                calibration.Close();
+            }
+        }
+
+        [Fact]
         public void AttributesListASelectedPadAndItsDCodeRowSelectsTheLayersItemsWithThatCode()
         {
             using (new TestSettings())
