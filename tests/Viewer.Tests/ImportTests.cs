@@ -68,10 +68,11 @@ namespace Viewer.Tests
                 Assert.Equal(new[] { 1446.4, 2000 }, new[] { flash.Location.X, flash.Location.Y }.Select(v => Math.Round(v, 6)));
                 Assert.Equal(20, flash.Bounds.Width, 6);
                 Assert.Equal(30, flash.Bounds.Height, 6);
-                Assert.Contains("Track (+8/+D1) :  1\n", log.Replace("\r", ""));
-                Assert.Contains("Arc (+D2):  0\n", log.Replace("\r", ""));
-                Assert.Contains("Pad (+D3): 1\n", log.Replace("\r", ""));
-                Assert.Contains("Macro Pad:0\n", log.Replace("\r", ""));
+                string summary = log.Replace("\r", "");
+                Assert.Contains("Track (+8/+D1) :  1\n", summary);
+                Assert.Contains("Arc (+D2):  0\n", summary);
+                Assert.Contains("Pad (+D3): 1\n", summary);
+                Assert.Contains("Macro Pad:0\n", summary);
             }
         }
 
