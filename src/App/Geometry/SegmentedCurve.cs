@@ -68,8 +68,8 @@ namespace App.Geometry
                         if (segment != null)
                         {
                             // The new line is the previous line traced backwards, so the two
-                            // cancel. The previous line is removed, and the chain ends are taken
-                            // from the neighbouring piece that remains.
+                            // cancel. The previous line is removed, and the chain end it held is
+                            // taken from the neighbouring piece that remains.
                             if (segment.StartPoint == prim.End && segment.EndPoint == prim.Start)
                             {
                                 int i = segments.IndexOf(segment);
@@ -84,12 +84,10 @@ namespace App.Geometry
                                         if (dd is ArcShape)
                                         {
                                             ab = ((ArcShape)dd).StartPoint;
-                                            af = ((ArcShape)dd).EndPoint;
                                         }
                                         if (dd is SchematicLine)
                                         {
                                             ab = ((SchematicLine)dd).StartPoint;
-                                            af = ((SchematicLine)dd).EndPoint;
                                         }
                                     }
                                     else
@@ -106,12 +104,10 @@ namespace App.Geometry
 
                                     if (dd is ArcShape)
                                     {
-                                        ab = ((ArcShape)dd).StartPoint;
                                         af = ((ArcShape)dd).EndPoint;
                                     }
                                     if (dd is SchematicLine)
                                     {
-                                        ab = ((SchematicLine)dd).StartPoint;
                                         af = ((SchematicLine)dd).EndPoint;
                                     }
                                 }
@@ -145,23 +141,25 @@ namespace App.Geometry
                                     // Vectors are colinear
                                     new_profile = false;
                                     // A collinear line only extends the current line when it
-                                    // touches one of the chain's open ends. Otherwise it falls
+                                    // touches a chain end that this line holds. Otherwise it falls
                                     // through and becomes a new piece.
-                                    if (ab == prim.End)
+                                    if (ab == prim.End && segments[0] == segment)
                                         segment.StartPoint = prim.Start;
-                                    else if (af == prim.Start)
+                                    else if (af == prim.Start && segments[segments.Count - 1] == segment)
                                         segment.EndPoint = prim.End;
-                                    else if (af == prim.End)
+                                    else if (af == prim.End && segments[segments.Count - 1] == segment)
                                         segment.EndPoint = prim.Start;
-                                    else if (ab == prim.Start)
+                                    else if (ab == prim.Start && segments[0] == segment)
                                         segment.StartPoint = prim.End;
                                     else
                                         new_profile = true;
 
                                     if (!new_profile)
                                     {
-                                        ab = segment.StartPoint;
-                                        af = segment.EndPoint;
+                                        if (segments[0] == segment)
+                                            ab = segment.StartPoint;
+                                        if (segments[segments.Count - 1] == segment)
+                                            af = segment.EndPoint;
                                     }
 
                                 }
@@ -208,8 +206,10 @@ namespace App.Geometry
                                     else if (dea <= dsa && dea <= dsb && dea <= deb) segment = AddLineSegment(af, prim.End, true);
                                     else if (deb <= dsa && deb <= dsb && deb <= dea) segment = AddLineSegment(af, prim.Start, true);
                                 }
-                                ab = segment.StartPoint;
-                                af = segment.EndPoint;
+                                if (segments[segments.Count - 1] == segment)
+                                    af = segment.EndPoint;
+                                else
+                                    ab = segment.StartPoint;
                             }
                         }
 
@@ -232,13 +232,13 @@ namespace App.Geometry
                             // endpoints are swapped.
                             MilPoint arcStart = Arc.IsClockwise ? Arc.Start : Arc.End;
                             MilPoint arcEnd = Arc.IsClockwise ? Arc.End : Arc.Start;
-                            if (ab == arcEnd)
+                            if (ab == arcEnd && segments[0] == ae)
                                 ae.StartPoint = arcStart;
-                            else if (af == arcStart)
+                            else if (af == arcStart && segments[segments.Count - 1] == ae)
                                 ae.EndPoint = arcEnd;
-                            else if (ab == arcStart)
+                            else if (ab == arcStart && segments[0] == ae)
                                 ae.StartPoint = arcEnd;
-                            else if (af == arcEnd)
+                            else if (af == arcEnd && segments[segments.Count - 1] == ae)
                                 ae.EndPoint = arcStart;
                             else
                                 new_profile = true;
@@ -246,8 +246,10 @@ namespace App.Geometry
                             if (!new_profile)
                             {
                                 ae.UpdateArcParameters();
-                                ab = ae.StartPoint;
-                                af = ae.EndPoint;
+                                if (segments[0] == ae)
+                                    ab = ae.StartPoint;
+                                if (segments[segments.Count - 1] == ae)
+                                    af = ae.EndPoint;
                             }
                         }
 
@@ -288,8 +290,10 @@ namespace App.Geometry
                                     else if (dea <= dsa && dea <= dsb && dea <= deb) ae = AddCurveSegment(af, arcEnd, Arc.Center, Arc.IsClockwise, true);
                                     else if (deb <= dsa && deb <= dsb && deb <= dea) ae = AddCurveSegment(af, arcStart, Arc.Center, !Arc.IsClockwise, true);
                                 }
-                                ab = ae.StartPoint;
-                                af = ae.EndPoint;
+                                if (segments[segments.Count - 1] == ae)
+                                    af = ae.EndPoint;
+                                else
+                                    ab = ae.StartPoint;
                             }
 
                         }
