@@ -132,7 +132,7 @@ namespace App.Imaging
 
 				graphics.SmoothingMode = SmoothingMode.None;
 				graphics.InterpolationMode = InterpolationMode.NearestNeighbor;
-				graphics.CompositingQuality = CompositingQuality.Invalid;
+				graphics.CompositingQuality = CompositingQuality.Default;
 
 				graphics.DrawImage(Surface.GetBitmap(), 0, 0, Surface.GetWidth(), Surface.Height);
 			}
@@ -150,14 +150,14 @@ namespace App.Imaging
 			{
 				if (!File.Exists(FilePath)) return (false);
 
-				// The old surface is released before the file is opened again, so its memory is
-				// freed before the new bitmap is built.
+				// The old surface is released once the file has been read, so its memory is
+				// freed before the new canvas is built and a failed read leaves it in place.
+				var stream = new FileStream(FilePath, FileMode.Open, FileAccess.Read);
+				var bitmap = new Bitmap(stream, false);
+
 				if (Surface != null) Surface.Dispose();
 				Surface = null;
 				GC.Collect();
-
-				var stream = new FileStream(FilePath, FileMode.Open, FileAccess.Read);
-				var bitmap = new Bitmap(stream, false);
 
 				Surface = new PixelCanvas(bitmap.Width, bitmap.Height);
 				Surface.DrawBitmap(bitmap);
