@@ -641,9 +641,9 @@ namespace CadGeometry {
                     }
                     surface.Contours = new ArrayList();
                     foreach (SegmentedCurve contour in contours) { surface.Contours.Add(contour);}
-                    // Every surface gets the bounds of the whole input polygon, so the bounds of
-                    // separate islands overlap.
-                    surface.Bounds = polygon.EnsureEnvelope();
+                    // Every surface gets the bounds of its own outer loop, since its holes lie
+                    // inside it.
+                    surface.Bounds = outer.EnsureEnvelope();
                     surfaces.Add(surface);
                 }
                 return surfaces;
