@@ -142,12 +142,13 @@ namespace Calculator
 
         /// <summary>
         /// Returns the index where the running depth returns to zero. If the depth never returns to
-        /// zero, it returns the start index g. Depth is the shared field, so its value on entry
-        /// affects the result.
+        /// zero, it returns the start index g. Depth is the shared field and is reset to zero on
+        /// entry.
         /// </summary>
         private int FindClosingParenthesis(string a, int g)
         {
             int num2 = g;
+            this.depth = 0;
             for (int i = g; i < a.Length; i++)
             {
                 string str = a.Substring(i, 1);
@@ -179,7 +180,7 @@ namespace Calculator
             {
                 return double.NaN;
             }
-            for (int i = 0; i < a; i++)
+            for (double i = 0; (i < a) && !double.IsInfinity(num); i++)
             {
                 num *= i + 1;
             }
