@@ -42,8 +42,8 @@ namespace ClipboardListViews
 		// so it is not erased again.
 		if(m.Msg == 20 && GetEmptyMessage().Length > 0) {
 		  if(Items.Count == 0) {
-			Font font = new Font(Resources2.StringTable.Get(18996), 12);
-			System.Drawing.Graphics graphics = this.CreateGraphics();
+			using(Font font = new Font(Resources2.StringTable.Get(18996), 12))
+			using(System.Drawing.Graphics graphics = this.CreateGraphics()) {
 			graphics.Clear(base.BackColor);
 			SizeF size = graphics.MeasureString(GetEmptyMessage(), font);
 			// Clamped so a long hint stays centred and wraps inside the control instead of
@@ -51,7 +51,9 @@ namespace ClipboardListViews
 			if(size.Width > base.Width)
 			  size.Width = base.Width;
 			if(graphics != null)
-			  graphics.DrawString(GetEmptyMessage(), font, new SolidBrush(Color.FromArgb(150, Color.Black)), new RectangleF(base.Width / 2 - size.Width / 2, base.Height / 2 - size.Height / 2, size.Width, base.Height));
+			  using(SolidBrush brush = new SolidBrush(Color.FromArgb(150, Color.Black)))
+				graphics.DrawString(GetEmptyMessage(), font, brush, new RectangleF(base.Width / 2 - size.Width / 2, base.Height / 2 - size.Height / 2, size.Width, base.Height));
+			}
 		  }
 		}
 	  }
