@@ -313,7 +313,8 @@ namespace DrawingImport
 			if (text.StartsWith(Resources2.StringTable.Get(14464)))
 			{
 				text = text.Remove(0, 1);
-				if (text.IndexOf(Resources2.StringTable.Get(14470)) > 0)
+				int separatorIndex = text.IndexOf(Resources2.StringTable.Get(14730));
+				if (text.IndexOf(Resources2.StringTable.Get(14470)) > 0 && (separatorIndex < 0 || text.IndexOf(Resources2.StringTable.Get(14470)) < separatorIndex))
 				{
 					// The X value ends at 'Y'. The Y value is a numeric run, so any trailing codes
 					// are ignored.
@@ -572,7 +573,7 @@ namespace DrawingImport
 						}
 						else
 						{
-							this.currentColor = this.currentLayer;
+							this.currentColor = (this.currentLayer = this.toolMap[this.currentLayer]);
 						}
 					}
 					catch (Exception)
@@ -994,7 +995,7 @@ namespace DrawingImport
 									}
 									else if (nested is DrawingLoader.EntityGroup)
 									{
-										((DrawingLoader.EntityGroup)child).EmitTo(document, this.Origin);
+										((DrawingLoader.EntityGroup)nested).EmitTo(document, this.Origin);
 									}
 								}
 							}
