@@ -285,11 +285,16 @@ namespace Excellon
         {
             this.state.LastX = this.state.PosX;
             this.state.LastY = this.state.PosY;
+            if (!this.state.Incremental)
+            {
+                this.state.PosX = this.state.PosY = 0.0;
+            }
 
             if (a.StartsWith(Resources2.StringTable.Get(14464)) && a.Length > 1)
             {
                 a = a.Remove(0, 1);
-                if (a.IndexOf(Resources2.StringTable.Get(14470)) > 0)
+                int separatorIndex = a.IndexOf(Resources2.StringTable.Get(14730));
+                if (a.IndexOf(Resources2.StringTable.Get(14470)) > 0 && (separatorIndex < 0 || a.IndexOf(Resources2.StringTable.Get(14470)) < separatorIndex))
                 {
                     this.state.PosX = this.ParseCoordinate(SplitAt(ref a, 'Y'));
                     if (a.Length > 0)
@@ -527,7 +532,7 @@ namespace Excellon
                     break;
                 }
                 // The centre values are relative to the start point.
-                arc.ControlPoint = new Geometry2.MilPoint(arc.StartPoint.X - this.state.ArcCenterX + this.offset.X, arc.StartPoint.Y - this.state.ArcCenterY + this.offset.Y);
+                arc.ControlPoint = new Geometry2.MilPoint(arc.StartPoint.X - this.state.ArcCenterX, arc.StartPoint.Y - this.state.ArcCenterY);
                 arc.UpdateArcParameters();
                 if (!(arc.SweepAngle > 180.0) && !(arc.SweepAngle < -180.0))
                 {
@@ -715,7 +720,7 @@ namespace Excellon
                                     }
                                     else
                                     {
-                                        this.symbolId = this.toolNumber;
+                                        this.symbolId = (this.toolNumber = this.toolMap[this.toolNumber]);
                                     }
                                 }
                             }
