@@ -806,9 +806,11 @@ namespace Geometry.EdgeSets
         {
             envelope = value;
             TopLeft.X = envelope.Left;
-            TopLeft.Y = envelope.Top;
+            TopLeft.Y = envelope.Bottom;
             BottomRight.X = envelope.Right;
-            BottomRight.Y = envelope.Bottom;
+            BottomRight.Y = envelope.Top;
+            Width = envelope.Width;
+            HeightSpan = envelope.Height;
         }
 
         /// <summary>
@@ -1275,8 +1277,8 @@ namespace Geometry.EdgeSets
         }
 
         /// <summary>
-        /// Reverses the outline's direction. The list order is flipped, each line's endpoints are
-        /// swapped, and each arc's direction is toggled. An arc's endpoints are left as they are.
+        /// Reverses the outline's direction. The list order is flipped, each edge's endpoints are
+        /// swapped, and each arc's direction is also toggled.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ReverseEdges()
@@ -1292,6 +1294,9 @@ namespace Geometry.EdgeSets
                 }
                 else if (edge is ArcEdge)
                 {
+                    MilPoint start = edge.Start;
+                    edge.Start = edge.End;
+                    edge.End = start;
                     ((ArcEdge)edge).IsClockwise = !((ArcEdge)edge).IsClockwise;
                 }
             }
