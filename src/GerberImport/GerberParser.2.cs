@@ -158,15 +158,16 @@ namespace GerberImport
 				}
 
 			}
-			// These two length tokens are consumed only to advance the text. The polygon is always
-			// built around the origin.
-			ParseLength(TakeToken(ref text, ','));
-			ParseLength(TakeToken(ref text, ','));
+			// These two length tokens are the centre x and y. The polygon is built around this
+			// centre.
+			double centerX = ParseLength(TakeToken(ref text, ','));
+			double centerY = ParseLength(TakeToken(ref text, ','));
 			double diameter = ParseLength(TakeToken(ref text, ','));
 			double rotation = double.Parse(TakeToken(ref text, ','), AppHelper.NumberFormat);
-			// Vertices are evenly spaced on a circle of radius diameter/2, starting on the +X
-			// axis. For example, 6 vertices give 60° steps, and a diameter of 10 puts the first
-			// vertex at (5,0). A count of zero or less adds no contour.
+			// Vertices are evenly spaced on a circle of radius diameter/2 about the centre,
+			// starting on the +X axis. For example, 6 vertices give 60° steps, and a diameter of
+			// 10 with a zero centre puts the first vertex at (5,0). A count of zero or less adds
+			// no contour.
 			double step = 360d / vertexCount;
 			double startAngle = 0d;
 			ArrayList vertices = new ArrayList();
@@ -176,7 +177,7 @@ namespace GerberImport
 				AffineTransform transform = new AffineTransform();
 				transform.Rotate(startAngle + i * step);
 				transform.TransformPoint(ref vertex);
-				vertices.Add(vertex);
+				vertices.Add(new MilPoint(vertex.X + centerX, vertex.Y + centerY));
 			}
 			if (vertices.Count > 0)
 			{
