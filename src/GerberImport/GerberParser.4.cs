@@ -242,9 +242,6 @@ namespace GerberImport {
                                 }
                             } else {
                                 left=double.Parse(leftText,AppHelper.NumberFormat);
-                                if(startIndex>0) {
-                                    left*=-1;
-                                }
                             }
 
                             double right;
@@ -256,9 +253,6 @@ namespace GerberImport {
                                 }
                             } else {
                                 right=double.Parse(rightText,AppHelper.NumberFormat);
-                                if(startIndex>0) {
-                                    right*=-1;
-                                }
                             }
                             double result=double.NaN;
                             try {
