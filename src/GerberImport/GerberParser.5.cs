@@ -515,8 +515,8 @@ namespace GerberImport
 						{
 							signOffset = 1;
 						}
-						string left = text.Substring(0, text.IndexOf("+", signOffset));
-						string right = text.Substring(text.IndexOf("+", signOffset) + 1);
+						string left = text.Substring(0, text.IndexOf("-", 1));
+						string right = text.Substring(text.IndexOf("-", 1) + 1);
 						double leftValue = double.Parse(left, AppHelper.NumberFormat);
 						double rightValue = double.Parse(right, AppHelper.NumberFormat);
 						if (signOffset > 0)
