@@ -345,14 +345,20 @@ namespace GerberImport
                         // so a bare flash is drawn at the current position.
                         if (applyModifiersToAperture || data.StartsWith(Resources2.StringTable.Get(14464)) || data.StartsWith(Resources2.StringTable.Get(14470)) || data.StartsWith(Resources2.StringTable.Get(14476)) || data.StartsWith(Resources2.StringTable.Get(14482)))
                         {
-                            // If coordinate parsing throws, the exception is ignored. The shape is
-                            // then built from the previous xc and yc.
+                            // If coordinate parsing throws, the text is logged as unhandled, the
+                            // previous position is kept and no shape is built for this line.
                             try
                             {
                                 if (data != "")
                                     ParseCoordinates(data);
                             }
-                            catch (Exception err) { }
+                            catch (Exception)
+                            {
+                                Options.CurrentX = Options.PreviousX;
+                                Options.CurrentY = Options.PreviousY;
+                                Log.Append(Resources2.StringTable.Get(17136) + data + Resources2.StringTable.Get(13594));
+                                break;
+                            }
 
                             if (Options.interpolation == InputFilter.interpolation_t.CW_CIRCULAR && Options.apertureState == InputFilter.aperture_state_t.ON)
                             {
