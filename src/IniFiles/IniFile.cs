@@ -162,12 +162,15 @@ namespace IniFiles
                 {
                     blFoundSection = true;
                 }
+                else if (td.Trim().StartsWith("["))
+                {
+                    blFoundSection = false;
+                }
                 
 
                 // Only the first matching key after the section header is dropped; the flag is
-                // cleared so later lines are kept. The flag is never cleared by a new section
-                // header, so a matching key in a later section can be dropped if the wanted
-                // section has none.
+                // cleared so later lines are kept. The flag is also cleared by any other section
+                // header, so keys in later sections are kept.
                 if (blFoundSection && td.Trim().StartsWith(strKey + "="))
                 {
                     blFoundSection = false;
