@@ -115,11 +115,24 @@ namespace ListViewSortingObjects
 			{
 				return 0;
 			}
-			// A single pair with a non-date value switches this comparer to text for all later
-			// comparisons, since the field is overwritten.
-			if (dataType == ListViewFilter.LVFDataType.Date && (!IsDate(a.ToString()) || !IsDate(b.ToString())))
+			// In a date column, values that are not dates sort before dates and compare as text
+			// among themselves.
+			if (dataType == ListViewFilter.LVFDataType.Date)
 			{
-				dataType = ListViewFilter.LVFDataType.String;
+				bool firstIsDate = IsDate(a.ToString());
+				bool secondIsDate = IsDate(b.ToString());
+				if (!firstIsDate && !secondIsDate)
+				{
+					return string.Compare(a.ToString(), b.ToString());
+				}
+				if (!firstIsDate)
+				{
+					return -1;
+				}
+				if (!secondIsDate)
+				{
+					return 1;
+				}
 			}
 			if (dataType == ListViewFilter.LVFDataType.Auto || dataType == ListViewFilter.LVFDataType.Number)
 			{
