@@ -74,6 +74,8 @@ namespace Overlays
 			}
 			// Restores the graphics state even after an exception, since the catch swallows it.
 			graphics.EndContainer(container);
+			brush.Dispose();
+			pen.Dispose();
 		}
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -111,6 +113,8 @@ namespace Overlays
 			catch (Exception)
 			{
 			}
+			brush.Dispose();
+			pen.Dispose();
 		}
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
