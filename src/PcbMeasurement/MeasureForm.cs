@@ -939,6 +939,13 @@ namespace PcbMeasurement
 					}
 				}
 			}
+			// The readout and overlay keep showing the first pair.
+			if (nMore > 0)
+			{
+				MeasureTag first = (MeasureTag)labMore3.Tag;
+				this.start = first.StartPoint;
+				this.end = first.EndPoint;
+			}
 
 		}
 
