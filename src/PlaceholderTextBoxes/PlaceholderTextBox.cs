@@ -55,9 +55,9 @@ namespace PlaceholderTextBoxes
 
                 using(var brush = new System.Drawing.SolidBrush(System.Drawing.SystemColors.GrayText))
                 {
-                    // Drawing into the clip rectangle centres the hint in the repainted area,
-                    // which is the whole box only on a full repaint.
-                    e.Graphics.DrawString(GetPlaceholderText(), Font, brush, e.ClipRectangle, format);
+                    // Drawing into the client rectangle centres the hint in the whole box,
+                    // whatever part of it is being repainted.
+                    e.Graphics.DrawString(GetPlaceholderText(), Font, brush, ClientRectangle, format);
                 }
             }
         }
