@@ -1843,7 +1843,7 @@ namespace PolygonOps
                     {
                         continue;
                     }
-                    if (!isLargest)
+                    if (!isLargest && rectangles.Count > 0)
                     {
                         if (!((RectangleD)rectangles[0]).Contains(bounds))
                         {
