@@ -67,11 +67,10 @@ namespace RegionSelection {
 
         /// <summary>
         /// Picks the corner that is top-left for each of the four drag directions. If the end
-        /// matches the start on either axis, no branch runs and the previous corners and size are
-        /// kept. Right after construction that means a zero-size rectangle at the start point.
+        /// matches the start on an axis, the size on that axis is zero.
         /// </summary>
         private void Normalize() {
-            if (endPoint.X > startPoint.X && endPoint.Y > startPoint.Y) {
+            if (endPoint.X >= startPoint.X && endPoint.Y >= startPoint.Y) {
                 topLeft = startPoint;
                 bottomRight = endPoint;
                 selectionSize = new Size(bottomRight.X - topLeft.X, bottomRight.Y - topLeft.Y);
@@ -79,13 +78,13 @@ namespace RegionSelection {
                 bottomRight = startPoint;
                 topLeft = endPoint;
                 selectionSize = new Size(bottomRight.X - topLeft.X, bottomRight.Y - topLeft.Y);
-            } else if (endPoint.X < startPoint.X && endPoint.Y > startPoint.Y) {
+            } else if (endPoint.X < startPoint.X && endPoint.Y >= startPoint.Y) {
                 topLeft.X = endPoint.X;
                 topLeft.Y = startPoint.Y;
                 bottomRight.X = startPoint.X;
                 bottomRight.Y = endPoint.Y;
                 selectionSize = new Size(bottomRight.X - topLeft.X, bottomRight.Y - topLeft.Y);
-            } else if (endPoint.X > startPoint.X && endPoint.Y < startPoint.Y) {
+            } else if (endPoint.X >= startPoint.X && endPoint.Y < startPoint.Y) {
                 topLeft.X = startPoint.X;
                 topLeft.Y = endPoint.Y;
                 bottomRight.X = endPoint.X;
