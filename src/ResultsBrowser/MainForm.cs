@@ -62,12 +62,12 @@ namespace ResultsBrowser
         void PopulateList(List<ListViewItem> a)
         {
             try {
-                // BuildList calls this from the worker thread. Invoke marshals the call to the UI
-                // thread and blocks the worker until the list has been filled.
+                // BuildList calls this from the worker thread. BeginInvoke queues the call on the UI
+                // thread without blocking the worker, so the list is filled when the UI thread is free.
                 if (this.listView.InvokeRequired)
                 {
                     PopulateListDelegate method = new PopulateListDelegate(this.PopulateList);
-                    this.Invoke(method, new object[] { a });
+                    this.BeginInvoke(method, new object[] { a });
                 }
                 else
                 {
