@@ -171,9 +171,11 @@ namespace Screenshot {
             if (e.Button != MouseButtons.Left) {
                 return;
             }
-            // A new press starts a fresh selection at the pointer. The end point stays at 0,0
-            // until the mouse moves.
+            // A new press starts a fresh selection at the pointer. The end point starts at the
+            // same point until the mouse moves.
             tracker = new RegionSelection.SelectionTracker(e.X, e.Y);
+            tracker.SetEndX(e.X);
+            tracker.SetEndY(e.Y);
         }
 
         protected override void OnMouseUp(MouseEventArgs e) {
