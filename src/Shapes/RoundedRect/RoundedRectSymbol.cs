@@ -324,15 +324,16 @@ namespace Shapes.RoundedRect
             {
                 double num = Math.Round(Width * 25.399999618530273, decimals);
                 double num2 = Math.Round(Height * 25.399999618530273, decimals);
+                double num3 = Math.Round(CornerRadius * 25.399999618530273, decimals);
                 if (IsArcCorner)
                 {
-                    // CornerRadius is written unconverted and unrounded, even when the width and
-                    // height were converted to millimetres.
-                    result = base.ToString() + num.ToString() + Resources2.StringTable.Get(59940) + num2.ToString() + ((Corners == Resources2.StringTable.Get(60326)) ? "" : (Resources2.StringTable.Get(59940) + Corners)) + ((CornerRadius == 0.0) ? "" : (Resources2.StringTable.Get(60356) + CornerRadius.ToString()));
+                    // CornerRadius is converted and rounded in the same way as the width and
+                    // height.
+                    result = base.ToString() + num.ToString() + Resources2.StringTable.Get(59940) + num2.ToString() + ((Corners == Resources2.StringTable.Get(60326)) ? "" : (Resources2.StringTable.Get(59940) + Corners)) + ((CornerRadius == 0.0) ? "" : (Resources2.StringTable.Get(60356) + num3.ToString()));
                 }
                 else
                 {
-                    result = base.ToString() + num.ToString() + Resources2.StringTable.Get(59940) + num2.ToString() + ((Corners == Resources2.StringTable.Get(60326)) ? "" : (Resources2.StringTable.Get(59940) + Corners)) + ((CornerRadius == 0.0) ? "" : (Resources2.StringTable.Get(60364) + CornerRadius.ToString()));
+                    result = base.ToString() + num.ToString() + Resources2.StringTable.Get(59940) + num2.ToString() + ((Corners == Resources2.StringTable.Get(60326)) ? "" : (Resources2.StringTable.Get(59940) + Corners)) + ((CornerRadius == 0.0) ? "" : (Resources2.StringTable.Get(60364) + num3.ToString()));
                 }
             }
             else if (IsArcCorner)
