@@ -79,7 +79,7 @@ namespace Viewer.Tests
         }
 
         /// <summary>Drags from (10,10) to (60,40) on the next crop window that opens.</summary>
-        private static Timer DragOnTheCropWindow()
+        private static Timer DragOnTheCropWindow(bool clickOnly = false)
         {
             var timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>
@@ -88,7 +88,9 @@ namespace Viewer.Tests
                 if (crop == null)
                     return;
                 timer.Stop();
-                foreach (var step in new[] { Tuple.Create("OnMouseDown", 10, 10), Tuple.Create("OnMouseMove", 60, 40), Tuple.Create("OnMouseUp", 60, 40) })
+                var steps = clickOnly ? new[] { Tuple.Create("OnMouseDown", 10, 10), Tuple.Create("OnMouseUp", 10, 10) }
+                                      : new[] { Tuple.Create("OnMouseDown", 10, 10), Tuple.Create("OnMouseMove", 60, 40), Tuple.Create("OnMouseUp", 60, 40) };
+                foreach (var step in steps)
                     typeof(Screenshot.CropForm).GetMethod(step.Item1, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(crop, new object[] { new MouseEventArgs(MouseButtons.Left, 1, step.Item2, step.Item3, 0) });
             };
             timer.Start();
@@ -96,12 +98,17 @@ namespace Viewer.Tests
         }
 
         [Fact]
-        public void TheCropWindowReturnsTheDraggedRegion()
+        public void TheCropWindowReturnsTheDraggedRegionAndForAClickTheWholeImage()
         {
             using (var source = new Bitmap(200, 100))
-            using (DragOnTheCropWindow())
-            using (var crop = new Screenshot.CropForm(source))
-                Assert.Equal(new Size(50, 30), crop.CapturedImage().Size);
+            {
+                using (DragOnTheCropWindow())
+                using (var crop = new Screenshot.CropForm(source))
+                    Assert.Equal(new Size(50, 30), crop.CapturedImage().Size);
+                using (DragOnTheCropWindow(true))
+                using (var crop = new Screenshot.CropForm(source))
+                    Assert.Equal(source.Size, crop.CapturedImage().Size);
+            }
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using Geometry;
 using Geometry.Shapes;
 using Geometry2;
@@ -57,6 +58,30 @@ namespace Viewer.Tests
             Assert.Equal(4, nearest.Y, 6);
         }
     
+        [Fact]
+        public void LooseEdgesChainFromEitherEndAndSeparateIslandsKeepTheirOwnBounds()
+        {
+            var edges = new ShapePath();
+            edges.AddLineFromValues(0, 0, 10, 0);
+            edges.AddLineFromValues(10, 0, 10, 10);
+            edges.AddLineFromValues(0, 10, 0, 0);
+            var chain = new App.Geometry.SegmentedCurve(edges, false);
+            Assert.Equal(new[] { new MilPoint(0, 10), MilPoint.Origin, MilPoint.Origin, new MilPoint(10, 0), new MilPoint(10, 0), new MilPoint(10, 10) }, chain.segments.Cast<App.Schematic.Graphics.SchematicLine>().SelectMany(l => new[] { l.StartPoint, l.EndPoint }));
+
+            var loop = new ShapePath();
+            loop.AddLineFromValues(0, 0, 10, 0);
+            loop.AddLineFromValues(10, 0, 10, 10);
+            loop.AddLineFromValues(10, 10, 0, 10);
+            loop.AddLineFromValues(0, 10, 0, 5);
+            loop.AddLineFromValues(0, 5, 0, 0);
+            var closed = new App.Geometry.SegmentedCurve(loop, false).segments.Cast<App.Schematic.Graphics.SchematicLine>().Last();
+            Assert.Equal(new[] { new MilPoint(0, 10), MilPoint.Origin }, new[] { closed.StartPoint, closed.EndPoint });
+
+            var islands = CadGeometry.SurfaceShape.CreateSurfacesFromPolygon(PolygonOperations.UnionContours(new ArrayList { Square(0, 0, 10), Square(100, 0, 10) }, false));
+            Assert.Equal(new[] { 0.0, 100.0 }, islands.Select(surface => surface.Bounds.Left).OrderBy(left => left));
+            Assert.All(islands, surface => Assert.Equal(10, surface.Bounds.Width, 6));
+        }
+
         [Fact]
         public void LinesAndArcsMeetWhereTheyCross()
         {
