@@ -86,9 +86,8 @@ namespace Excellon
         public ExcellonReader(CamFormats.FormatSettings Gerber_Input, string filename, byte[] stream, App.Shapes.Shape mainsheet)
         {
             this.state.ZeroSuppression = Gerber_Input.OmitZeros;
-            // The Incremental flag is set to true when the settings say ABSOLUTE; ParseCoordinates
-            // adds the earlier position only when Incremental is false.
-            this.state.Incremental = Gerber_Input.CoordinateMode == InputFilter.coordinate_t.ABSOLUTE;
+            // ParseCoordinates adds the earlier position only when Absolute is false.
+            this.state.Absolute = Gerber_Input.CoordinateMode == InputFilter.coordinate_t.ABSOLUTE;
             this.IsLoaded = false;
             this.fileData = stream;
             this.FilePath = filename;
@@ -170,7 +169,7 @@ namespace Excellon
         public ExcellonReader(CamFormats.FormatSettings Gerber_Input, string filename, App.Shapes.Shape mainsheet)
         {
             this.state.ZeroSuppression = Gerber_Input.OmitZeros;
-            this.state.Incremental = Gerber_Input.CoordinateMode == InputFilter.coordinate_t.ABSOLUTE;
+            this.state.Absolute = Gerber_Input.CoordinateMode == InputFilter.coordinate_t.ABSOLUTE;
             this.IsLoaded = false;
             this.FilePath = filename;
             this.state.IntegerDigits = Gerber_Input.Digits.IntegerDigits;
@@ -285,7 +284,7 @@ namespace Excellon
         {
             this.state.LastX = this.state.PosX;
             this.state.LastY = this.state.PosY;
-            if (!this.state.Incremental)
+            if (!this.state.Absolute)
             {
                 this.state.PosX = this.state.PosY = 0.0;
             }
@@ -329,7 +328,7 @@ namespace Excellon
 
             // In relative mode the value just read is added to the earlier position; for example,
             // a last X of 1000 and "X500" gives 1500.
-            if (!this.state.Incremental)
+            if (!this.state.Absolute)
             {
                 this.state.PosX = this.state.LastX + this.state.PosX;
                 this.state.PosY = this.state.LastY + this.state.PosY;
@@ -761,11 +760,11 @@ namespace Excellon
                     }
                     else if (text.StartsWith(Resources2.StringTable.Get(14592)))
                     {
-                        this.state.Incremental = true;
+                        this.state.Absolute = true;
                     }
                     else if (text.StartsWith(Resources2.StringTable.Get(14602)))
                     {
-                        this.state.Incremental = false;
+                        this.state.Absolute = false;
                     }
                     else if (text.StartsWith(Resources2.StringTable.Get(14612)) || text.StartsWith(Resources2.StringTable.Get(14622)))
                     {
@@ -1584,7 +1583,7 @@ namespace Excellon
             public InputFilter.unit_t Units;
             public int IntegerDigits;
             public int FractionDigits;
-            public bool Incremental;
+            public bool Absolute;
             public double PosX;
             public double PosY;
             public double LastX;
