@@ -656,7 +656,7 @@ namespace Rasterization
 			}         
 		}
 
-		public static void NegateY( ref Geometry2.MilPoint point)
+		public static void NegateX( ref Geometry2.MilPoint point)
 		{
 			point.X =  -point.X;
 		}
