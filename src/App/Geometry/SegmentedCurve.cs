@@ -6,15 +6,15 @@ using System.Drawing.Imaging;
 using App.Schematic.Graphics;
 using Board;
 using CadArcShapes;
+using Curves;
 using Curves2;
 using Equality;
 using Geometry;
 using Geometry.EdgeSets;
+using Geometry.Shapes;
 using Geometry2;
 using PolygonOps;
 using Segments;
-using myOutline = Curves.LineEdge;
-using myPoly = Geometry.Shapes.ShapePath;
 
 namespace App.Geometry
 {
@@ -57,7 +57,7 @@ namespace App.Geometry
             {
                 if (prim.Start != prim.End)
                 {
-                    if (prim is myOutline)
+                    if (prim is LineEdge)
                     {
                         bool new_profile = true;
                         // Clears the arc being grown so that an arc coming after this line starts
@@ -478,10 +478,10 @@ namespace App.Geometry
             return graphicsPath;
         }
 
-        public override myPoly getPolygon()
+        public override ShapePath getPolygon()
         {
             MilPoint lastPoint = new MilPoint();
-            myPoly polygon = new myPoly();
+            ShapePath polygon = new ShapePath();
 
             bool first = true;
 
@@ -495,11 +495,11 @@ namespace App.Geometry
                     MilPoint a = first ? ((SchematicLine)b).StartPoint : lastPoint;
                     if (!IsHollow)
                     {
-                        polygon.AddEdge(new myOutline(a, ((SchematicLine)b).EndPoint));
+                        polygon.AddEdge(new LineEdge(a, ((SchematicLine)b).EndPoint));
                     }
                     else
                     {
-                        polygon.AddEdge(new myOutline(a, ((SchematicLine)b).EndPoint));
+                        polygon.AddEdge(new LineEdge(a, ((SchematicLine)b).EndPoint));
 
                     }
 
