@@ -14,7 +14,7 @@ using Sorting.MinimumExtentDescending;
 using LineEdge = Curves.LineEdge;
 using ArcEdge = Curves2.ArcEdge;
 using GeometryMath = Equality.GeometryMath;
-using PointComparer = PointYOrdering.PointYComparer;
+using PointYOrdering;
 
 namespace Geometry.Shapes
 {
@@ -1370,7 +1370,7 @@ namespace Geometry.Shapes
 					 ArrayList se = (ArrayList)nht[ees];
 					 // Split points are sorted so each cut is applied to the piece that still
 					 // holds the remaining points.
-					 se.Sort(new PointComparer());
+					 se.Sort(new PointYComparer());
 
 					 foreach (MilPoint splitPoint in se)
 					 {
