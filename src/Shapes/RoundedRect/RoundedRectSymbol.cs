@@ -27,17 +27,17 @@ namespace Shapes.RoundedRect
         protected string ReadUntilAny(ref string text, string delimiters)
         {
             text = text.TrimStart(new char[0]);
-            int num = text.IndexOfAny(delimiters.ToCharArray());
+            int delimiterIndex = text.IndexOfAny(delimiters.ToCharArray());
             string result;
-            if (num == -1)
+            if (delimiterIndex == -1)
             {
                 result = text;
                 text = "";
             }
             else
             {
-                result = text.Substring(0, num);
-                text = text.Substring(num);
+                result = text.Substring(0, delimiterIndex);
+                text = text.Substring(delimiterIndex);
             }
 
             return result;
@@ -59,14 +59,14 @@ namespace Shapes.RoundedRect
                 string text = definition.Substring(4);
                 // The count of 'x'-separated pieces decides which delimiter ends the height field:
                 // more than two pieces means further fields follow it.
-                string[] array = text.Split(new char[]
+                string[] pieces = text.Split(new char[]
                 {
                     'x'
                 });
                 Width = double.Parse(ReadUntilAny(ref text, Resources2.StringTable.Get(59940)), (IFormatProvider)InvariantNumberFormat) * scale;
                 // Steps over the delimiter that ReadUntilAny left in front of the height.
                 text = text.Substring(1);
-                if (array.Length > 2)
+                if (pieces.Length > 2)
                 {
                     Height = double.Parse(ReadUntilAny(ref text, Resources2.StringTable.Get(59940)), (IFormatProvider)InvariantNumberFormat) * scale;
                 }
@@ -114,16 +114,16 @@ namespace Shapes.RoundedRect
             }
             else
             {
-                // The num, num4 pairs are half-extents, and num2, num5 are the half-extents inset
-                // by one radius. num3 and num6 are the top-left corner of an arc's bounding
-                // square. Example: Width 10 and radius 1 give 5, 4 and 3.
-                float num = (float)(Width / 2.0);
-                float num2 = (float)(num - CornerRadius);
-                float num3 = (float)(num2 - CornerRadius);
-                float num4 = (float)(Height / 2.0);
-                float num5 = (float)(num4 - CornerRadius);
-                float num6 = (float)(num5 - CornerRadius);
-                float num7 = (float)(CornerRadius * 2.0);
+                // halfWidth and halfHeight are the half-extents, and insetX and insetY are the
+                // half-extents inset by one radius. arcLeft and arcTop are the top-left corner of
+                // an arc's bounding square. Example: Width 10 and radius 1 give 5, 4 and 3.
+                float halfWidth = (float)(Width / 2.0);
+                float insetX = (float)(halfWidth - CornerRadius);
+                float arcLeft = (float)(insetX - CornerRadius);
+                float halfHeight = (float)(Height / 2.0);
+                float insetY = (float)(halfHeight - CornerRadius);
+                float arcTop = (float)(insetY - CornerRadius);
+                float arcSize = (float)(CornerRadius * 2.0);
                 // Corners are visited in order through the four quadrants. Each one contributes an
                 // arc, a chamfer line or a half-edge stub, and GraphicsPath joins consecutive
                 // segments, so this order is what keeps the outline continuous.
@@ -131,64 +131,64 @@ namespace Shapes.RoundedRect
                 {
                     if (IsArcCorner)
                     {
-                        graphicsPath.AddArc(num3, num6, num7, num7, 0f, 90f);
+                        graphicsPath.AddArc(arcLeft, arcTop, arcSize, arcSize, 0f, 90f);
                     }
                     else
                     {
-                        graphicsPath.AddLine(num, num5, num2, num4);
+                        graphicsPath.AddLine(halfWidth, insetY, insetX, halfHeight);
                     }
                 }
                 else
                 {
-                    graphicsPath.AddLine(num, num4, num * 0.5f, num4);
+                    graphicsPath.AddLine(halfWidth, halfHeight, halfWidth * 0.5f, halfHeight);
                 }
 
                 if (Corners.IndexOf(Resources2.StringTable.Get(60338)) > -1)
                 {
                     if (IsArcCorner)
                     {
-                        graphicsPath.AddArc(-num, num6, num7, num7, 90f, 90f);
+                        graphicsPath.AddArc(-halfWidth, arcTop, arcSize, arcSize, 90f, 90f);
                     }
                     else
                     {
-                        graphicsPath.AddLine(-num2, num4, -num, num5);
+                        graphicsPath.AddLine(-insetX, halfHeight, -halfWidth, insetY);
                     }
                 }
                 else
                 {
-                    graphicsPath.AddLine(-num * 0.5f, num4, -num, num4);
+                    graphicsPath.AddLine(-halfWidth * 0.5f, halfHeight, -halfWidth, halfHeight);
                 }
 
                 if (Corners.IndexOf(Resources2.StringTable.Get(60344)) > -1)
                 {
                     if (IsArcCorner)
                     {
-                        graphicsPath.AddArc(-num, -num4, num7, num7, 180f, 90f);
+                        graphicsPath.AddArc(-halfWidth, -halfHeight, arcSize, arcSize, 180f, 90f);
                     }
                     else
                     {
-                        graphicsPath.AddLine(-num, -num5, -num2, -num4);
+                        graphicsPath.AddLine(-halfWidth, -insetY, -insetX, -halfHeight);
                     }
                 }
                 else
                 {
-                    graphicsPath.AddLine(-num, -num4 * 0.5f, -num, -num4);
+                    graphicsPath.AddLine(-halfWidth, -halfHeight * 0.5f, -halfWidth, -halfHeight);
                 }
 
                 if (Corners.IndexOf(Resources2.StringTable.Get(60350)) > -1)
                 {
                     if (IsArcCorner)
                     {
-                        graphicsPath.AddArc(num3, -num4, num7, num7, 270f, 90f);
+                        graphicsPath.AddArc(arcLeft, -halfHeight, arcSize, arcSize, 270f, 90f);
                     }
                     else
                     {
-                        graphicsPath.AddLine(num2, -num4, num, -num5);
+                        graphicsPath.AddLine(insetX, -halfHeight, halfWidth, -insetY);
                     }
                 }
                 else
                 {
-                    graphicsPath.AddLine(num, -num4, num, -num4 * 0.5f);
+                    graphicsPath.AddLine(halfWidth, -halfHeight, halfWidth, -halfHeight * 0.5f);
                 }
 
                 // Closes the last segment back to the first, which supplies the remaining straight
@@ -228,90 +228,90 @@ namespace Shapes.RoundedRect
             }
             else
             {
-                double num = Width / 2.0;
-                double num2 = num - CornerRadius;
-                double num3 = Height / 2.0;
-                double num4 = num3 - CornerRadius;
-                double num5 = CornerRadius * 2.0;
+                double halfWidth = Width / 2.0;
+                double insetX = halfWidth - CornerRadius;
+                double halfHeight = Height / 2.0;
+                double insetY = halfHeight - CornerRadius;
+                double arcSize = CornerRadius * 2.0;
                 if (Corners.IndexOf(Resources2.StringTable.Get(15820)) > -1)
                 {
                     if (IsArcCorner)
                     {
-                        base.Outline.AddOpenArc(new Geometry2.MilPoint(num2, num4), num5, num5, 90.0, -90.0);
+                        base.Outline.AddOpenArc(new Geometry2.MilPoint(insetX, insetY), arcSize, arcSize, 90.0, -90.0);
                     }
                     else
                     {
-                        base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(num2, num3), new Geometry2.MilPoint(num, num4)));
+                        base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(insetX, halfHeight), new Geometry2.MilPoint(halfWidth, insetY)));
                     }
 
-                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-num2, num3), new Geometry2.MilPoint(num2, num3)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-insetX, halfHeight), new Geometry2.MilPoint(insetX, halfHeight)));
                 }
                 else
                 {
                     // An unselected corner is drawn square: the side is extended to the full
                     // half-extent and then a short run leads to the inset point that the next side
                     // starts from.
-                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(num, num3), new Geometry2.MilPoint(num, num4)));
-                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-num2, num3), new Geometry2.MilPoint(num, num3)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(halfWidth, halfHeight), new Geometry2.MilPoint(halfWidth, insetY)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-insetX, halfHeight), new Geometry2.MilPoint(halfWidth, halfHeight)));
                 }
 
                 if (Corners.IndexOf(Resources2.StringTable.Get(60338)) > -1)
                 {
                     if (IsArcCorner)
                     {
-                        base.Outline.AddOpenArc(new Geometry2.MilPoint(-num2, num4), num5, num5, 180.0, -90.0);
+                        base.Outline.AddOpenArc(new Geometry2.MilPoint(-insetX, insetY), arcSize, arcSize, 180.0, -90.0);
                     }
                     else
                     {
-                        base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-num, num4), new Geometry2.MilPoint(-num2, num3)));
+                        base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-halfWidth, insetY), new Geometry2.MilPoint(-insetX, halfHeight)));
                     }
 
-                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-num, -num4), new Geometry2.MilPoint(-num, num4)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-halfWidth, -insetY), new Geometry2.MilPoint(-halfWidth, insetY)));
                 }
                 else
                 {
-                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-num, -num4), new Geometry2.MilPoint(-num, num3)));
-                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-num, num3), new Geometry2.MilPoint(-num2, num3)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-halfWidth, -insetY), new Geometry2.MilPoint(-halfWidth, halfHeight)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-halfWidth, halfHeight), new Geometry2.MilPoint(-insetX, halfHeight)));
                 }
 
                 if (Corners.IndexOf(Resources2.StringTable.Get(60344)) > -1)
                 {
                     if (IsArcCorner)
                     {
-                        base.Outline.AddOpenArc(new Geometry2.MilPoint(-num2, -num4), num5, num5, 270.0, -90.0);
+                        base.Outline.AddOpenArc(new Geometry2.MilPoint(-insetX, -insetY), arcSize, arcSize, 270.0, -90.0);
                     }
                     else
                     {
-                        base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-num2, -num3), new Geometry2.MilPoint(-num, -num4)));
+                        base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-insetX, -halfHeight), new Geometry2.MilPoint(-halfWidth, -insetY)));
                     }
 
-                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(num2, -num3), new Geometry2.MilPoint(-num2, -num3)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(insetX, -halfHeight), new Geometry2.MilPoint(-insetX, -halfHeight)));
                 }
                 else
                 {
-                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-num, -num3), new Geometry2.MilPoint(-num, -num4)));
-                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(num2, -num3), new Geometry2.MilPoint(-num, -num3)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(-halfWidth, -halfHeight), new Geometry2.MilPoint(-halfWidth, -insetY)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(insetX, -halfHeight), new Geometry2.MilPoint(-halfWidth, -halfHeight)));
                 }
 
                 if (Corners.IndexOf(Resources2.StringTable.Get(60350)) > -1)
                 {
                     if (IsArcCorner)
                     {
-                        base.Outline.AddOpenArc(new Geometry2.MilPoint(num2, -num4), num5, num5, 0.0, -90.0);
+                        base.Outline.AddOpenArc(new Geometry2.MilPoint(insetX, -insetY), arcSize, arcSize, 0.0, -90.0);
                     }
                     else
                     {
-                        base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(num, -num4), new Geometry2.MilPoint(num2, -num3)));
+                        base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(halfWidth, -insetY), new Geometry2.MilPoint(insetX, -halfHeight)));
                     }
 
-                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(num, num4), new Geometry2.MilPoint(num, -num4)));
+                    base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(halfWidth, insetY), new Geometry2.MilPoint(halfWidth, -insetY)));
                     // Returning here skips the square-corner edges below, which belong to the
                     // other branch.
                     return;
                 }
 
-                base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(num, -num3), new Geometry2.MilPoint(num2, -num3)));
-                base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(num, num4), new Geometry2.MilPoint(num, -num3)));
+                base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(halfWidth, -halfHeight), new Geometry2.MilPoint(insetX, -halfHeight)));
+                base.Outline.AddEdge(new Curves.LineEdge(new Geometry2.MilPoint(halfWidth, insetY), new Geometry2.MilPoint(halfWidth, -halfHeight)));
             }
         }
 
@@ -322,18 +322,18 @@ namespace Shapes.RoundedRect
             // Example: width 0.5 gives 12.7.
             if (Utilities.AppHelper.Selection.UseMillimeters())
             {
-                double num = Math.Round(Width * 25.399999618530273, decimals);
-                double num2 = Math.Round(Height * 25.399999618530273, decimals);
-                double num3 = Math.Round(CornerRadius * 25.399999618530273, decimals);
+                double widthMm = Math.Round(Width * 25.399999618530273, decimals);
+                double heightMm = Math.Round(Height * 25.399999618530273, decimals);
+                double radiusMm = Math.Round(CornerRadius * 25.399999618530273, decimals);
                 if (IsArcCorner)
                 {
                     // CornerRadius is converted and rounded in the same way as the width and
                     // height.
-                    result = base.ToString() + num.ToString() + Resources2.StringTable.Get(59940) + num2.ToString() + ((Corners == Resources2.StringTable.Get(60326)) ? "" : (Resources2.StringTable.Get(59940) + Corners)) + ((CornerRadius == 0.0) ? "" : (Resources2.StringTable.Get(60356) + num3.ToString()));
+                    result = base.ToString() + widthMm.ToString() + Resources2.StringTable.Get(59940) + heightMm.ToString() + ((Corners == Resources2.StringTable.Get(60326)) ? "" : (Resources2.StringTable.Get(59940) + Corners)) + ((CornerRadius == 0.0) ? "" : (Resources2.StringTable.Get(60356) + radiusMm.ToString()));
                 }
                 else
                 {
-                    result = base.ToString() + num.ToString() + Resources2.StringTable.Get(59940) + num2.ToString() + ((Corners == Resources2.StringTable.Get(60326)) ? "" : (Resources2.StringTable.Get(59940) + Corners)) + ((CornerRadius == 0.0) ? "" : (Resources2.StringTable.Get(60364) + num3.ToString()));
+                    result = base.ToString() + widthMm.ToString() + Resources2.StringTable.Get(59940) + heightMm.ToString() + ((Corners == Resources2.StringTable.Get(60326)) ? "" : (Resources2.StringTable.Get(59940) + Corners)) + ((CornerRadius == 0.0) ? "" : (Resources2.StringTable.Get(60364) + radiusMm.ToString()));
                 }
             }
             else if (IsArcCorner)
