@@ -53,29 +53,28 @@ namespace Excellon
         /// </summary>
         static string ReadNumber(ref string a)
         {
-            bool flag = false;
-            int num = 0;
-            int num2 = 0;
-            string text = a;
-            for (int i = 0; i < text.Length; i++)
+            bool inNumber = false;
+            int length = 0;
+            int start = 0;
+            for (int i = 0; i < a.Length; i++)
             {
-                char c = text[i];
+                char c = a[i];
                 if (char.IsDigit(c) || c == '+' || c == '-' || c == '.')
                 {
-                    num++;
-                    flag = true;
+                    length++;
+                    inNumber = true;
                 }
                 else
                 {
-                    if (flag)
+                    if (inNumber)
                     {
                         break;
                     }
-                    num2++;
+                    start++;
                 }
             }
-            string result = a.Substring(num2, num);
-            a = a.Substring(num2 + num);
+            string result = a.Substring(start, length);
+            a = a.Substring(start + length);
             return result;
         }
 
@@ -201,35 +200,35 @@ namespace Excellon
                     return;
                 }
 
-                int num = 0;
-                int num2 = 0;
-                int num3 = 0;
-                int num4 = 0;
+                int trackCount = 0;
+                int arcCount = 0;
+                int padCount = 0;
+                int surfaceCount = 0;
 
                 foreach (Board.Primitive entity in mainsheet.Group.Selectables)
                 {
                     if (entity is CadArcShapes.ArcShape)
                     {
-                        num2++;
+                        arcCount++;
                     }
                     else if (entity is App.Schematic.Graphics.SchematicLine)
                     {
-                        num++;
+                        trackCount++;
                     }
                     else if (entity is CadGeometry.SurfaceShape)
                     {
-                        num4++;
+                        surfaceCount++;
                     }
                     else if (entity is Cad.PadSymbols.PadSymbol)
                     {
-                        num3++;
+                        padCount++;
                     }
                 }
 
-                this.Log.AppendLine(Resources2.StringTable.Get(14348) + num2.ToString());
-                this.Log.AppendLine(Resources2.StringTable.Get(14366) + num4.ToString());
-                this.Log.AppendLine(Resources2.StringTable.Get(14394) + num.ToString());
-                this.Log.AppendLine(Resources2.StringTable.Get(14414) + num3.ToString());
+                this.Log.AppendLine(Resources2.StringTable.Get(14348) + arcCount.ToString());
+                this.Log.AppendLine(Resources2.StringTable.Get(14366) + surfaceCount.ToString());
+                this.Log.AppendLine(Resources2.StringTable.Get(14394) + trackCount.ToString());
+                this.Log.AppendLine(Resources2.StringTable.Get(14414) + padCount.ToString());
             }
             catch (System.Exception ex)
             {
@@ -373,25 +372,25 @@ namespace Excellon
                 }
                 else if (a.Contains(Resources2.StringTable.Get(14476)))
                 {
-                    int num = a.IndexOf(Resources2.StringTable.Get(14476));
-                    string text = a.Substring(num);
+                    int markerIndex = a.IndexOf(Resources2.StringTable.Get(14476));
+                    string tail = a.Substring(markerIndex);
                     // Replace removes every occurrence of the cut-off text, not only the tail.
-                    a = a.Replace(text, "");
-                    this.ParseArcParameters(ref text);
+                    a = a.Replace(tail, "");
+                    this.ParseArcParameters(ref tail);
                 }
                 else
                 {
                     if (a.Contains(Resources2.StringTable.Get(14482)))
                     {
-                        string text2 = a.Substring(a.IndexOf(Resources2.StringTable.Get(14482)));
-                        a = a.Replace(text2, "");
-                        this.ParseArcParameters(ref text2);
+                        string tail = a.Substring(a.IndexOf(Resources2.StringTable.Get(14482)));
+                        a = a.Replace(tail, "");
+                        this.ParseArcParameters(ref tail);
                     }
                     else if (a.Contains(Resources2.StringTable.Get(13904)))
                     {
-                        string text3 = a.Substring(a.IndexOf(Resources2.StringTable.Get(13904)));
-                        a = a.Replace(text3, "");
-                        this.ParseArcParameters(ref text3);
+                        string tail = a.Substring(a.IndexOf(Resources2.StringTable.Get(13904)));
+                        a = a.Replace(tail, "");
+                        this.ParseArcParameters(ref tail);
                     }
                 }
             }
@@ -453,23 +452,22 @@ namespace Excellon
         private void AddText(string a)
         {
             Geometry2.MilPoint origin = new Geometry2.MilPoint(this.state.PosX + this.offset.X, this.state.PosY + this.offset.Y);
-            double num = this.toolSize;
+            double dotSize = this.toolSize;
             if (this.toolSize <= 25.0)
             {
-                num = 25.0;
+                dotSize = 25.0;
             }
-            double num2 = 1.2 * num;
-            double num3 = 7.2 * num;
-            int num4 = 0;
-            string text = a;
-            for (int i = 0; i < text.Length; i++)
+            double dotPitch = 1.2 * dotSize;
+            double characterPitch = 7.2 * dotSize;
+            int characterIndex = 0;
+            for (int i = 0; i < a.Length; i++)
             {
-                bool[,] array = Fonts.Font2.GetGlyph(text[i]);
-                if (array == null)
+                bool[,] glyph = Fonts.Font2.GetGlyph(a[i]);
+                if (glyph == null)
                 {
                     // A character with no glyph still takes one character width, so the text after
                     // it keeps its place.
-                    num4++;
+                    characterIndex++;
                 }
                 else
                 {
@@ -479,16 +477,16 @@ namespace Excellon
                         {
                             // Row 6 is the bottom of the glyph, so the row index is flipped to
                             // make Y grow upward.
-                            if (array[k, j])
+                            if (glyph[k, j])
                             {
                                 Cad.PadSymbols.PadSymbol pad = new Cad.PadSymbols.PadSymbol();
                                 pad.Layer = this.drawing.Group;
                                 pad.GraphicType = CADClasses.Graphic_Type.Pad;
                                 pad.ToolNumber = this.toolNumber;
-                                pad.Location = new Geometry2.MilPoint(origin.X + j * num2 + num4 * num3, origin.Y + (6 - k) * num2);
+                                pad.Location = new Geometry2.MilPoint(origin.X + j * dotPitch + characterIndex * characterPitch, origin.Y + (6 - k) * dotPitch);
                                 pad.ApertureIndex = this.symbolId;
                                 pad.IsVisible = true;
-                                pad.PadDiameter = num;
+                                pad.PadDiameter = dotSize;
                                 pad.RecalculateLocation();
                                 if (this.inPattern)
                                 {
@@ -501,7 +499,7 @@ namespace Excellon
                             }
                         }
                     }
-                    num4++;
+                    characterIndex++;
                 }
             }
         }
@@ -545,10 +543,10 @@ namespace Excellon
             }
             if (!centerResolved)
             {
-                double num = Equality.GeometryMath.Distance(arc.StartPoint, arc.EndPoint);
+                double chord = Equality.GeometryMath.Distance(arc.StartPoint, arc.EndPoint);
                 // When the radius is no more than half the chord, no circle can pass through both
                 // points, so the control point is set to the midpoint of the chord.
-                if (this.state.ArcRadius <= num / 2.0)
+                if (this.state.ArcRadius <= chord / 2.0)
                 {
                     arc.ControlPoint = Equality.GeometryMath.MidPoint(arc.StartPoint, arc.EndPoint);
                 }
@@ -557,19 +555,19 @@ namespace Excellon
                     Geometry2.MilPoint middle = Equality.GeometryMath.MidPoint(arc.StartPoint, arc.EndPoint);
                     // This is the distance from the chord midpoint to the centre; for example, a
                     // chord of 600 with a radius of 500 gives sqrt(250000 − 90000) = 400.
-                    double num2 = System.Math.Sqrt(this.state.ArcRadius * this.state.ArcRadius - num / 2.0 * (num / 2.0));
+                    double centerDistance = System.Math.Sqrt(this.state.ArcRadius * this.state.ArcRadius - chord / 2.0 * (chord / 2.0));
                     // The unit chord direction is turned by 90 degrees, and the side is chosen by
                     // CW or CCW, to put the centre on the correct side of the chord.
-                    double num3 = (arc.EndPoint.X - arc.StartPoint.X) / num;
-                    double num4 = (arc.EndPoint.Y - arc.StartPoint.Y) / num * num2;
-                    double num5 = -num3 * num2;
+                    double unitX = (arc.EndPoint.X - arc.StartPoint.X) / chord;
+                    double perpendicularX = (arc.EndPoint.Y - arc.StartPoint.Y) / chord * centerDistance;
+                    double perpendicularY = -unitX * centerDistance;
                     if (this.state.MoveMode == MoveType.CW)
                     {
-                        arc.ControlPoint = new Geometry2.MilPoint(middle.X + num4, middle.Y + num5);
+                        arc.ControlPoint = new Geometry2.MilPoint(middle.X + perpendicularX, middle.Y + perpendicularY);
                     }
                     else
                     {
-                        arc.ControlPoint = new Geometry2.MilPoint(middle.X - num4, middle.Y - num5);
+                        arc.ControlPoint = new Geometry2.MilPoint(middle.X - perpendicularX, middle.Y - perpendicularY);
                     }
                 }
             }
@@ -585,22 +583,22 @@ namespace Excellon
         }
 
         /// <summary>
-        /// A full circle: start and end are the same point on the right of the centre, num is the
-        /// radius, and flag sets the direction.
+        /// A full circle: start and end are the same point, radius to the right of the centre, and
+        /// clockwise sets the direction.
         /// </summary>
-        private void AddCircle(Geometry2.MilPoint center, double num, bool flag)
+        private void AddCircle(Geometry2.MilPoint center, double radius, bool clockwise)
         {
             CadArcShapes.ArcShape arc = new CadArcShapes.ArcShape();
             arc.Layer = this.drawing.Group;
             arc.GraphicType = CADClasses.Graphic_Type.Arc;
             arc.ToolNumber = this.toolNumber;
-            arc.StartPoint = (arc.EndPoint = new Geometry2.MilPoint(center.X + num + this.offset.X, center.Y + this.offset.Y));
+            arc.StartPoint = (arc.EndPoint = new Geometry2.MilPoint(center.X + radius + this.offset.X, center.Y + this.offset.Y));
             arc.ControlPoint = new Geometry2.MilPoint(center.X + this.offset.X, center.Y + this.offset.Y);
             arc.IsFlagged = true;
             arc.ApertureIndex = this.symbolId;
             arc.IsVisible = true;
             arc.LineWidth = this.toolSize;
-            arc.IsMirrored = flag;
+            arc.IsMirrored = clockwise;
             arc.Update();
             if (this.inPattern)
             {
@@ -632,12 +630,12 @@ namespace Excellon
         /// </summary>
         private double ParseToolSize(string stringDouble)
         {
-            double num = double.Parse(stringDouble, Utilities.AppHelper.NumberFormat);
+            double size = double.Parse(stringDouble, Utilities.AppHelper.NumberFormat);
             if (this.state.Units == InputFilter.unit_t.MM)
             {
-                num /= 25.399999618530273;
+                size /= 25.399999618530273;
             }
-            return num * 1000.0;
+            return size * 1000.0;
         }
 
         /// <summary>
@@ -650,10 +648,10 @@ namespace Excellon
             this.lineNumber = 0;
             // Set to true whenever a new pattern or block starts; a repeat command then clones the
             // current group and does not nest it under the earlier repeat.
-            bool flag = true;
+            bool newGroup = true;
             // Counts the repeat groups inserted since the last pattern end, so each new one is
             // placed in front of the earlier ones.
-            int num = 0;
+            int repeatsInserted = 0;
 
             var enumerator = this.lines.GetEnumerator();
             while (enumerator.MoveNext())
@@ -942,7 +940,7 @@ namespace Excellon
                                     group.Children.Add(this.currentGroup);
                                     this.currentGroup = group;
                                     this.currentShapes = new ShapeElement();
-                                    flag = true;
+                                    newGroup = true;
                                 }
                                 else if (text.StartsWith(Resources2.StringTable.Get(14808)))
                                 {
@@ -968,30 +966,30 @@ namespace Excellon
                                     // Expansion starts from the group's own offset with a zero
                                     // cursor, after which a fresh pattern state is set up.
                                     this.ExpandElement(this.currentGroup, this.currentGroup.Offset.X + position.X, this.currentGroup.Offset.Y + position.Y, ref position);
-                                    num = 0;
+                                    repeatsInserted = 0;
                                     this.currentShapes = new ShapeElement();
                                     this.currentGroup = new GroupElement(this.currentShapes);
-                                    flag = true;
+                                    newGroup = true;
                                 }
                             }
                             else if (text.StartsWith(Resources2.StringTable.Get(14836)) || text.StartsWith(Resources2.StringTable.Get(14846)))
                             {
-                                string text2 = text.Substring(4);
-                                string[] array = text2.Split(new char[]
+                                string label = text.Substring(4);
+                                string[] words = label.Split(new char[]
                                 {
                                     ' '
                                 });
-                                bool flag2 = true;
+                                bool positionOnNextLine = true;
                                 bool positionFound = true;
-                                if (array.Length > 1)
+                                if (words.Length > 1)
                                 {
-                                    if (array[1].StartsWith(Resources2.StringTable.Get(14464)) || array[1].StartsWith(Resources2.StringTable.Get(14470)))
+                                    if (words[1].StartsWith(Resources2.StringTable.Get(14464)) || words[1].StartsWith(Resources2.StringTable.Get(14470)))
                                     {
-                                        this.ParseCoordinates(array[1]);
-                                        flag2 = false;
+                                        this.ParseCoordinates(words[1]);
+                                        positionOnNextLine = false;
                                     }
                                 }
-                                if (flag2)
+                                if (positionOnNextLine)
                                 {
                                     // The position may come on the next line; that line is then
                                     // used up here and is not parsed as a command.
@@ -1007,58 +1005,58 @@ namespace Excellon
                                     }
                                     else
                                     {
-                                        this.Log.AppendLine(Resources2.StringTable.Get(14856) + text2 + Resources2.StringTable.Get(14900));
+                                        this.Log.AppendLine(Resources2.StringTable.Get(14856) + label + Resources2.StringTable.Get(14900));
                                         positionFound = false;
                                     }
                                 }
                                 if (positionFound)
                                 {
-                                    if (!flag2)
+                                    if (!positionOnNextLine)
                                     {
-                                        this.AddText(array[0]);
+                                        this.AddText(words[0]);
                                     }
                                     else
                                     {
-                                        this.AddText(text2);
+                                        this.AddText(label);
                                     }
                                     checkNotices = true;
                                 }
                             }
                             else if (text.StartsWith(Resources2.StringTable.Get(14948)) && text.Length > 1 && char.IsDigit(text[1]))
                             {
-                                int num3 = 1;
-                                int num4 = text.IndexOf(Resources2.StringTable.Get(14464));
-                                int num5 = text.IndexOf(Resources2.StringTable.Get(14470));
-                                string text3 = text;
-                                if (num4 > 0 || num5 > 0)
+                                int repeatCount = 1;
+                                int xIndex = text.IndexOf(Resources2.StringTable.Get(14464));
+                                int yIndex = text.IndexOf(Resources2.StringTable.Get(14470));
+                                string countText = text;
+                                if (xIndex > 0 || yIndex > 0)
                                 {
                                     // The repeat count is the text between the command letter and
                                     // the first coordinate; for example, "R3X100" gives 3 with a
                                     // step of X100. A count that cannot be read becomes 0, so no
                                     // copies are made.
-                                    text3 = text.Substring(1, ((num4 > 0) ? num4 : num5) - 1);
+                                    countText = text.Substring(1, ((xIndex > 0) ? xIndex : yIndex) - 1);
                                 }
-                                bool flag3 = false;
-                                if (text3.EndsWith(Resources2.StringTable.Get(14808)))
+                                bool repeatsBlock = false;
+                                if (countText.EndsWith(Resources2.StringTable.Get(14808)))
                                 {
-                                    text3 = text3.Replace(Resources2.StringTable.Get(14808), "");
-                                    flag3 = true;
+                                    countText = countText.Replace(Resources2.StringTable.Get(14808), "");
+                                    repeatsBlock = true;
                                 }
-                                int.TryParse(text3, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out num3);
-                                if (!flag3)
+                                int.TryParse(countText, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out repeatCount);
+                                if (!repeatsBlock)
                                 {
                                     if (!this.inPattern)
                                     {
-                                        if (this.drawing.Group.Selectables.Count > 0 && (num4 > 0 || num5 > 0))
+                                        if (this.drawing.Group.Selectables.Count > 0 && (xIndex > 0 || yIndex > 0))
                                         {
                                             ShapeElement step = new ShapeElement();
-                                            string offsetText = text.Substring((num4 > 0) ? num4 : num5);
+                                            string offsetText = text.Substring((xIndex > 0) ? xIndex : yIndex);
                                             this.ParseOffset(step, offsetText);
                                             // Outside a pattern, the last primitive in the drawing
                                             // is copied step by step, and each copy is made from
                                             // the one before it.
                                             Board.Primitive previous = (Board.Primitive)this.drawing.Group.Selectables[this.drawing.Group.Selectables.Count - 1];
-                                            for (int j = 0; j < num3; j++)
+                                            for (int j = 0; j < repeatCount; j++)
                                             {
                                                 Board.Primitive copy = previous.Clone();
                                                 copy.SetOffset(step.Offset.X, step.Offset.Y);
@@ -1069,13 +1067,13 @@ namespace Excellon
                                     }
                                     else
                                     {
-                                        if (this.currentShapes != null && this.currentShapes.Shapes.Count > 0 && (num4 > 0 || num5 > 0))
+                                        if (this.currentShapes != null && this.currentShapes.Shapes.Count > 0 && (xIndex > 0 || yIndex > 0))
                                         {
                                             ShapeElement step = new ShapeElement();
-                                            string offsetText = text.Substring((num4 > 0) ? num4 : num5);
+                                            string offsetText = text.Substring((xIndex > 0) ? xIndex : yIndex);
                                             this.ParseOffset(step, offsetText);
                                             Board.Primitive previous = this.currentShapes.Shapes[this.currentShapes.Shapes.Count - 1];
-                                            for (int k = 0; k < num3; k++)
+                                            for (int k = 0; k < repeatCount; k++)
                                             {
                                                 Board.Primitive copy = previous.Clone();
                                                 copy.SetOffset(step.Offset.X, step.Offset.Y);
@@ -1088,16 +1086,16 @@ namespace Excellon
                                 else
                                 {
                                     GroupElement repeated;
-                                    if (flag)
+                                    if (newGroup)
                                     {
                                         repeated = new GroupElement(this.currentGroup.Clone());
                                         // The count includes the block itself, so one is taken
                                         // off; for example, a count of 4 adds 3 repeats.
-                                        num3--;
-                                        repeated.RepeatCount = num3;
-                                        if (num4 > 0 || num5 > 0)
+                                        repeatCount--;
+                                        repeated.RepeatCount = repeatCount;
+                                        if (xIndex > 0 || yIndex > 0)
                                         {
-                                            string offsetText = text.Substring((num4 > 0) ? num4 : num5);
+                                            string offsetText = text.Substring((xIndex > 0) ? xIndex : yIndex);
                                             this.ParseOffset(repeated, offsetText);
                                         }
                                         this.currentGroup.Children.Add(repeated);
@@ -1105,10 +1103,10 @@ namespace Excellon
                                     else
                                     {
                                         repeated = new GroupElement(this.currentGroup.Parent);
-                                        if (num4 > 0 || num5 > 0)
+                                        if (xIndex > 0 || yIndex > 0)
                                         {
-                                            string text4 = text.Substring((num4 > 0) ? num4 : num5);
-                                            this.ParseOffset(repeated, text4);
+                                            string offsetText = text.Substring((xIndex > 0) ? xIndex : yIndex);
+                                            this.ParseOffset(repeated, offsetText);
                                         }
                                         repeated.IsGroupBoundary = true;
                                         // A group that already repeats is wrapped so that the new
@@ -1121,13 +1119,13 @@ namespace Excellon
                                         }
                                         else
                                         {
-                                            num3--;
+                                            repeatCount--;
                                         }
-                                        repeated.RepeatCount = num3;
-                                        num++;
-                                        this.currentGroup.Children.Insert(this.currentGroup.Children.Count - num, repeated);
+                                        repeated.RepeatCount = repeatCount;
+                                        repeatsInserted++;
+                                        this.currentGroup.Children.Insert(this.currentGroup.Children.Count - repeatsInserted, repeated);
                                     }
-                                    flag = false;
+                                    newGroup = false;
                                 }
                                 checkNotices = true;
                             }
@@ -1135,7 +1133,7 @@ namespace Excellon
                             {
                                 this.currentGroup = new GroupElement(this.currentShapes);
                                 this.inPattern = true;
-                                flag = true;
+                                newGroup = true;
                             }
                             else if (text.StartsWith(Resources2.StringTable.Get(14964)))
                             {
@@ -1205,7 +1203,7 @@ namespace Excellon
         /// repeat; position returns how far the last expanded block advanced so that siblings
         /// placed after it start past it.
         /// </summary>
-        private void ExpandElement(Element2 element, double num, double num2, ref Geometry2.MilPoint position)
+        private void ExpandElement(Element2 element, double x, double y, ref Geometry2.MilPoint position)
         {
             if (element is GroupElement)
             {
@@ -1215,12 +1213,12 @@ namespace Excellon
                 {
                     element.RepeatCount = 1;
                 }
-                Geometry2.MilPoint start = new Geometry2.MilPoint(num, num2);
+                Geometry2.MilPoint start = new Geometry2.MilPoint(x, y);
                 for (int i = 0; i < element.RepeatCount; i++)
                 {
                     Geometry2.MilPoint advance = Geometry2.MilPoint.Origin;
-                    num = start.X;
-                    num2 = start.Y;
+                    x = start.X;
+                    y = start.Y;
                     if (((GroupElement)element).Children.Count > 0)
                     {
                         // Children are visited from last to first, because the parser inserts
@@ -1230,58 +1228,58 @@ namespace Excellon
                             Element2 child = ((GroupElement)element).Children[j];
                             if (child is GroupElement)
                             {
-                                this.ExpandElement(child, i * element.Offset.X + num, i * element.Offset.Y + num2, ref advance);
+                                this.ExpandElement(child, i * element.Offset.X + x, i * element.Offset.Y + y, ref advance);
                                 // A child with its own count and step moves the cursor by count
                                 // times step; for example, a count of 3 with a step of X 100 moves
                                 // later siblings 300 mils to the right. Otherwise the cursor moves
                                 // by the advance that the child reported.
                                 if (child.RepeatCount > 0 && !child.Offset.IsEmpty())
                                 {
-                                    num += child.Offset.X * (double)child.RepeatCount;
-                                    num2 += child.Offset.Y * (double)child.RepeatCount;
+                                    x += child.Offset.X * child.RepeatCount;
+                                    y += child.Offset.Y * child.RepeatCount;
                                 }
                                 else
                                 {
-                                    num += advance.X;
-                                    num2 += advance.Y;
+                                    x += advance.X;
+                                    y += advance.Y;
                                 }
                             }
                             else
                             {
-                                position = this.ExpandShapes(child, num, num2, position);
+                                position = this.ExpandShapes(child, x, y, position);
                             }
                         }
                     }
                     else if (((GroupElement)element).Parent != null)
                     {
-                        this.ExpandElement(((GroupElement)element).Parent, i * element.Offset.X + num, i * element.Offset.Y + num2, ref position);
+                        this.ExpandElement(((GroupElement)element).Parent, i * element.Offset.X + x, i * element.Offset.Y + y, ref position);
                     }
                 }
                 // The caller learns the full span of this group; for example, RepeatCount 4 with
                 // Offset.Y 50 adds 200 to position.Y.
-                position.X += (double)element.RepeatCount * element.Offset.X;
-                position.Y += (double)element.RepeatCount * element.Offset.Y;
+                position.X += element.RepeatCount * element.Offset.X;
+                position.Y += element.RepeatCount * element.Offset.Y;
                 return;
             }
             if (element is ShapeElement)
             {
-                position = this.ExpandShapes(element, num, num2, position);
+                position = this.ExpandShapes(element, x, y, position);
             }
         }
 
         /// <summary>
         /// Adds clones of the stored shapes to the drawing. A negative RepeatCount places one copy
-        /// at (num, num2) with no step; any other count places one copy per step starting from
+        /// at (x, y) with no step; any other count places one copy per step starting from
         /// index 0 or 1.
         /// </summary>
-        private Geometry2.MilPoint ExpandShapes(Element2 element, double num, double num2, Geometry2.MilPoint position)
+        private Geometry2.MilPoint ExpandShapes(Element2 element, double x, double y, Geometry2.MilPoint position)
         {
             if (element.RepeatCount < 0)
             {
                 foreach (Board.Primitive primitive in ((ShapeElement)element).Shapes)
                 {
                     Board.Primitive copy = primitive.Clone();
-                    copy.SetOffset(num, num2);
+                    copy.SetOffset(x, y);
                     this.drawing.Group.Selectables.Add(copy);
                 }
             }
@@ -1298,12 +1296,12 @@ namespace Excellon
                     foreach (Board.Primitive primitive in ((ShapeElement)element).Shapes)
                     {
                         Board.Primitive copy = primitive.Clone();
-                        copy.SetOffset((double)i * element.Offset.X + num, (double)i * element.Offset.Y + num2);
+                        copy.SetOffset(i * element.Offset.X + x, i * element.Offset.Y + y);
                         this.drawing.Group.Selectables.Add(copy);
                     }
                     // Records the step offset of the last copy, not of the one after it, so the
                     // caller sees where this block ended.
-                    position = new Geometry2.MilPoint((double)i * element.Offset.X, (double)i * element.Offset.Y);
+                    position = new Geometry2.MilPoint(i * element.Offset.X, i * element.Offset.Y);
                 }
             }
             return position;
@@ -1365,10 +1363,10 @@ namespace Excellon
             {
                 return 0.0;
             }
-            double num = double.Parse(stringDouble, Utilities.AppHelper.NumberFormat);
+            double value = double.Parse(stringDouble, Utilities.AppHelper.NumberFormat);
             if (this.state.Units == InputFilter.unit_t.MM)
             {
-                num /= 25.399999618530273;
+                value /= 25.399999618530273;
             }
             // A token that carries a decimal point, or any token in explicit mode, is read as a
             // plain number. In explicit mode a token without a point is given one after the
@@ -1390,10 +1388,10 @@ namespace Excellon
                         }
                     }
                 }
-                num = double.Parse(stringDouble, Utilities.AppHelper.NumberFormat);
+                value = double.Parse(stringDouble, Utilities.AppHelper.NumberFormat);
                 if (this.state.Units == InputFilter.unit_t.MM)
                 {
-                    num /= 25.399999618530273;
+                    value /= 25.399999618530273;
                 }
             }
             else
@@ -1405,10 +1403,10 @@ namespace Excellon
                 {
                     // MaxDecimals, HasDecimalPoint and HasTrailingPoint only collect what was seen
                     // in the file, for the caller to use; they do not change this result.
-                    int num2 = this.CountDigits(stringDouble);
-                    if (num2 > this.MaxDecimals)
+                    int digitCount = this.CountDigits(stringDouble);
+                    if (digitCount > this.MaxDecimals)
                     {
-                        this.MaxDecimals = num2;
+                        this.MaxDecimals = digitCount;
                     }
                     if (!this.HasDecimalPoint && stringDouble.Trim(new char[]
                     {
@@ -1426,23 +1424,23 @@ namespace Excellon
                     }
                     // The sign character is counted as a digit, so a token with a sign is scaled
                     // one decade differently from the same token without one.
-                    while (num2 < this.state.IntegerDigits)
+                    while (digitCount < this.state.IntegerDigits)
                     {
-                        num2++;
-                        num *= 10.0;
+                        digitCount++;
+                        value *= 10.0;
                     }
-                    while (num2 > this.state.IntegerDigits)
+                    while (digitCount > this.state.IntegerDigits)
                     {
-                        num2--;
-                        num /= 10.0;
+                        digitCount--;
+                        value /= 10.0;
                     }
                 }
                 else
                 {
-                    int num3 = this.CountDigits(stringDouble);
-                    if (num3 > this.MaxDecimals)
+                    int digitCount = this.CountDigits(stringDouble);
+                    if (digitCount > this.MaxDecimals)
                     {
-                        this.MaxDecimals = num3;
+                        this.MaxDecimals = digitCount;
                     }
                     if (!this.HasDecimalPoint && stringDouble.Trim(new char[]
                     {
@@ -1460,23 +1458,23 @@ namespace Excellon
                     }
                     // With leading zeros omitted, the value is read as an integer count of
                     // fraction units; for example, with 4 fraction digits, 2500 becomes 0.25.
-                    num /= System.Math.Pow(10.0, (double)this.state.FractionDigits);
+                    value /= System.Math.Pow(10.0, this.state.FractionDigits);
                 }
             }
-            return num * 1000.0;
+            return value * 1000.0;
         }
 
         /// <summary>
         /// The length of the token minus one when it begins with either of the two marker strings;
         /// any other character is counted as a digit.
         /// </summary>
-        private int CountDigits(string boy)
+        private int CountDigits(string token)
         {
-            if (boy.StartsWith(Resources2.StringTable.Get(14234)) || boy.StartsWith(Resources2.StringTable.Get(14228)))
+            if (token.StartsWith(Resources2.StringTable.Get(14234)) || token.StartsWith(Resources2.StringTable.Get(14228)))
             {
-                return boy.Length - 1;
+                return token.Length - 1;
             }
-            return boy.Length;
+            return token.Length;
         }
 
         internal class Element2
