@@ -46,87 +46,87 @@ namespace Palettes
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public Color GenerateColor(int index)
 		{
-			int num = 255;
+			int alpha = 255;
 			if (index == 0)
 			{
-				return Color.FromArgb(num, 220, 0, 10);
+				return Color.FromArgb(alpha, 220, 0, 10);
 			}
 			if (index == 1)
 			{
-				return Color.FromArgb(num, 0, 180, 10);
+				return Color.FromArgb(alpha, 0, 180, 10);
 			}
 			if (index == 2)
 			{
-				return Color.FromArgb(num, 40, 40, 180);
+				return Color.FromArgb(alpha, 40, 40, 180);
 			}
 			if (index == 3)
 			{
-				return Color.FromArgb(num, 200, 200, 0);
+				return Color.FromArgb(alpha, 200, 200, 0);
 			}
 			if (index == 4)
 			{
-				return Color.FromArgb(num, 0, 230, 230);
+				return Color.FromArgb(alpha, 0, 230, 230);
 			}
 			if (index == 5)
 			{
-				return Color.FromArgb(num, 230, 0, 230);
+				return Color.FromArgb(alpha, 230, 0, 230);
 			}
-			// Steps each channel through 0, 128, 255 like a base-3 counter with num2 lowest, so
+			// Steps each channel through 0, 128, 255 like a base-3 counter with red lowest, so
 			// the first value is (128,0,0).
-			int num2 = 0;
-			int num3 = 0;
-			int num4 = 0;
+			int red = 0;
+			int green = 0;
+			int blue = 0;
 			for (int i = 0; i < 256; i++)
 			{
-				if (num2 == 0)
+				if (red == 0)
 				{
-					num2 = 128;
+					red = 128;
 				}
-				else if (num2 == 128)
+				else if (red == 128)
 				{
-					num2 = 255;
+					red = 255;
 				}
 				else
 				{
-					num2 = 0;
-					if (num3 == 0)
+					red = 0;
+					if (green == 0)
 					{
-						num3 = 128;
+						green = 128;
 					}
-					else if (num3 == 128)
+					else if (green == 128)
 					{
-						num3 = 255;
+						green = 255;
 					}
 					else
 					{
-						num3 = 0;
-						if (num4 == 0)
+						green = 0;
+						if (blue == 0)
 						{
-							num4 = 128;
+							blue = 128;
 						}
-						else if (num4 == 128)
+						else if (blue == 128)
 						{
-							num4 = 255;
+							blue = 255;
 						}
 						else
 						{
-							num4 = 0;
+							blue = 0;
 						}
 					}
 				}
 				// Pure white and pure black are skipped past index 5 by repeating the index; i--
 				// undoes the loop increment so the next colour takes this slot.
-				if (i > 5 && num2 == 255 && num3 == 255 && num4 == 255)
+				if (i > 5 && red == 255 && green == 255 && blue == 255)
 				{
 					i--;
 				}
-				else if (i > 5 && num2 == 0 && num3 == 0 && num4 == 0)
+				else if (i > 5 && red == 0 && green == 0 && blue == 0)
 				{
 					i--;
 				}
 				else if (i == index)
 				{
-					return Color.FromArgb(num, num2, num3, num4);
+					return Color.FromArgb(alpha, red, green, blue);
 				}
 			}
 			// Reached only for an index outside 0..255, since every index in range is assigned
@@ -139,69 +139,69 @@ namespace Palettes
 		{
 			// Cleared before LoadColors so a reload reflects only what the file holds now.
 			this.customColors = new Hashtable();
-			int num = 255;
-			int num2 = 0;
-			int num3 = 0;
-			int num4 = 0;
+			int alpha = 255;
+			int red = 0;
+			int green = 0;
+			int blue = 0;
 			for (int i = 0; i < 256; i++)
 			{
-				if (num2 == 0)
+				if (red == 0)
 				{
-					num2 = 128;
+					red = 128;
 				}
-				else if (num2 == 128)
+				else if (red == 128)
 				{
-					num2 = 255;
+					red = 255;
 				}
 				else
 				{
-					num2 = 0;
-					if (num3 == 0)
+					red = 0;
+					if (green == 0)
 					{
-						num3 = 128;
+						green = 128;
 					}
-					else if (num3 == 128)
+					else if (green == 128)
 					{
-						num3 = 255;
+						green = 255;
 					}
 					else
 					{
-						num3 = 0;
-						if (num4 == 0)
+						green = 0;
+						if (blue == 0)
 						{
-							num4 = 128;
+							blue = 128;
 						}
-						else if (num4 == 128)
+						else if (blue == 128)
 						{
-							num4 = 255;
+							blue = 255;
 						}
 						else
 						{
-							num4 = 0;
+							blue = 0;
 						}
 					}
 				}
-				if (i > 5 && num2 == 255 && num3 == 255 && num4 == 255)
+				if (i > 5 && red == 255 && green == 255 && blue == 255)
 				{
 					i--;
 				}
-				else if (i > 5 && num2 == 0 && num3 == 0 && num4 == 0)
+				else if (i > 5 && red == 0 && green == 0 && blue == 0)
 				{
 					i--;
 				}
 				else
 				{
-					this.colors[i] = Color.FromArgb(num, num2, num3, num4);
+					this.colors[i] = Color.FromArgb(alpha, red, green, blue);
 				}
 			}
 			// The first six fixed colours overwrite whatever the counter produced at those
 			// indices; keep these in step with GenerateColor.
-			this.colors[0] = Color.FromArgb(num, 220, 0, 10);
-			this.colors[1] = Color.FromArgb(num, 0, 180, 10);
-			this.colors[2] = Color.FromArgb(num, 40, 40, 180);
-			this.colors[3] = Color.FromArgb(num, 200, 200, 0);
-			this.colors[4] = Color.FromArgb(num, 0, 230, 230);
-			this.colors[5] = Color.FromArgb(num, 230, 0, 230);
+			this.colors[0] = Color.FromArgb(alpha, 220, 0, 10);
+			this.colors[1] = Color.FromArgb(alpha, 0, 180, 10);
+			this.colors[2] = Color.FromArgb(alpha, 40, 40, 180);
+			this.colors[3] = Color.FromArgb(alpha, 200, 200, 0);
+			this.colors[4] = Color.FromArgb(alpha, 0, 230, 230);
+			this.colors[5] = Color.FromArgb(alpha, 230, 0, 230);
 			// Loaded last so user overrides win over both the generated and the fixed defaults.
 			this.LoadColors();
 		}
@@ -219,8 +219,8 @@ namespace Palettes
 				{
 					// Parser state for one entry: index, colour and theme name collected from
 					// child text nodes until the next entry element starts.
-					int num = -1;
-					Color empty = Color.Empty;
+					int index = -1;
+					Color color = Color.Empty;
 					string localName = "";
 					string theme = "";
 					while (rdr.Read())
@@ -232,29 +232,29 @@ namespace Palettes
 							// it.
 							if (rdr.Name == Resources2.StringTable.Get(59008) || rdr.Name == Resources2.StringTable.Get(59036))
 							{
-								// An entry is applied only if both an index and a non-empty colour
+								// An entry is applied only if both an index and a non-color colour
 								// were read; a duplicate index overwrites the earlier one.
-								if (num != -1 && empty != Color.Empty)
+								if (index != -1 && color != Color.Empty)
 								{
-									if (this.customColors.ContainsKey(num))
+									if (this.customColors.ContainsKey(index))
 									{
-										this.customColors[num] = empty;
+										this.customColors[index] = color;
 									}
 									else
 									{
-										this.customColors.Add(num, empty);
+										this.customColors.Add(index, color);
 									}
-									this.colors[num] = empty;
+									this.colors[index] = color;
 								}
-								num = -1;
+								index = -1;
 								// A theme entry carries no index and sets the application
 								// background instead of a palette slot.
-								if (theme != "" && empty != Color.Empty && theme != null && theme == Resources2.StringTable.Get(59060))
+								if (theme != "" && color != Color.Empty && theme != null && theme == Resources2.StringTable.Get(59060))
 								{
-									Utilities.AppHelper.BackColor = empty;
+									Utilities.AppHelper.BackColor = color;
 								}
 								theme = "";
-								empty = Color.Empty;
+								color = Color.Empty;
 							}
 							localName = rdr.Name;
 						}
@@ -265,7 +265,7 @@ namespace Palettes
 								// A malformed or out-of-range number throws here or when indexing
 								// colors; the catch reports it and the remaining entries are not
 								// read.
-								num = int.Parse(rdr.Value);
+								index = int.Parse(rdr.Value);
 							}
 							else if (localName == Resources2.StringTable.Get(56404))
 							{
@@ -275,33 +275,33 @@ namespace Palettes
 							{
 								// Each channel rebuilds the colour keeping the other two, so
 								// channel order in the file does not matter.
-								empty = Color.FromArgb(int.Parse(rdr.Value), (int)empty.G, (int)empty.B);
+								color = Color.FromArgb(int.Parse(rdr.Value), color.G, color.B);
 							}
 							else if (localName == Resources2.StringTable.Get(15298))
 							{
-								empty = Color.FromArgb((int)empty.R, int.Parse(rdr.Value), (int)empty.B);
+								color = Color.FromArgb(color.R, int.Parse(rdr.Value), color.B);
 							}
 							else if (localName == Resources2.StringTable.Get(59106))
 							{
-								empty = Color.FromArgb((int)empty.R, (int)empty.G, int.Parse(rdr.Value));
+								color = Color.FromArgb(color.R, color.G, int.Parse(rdr.Value));
 							}
 						}
 					}
-					if (num != -1 && empty != Color.Empty)
+					if (index != -1 && color != Color.Empty)
 					{
-						if (this.customColors.ContainsKey(num))
+						if (this.customColors.ContainsKey(index))
 						{
-							this.customColors[num] = empty;
+							this.customColors[index] = color;
 						}
 						else
 						{
-							this.customColors.Add(num, empty);
+							this.customColors.Add(index, color);
 						}
-						this.colors[num] = empty;
+						this.colors[index] = color;
 					}
-					if (theme != "" && empty != Color.Empty && theme != null && theme == Resources2.StringTable.Get(59060))
+					if (theme != "" && color != Color.Empty && theme != null && theme == Resources2.StringTable.Get(59060))
 					{
-						Utilities.AppHelper.BackColor = empty;
+						Utilities.AppHelper.BackColor = color;
 					}
 				}
 				catch (Exception e)
