@@ -421,16 +421,16 @@ namespace Geometry.EdgeSets
             {
                 lastBucket--;
             }
-            ArrayList arrayList = new ArrayList();
+            ArrayList found = new ArrayList();
             // Key 0 is never stored, so passing through it in this loop is harmless.
             for (int i = firstBucket; i <= lastBucket; i++)
             {
                 if (buckets.ContainsKey(i))
                 {
-                    arrayList.AddRange((ArrayList)buckets[i]);
+                    found.AddRange((ArrayList)buckets[i]);
                 }
             }
-            return arrayList;
+            return found;
         }
 
         /// <summary>
@@ -444,15 +444,15 @@ namespace Geometry.EdgeSets
             {
                 return Edges;
             }
-            ArrayList arrayList = new ArrayList();
+            ArrayList found = new ArrayList();
             foreach (int item in indices)
             {
                 if (buckets.ContainsKey(item))
                 {
-                    arrayList.AddRange((ArrayList)buckets[item]);
+                    found.AddRange((ArrayList)buckets[item]);
                 }
             }
-            return arrayList;
+            return found;
         }
 
         /// <summary>
@@ -487,15 +487,15 @@ namespace Geometry.EdgeSets
             {
                 lastBucket--;
             }
-            ArrayList arrayList = new ArrayList();
+            ArrayList keys = new ArrayList();
             for (int i = firstBucket; i <= lastBucket; i++)
             {
                 if (buckets.ContainsKey(i))
                 {
-                    arrayList.Add(i);
+                    keys.Add(i);
                 }
             }
-            return arrayList;
+            return keys;
         }
 
         /// <summary>
@@ -527,15 +527,15 @@ namespace Geometry.EdgeSets
             {
                 lastBucket--;
             }
-            ArrayList arrayList = new ArrayList();
+            ArrayList found = new ArrayList();
             foreach (int key in buckets.Keys)
             {
                 if (key < firstBucket || key > lastBucket)
                 {
-                    arrayList.AddRange((ArrayList)buckets[key]);
+                    found.AddRange((ArrayList)buckets[key]);
                 }
             }
-            return arrayList;
+            return found;
         }
 
         /// <summary>
@@ -546,31 +546,31 @@ namespace Geometry.EdgeSets
         public void RebuildBuckets()
         {
             buckets = new Hashtable();
-            ArrayList arrayList = null;
+            ArrayList bucket = null;
             int lastIndex = 0;
             foreach (Segment edge in Edges)
             {
-                // arrayList caches the bucket of the previous edge, so runs of edges with the same
+                // bucket caches the bucket of the previous edge, so runs of edges with the same
                 // index skip the hashtable lookup. Because lastIndex starts at 0, a leading run of
-                // index-0 edges leaves arrayList null, and these edges are skipped.
+                // index-0 edges leaves bucket null, and these edges are skipped.
                 if (edge.BucketIndex != lastIndex)
                 {
                     if (buckets.ContainsKey(edge.BucketIndex))
                     {
-                        arrayList = (ArrayList)buckets[edge.BucketIndex];
-                        arrayList.Add(edge);
+                        bucket = (ArrayList)buckets[edge.BucketIndex];
+                        bucket.Add(edge);
                     }
                     else
                     {
-                        arrayList = new ArrayList();
-                        arrayList.Add(edge);
-                        buckets.Add(edge.BucketIndex, arrayList);
+                        bucket = new ArrayList();
+                        bucket.Add(edge);
+                        buckets.Add(edge.BucketIndex, bucket);
                     }
                     lastIndex = edge.BucketIndex;
                 }
                 else if (edge.BucketIndex != 0)
                 {
-                    arrayList.Add(edge);
+                    bucket.Add(edge);
                 }
             }
         }
@@ -597,7 +597,7 @@ namespace Geometry.EdgeSets
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void NodeEdges(ArrayList edges)
         {
-            ArrayList arrayList = null;
+            ArrayList bucket = null;
             int lastIndex = 0;
             ArrayList lines = new ArrayList();
             ArrayList arcs = new ArrayList();
@@ -622,20 +622,20 @@ namespace Geometry.EdgeSets
                 {
                     if (buckets.ContainsKey(item.BucketIndex))
                     {
-                        arrayList = (ArrayList)buckets[item.BucketIndex];
-                        arrayList.Add(item);
+                        bucket = (ArrayList)buckets[item.BucketIndex];
+                        bucket.Add(item);
                     }
                     else
                     {
-                        arrayList = new ArrayList();
-                        arrayList.Add(item);
-                        buckets.Add(item.BucketIndex, arrayList);
+                        bucket = new ArrayList();
+                        bucket.Add(item);
+                        buckets.Add(item.BucketIndex, bucket);
                     }
                     lastIndex = item.BucketIndex;
                 }
                 else if (item.BucketIndex != 0)
                 {
-                    arrayList.Add(item);
+                    bucket.Add(item);
                 }
             }
             lastIndex = 0;
@@ -685,20 +685,20 @@ namespace Geometry.EdgeSets
                 {
                     if (buckets.ContainsKey(line.BucketIndex))
                     {
-                        arrayList = (ArrayList)buckets[line.BucketIndex];
-                        arrayList.Add(line);
+                        bucket = (ArrayList)buckets[line.BucketIndex];
+                        bucket.Add(line);
                     }
                     else
                     {
-                        arrayList = new ArrayList();
-                        arrayList.Add(line);
-                        buckets.Add(line.BucketIndex, arrayList);
+                        bucket = new ArrayList();
+                        bucket.Add(line);
+                        buckets.Add(line.BucketIndex, bucket);
                     }
                     lastIndex = line.BucketIndex;
                 }
                 else if (line.BucketIndex != 0)
                 {
-                    arrayList.Add(line);
+                    bucket.Add(line);
                 }
             }
             lastIndex = 0;
@@ -748,20 +748,20 @@ namespace Geometry.EdgeSets
                 {
                     if (buckets.ContainsKey(arc.BucketIndex))
                     {
-                        arrayList = (ArrayList)buckets[arc.BucketIndex];
-                        arrayList.Add(arc);
+                        bucket = (ArrayList)buckets[arc.BucketIndex];
+                        bucket.Add(arc);
                     }
                     else
                     {
-                        arrayList = new ArrayList();
-                        arrayList.Add(arc);
-                        buckets.Add(arc.BucketIndex, arrayList);
+                        bucket = new ArrayList();
+                        bucket.Add(arc);
+                        buckets.Add(arc.BucketIndex, bucket);
                     }
                     lastIndex = arc.BucketIndex;
                 }
                 else if (arc.BucketIndex != 0)
                 {
-                    arrayList.Add(arc);
+                    bucket.Add(arc);
                 }
             }
         }
@@ -779,9 +779,9 @@ namespace Geometry.EdgeSets
                 ((ArrayList)buckets[edge.BucketIndex]).Add(edge);
                 return;
             }
-            ArrayList arrayList = new ArrayList();
-            arrayList.Add(edge);
-            buckets.Add(edge.BucketIndex, arrayList);
+            ArrayList bucket = new ArrayList();
+            bucket.Add(edge);
+            buckets.Add(edge.BucketIndex, bucket);
         }
 
         /// <summary>
@@ -946,25 +946,25 @@ namespace Geometry.EdgeSets
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddArc(MilPoint start, MilPoint end, MilPoint center, double radius, bool clockwise)
         {
-            ArrayList arrayList = new ArrayList();
-            ArcEdge.CreateArc(start, end, center, radius, clockwise, arrayList);
+            ArrayList pieces = new ArrayList();
+            ArcEdge.CreateArc(start, end, center, radius, clockwise, pieces);
             if (!clockwise)
             {
-                arrayList.Reverse();
+                pieces.Reverse();
             }
-            Edges.AddRange(arrayList);
+            Edges.AddRange(pieces);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddQuadraticCurve(MilPoint point1, MilPoint point2, MilPoint point3, bool direction)
         {
-            ArrayList arrayList = new ArrayList();
-            ArcEdge.CreateQuadraticCurve(point1, point2, point3, direction, arrayList);
+            ArrayList pieces = new ArrayList();
+            ArcEdge.CreateQuadraticCurve(point1, point2, point3, direction, pieces);
             if (!direction)
             {
-                arrayList.Reverse();
+                pieces.Reverse();
             }
-            Edges.AddRange(arrayList);
+            Edges.AddRange(pieces);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -982,13 +982,13 @@ namespace Geometry.EdgeSets
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddCubicCurve(MilPoint point1, MilPoint point2, MilPoint point3, bool direction)
         {
-            ArrayList arrayList = new ArrayList();
-            ArcEdge.CreateCubicCurve(point1, point2, point3, direction, arrayList);
+            ArrayList pieces = new ArrayList();
+            ArcEdge.CreateCubicCurve(point1, point2, point3, direction, pieces);
             if (!direction)
             {
-                arrayList.Reverse();
+                pieces.Reverse();
             }
-            Edges.AddRange(arrayList);
+            Edges.AddRange(pieces);
         }
 
         /// <summary>
