@@ -88,11 +88,11 @@ namespace Cad.PadSymbols
             }
             // The order must match getGraphicPath and getPolygon: rotate about the origin, then
             // mirror, then move to Location. Otherwise the bounds would not cover the drawn shape.
-            double num = 0.0;
+            double angle = 0.0;
             if (OrientationIndex != 0)
             {
-                num = Primitive.OrientationAngle(OrientationIndex);
-                Bounds = GeometryMath.RotateRect(Bounds, num);
+                angle = Primitive.OrientationAngle(OrientationIndex);
+                Bounds = GeometryMath.RotateRect(Bounds, angle);
             }
             if (Primitive.IsOrientationMirrored(OrientationIndex))
             {
@@ -578,16 +578,16 @@ namespace Cad.PadSymbols
                 graphicsPath2.AddLine((float)(PadDiameter / 2.0 - 6.0), 0f, (float)(PadDiameter / 2.0), 0f);
                 graphicsPath.Widen(pen);
                 graphicsPath2.Widen(pen);
-                double num;
+                double diameterValue;
                 if (AppHelper.Selection.UseMillimeters())
                 {
                     // The displayed value is PadDiameter multiplied by 25.4 and rounded to a whole
                     // number.
-                    num = Math.Round(PadDiameter * 25.4f);
+                    diameterValue = Math.Round(PadDiameter * 25.4f);
                 }
                 else
                 {
-                    num = Math.Round(PadDiameter);
+                    diameterValue = Math.Round(PadDiameter);
                 }
                 Matrix matrix = new Matrix();
                 matrix.Reset();
@@ -602,46 +602,45 @@ namespace Cad.PadSymbols
                 graphicsPath.Dispose();
                 graphicsPath2.Dispose();
                 matrix.Reset();
-                MilPoint pointD = Location;
-                SizeF sizeF = default(SizeF);
+                SizeF textSize = default(SizeF);
                 // The text must fit inside 90% of the diameter.
-                double num2 = PadDiameter * 0.9;
-                bool flag = true;
-                float num3 = (float)PadDiameter / 1.66f;
+                double maxTextSize = PadDiameter * 0.9;
+                bool fits = true;
+                float fontSize = (float)PadDiameter / 1.66f;
                 // The font shrinks by the worst overshoot ratio on each pass. For example, at size
                 // 30, text 60 wide in a box of 45 gives a ratio of about 1.33 and a new size of
                 // about 22.5. If the division leaves the size unchanged, it drops by 1 so the loop
                 // still ends. At 2 or below the label is abandoned.
                 while (true)
                 {
-                    sizeF = g.MeasureString(num.ToString(), new Font(FontFamily.GenericSerif, num3, FontStyle.Bold));
-                    if (sizeF.Width < num2 && sizeF.Height < num2)
+                    textSize = g.MeasureString(diameterValue.ToString(), new Font(FontFamily.GenericSerif, fontSize, FontStyle.Bold));
+                    if (textSize.Width < maxTextSize && textSize.Height < maxTextSize)
                     {
                         break;
                     }
-                    double val = sizeF.Width / num2;
-                    double val2 = sizeF.Height / num2;
-                    double num4 = Math.Max(val, val2);
-                    float num5 = num3;
-                    num3 /= (float)num4;
-                    if (num5 == num3)
+                    double widthRatio = textSize.Width / maxTextSize;
+                    double heightRatio = textSize.Height / maxTextSize;
+                    double overshoot = Math.Max(widthRatio, heightRatio);
+                    float previousSize = fontSize;
+                    fontSize /= (float)overshoot;
+                    if (previousSize == fontSize)
                     {
-                        num3 -= 1f;
+                        fontSize -= 1f;
                     }
-                    if (num3 <= 2f)
+                    if (fontSize <= 2f)
                     {
-                        flag = false;
+                        fits = false;
                         break;
                     }
                 }
-                if (flag)
+                if (fits)
                 {
                     matrix.Scale(1f, -1f, MatrixOrder.Append);
-                    matrix.Translate((float)pointD.X, (float)pointD.Y, MatrixOrder.Append);
+                    matrix.Translate((float)Location.X, (float)Location.Y, MatrixOrder.Append);
                     GraphicsContainer container = g.BeginContainer();
                     g.Transform = matrix;
                     // The text is offset by half its measured size so it is centred on the pad.
-                    g.DrawString(num.ToString(), new Font(FontFamily.GenericSerif, num3, FontStyle.Bold), brush, new PointF(-sizeF.Width / 2f, -sizeF.Height / 2f));
+                    g.DrawString(diameterValue.ToString(), new Font(FontFamily.GenericSerif, fontSize, FontStyle.Bold), brush, new PointF(-textSize.Width / 2f, -textSize.Height / 2f));
                     g.EndContainer(container);
                 }
                 try
@@ -659,61 +658,60 @@ namespace Cad.PadSymbols
             {
                 return;
             }
-            double num6;
-            double num7;
+            double widthValue;
+            double heightValue;
             if (AppHelper.Selection.UseMillimeters())
             {
-                num6 = Math.Round(Bounds.Width * 25.4f);
-                num7 = Math.Round(Bounds.Height * 25.4f);
+                widthValue = Math.Round(Bounds.Width * 25.4f);
+                heightValue = Math.Round(Bounds.Height * 25.4f);
             }
             else
             {
-                num6 = Math.Round(Bounds.Width);
-                num7 = Math.Round(Bounds.Height);
+                widthValue = Math.Round(Bounds.Width);
+                heightValue = Math.Round(Bounds.Height);
             }
-            string text = num6 + StringTable.Get(59940) + num7;
+            string text = widthValue + StringTable.Get(59940) + heightValue;
             // Non-positive widths draw nothing. The text built above is then unused.
             if (!(Bounds.Width > 0.0))
             {
                 return;
             }
-            MilPoint pointD2 = Location;
-            SizeF sizeF2 = default(SizeF);
-            bool flag2 = true;
+            SizeF labelSize = default(SizeF);
+            bool labelFits = true;
             // The starting font size is the larger bounds dimension divided by 1.66. The same
             // shrink loop then fits the text inside both bounds dimensions.
-            float num8 = (float)Math.Max(GetBounds().Width, GetBounds().Height) / 1.66f;
+            float labelFontSize = (float)Math.Max(GetBounds().Width, GetBounds().Height) / 1.66f;
             while (true)
             {
-                sizeF2 = g.MeasureString(text, new Font(FontFamily.GenericSerif, num8, FontStyle.Bold));
-                if (sizeF2.Width < GetBounds().Width && sizeF2.Height < GetBounds().Height)
+                labelSize = g.MeasureString(text, new Font(FontFamily.GenericSerif, labelFontSize, FontStyle.Bold));
+                if (labelSize.Width < GetBounds().Width && labelSize.Height < GetBounds().Height)
                 {
                     break;
                 }
-                double val3 = sizeF2.Width / GetBounds().Width;
-                double val4 = sizeF2.Height / GetBounds().Height;
-                double num9 = Math.Max(val3, val4);
-                float num10 = num8;
-                num8 /= (float)num9;
-                if (num10 == num8)
+                double labelWidthRatio = labelSize.Width / GetBounds().Width;
+                double labelHeightRatio = labelSize.Height / GetBounds().Height;
+                double labelOvershoot = Math.Max(labelWidthRatio, labelHeightRatio);
+                float labelPreviousSize = labelFontSize;
+                labelFontSize /= (float)labelOvershoot;
+                if (labelPreviousSize == labelFontSize)
                 {
-                    num8 -= 1f;
+                    labelFontSize -= 1f;
                 }
-                if (num8 <= 2f)
+                if (labelFontSize <= 2f)
                 {
-                    flag2 = false;
+                    labelFits = false;
                     break;
                 }
             }
-            if (flag2)
+            if (labelFits)
             {
-                Matrix matrix2 = new Matrix();
-                matrix2.Scale(1f, -1f, MatrixOrder.Append);
-                matrix2.Translate((float)pointD2.X, (float)pointD2.Y, MatrixOrder.Append);
-                GraphicsContainer container2 = g.BeginContainer();
-                g.Transform = matrix2;
-                g.DrawString(text, new Font(FontFamily.GenericSerif, num8, FontStyle.Bold), brush, new PointF(-sizeF2.Width / 2f, -sizeF2.Height / 2f));
-                g.EndContainer(container2);
+                Matrix labelMatrix = new Matrix();
+                labelMatrix.Scale(1f, -1f, MatrixOrder.Append);
+                labelMatrix.Translate((float)Location.X, (float)Location.Y, MatrixOrder.Append);
+                GraphicsContainer labelContainer = g.BeginContainer();
+                g.Transform = labelMatrix;
+                g.DrawString(text, new Font(FontFamily.GenericSerif, labelFontSize, FontStyle.Bold), brush, new PointF(-labelSize.Width / 2f, -labelSize.Height / 2f));
+                g.EndContainer(labelContainer);
             }
             g.DrawPath(highlight_pen, getGraphicPath());
         }
@@ -741,24 +739,24 @@ namespace Cad.PadSymbols
         {
             // Location is divided by 1000 for display. When millimetres are selected it is also
             // multiplied by 25.4, and the result is rounded to 2 places.
-            double num = (double)Location.X / 1000.0;
-            double num2 = (double)Location.Y / 1000.0;
-            string empty2;
+            double x = Location.X / 1000.0;
+            double y = Location.Y / 1000.0;
+            string apertureText;
             if (CellName().Length > 0)
             {
-                empty2 = CellName();
+                apertureText = CellName();
             }
             else
             {
-                empty2 = Layer.Observer.Find(ApertureIndex).ToString(2);
+                apertureText = Layer.Observer.Find(ApertureIndex).ToString(2);
             }
-            string text = (DarkPolarity ? StringTable.Get(36298) : StringTable.Get(36288));
+            string polarity = (DarkPolarity ? StringTable.Get(36298) : StringTable.Get(36288));
             if (AppHelper.Selection.UseMillimeters())
             {
-                num *= 25.4f;
-                num2 *= 25.4f;
+                x *= 25.4f;
+                y *= 25.4f;
             }
-            return Layer.Label + StringTable.Get(59462) + GetDescription() + StringTable.Get(59946) + OrientationIndex.ToString() + StringTable.Get(59978) + Math.Round(num, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(59526) + Math.Round(num2, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(13996) + empty2 + StringTable.Get(13996) + text + StringTable.Get(59996) + Id.ToString(AppHelper.NumberFormat);
+            return Layer.Label + StringTable.Get(59462) + GetDescription() + StringTable.Get(59946) + OrientationIndex.ToString() + StringTable.Get(59978) + Math.Round(x, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(59526) + Math.Round(y, 2).ToString(AppHelper.NumberFormat) + StringTable.Get(13996) + apertureText + StringTable.Get(13996) + polarity + StringTable.Get(59996) + Id.ToString(AppHelper.NumberFormat);
         }
 
         public override string ToString()
@@ -771,13 +769,13 @@ namespace Cad.PadSymbols
             {
                 // In millimetres the coordinates are shown as Location × 25.4 / 1000. Otherwise
                 // they are shown as stored, rounded to 4 places.
-                text = text + StringTable.Get(60018) + Math.Round((double)Location.X * 25.4 / 1000.0, 4) + StringTable.Get(60046);
-                text = text + StringTable.Get(60058) + Math.Round((double)Location.Y * 25.4 / 1000.0, 4) + StringTable.Get(44402);
+                text = text + StringTable.Get(60018) + Math.Round(Location.X * 25.4 / 1000.0, 4) + StringTable.Get(60046);
+                text = text + StringTable.Get(60058) + Math.Round(Location.Y * 25.4 / 1000.0, 4) + StringTable.Get(44402);
             }
             else
             {
-                text = text + StringTable.Get(60018) + Math.Round((double)Location.X, 4) + StringTable.Get(60086);
-                text = text + StringTable.Get(60058) + Math.Round((double)Location.Y, 4) + StringTable.Get(44388);
+                text = text + StringTable.Get(60018) + Math.Round(Location.X, 4) + StringTable.Get(60086);
+                text = text + StringTable.Get(60058) + Math.Round(Location.Y, 4) + StringTable.Get(44388);
             }
             return text;
         }
