@@ -48,59 +48,59 @@ namespace DrawingReport
             }
             // Values are scaled by 1.0 and marked with an inch sign unless the user setting is
             // metric.
-            double num = 1.0;
-            string text2 = "\"";
+            double unitFactor = 1.0;
+            string unitText = "\"";
             if (Utilities.AppHelper.Selection.UseMillimeters())
             {
-                num = 0.0254;
-                text2 = "mm";
+                unitFactor = 0.0254;
+                unitText = "mm";
             }
             text = text + Environment.NewLine + "Unit: " + Environment.NewLine;
-            text = text + "Width: " + Math.Round(gerberImage.GetBounds().Width * num, 4).ToString() + " " + text2 + Environment.NewLine;
-            text = text + "Height: " + Math.Round(gerberImage.GetBounds().Height * num, 4).ToString() + " " + text2 + Environment.NewLine;
+            text = text + "Width: " + Math.Round(gerberImage.GetBounds().Width * unitFactor, 4).ToString() + " " + unitText + Environment.NewLine;
+            text = text + "Height: " + Math.Round(gerberImage.GetBounds().Height * unitFactor, 4).ToString() + " " + unitText + Environment.NewLine;
             // Area is scaled by the factor squared because both sides are scaled, e.g. 2 by 3 with
             // factor 1.0 gives 6 "^2.
-            text = text + "Size: " + Math.Round(gerberImage.GetBounds().Height * gerberImage.GetBounds().Width * num * num, 4).ToString() + " " + text2 + "^2" + Environment.NewLine;
-            text = text + "Bounds left: " + Math.Round(gerberImage.GetBounds().Left * num, 4).ToString() + " " + text2 + Environment.NewLine;
-            text = text + "Bounds right: " + Math.Round(gerberImage.GetBounds().Right * num, 4).ToString() + " " + text2 + Environment.NewLine;
-            text = text + "Bounds bottom: " + Math.Round(gerberImage.GetBounds().Bottom * num, 4).ToString() + " " + text2 + Environment.NewLine;
-            text = text + "Bounds top: " + Math.Round(gerberImage.GetBounds().Top * num, 4).ToString() + " " + text2 + Environment.NewLine;
+            text = text + "Size: " + Math.Round(gerberImage.GetBounds().Height * gerberImage.GetBounds().Width * unitFactor * unitFactor, 4).ToString() + " " + unitText + "^2" + Environment.NewLine;
+            text = text + "Bounds left: " + Math.Round(gerberImage.GetBounds().Left * unitFactor, 4).ToString() + " " + unitText + Environment.NewLine;
+            text = text + "Bounds right: " + Math.Round(gerberImage.GetBounds().Right * unitFactor, 4).ToString() + " " + unitText + Environment.NewLine;
+            text = text + "Bounds bottom: " + Math.Round(gerberImage.GetBounds().Bottom * unitFactor, 4).ToString() + " " + unitText + Environment.NewLine;
+            text = text + "Bounds top: " + Math.Round(gerberImage.GetBounds().Top * unitFactor, 4).ToString() + " " + unitText + Environment.NewLine;
             text = text + Environment.NewLine + "Objects: " + Environment.NewLine;
-            int num2 = 0;
-            int num3 = 0;
-            int num4 = 0;
-            int num5 = 0;
+            int trackCount = 0;
+            int arcCount = 0;
+            int padCount = 0;
+            int surfaceCount = 0;
             // The type tests run in order and the first match wins, so an item matching several
             // types is counted once. Items matching none add to no category, which is why Total
             // can exceed the sum of the four counts.
-            foreach (Board.Primitive gerberLayer in gerberImage.Group.Selectables)
+            foreach (Board.Primitive primitive in gerberImage.Group.Selectables)
             {
-                if (gerberLayer is CadArcShapes.ArcShape)
+                if (primitive is CadArcShapes.ArcShape)
                 {
-                    num3++;
+                    arcCount++;
                 }
                 else
                 {
-                    if (gerberLayer is App.Schematic.Graphics.SchematicLine)
+                    if (primitive is App.Schematic.Graphics.SchematicLine)
                     {
-                        num2++;
+                        trackCount++;
                         continue;
                     }
-                    if (gerberLayer is CadGeometry.SurfaceShape)
+                    if (primitive is CadGeometry.SurfaceShape)
                     {
-                        num5++;
+                        surfaceCount++;
                         continue;
                     }
-                    if (gerberLayer is Cad.PadSymbols.PadSymbol)
+                    if (primitive is Cad.PadSymbols.PadSymbol)
                     {
-                        num4++;
+                        padCount++;
                     }
                 }
             }
-            text = text + "\tD-Codes: " + num3.ToString() + Environment.NewLine;
-            text = text + "\tApertures: " + num5.ToString() + Environment.NewLine;
-            text = text + "\tRegions: " + num2.ToString() + Environment.NewLine;
-            text = text + "\tSteps: " + num4.ToString() + Environment.NewLine;
+            text = text + "\tD-Codes: " + arcCount.ToString() + Environment.NewLine;
+            text = text + "\tApertures: " + surfaceCount.ToString() + Environment.NewLine;
+            text = text + "\tRegions: " + trackCount.ToString() + Environment.NewLine;
+            text = text + "\tSteps: " + padCount.ToString() + Environment.NewLine;
             text += Environment.NewLine;
             // Total is the full item count, not the sum of the category counts.
             text = text + "\tTotal: " + gerberImage.Group.Selectables.Count.ToString() + Environment.NewLine;
