@@ -133,11 +133,11 @@ namespace UpdateChecker
 							if (manifestResourceStream != null)
 							{
 								FileStream fileStream = new FileStream(Path.Combine(tempDir, Resources2.StringTable.Get(33188)), FileMode.Create, FileAccess.Write);
-								byte[] array = new byte[1000];
+								byte[] buffer = new byte[1000];
 								int count;
-								while ((count = manifestResourceStream.Read(array, 0, array.Length)) > 0)
+								while ((count = manifestResourceStream.Read(buffer, 0, buffer.Length)) > 0)
 								{
-									fileStream.Write(array, 0, count);
+									fileStream.Write(buffer, 0, count);
 								}
 								fileStream.Close();
 								manifestResourceStream.Close();
@@ -210,11 +210,11 @@ namespace UpdateChecker
 							Encoding @default = Encoding.Default;
 							StreamReader streamReader = new StreamReader(responseStream, @default);
 							StringBuilder stringBuilder = new StringBuilder();
-							char[] array = new char[256];
+							char[] buffer = new char[256];
 							int charCount;
-							while ((charCount = streamReader.Read(array, 0, 256)) > 0)
+							while ((charCount = streamReader.Read(buffer, 0, 256)) > 0)
 							{
-								stringBuilder.Append(new string(array, 0, charCount));
+								stringBuilder.Append(new string(buffer, 0, charCount));
 							}
 							streamReader.Close();
 							responseStream.Close();
@@ -246,11 +246,11 @@ namespace UpdateChecker
 							Encoding @default = Encoding.Default;
 							StreamReader streamReader = new StreamReader(responseStream, @default);
 							StringBuilder stringBuilder = new StringBuilder();
-							char[] array = new char[256];
+							char[] buffer = new char[256];
 							int charCount;
-							while ((charCount = streamReader.Read(array, 0, 256)) > 0)
+							while ((charCount = streamReader.Read(buffer, 0, 256)) > 0)
 							{
-								stringBuilder.Append(new string(array, 0, charCount));
+								stringBuilder.Append(new string(buffer, 0, charCount));
 							}
 							streamReader.Close();
 							responseStream.Close();
@@ -280,11 +280,11 @@ namespace UpdateChecker
 						if (responseStream != null)
 						{
 							MemoryStream memoryStream = new MemoryStream();
-							byte[] array = new byte[256];
+							byte[] buffer = new byte[256];
 							int count;
-							while ((count = responseStream.Read(array, 0, 256)) > 0)
+							while ((count = responseStream.Read(buffer, 0, 256)) > 0)
 							{
-								memoryStream.Write(array, 0, count);
+								memoryStream.Write(buffer, 0, count);
 							}
 							responseStream.Close();
 							memoryStream.Seek(0L, SeekOrigin.Begin);
@@ -316,8 +316,8 @@ namespace UpdateChecker
 				}
 				ICSharpCode.SharpZipLib.Zip.ZipInputStream zipReader = new ICSharpCode.SharpZipLib.Zip.ZipInputStream(packageStream);
 				ICSharpCode.SharpZipLib.Zip.ZipEntry entry;
-				int num = 0;
-				byte[] array = new byte[2048];
+				int count = 0;
+				byte[] buffer = new byte[2048];
 				while ((entry = zipReader.GetNextEntry()) != null)
 				{
 					if (!entry.IsDirectory)
@@ -326,29 +326,29 @@ namespace UpdateChecker
 						{
 							continue;
 						}
-						string text2 = Path.Combine(tempDir, entry.Name.Replace('/', Path.DirectorySeparatorChar));
-						if (!Directory.Exists(Path.GetDirectoryName(text2)))
+						string tempPath = Path.Combine(tempDir, entry.Name.Replace('/', Path.DirectorySeparatorChar));
+						if (!Directory.Exists(Path.GetDirectoryName(tempPath)))
 						{
-							Directory.CreateDirectory(Path.GetDirectoryName(text2));
+							Directory.CreateDirectory(Path.GetDirectoryName(tempPath));
 							Thread.Sleep(500);
 						}
-						FileStream fileStream = new FileStream(text2, FileMode.Create);
-						while ((num = zipReader.Read(array, 0, array.Length)) > 0)
+						FileStream fileStream = new FileStream(tempPath, FileMode.Create);
+						while ((count = zipReader.Read(buffer, 0, buffer.Length)) > 0)
 						{
-							fileStream.Write(array, 0, num);
+							fileStream.Write(buffer, 0, count);
 						}
 						fileStream.Flush();
 						fileStream.Close();
-						string text3 = Path.Combine(targetDir, entry.Name.Replace('/', Path.DirectorySeparatorChar));
-						if (!Directory.Exists(Path.GetDirectoryName(text3)))
+						string targetPath = Path.Combine(targetDir, entry.Name.Replace('/', Path.DirectorySeparatorChar));
+						if (!Directory.Exists(Path.GetDirectoryName(targetPath)))
 						{
-							commands = commands + Resources2.StringTable.Get(33750) + Path.GetDirectoryName(text3) + Resources2.StringTable.Get(33762);
+							commands = commands + Resources2.StringTable.Get(33750) + Path.GetDirectoryName(targetPath) + Resources2.StringTable.Get(33762);
 						}
-						if (File.Exists(text3))
+						if (File.Exists(targetPath))
 						{
-							commands = commands + Resources2.StringTable.Get(33292) + text3 + Resources2.StringTable.Get(33762);
+							commands = commands + Resources2.StringTable.Get(33292) + targetPath + Resources2.StringTable.Get(33762);
 						}
-						commands = commands + Resources2.StringTable.Get(33772) + text2 + Resources2.StringTable.Get(33282) + text3 + Resources2.StringTable.Get(33762);
+						commands = commands + Resources2.StringTable.Get(33772) + tempPath + Resources2.StringTable.Get(33282) + targetPath + Resources2.StringTable.Get(33762);
 					}
 				}
 				zipReader.Close();
