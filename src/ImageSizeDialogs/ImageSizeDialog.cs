@@ -68,17 +68,17 @@ namespace ImageSizeDialogs
                 // about the preset's pixel count and whose ratio matches. For example, a ratio of
                 // 2.0 gives sqrt(1300000/2) = 806 + 2 = 808 high and sqrt(1300000*2) = 1612 + 2 =
                 // 1614 wide.
-                double num = ((double) this.mainForm.RenderPanel.Width) / ((double) this.mainForm.RenderPanel.Height);
-                this.heightTextBox.Text = (((int) Math.Sqrt(1300000.0 / num)) + 2).ToString();
-                this.widthTextBox.Text = (((int) Math.Sqrt(1300000.0 * num)) + 2).ToString();
+                double aspect = ((double) this.mainForm.RenderPanel.Width) / ((double) this.mainForm.RenderPanel.Height);
+                this.heightTextBox.Text = (((int) Math.Sqrt(1300000.0 / aspect)) + 2).ToString();
+                this.widthTextBox.Text = (((int) Math.Sqrt(1300000.0 * aspect)) + 2).ToString();
             }
             else
             {
                 // With the second option checked, the ratio comes from the drawing instead of the
                 // view.
-                double num2 = ((double) this.mainForm.Document.Layers.GetExtents().Width) / ((double) this.mainForm.Document.Layers.GetExtents().Height);
-                this.heightTextBox.Text = (((int) Math.Sqrt(1300000.0 / num2)) + 2).ToString();
-                this.widthTextBox.Text = (((int) Math.Sqrt(1300000.0 * num2)) + 2).ToString();
+                double aspect = this.mainForm.Document.Layers.GetExtents().Width / this.mainForm.Document.Layers.GetExtents().Height;
+                this.heightTextBox.Text = (((int) Math.Sqrt(1300000.0 / aspect)) + 2).ToString();
+                this.widthTextBox.Text = (((int) Math.Sqrt(1300000.0 * aspect)) + 2).ToString();
             }
         }
 
@@ -88,16 +88,16 @@ namespace ImageSizeDialogs
             this.selectedPreset = 2;
             if (!this.secondOptionRadioButton.Checked)
             {
-                double num = ((double) this.mainForm.RenderPanel.Width) / ((double) this.mainForm.RenderPanel.Height);
+                double aspect = ((double) this.mainForm.RenderPanel.Width) / ((double) this.mainForm.RenderPanel.Height);
                 // The medium preset targets about 5,300,000 pixels.
-                this.heightTextBox.Text = (((int) Math.Sqrt(5300000.0 / num)) + 2).ToString();
-                this.widthTextBox.Text = (((int) Math.Sqrt(5300000.0 * num)) + 2).ToString();
+                this.heightTextBox.Text = (((int) Math.Sqrt(5300000.0 / aspect)) + 2).ToString();
+                this.widthTextBox.Text = (((int) Math.Sqrt(5300000.0 * aspect)) + 2).ToString();
             }
             else
             {
-                double num2 = ((double) this.mainForm.Document.Layers.GetExtents().Width) / ((double) this.mainForm.Document.Layers.GetExtents().Height);
-                this.heightTextBox.Text = (((int) Math.Sqrt(5300000.0 / num2)) + 2).ToString();
-                this.widthTextBox.Text = (((int) Math.Sqrt(5300000.0 * num2)) + 2).ToString();
+                double aspect = this.mainForm.Document.Layers.GetExtents().Width / this.mainForm.Document.Layers.GetExtents().Height;
+                this.heightTextBox.Text = (((int) Math.Sqrt(5300000.0 / aspect)) + 2).ToString();
+                this.widthTextBox.Text = (((int) Math.Sqrt(5300000.0 * aspect)) + 2).ToString();
             }
         }
 
@@ -107,16 +107,16 @@ namespace ImageSizeDialogs
             this.selectedPreset = 3;
             if (!this.secondOptionRadioButton.Checked)
             {
-                double num = ((double) this.mainForm.RenderPanel.Width) / ((double) this.mainForm.RenderPanel.Height);
+                double aspect = ((double) this.mainForm.RenderPanel.Width) / ((double) this.mainForm.RenderPanel.Height);
                 // The large preset targets about 21,000,000 pixels.
-                this.heightTextBox.Text = (((int) Math.Sqrt(21000000.0 / num)) + 2).ToString();
-                this.widthTextBox.Text = (((int) Math.Sqrt(21000000.0 * num)) + 2).ToString();
+                this.heightTextBox.Text = (((int) Math.Sqrt(21000000.0 / aspect)) + 2).ToString();
+                this.widthTextBox.Text = (((int) Math.Sqrt(21000000.0 * aspect)) + 2).ToString();
             }
             else
             {
-                double num2 = ((double) this.mainForm.Document.Layers.GetExtents().Width) / ((double) this.mainForm.Document.Layers.GetExtents().Height);
-                this.heightTextBox.Text = (((int) Math.Sqrt(21000000.0 / num2)) + 2).ToString();
-                this.widthTextBox.Text = (((int) Math.Sqrt(21000000.0 * num2)) + 2).ToString();
+                double aspect = this.mainForm.Document.Layers.GetExtents().Width / this.mainForm.Document.Layers.GetExtents().Height;
+                this.heightTextBox.Text = (((int) Math.Sqrt(21000000.0 / aspect)) + 2).ToString();
+                this.widthTextBox.Text = (((int) Math.Sqrt(21000000.0 * aspect)) + 2).ToString();
             }
         }
 
