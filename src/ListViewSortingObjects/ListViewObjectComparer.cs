@@ -141,31 +141,31 @@ namespace ListViewSortingObjects
 				{
 					// The casts assume string values; any other type throws here and the pair
 					// counts as equal.
-					string text = ((string)a).Replace(',', '.');
-					string text2 = ((string)b).Replace(',', '.');
-					bool firstIsNumber = IsNumeric(text);
-					bool secondIsNumber = IsNumeric(text2);
+					string firstText = ((string)a).Replace(',', '.');
+					string secondText = ((string)b).Replace(',', '.');
+					bool firstIsNumber = IsNumeric(firstText);
+					bool secondIsNumber = IsNumeric(secondText);
 					if (firstIsNumber & secondIsNumber)
 					{
 						double firstValue;
-						if (text.IndexOf(' ') >= 0)
+						if (firstText.IndexOf(' ') >= 0)
 						{
-							// Only the text before the first space is parsed, so "12.5 kg"
+							// Only the firstText before the first space is parsed, so "12.5 kg"
 							// compares as 12.5.
-							firstValue = double.Parse(text.Substring(0, text.IndexOf(' ')), Utilities.AppHelper.NumberFormat);
+							firstValue = double.Parse(firstText.Substring(0, firstText.IndexOf(' ')), Utilities.AppHelper.NumberFormat);
 						}
 						else
 						{
-							firstValue = double.Parse(text, Utilities.AppHelper.NumberFormat);
+							firstValue = double.Parse(firstText, Utilities.AppHelper.NumberFormat);
 						}
 						double secondValue;
-						if (text2.IndexOf(' ') >= 0)
+						if (secondText.IndexOf(' ') >= 0)
 						{
-							secondValue = double.Parse(text2.Substring(0, text2.IndexOf(' ')), Utilities.AppHelper.NumberFormat);
+							secondValue = double.Parse(secondText.Substring(0, secondText.IndexOf(' ')), Utilities.AppHelper.NumberFormat);
 						}
 						else
 						{
-							secondValue = double.Parse(text2, Utilities.AppHelper.NumberFormat);
+							secondValue = double.Parse(secondText, Utilities.AppHelper.NumberFormat);
 						}
 						if (firstValue < secondValue)
 						{
@@ -177,8 +177,8 @@ namespace ListViewSortingObjects
 						}
 						return 0;
 					}
-					// Mixed or non-numeric pairs fall back to text comparison.
-					result = string.Compare(text, text2);
+					// Mixed or non-numeric pairs fall back to firstText comparison.
+					result = string.Compare(firstText, secondText);
 				}
 				catch (Exception)
 				{
@@ -191,14 +191,14 @@ namespace ListViewSortingObjects
 			}
 			if (dataType == ListViewFilter.LVFDataType.Date)
 			{
-				string text3 = (string)a;
-				string text4 = (string)b;
-				if (text3 != "" && text4 != "")
+				string firstDateText = (string)a;
+				string secondDateText = (string)b;
+				if (firstDateText != "" && secondDateText != "")
 				{
 					try
 					{
-						DateTime dateA = Convert.ToDateTime(text3);
-						DateTime dateB = Convert.ToDateTime(text4);
+						DateTime dateA = Convert.ToDateTime(firstDateText);
+						DateTime dateB = Convert.ToDateTime(secondDateText);
 						return DateTime.Compare(dateA, dateB);
 					}
 					catch
@@ -207,11 +207,11 @@ namespace ListViewSortingObjects
 					}
 				}
 				// An empty value sorts before a filled one.
-				if (text3 == "")
+				if (firstDateText == "")
 				{
 					return -1;
 				}
-				if (text4 == "")
+				if (secondDateText == "")
 				{
 					return 1;
 				}
