@@ -194,21 +194,21 @@ namespace GerberImport
                 // Each object is counted under the first type it matches. The order of these
                 // checks decides which counter an object lands in, so reordering them changes the
                 // report.
-                foreach (Board.Primitive obj in Document.Group.Selectables)
+                foreach (Board.Primitive primitive in Document.Group.Selectables)
                 {
-                    if (obj is ArcShape)
+                    if (primitive is ArcShape)
                     {
                         arcCount++;
                     }
-                    else if (obj is SchematicLine)
+                    else if (primitive is SchematicLine)
                     {
                         trackCount++;
                     }
-                    else if (obj is SurfaceShape)
+                    else if (primitive is SurfaceShape)
                     {
                         macroPadCount++;
                     }
-                    else if (obj is PadSymbol)
+                    else if (primitive is PadSymbol)
                     {
                         padCount++;
                     }
@@ -296,21 +296,21 @@ namespace GerberImport
 
                 int padCount = 0, macroPadCount = 0, trackCount = 0, arcCount = 0;
 
-                foreach (Board.Primitive obj in Document.Group.Selectables)
+                foreach (Board.Primitive primitive in Document.Group.Selectables)
                 {
-                    if (obj is ArcShape)
+                    if (primitive is ArcShape)
                     {
                         arcCount++;
                     }
-                    else if (obj is SchematicLine)
+                    else if (primitive is SchematicLine)
                     {
                         trackCount++;
                     }
-                    else if (obj is SurfaceShape)
+                    else if (primitive is SurfaceShape)
                     {
                         macroPadCount++;
                     }
-                    else if (obj is PadSymbol)
+                    else if (primitive is PadSymbol)
                     {
                         padCount++;
                     }

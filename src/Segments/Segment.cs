@@ -232,25 +232,25 @@ namespace Segments
                     Geometry2.MilPoint control = Geometry2.MilPoint.Origin;
 
                     a = a.Substring(a.IndexOf(startMarker) + 1);
-                    string text2 = a.Substring(0, a.IndexOf(separator));
-                    arcStart.X = double.Parse(text2, Utilities.AppHelper.NumberFormat);
+                    string token = a.Substring(0, a.IndexOf(separator));
+                    arcStart.X = double.Parse(token, Utilities.AppHelper.NumberFormat);
                     a = a.Substring(a.IndexOf(separator) + 1).Trim();
-                    text2 = a.Substring(0, a.IndexOf(endMarker));
-                    arcStart.Y = double.Parse(text2, Utilities.AppHelper.NumberFormat);
+                    token = a.Substring(0, a.IndexOf(endMarker));
+                    arcStart.Y = double.Parse(token, Utilities.AppHelper.NumberFormat);
 
                     a = a.Substring(a.IndexOf(startMarker) + 1);
-                    text2 = a.Substring(0, a.IndexOf(separator));
-                    arcEnd.X = double.Parse(text2, Utilities.AppHelper.NumberFormat);
+                    token = a.Substring(0, a.IndexOf(separator));
+                    arcEnd.X = double.Parse(token, Utilities.AppHelper.NumberFormat);
                     a = a.Substring(a.IndexOf(separator) + 1).Trim();
-                    text2 = a.Substring(0, a.IndexOf(endMarker));
-                    arcEnd.Y = double.Parse(text2, Utilities.AppHelper.NumberFormat);
+                    token = a.Substring(0, a.IndexOf(endMarker));
+                    arcEnd.Y = double.Parse(token, Utilities.AppHelper.NumberFormat);
 
                     a = a.Substring(a.IndexOf(startMarker) + 1);
-                    text2 = a.Substring(0, a.IndexOf(separator));
-                    control.X = double.Parse(text2, Utilities.AppHelper.NumberFormat);
+                    token = a.Substring(0, a.IndexOf(separator));
+                    control.X = double.Parse(token, Utilities.AppHelper.NumberFormat);
                     a = a.Substring(a.IndexOf(separator) + 1).Trim();
-                    text2 = a.Substring(0, a.IndexOf(endMarker));
-                    control.Y = double.Parse(text2, Utilities.AppHelper.NumberFormat);
+                    token = a.Substring(0, a.IndexOf(endMarker));
+                    control.Y = double.Parse(token, Utilities.AppHelper.NumberFormat);
 
                     // Point order in the text is start, end, control, matching the constructor
                     // arguments.
