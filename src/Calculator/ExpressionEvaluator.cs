@@ -147,7 +147,7 @@ namespace Calculator
         /// </summary>
         private int FindClosingParenthesis(string a, int g)
         {
-            int num2 = g;
+            int closingIndex = g;
             this.depth = 0;
             for (int i = g; i < a.Length; i++)
             {
@@ -162,11 +162,11 @@ namespace Calculator
                 }
                 if (this.depth == 0)
                 {
-                    num2 = i;
+                    closingIndex = i;
                     break;
                 }
             }
-            return num2;
+            return closingIndex;
         }
 
         /// <summary>
@@ -175,16 +175,16 @@ namespace Calculator
         /// </summary>
         private double Factorial(double a)
         {
-            double num = 1.0;
+            double product = 1.0;
             if ((double.IsInfinity(a) || double.IsNaN(a)) || ((a < 0.0) || ((a % 1.0) != 0.0)))
             {
                 return double.NaN;
             }
-            for (double i = 0; (i < a) && !double.IsInfinity(num); i++)
+            for (double i = 0; (i < a) && !double.IsInfinity(product); i++)
             {
-                num *= i + 1;
+                product *= i + 1;
             }
-            return num;
+            return product;
         }
 
         private double Evaluate(string a)

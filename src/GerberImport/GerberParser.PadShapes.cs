@@ -152,25 +152,25 @@ namespace GerberImport
         private void ParsePadArray(string line, ref OutlineBuilder g)
         {
             line = line.Replace("AB", "");
-            string[] array = line.Split(new char[] { ',' });
+            string[] fields = line.Split(new char[] { ',' });
             // Exactly nine comma-separated fields are required: x, y, outer diameter, ring width,
             // gap, ring count, cross width, max diameter and rotation.
-            if (array.Length != 9)
+            if (fields.Length != 9)
             {
                 throw new Exception("Parse of 'THM' failed ---- " + line);
             }
 
-            double x = ParseLength(array[0]);
-            double y = ParseLength(array[1]);
+            double x = ParseLength(fields[0]);
+            double y = ParseLength(fields[1]);
 
-            double outer_diameter = ParseLength(array[2]);
-            double ring_width = ParseLength(array[3]);
+            double outer_diameter = ParseLength(fields[2]);
+            double ring_width = ParseLength(fields[3]);
 
-            double gap = ParseLength(array[4]);
-            int n_rings = int.Parse(array[5]);
-            double cross_width = ParseLength(array[6]);
-            double max_diameter = ParseLength(array[7]);
-            double rotation = double.Parse(array[8], AppHelper.NumberFormat);
+            double gap = ParseLength(fields[4]);
+            int n_rings = int.Parse(fields[5]);
+            double cross_width = ParseLength(fields[6]);
+            double max_diameter = ParseLength(fields[7]);
+            double rotation = double.Parse(fields[8], AppHelper.NumberFormat);
 
             // The cross arms are drawn with a round pen, which adds half the cross width at each
             // end. Shortening by the cross width keeps the total reach at max_diameter. For

@@ -37,7 +37,7 @@ namespace Overlays
 				return;
 			}
 			// When false, only the first layer item is visited because of the break below.
-			bool flag = this.canvas.SelectionCountOnly;
+			bool selectedOnly = this.canvas.SelectionCountOnly;
 			SolidBrush brush = new SolidBrush(Color.Gold);
 			Pen pen = new Pen(Color.Gray, 0.0001f);
 			Graphics graphics = target.GetGraphics();
@@ -63,7 +63,7 @@ namespace Overlays
 							}
 						}
 					}
-					if (!flag)
+					if (!selectedOnly)
 					{
 						break;
 					}
@@ -85,7 +85,7 @@ namespace Overlays
 			{
 				return;
 			}
-			bool flag = this.canvas.SelectionCountOnly;
+			bool selectedOnly = this.canvas.SelectionCountOnly;
 			SolidBrush brush = new SolidBrush(Color.Gold);
 			Pen pen = new Pen(Color.Gray, 0.0001f);
 			try
@@ -104,7 +104,7 @@ namespace Overlays
 							}
 						}
 					}
-					if (!flag)
+					if (!selectedOnly)
 					{
 						break;
 					}

@@ -62,22 +62,22 @@ namespace App.Selection
 			if (fireEvent && selectionChanged != null) selectionChanged();
 		}
 
-		public void Select(Primitive obj, bool fireEvent)
+		public void Select(Primitive item, bool fireEvent)
 		{
 			// Returning early keeps an object from entering the list twice and skips the event
 			// when nothing changed.
-			if (obj.IsSelected) return;
-			obj.IsSelected = true;
-			selected.Add(obj);
+			if (item.IsSelected) return;
+			item.IsSelected = true;
+			selected.Add(item);
 
 			if (fireEvent && selectionChanged != null) selectionChanged();
 		}
 
-		public void Deselect(Primitive obj, bool fireEvent)
+		public void Deselect(Primitive item, bool fireEvent)
 		{
-			if (!obj.IsSelected) return;
-			obj.IsSelected = false;
-			selected.Remove(obj);
+			if (!item.IsSelected) return;
+			item.IsSelected = false;
+			selected.Remove(item);
 
 			if (fireEvent && selectionChanged != null) selectionChanged();
 		}

@@ -14,36 +14,36 @@ namespace Sorting.AreaOrder {
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public int Compare(object x, object y) {
 			try {
-				Geometry.RectangleD rectangleD = Geometry.RectangleD.Empty;
-				Geometry.RectangleD rectangleD2 = Geometry.RectangleD.Empty;
+				Geometry.RectangleD firstBounds = Geometry.RectangleD.Empty;
+				Geometry.RectangleD secondBounds = Geometry.RectangleD.Empty;
 				// Only the type of x picks the branch, so y must be the same type. Any other type
 				// compares as 0.
 				if (x is Geometry.Shapes.ShapePath) {
-					rectangleD = ((Geometry.Shapes.ShapePath)x).EnsureEnvelope();
-					rectangleD2 = ((Geometry.Shapes.ShapePath)y).EnsureEnvelope();
+					firstBounds = ((Geometry.Shapes.ShapePath)x).EnsureEnvelope();
+					secondBounds = ((Geometry.Shapes.ShapePath)y).EnsureEnvelope();
 				} else {
 					if (!(x is Geometry.RectangleD)) {
 						return 0;
 					}
-					rectangleD = (Geometry.RectangleD)x;
-					rectangleD2 = (Geometry.RectangleD)y;
+					firstBounds = (Geometry.RectangleD)x;
+					secondBounds = (Geometry.RectangleD)y;
 				}
 				// For example, a 2 by 3 envelope has area 6 and sorts before area 10 when
 				// ascending.
-				double num = rectangleD.Width * rectangleD.Height;
-				double num2 = rectangleD2.Width * rectangleD2.Height;
+				double firstArea = firstBounds.Width * firstBounds.Height;
+				double secondArea = secondBounds.Width * secondBounds.Height;
 				if (descending) {
-					if (num > num2) {
+					if (firstArea > secondArea) {
 						return -1;
 					}
-					if (num2 > num) {
+					if (secondArea > firstArea) {
 						return 1;
 					}
 				} else {
-					if (num > num2) {
+					if (firstArea > secondArea) {
 						return 1;
 					}
-					if (num2 > num) {
+					if (secondArea > firstArea) {
 						return -1;
 					}
 				}

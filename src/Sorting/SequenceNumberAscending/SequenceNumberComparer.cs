@@ -6,22 +6,22 @@ namespace Sorting.SequenceNumberAscending {
 	public class SequenceNumberComparer : System.Collections.IComparer {
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public int Compare(object x, object y) {
-			int num = -1;
-			int num2 = -1;
+			int firstNumber = -1;
+			int secondNumber = -1;
 			if (x is Geometry.Shapes.ShapePath) {
-				num = ((Geometry.Shapes.ShapePath)x).OutlineStyle.SequenceNumber;
-				num2 = ((Geometry.Shapes.ShapePath)y).OutlineStyle.SequenceNumber;
+				firstNumber = ((Geometry.Shapes.ShapePath)x).OutlineStyle.SequenceNumber;
+				secondNumber = ((Geometry.Shapes.ShapePath)y).OutlineStyle.SequenceNumber;
 			} else {
 				if (!(x is Board.Primitive)) {
 					return 0;
 				}
-				num = ((Board.Primitive)x).SequenceNumber;
-				num2 = ((Board.Primitive)y).SequenceNumber;
+				firstNumber = ((Board.Primitive)x).SequenceNumber;
+				secondNumber = ((Board.Primitive)y).SequenceNumber;
 			}
-			if (num < num2) {
+			if (firstNumber < secondNumber) {
 				return -1;
 			}
-			if (num > num2) {
+			if (firstNumber > secondNumber) {
 				return 1;
 			}
 			return 0;
