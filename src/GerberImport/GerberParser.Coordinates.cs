@@ -228,8 +228,8 @@ namespace GerberImport
         }
         else if (yIndex >= 0)
         {
-          string text2 = line.Substring(yIndex);
-          ParseYLeadingCoords(text2);
+          string text = line.Substring(yIndex);
+          ParseYLeadingCoords(text);
         }
       }
       // double.MinValue marks a position that has not been set yet. A previous value still unset

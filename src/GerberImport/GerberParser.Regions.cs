@@ -171,9 +171,9 @@ namespace GerberImport
             SegmentedCurve s = new SegmentedCurve();
             s.Layer = Document.Group;
             s.IsHollow = false;
-            // flag1 means the next drawing move must first record the contour origin. It is set
-            // again whenever a contour is closed.
-            bool flag1 = true;
+            // needsOrigin means the next drawing move must first record the contour origin. It is
+            // set again whenever a contour is closed.
+            bool needsOrigin = true;
             while (!a.StartsWith("M02"))
             {
                 if (a.Length < 1)
@@ -233,7 +233,7 @@ namespace GerberImport
                         current_obj.Bounds = Equality.GeometryMath.CombineBounds(current_obj.Bounds, s.Bounds);
                         current_obj.Contours.Add(s);
                         current_obj.DarkPolarity = isReady;
-                        flag1 = true;
+                        needsOrigin = true;
                         s = new SegmentedCurve();
                     }
                 }
@@ -318,11 +318,11 @@ namespace GerberImport
 
                     // The origin is taken before the move is applied, so it is the starting point
                     // of the contour's first segment.
-                    if (flag1 && Options.apertureState == InputFilter.aperture_state_t.ON)
+                    if (needsOrigin && Options.apertureState == InputFilter.aperture_state_t.ON)
                     {
                         s.origin.X = Options.PreviousX;
                         s.origin.Y = Options.PreviousY;
-                        flag1 = false;
+                        needsOrigin = false;
                     }
                     if (Options.interpolation == InputFilter.interpolation_t.CW_CIRCULAR | Options.interpolation == InputFilter.interpolation_t.CCW_CIRCULAR)
                     {

@@ -231,16 +231,16 @@ namespace ListViewSortingBasic
 			}
 			if (dataType == LVFDataType.Date)
 			{
-				string text = itemA.SubItems[columnIndex].Text;
-				string text2 = itemB.SubItems[columnIndex].Text;
+				string firstText = itemA.SubItems[columnIndex].Text;
+				string secondText = itemB.SubItems[columnIndex].Text;
 				// Two filled cells compare as dates; if either fails to convert they count as
 				// equal.
-				if (text != "" && text2 != "")
+				if (firstText != "" && secondText != "")
 				{
 					try
 					{
-						DateTime dateA = Convert.ToDateTime(text);
-						DateTime dateB = Convert.ToDateTime(text2);
+						DateTime dateA = Convert.ToDateTime(firstText);
+						DateTime dateB = Convert.ToDateTime(secondText);
 						return DateTime.Compare(dateA, dateB) * ((!ascending) ? -1 : 1);
 					}
 					catch
@@ -249,7 +249,7 @@ namespace ListViewSortingBasic
 					}
 				}
 				// An empty date sorts first ascending and last descending.
-				if (text == "")
+				if (firstText == "")
 				{
 					if (!ascending)
 					{
@@ -257,7 +257,7 @@ namespace ListViewSortingBasic
 					}
 					return -1;
 				}
-				if (text2 == "")
+				if (secondText == "")
 				{
 					if (!ascending)
 					{

@@ -106,16 +106,16 @@ namespace PolygonOverlay { public class OverlayProcessor {
             {
                lstIterator.Clear();
 
-               foreach (Segments.Segment obj in lstTemp)
+               foreach (Segments.Segment segment in lstTemp)
                {
-                  if (obj.Split(pt, out r3, out r4))
+                  if (segment.Split(pt, out r3, out r4))
                   {
                      r3.IsFlipped = r4.IsFlipped = true;
                      lstIterator.Add(r3);
                      lstIterator.Add(r4);
                   }
                   else
-                     lstIterator.Add(obj);
+                     lstIterator.Add(segment);
                }
 
                // The next point works on a copy of the pieces, because lstIterator is cleared at

@@ -92,7 +92,7 @@ namespace ResultsBrowser
             // is lost, which is why Refresh keeps setting it while it waits.
             cancelRequested = false;
 
-            int num = 0;
+            int rowNumber = 0;
             List<ListViewItem> list = new List<ListViewItem>();
             foreach (Board.Primitive netListing in selectionManager.GetSelectedItems())
             {
@@ -100,10 +100,10 @@ namespace ResultsBrowser
                 {
                     break;
                 }
-                num++;
+                rowNumber++;
                 ListViewItem item = new ListViewItem();
                 item.Tag = netListing;
-                item.Text = num.ToString();
+                item.Text = rowNumber.ToString();
                 item.SubItems.Add(netListing.Layer.Label);
                 // A negative value means the item has no layer, and its layer column is left blank
                 // so that every row keeps the same number of columns.
@@ -143,9 +143,9 @@ namespace ResultsBrowser
 
         void DeselectMenuItem_Click(object a, EventArgs g)
         {
-            foreach (int num in this.listView.SelectedIndices)
+            foreach (int index in this.listView.SelectedIndices)
             {
-                ((Board.Primitive)this.listView.Items[num].Tag).Deselect(false);
+                ((Board.Primitive)this.listView.Items[index].Tag).Deselect(false);
             }
             // The highlight may have belonged to an item that was just dropped. Raising Changed
             // lets the owner refresh, which rebuilds this list.

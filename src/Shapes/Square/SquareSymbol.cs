@@ -65,8 +65,8 @@ namespace Shapes.Square
             {
                 // 25.4 as a float constant, used to convert inches to millimetres. Example: 0.1
                 // gives 2.54.
-                double num = Math.Round(Size2 * 25.399999618530273, decimals);
-                result = Resources2.StringTable.Get(30596) + num.ToString();
+                double sizeMm = Math.Round(Size2 * 25.399999618530273, decimals);
+                result = Resources2.StringTable.Get(30596) + sizeMm.ToString();
             }
             else
             {

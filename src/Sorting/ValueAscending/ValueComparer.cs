@@ -5,12 +5,12 @@ namespace Sorting.ValueAscending {
 	public class ValueComparer : System.Collections.IComparer {
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public int Compare(object x, object y) {
-			double num = ((Geometry.EdgeSets.EdgeSet)x).EnsureEnvelope().Y;
-			double num2 = ((Geometry.EdgeSets.EdgeSet)y).EnsureEnvelope().Y;
-			if (num < num2) {
+			double firstY = ((Geometry.EdgeSets.EdgeSet)x).EnsureEnvelope().Y;
+			double secondY = ((Geometry.EdgeSets.EdgeSet)y).EnsureEnvelope().Y;
+			if (firstY < secondY) {
 				return -1;
 			}
-			if (num > num2) {
+			if (firstY > secondY) {
 				return 1;
 			}
 			return 0;
