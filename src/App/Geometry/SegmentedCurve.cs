@@ -47,11 +47,12 @@ namespace App.Geometry
             // Number of decimal places used when comparing direction ratios for collinearity.
             int accuracy = 5;
             SchematicLine segment = null;
-            ArcShape ae = null;
-            // ab and af track the chain's two open ends: ab is the first piece's start and af is
-            // the last piece's end. Every branch below must leave them current.
-            MilPoint ab = MilPoint.Origin;
-            MilPoint af = MilPoint.Origin;
+            ArcShape lastArc = null;
+            // chainStart and chainEnd track the chain's two open ends: chainStart is the first
+            // piece's start and chainEnd is the last piece's end. Every branch below must leave
+            // them current.
+            MilPoint chainStart = MilPoint.Origin;
+            MilPoint chainEnd = MilPoint.Origin;
 
             foreach (Segment prim in Outlines.Edges)
             {
@@ -62,7 +63,7 @@ namespace App.Geometry
                         bool new_profile = true;
                         // Clears the arc being grown so that an arc coming after this line starts
                         // a new piece instead of merging across it.
-                        ae = null;
+                        lastArc = null;
 
                         // check if we have a previous profile
                         if (segment != null)
@@ -79,36 +80,36 @@ namespace App.Geometry
                                 {
                                     if (segments.Count > 1)
                                     {
-                                        Primitive dd = (Primitive)segments[1];
+                                        Primitive neighbour = (Primitive)segments[1];
 
-                                        if (dd is ArcShape)
+                                        if (neighbour is ArcShape)
                                         {
-                                            ab = ((ArcShape)dd).StartPoint;
+                                            chainStart = ((ArcShape)neighbour).StartPoint;
                                         }
-                                        if (dd is SchematicLine)
+                                        if (neighbour is SchematicLine)
                                         {
-                                            ab = ((SchematicLine)dd).StartPoint;
+                                            chainStart = ((SchematicLine)neighbour).StartPoint;
                                         }
                                     }
                                     else
                                     {
                                         // Nothing is left in the chain, so both ends fall back to
                                         // the origin.
-                                        ab = MilPoint.Origin;
-                                        af = MilPoint.Origin;
+                                        chainStart = MilPoint.Origin;
+                                        chainEnd = MilPoint.Origin;
                                     }
                                 }
                                 else
                                 {
-                                    Primitive dd = (Primitive)segments[i - 1];
+                                    Primitive neighbour = (Primitive)segments[i - 1];
 
-                                    if (dd is ArcShape)
+                                    if (neighbour is ArcShape)
                                     {
-                                        af = ((ArcShape)dd).EndPoint;
+                                        chainEnd = ((ArcShape)neighbour).EndPoint;
                                     }
-                                    if (dd is SchematicLine)
+                                    if (neighbour is SchematicLine)
                                     {
-                                        af = ((SchematicLine)dd).EndPoint;
+                                        chainEnd = ((SchematicLine)neighbour).EndPoint;
                                     }
                                 }
 
@@ -143,13 +144,13 @@ namespace App.Geometry
                                     // A collinear line only extends the current line when it
                                     // touches a chain end that this line holds. Otherwise it falls
                                     // through and becomes a new piece.
-                                    if (ab == prim.End && segments[0] == segment)
+                                    if (chainStart == prim.End && segments[0] == segment)
                                         segment.StartPoint = prim.Start;
-                                    else if (af == prim.Start && segments[segments.Count - 1] == segment)
+                                    else if (chainEnd == prim.Start && segments[segments.Count - 1] == segment)
                                         segment.EndPoint = prim.End;
-                                    else if (af == prim.End && segments[segments.Count - 1] == segment)
+                                    else if (chainEnd == prim.End && segments[segments.Count - 1] == segment)
                                         segment.EndPoint = prim.Start;
-                                    else if (ab == prim.Start && segments[0] == segment)
+                                    else if (chainStart == prim.Start && segments[0] == segment)
                                         segment.StartPoint = prim.End;
                                     else
                                         new_profile = true;
@@ -157,9 +158,9 @@ namespace App.Geometry
                                     if (!new_profile)
                                     {
                                         if (segments[0] == segment)
-                                            ab = segment.StartPoint;
+                                            chainStart = segment.StartPoint;
                                         if (segments[segments.Count - 1] == segment)
-                                            af = segment.EndPoint;
+                                            chainEnd = segment.EndPoint;
                                     }
 
                                 }
@@ -168,48 +169,49 @@ namespace App.Geometry
 
                         // New pieces go after the chain end (atend true) or before the chain start
                         // (atend false). Their direction is flipped when needed, so the chain
-                        // keeps running from ab to af.
+                        // keeps running from chainStart to chainEnd.
                         if (new_profile)
                         {
                             if (segments.Count == 0)
                             {
                                 segment = AddLineSegment(prim.Start, prim.End, true);
-                                ab = segment.StartPoint;
-                                af = segment.EndPoint;
+                                chainStart = segment.StartPoint;
+                                chainEnd = segment.EndPoint;
                             }
                             else
                             {
-                                if (af == prim.Start)
+                                if (chainEnd == prim.Start)
                                     segment = AddLineSegment(prim.Start, prim.End, true);
-                                else if (af == prim.End)
+                                else if (chainEnd == prim.End)
                                     segment = AddLineSegment(prim.End, prim.Start, true);
-                                else if (ab == prim.Start)
+                                else if (chainStart == prim.Start)
                                     segment = AddLineSegment(prim.End, prim.Start, false);
-                                else if (ab == prim.End)
+                                else if (chainStart == prim.End)
                                     segment = AddLineSegment(prim.Start, prim.End, false);
                                 else
                                 {
                                     // Choose shortest link
-                                    double dsa = GeometryMath.Distance(ab, prim.Start);
+                                    double dsa = GeometryMath.Distance(chainStart, prim.Start);
                                     // Not touching either end: pick the pairing with the smallest
                                     // gap. On ties the earlier test wins.
-                                    double dsb = GeometryMath.Distance(ab, prim.End);
-                                    double dea = GeometryMath.Distance(af, prim.Start);
-                                    double deb = GeometryMath.Distance(af, prim.End);
+                                    double dsb = GeometryMath.Distance(chainStart, prim.End);
+                                    double dea = GeometryMath.Distance(chainEnd, prim.Start);
+                                    double deb = GeometryMath.Distance(chainEnd, prim.End);
 
                                     // One segment is built from the far point of the edge to the
                                     // nearest chain end, so it covers both the gap and the edge
-                                    // itself. For example, with ab=(0,0) and the edge running from
-                                    // (1,0) to (5,0), the new segment runs from (5,0) to (0,0).
-                                    if (dsa <= dsb && dsa <= dea && dsa <= deb) segment = AddLineSegment(prim.End, ab, false);
-                                    else if (dsb <= dsa && dsb <= dea && dsb <= deb) segment = AddLineSegment(prim.Start, ab, false);
-                                    else if (dea <= dsa && dea <= dsb && dea <= deb) segment = AddLineSegment(af, prim.End, true);
-                                    else if (deb <= dsa && deb <= dsb && deb <= dea) segment = AddLineSegment(af, prim.Start, true);
+                                    // itself. For example, with chainStart=(0,0) and the edge
+                                    // running from (1,0) to (5,0), the new segment runs from
+                                    // (5,0) to (0,0).
+                                    if (dsa <= dsb && dsa <= dea && dsa <= deb) segment = AddLineSegment(prim.End, chainStart, false);
+                                    else if (dsb <= dsa && dsb <= dea && dsb <= deb) segment = AddLineSegment(prim.Start, chainStart, false);
+                                    else if (dea <= dsa && dea <= dsb && dea <= deb) segment = AddLineSegment(chainEnd, prim.End, true);
+                                    else if (deb <= dsa && deb <= dsb && deb <= dea) segment = AddLineSegment(chainEnd, prim.Start, true);
                                 }
                                 if (segments[segments.Count - 1] == segment)
-                                    af = segment.EndPoint;
+                                    chainEnd = segment.EndPoint;
                                 else
-                                    ab = segment.StartPoint;
+                                    chainStart = segment.StartPoint;
                             }
                         }
 
@@ -224,7 +226,7 @@ namespace App.Geometry
 
                         // Only arcs sharing a centre with the last arc are merged. The merged arc
                         // then gets its endpoint moved and its parameters recomputed.
-                        if (ae != null && Arc.Center == ae.ControlPoint)
+                        if (lastArc != null && Arc.Center == lastArc.ControlPoint)
                         {
                             new_profile = false;
                             // Arcs are normalised so that start and end follow the clockwise
@@ -232,24 +234,24 @@ namespace App.Geometry
                             // endpoints are swapped.
                             MilPoint arcStart = Arc.IsClockwise ? Arc.Start : Arc.End;
                             MilPoint arcEnd = Arc.IsClockwise ? Arc.End : Arc.Start;
-                            if (ab == arcEnd && segments[0] == ae)
-                                ae.StartPoint = arcStart;
-                            else if (af == arcStart && segments[segments.Count - 1] == ae)
-                                ae.EndPoint = arcEnd;
-                            else if (ab == arcStart && segments[0] == ae)
-                                ae.StartPoint = arcEnd;
-                            else if (af == arcEnd && segments[segments.Count - 1] == ae)
-                                ae.EndPoint = arcStart;
+                            if (chainStart == arcEnd && segments[0] == lastArc)
+                                lastArc.StartPoint = arcStart;
+                            else if (chainEnd == arcStart && segments[segments.Count - 1] == lastArc)
+                                lastArc.EndPoint = arcEnd;
+                            else if (chainStart == arcStart && segments[0] == lastArc)
+                                lastArc.StartPoint = arcEnd;
+                            else if (chainEnd == arcEnd && segments[segments.Count - 1] == lastArc)
+                                lastArc.EndPoint = arcStart;
                             else
                                 new_profile = true;
 
                             if (!new_profile)
                             {
-                                ae.UpdateArcParameters();
-                                if (segments[0] == ae)
-                                    ab = ae.StartPoint;
-                                if (segments[segments.Count - 1] == ae)
-                                    af = ae.EndPoint;
+                                lastArc.UpdateArcParameters();
+                                if (segments[0] == lastArc)
+                                    chainStart = lastArc.StartPoint;
+                                if (segments[segments.Count - 1] == lastArc)
+                                    chainEnd = lastArc.EndPoint;
                             }
                         }
 
@@ -258,42 +260,42 @@ namespace App.Geometry
                             if (segments.Count == 0)
                             {
                                 // The first piece of the chain; it is appended as is.
-                                ae = AddCurveSegment(Arc.IsClockwise ? Arc.Start : Arc.End, Arc.IsClockwise ? Arc.End : Arc.Start, Arc.Center, Arc.IsClockwise, true);
-                                ab = ae.StartPoint;
-                                af = ae.EndPoint;
+                                lastArc = AddCurveSegment(Arc.IsClockwise ? Arc.Start : Arc.End, Arc.IsClockwise ? Arc.End : Arc.Start, Arc.Center, Arc.IsClockwise, true);
+                                chainStart = lastArc.StartPoint;
+                                chainEnd = lastArc.EndPoint;
                             }
                             else
                             {
                                 MilPoint arcStart = Arc.IsClockwise ? Arc.Start : Arc.End;
                                 MilPoint arcEnd = Arc.IsClockwise ? Arc.End : Arc.Start;
-                                if (af == arcStart)
-                                    ae = AddCurveSegment(arcStart, arcEnd, Arc.Center, Arc.IsClockwise, true);
-                                else if (af == arcEnd)
-                                    ae = AddCurveSegment(arcEnd, arcStart, Arc.Center, !Arc.IsClockwise, true);
-                                else if (ab == arcStart)
-                                    ae = AddCurveSegment(arcEnd, arcStart, Arc.Center, !Arc.IsClockwise, false);
-                                else if (ab == arcEnd)
-                                    ae = AddCurveSegment(arcStart, arcEnd, Arc.Center, Arc.IsClockwise, false);
+                                if (chainEnd == arcStart)
+                                    lastArc = AddCurveSegment(arcStart, arcEnd, Arc.Center, Arc.IsClockwise, true);
+                                else if (chainEnd == arcEnd)
+                                    lastArc = AddCurveSegment(arcEnd, arcStart, Arc.Center, !Arc.IsClockwise, true);
+                                else if (chainStart == arcStart)
+                                    lastArc = AddCurveSegment(arcEnd, arcStart, Arc.Center, !Arc.IsClockwise, false);
+                                else if (chainStart == arcEnd)
+                                    lastArc = AddCurveSegment(arcStart, arcEnd, Arc.Center, Arc.IsClockwise, false);
                                 else
                                 {
                                     // Choose shortest link
-                                    double dsa = GeometryMath.Distance(ab, arcStart);
+                                    double dsa = GeometryMath.Distance(chainStart, arcStart);
                                     // Same nearest-end rule as for lines. The arc keeps the edge's
                                     // centre, but its span runs from the far point to the chain
                                     // end.
-                                    double dsb = GeometryMath.Distance(ab, arcEnd);
-                                    double dea = GeometryMath.Distance(af, arcStart);
-                                    double deb = GeometryMath.Distance(af, arcEnd);
+                                    double dsb = GeometryMath.Distance(chainStart, arcEnd);
+                                    double dea = GeometryMath.Distance(chainEnd, arcStart);
+                                    double deb = GeometryMath.Distance(chainEnd, arcEnd);
 
-                                    if (dsa <= dsb && dsa <= dea && dsa <= deb) ae = AddCurveSegment(arcEnd, ab, Arc.Center, !Arc.IsClockwise, false);
-                                    else if (dsb <= dsa && dsb <= dea && dsb <= deb) ae = AddCurveSegment(arcStart, ab, Arc.Center, Arc.IsClockwise, false);
-                                    else if (dea <= dsa && dea <= dsb && dea <= deb) ae = AddCurveSegment(af, arcEnd, Arc.Center, Arc.IsClockwise, true);
-                                    else if (deb <= dsa && deb <= dsb && deb <= dea) ae = AddCurveSegment(af, arcStart, Arc.Center, !Arc.IsClockwise, true);
+                                    if (dsa <= dsb && dsa <= dea && dsa <= deb) lastArc = AddCurveSegment(arcEnd, chainStart, Arc.Center, !Arc.IsClockwise, false);
+                                    else if (dsb <= dsa && dsb <= dea && dsb <= deb) lastArc = AddCurveSegment(arcStart, chainStart, Arc.Center, Arc.IsClockwise, false);
+                                    else if (dea <= dsa && dea <= dsb && dea <= deb) lastArc = AddCurveSegment(chainEnd, arcEnd, Arc.Center, Arc.IsClockwise, true);
+                                    else if (deb <= dsa && deb <= dsb && deb <= dea) lastArc = AddCurveSegment(chainEnd, arcStart, Arc.Center, !Arc.IsClockwise, true);
                                 }
-                                if (segments[segments.Count - 1] == ae)
-                                    af = ae.EndPoint;
+                                if (segments[segments.Count - 1] == lastArc)
+                                    chainEnd = lastArc.EndPoint;
                                 else
-                                    ab = ae.StartPoint;
+                                    chainStart = lastArc.StartPoint;
                             }
 
                         }
@@ -323,21 +325,21 @@ namespace App.Geometry
         public void ReverseSegments()
         {
             segments.Reverse();
-            foreach (Primitive dd in segments)
+            foreach (Primitive piece in segments)
             {
-                if (dd is SchematicLine)
+                if (piece is SchematicLine)
                 {
-                    SchematicLine ee = (SchematicLine)dd;
-                    MilPoint s = ee.StartPoint;
-                    ee.StartPoint = ee.EndPoint;
-                    ee.EndPoint = s;
+                    SchematicLine line = (SchematicLine)piece;
+                    MilPoint s = line.StartPoint;
+                    line.StartPoint = line.EndPoint;
+                    line.EndPoint = s;
                 }
-                if (dd is ArcShape)
+                if (piece is ArcShape)
                 {
-                    ArcShape Arc = (ArcShape)dd;
-                    MilPoint bb = Arc.StartPoint;
+                    ArcShape Arc = (ArcShape)piece;
+                    MilPoint start = Arc.StartPoint;
                     Arc.StartPoint = Arc.EndPoint;
-                    Arc.EndPoint = bb;
+                    Arc.EndPoint = start;
                     Arc.IsMirrored = !Arc.IsMirrored;
                     Arc.UpdateArcParameters();
                 }
