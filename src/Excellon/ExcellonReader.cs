@@ -82,18 +82,18 @@ namespace Excellon
         /// Loads from an in-memory copy of the file. Parsing happens in the constructor, so
         /// IsLoaded and Log hold the whole result once it returns.
         /// </summary>
-        public ExcellonReader(CamFormats.FormatSettings Gerber_Input, string filename, byte[] stream, App.Shapes.Shape mainsheet)
+        public ExcellonReader(CamFormats.FormatSettings settings, string filename, byte[] stream, App.Shapes.Shape layer)
         {
-            this.state.ZeroSuppression = Gerber_Input.OmitZeros;
+            this.state.ZeroSuppression = settings.OmitZeros;
             // ParseCoordinates adds the earlier position only when Absolute is false.
-            this.state.Absolute = Gerber_Input.CoordinateMode == InputFilter.coordinate_t.ABSOLUTE;
+            this.state.Absolute = settings.CoordinateMode == InputFilter.coordinate_t.ABSOLUTE;
             this.IsLoaded = false;
             this.fileData = stream;
             this.FilePath = filename;
-            this.state.IntegerDigits = Gerber_Input.Digits.IntegerDigits;
-            this.state.FractionDigits = Gerber_Input.Digits.FractionDigits;
-            this.state.Units = Gerber_Input.Unit;
-            this.drawing = mainsheet;
+            this.state.IntegerDigits = settings.Digits.IntegerDigits;
+            this.state.FractionDigits = settings.Digits.FractionDigits;
+            this.state.Units = settings.Unit;
+            this.drawing = layer;
             this.state.LastX = this.state.LastY = this.state.PosX = this.state.PosY = this.state.ArcRadius = this.state.ArcCenterX = this.state.ArcCenterY = 0.0;
             this.state.CurrentMode = Mode.Drill;
             this.state.MoveMode = MoveType.Linear;
@@ -116,7 +116,7 @@ namespace Excellon
 
                 // The count is of every primitive on the sheet, not only the ones this file added,
                 // so a sheet that already holds shapes always passes this check.
-                if (mainsheet.Group.Selectables.Count == 0)
+                if (layer.Group.Selectables.Count == 0)
                 {
                     this.Log.AppendLine(Resources2.StringTable.Get(14252));
                     this.IsLoaded = false;
@@ -129,7 +129,7 @@ namespace Excellon
                 int arcCount = 0;
                 int padCount = 0;
                 int surfaceCount = 0;
-                foreach (Board.Primitive entity in mainsheet.Group.Selectables)
+                foreach (Board.Primitive entity in layer.Group.Selectables)
                 {
                     if (entity is CadArcShapes.ArcShape)
                     {
@@ -165,16 +165,16 @@ namespace Excellon
         /// <summary>
         /// Loads from FilePath on disk, because fileData is left null.
         /// </summary>
-        public ExcellonReader(CamFormats.FormatSettings Gerber_Input, string filename, App.Shapes.Shape mainsheet)
+        public ExcellonReader(CamFormats.FormatSettings settings, string filename, App.Shapes.Shape layer)
         {
-            this.state.ZeroSuppression = Gerber_Input.OmitZeros;
-            this.state.Absolute = Gerber_Input.CoordinateMode == InputFilter.coordinate_t.ABSOLUTE;
+            this.state.ZeroSuppression = settings.OmitZeros;
+            this.state.Absolute = settings.CoordinateMode == InputFilter.coordinate_t.ABSOLUTE;
             this.IsLoaded = false;
             this.FilePath = filename;
-            this.state.IntegerDigits = Gerber_Input.Digits.IntegerDigits;
-            this.state.FractionDigits = Gerber_Input.Digits.FractionDigits;
-            this.state.Units = Gerber_Input.Unit;
-            this.drawing = mainsheet;
+            this.state.IntegerDigits = settings.Digits.IntegerDigits;
+            this.state.FractionDigits = settings.Digits.FractionDigits;
+            this.state.Units = settings.Unit;
+            this.drawing = layer;
             this.state.LastX = this.state.LastY = this.state.PosX = this.state.PosY = this.state.ArcRadius = this.state.ArcCenterX = this.state.ArcCenterY = 0.0;
             this.state.CurrentMode = Mode.Drill;
             this.state.MoveMode = MoveType.Linear;
@@ -193,7 +193,7 @@ namespace Excellon
                 this.IsLoaded = true;
                 this.drawing.Group.IsDirty = true;
 
-                if (mainsheet.Group.Selectables.Count == 0)
+                if (layer.Group.Selectables.Count == 0)
                 {
                     this.Log.AppendLine(Resources2.StringTable.Get(14252));
                     this.IsLoaded = false;
@@ -205,7 +205,7 @@ namespace Excellon
                 int padCount = 0;
                 int surfaceCount = 0;
 
-                foreach (Board.Primitive entity in mainsheet.Group.Selectables)
+                foreach (Board.Primitive entity in layer.Group.Selectables)
                 {
                     if (entity is CadArcShapes.ArcShape)
                     {

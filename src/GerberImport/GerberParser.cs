@@ -118,7 +118,7 @@ namespace GerberImport
         /// is written to Log and leaves IsLoaded false, so callers must check IsLoaded and Log
         /// rather than catch.
         /// </summary>
-        public GerberParser(FormatSettings baseDatabase, string filename, byte[] byteStream, Shape database)
+        public GerberParser(FormatSettings settings, string filename, byte[] byteStream, Shape layer)
         {
             Log = new StringBuilder();
             ObjectsByCode = new Hashtable();
@@ -132,19 +132,19 @@ namespace GerberImport
             ApertureDefinitions = new Dictionary<int, string>();
             IsLoaded = false;
             FilePath = filename;
-            Document = database;
+            Document = layer;
             MacroBlocks = new Hashtable();
 
             // Interpolation starts as linear and the aperture state starts as OFF. This way a
             // stray coordinate before any D-code or G-code does not draw.
-            Options.OmitZeros = baseDatabase.OmitZeros;
+            Options.OmitZeros = settings.OmitZeros;
             Options.interpolation = InputFilter.interpolation_t.LINEARx1;
-            Options.Units = baseDatabase.Unit;
-            Options.OmitZeros = baseDatabase.OmitZeros;
+            Options.Units = settings.Unit;
+            Options.OmitZeros = settings.OmitZeros;
             Options.apertureState = InputFilter.aperture_state_t.OFF;
-            IntegerDigits = baseDatabase.Digits.IntegerDigits;
-            FractionDigits = baseDatabase.Digits.FractionDigits;
-            Options.multiquadrant = baseDatabase.Multiquadrant;
+            IntegerDigits = settings.Digits.IntegerDigits;
+            FractionDigits = settings.Digits.FractionDigits;
+            Options.multiquadrant = settings.Multiquadrant;
 
             try
             {
@@ -233,8 +233,8 @@ namespace GerberImport
         /// <summary>
         /// Builds the parser from a file on disk. The rest matches the byte-stream constructor.
         /// </summary>
-        public GerberParser(FormatSettings baseDatabase, string filename,
-                            Shape database)
+        public GerberParser(FormatSettings settings, string filename,
+                            Shape layer)
         {
             Log = new StringBuilder();
             ObjectsByCode = new Hashtable();
@@ -246,17 +246,17 @@ namespace GerberImport
             ApertureDefinitions = new Dictionary<int, string>();
             IsLoaded = false;
             FilePath = filename;
-            Document = database;
+            Document = layer;
             MacroBlocks = new Hashtable();
 
-            Options.OmitZeros = baseDatabase.OmitZeros;
+            Options.OmitZeros = settings.OmitZeros;
             Options.interpolation = InputFilter.interpolation_t.LINEARx1;
-            Options.Units = baseDatabase.Unit;
-            Options.OmitZeros = baseDatabase.OmitZeros;
+            Options.Units = settings.Unit;
+            Options.OmitZeros = settings.OmitZeros;
             Options.apertureState = InputFilter.aperture_state_t.OFF;
-            IntegerDigits = baseDatabase.Digits.IntegerDigits;
-            FractionDigits = baseDatabase.Digits.FractionDigits;
-            Options.multiquadrant = baseDatabase.Multiquadrant;
+            IntegerDigits = settings.Digits.IntegerDigits;
+            FractionDigits = settings.Digits.FractionDigits;
+            Options.multiquadrant = settings.Multiquadrant;
 
             try
             {
