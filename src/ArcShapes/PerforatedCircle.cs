@@ -71,7 +71,7 @@ namespace ArcShapes
 			double DeltaR=(dOutsideDiameter-dInsideDiameter)/2;
 			// Spoke angle in degrees at the outer edge, 2*sin(width/OD) radians. With OD 10 and
 			// width 1 that is 2*sin(0.1) = 0.1997 rad, or about 11.44 degrees.
-			double dAngleOuter=(double)(2*Math.Sin((double)dSplineWidth/(double)dOR)/Math.PI*180);
+			double dAngleOuter=2*Math.Sin(dSplineWidth/dOR)/Math.PI*180;
 			// Each segment begins half a spoke past StartAngle, so the spokes sit centred on the
 			// StartAngle + k*(360/count) directions.
 			double dStartAngle1=(double)dAngleOuter/2;
@@ -79,7 +79,7 @@ namespace ArcShapes
 			// degrees each, (360-45.77)/4 = 78.56 degrees.
 			double dAngleDiffOuter=(360-(double)dAngleOuter*(double)nSplineCount)/(double)nSplineCount;
 			
-			double dAngleInner=(double)(2*Math.Sin((double)dSplineWidth/(double)dInsideDiameter)/Math.PI*180);
+			double dAngleInner=2*Math.Sin(dSplineWidth/dInsideDiameter)/Math.PI*180;
 			double dAngleDiffInner=(360-(double)dAngleInner*(double)nSplineCount)/(double)nSplineCount;
 			double dStartAngle2=(double)dAngleInner/2;
 
@@ -128,11 +128,11 @@ namespace ArcShapes
 			Outline=new Geometry.Shapes.ShapePath();
 			double dOR=OuterRadius;
 			double DeltaR=(OuterRadius-InnerRadius)/2;
-			double dAngleOuter=(double)(2*Math.Sin((double)Spacing/(double)OuterRadius)/Math.PI*180);
+			double dAngleOuter=2*Math.Sin(Spacing/OuterRadius)/Math.PI*180;
 			double dStartAngle1=(double)dAngleOuter/2;
 			double dAngleDiffOuter=(360-(double)dAngleOuter*(double)HoleCount)/(double)HoleCount;
 			
-			double dAngleInner=(double)(2*Math.Sin((double)Spacing/(double)InnerRadius)/Math.PI*180);
+			double dAngleInner=2*Math.Sin(Spacing/InnerRadius)/Math.PI*180;
 			double dAngleDiffInner=(360-(double)dAngleInner*(double)HoleCount)/(double)HoleCount;
 			double dStartAngle2=(double)dAngleInner/2;
 

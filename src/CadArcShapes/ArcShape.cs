@@ -289,17 +289,17 @@ namespace CadArcShapes
                     Sweep += 2.0 * Math.PI;
             }
 
-            StartAngle = (double)(Angle1 * 180 / Math.PI);
+            StartAngle = Angle1 * 180 / Math.PI;
             // Equal start and end points mean a full circle, 360°. Otherwise the sweep is rounded
             // to 0.1°, and the rounded value is what drawing uses.
             if (StartPoint == EndPoint)
                 SweepAngle = 360;
             else
             {
-                SweepAngle = (double)(Sweep * 180 / Math.PI);
-                SweepAngle = (double)Math.Round(SweepAngle, 1);
+                SweepAngle = Sweep * 180 / Math.PI;
+                SweepAngle = Math.Round(SweepAngle, 1);
             }
-            this.EndAngle = (double)(Angle2 * 180 / Math.PI);
+            this.EndAngle = Angle2 * 180 / Math.PI;
         }
         //Move the center so that it lies at equal distance from start and end point
         [MethodImpl(MethodImplOptions.NoInlining)]

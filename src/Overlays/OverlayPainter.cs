@@ -47,7 +47,7 @@ namespace Overlays
 				graphics.TranslateTransform((float)options.Offset.X, (float)options.Offset.Y);
 				// Negative Y scale flips board coordinates, where Y grows upward, into screen
 				// coordinates.
-				graphics.ScaleTransform((float)options.Scale, (float)(-(float)options.Scale));
+				graphics.ScaleTransform((float)options.Scale, -(float)options.Scale);
 				foreach (object obj in this.canvas.Layers.GetSelectedEntities())
 				{
 					foreach (Primitive primitive in ((Shape)obj).Group.Selectables)

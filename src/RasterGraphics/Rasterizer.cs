@@ -464,7 +464,7 @@ namespace RasterGraphics
             for (int angle = startAngle; angle < startAngle + sweepAngle; angle++)
             {
                 px = (int)(centerX + radius * Math.Cos(angle * DegToRad));
-                py = (int)((int)(centerY + radius * Math.Sin(angle * DegToRad)));
+                py = (int)(centerY + radius * Math.Sin(angle * DegToRad));
                 canvas.SetPixel((int)px, (int)py, color);
             }
         }

@@ -648,11 +648,11 @@ namespace Rasterization
 				double sinA = Math.Sin((a*Math.PI)/180);
 				double cosA = Math.Cos((a*Math.PI)/180);
 
-				double xNew = (double)((pointToRotate.X*cosA) - (pointToRotate.Y*sinA));
-				double yNew =  (double)((pointToRotate.X*sinA) + (pointToRotate.Y*cosA));
+				double xNew = (pointToRotate.X*cosA) - (pointToRotate.Y*sinA);
+				double yNew =  (pointToRotate.X*sinA) + (pointToRotate.Y*cosA);
 
-				pointToRotate.X = (double)(xNew);
-				pointToRotate.Y = (double)(yNew);
+				pointToRotate.X = xNew;
+				pointToRotate.Y = yNew;
 			}         
 		}
 

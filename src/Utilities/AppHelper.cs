@@ -556,10 +556,10 @@ namespace Utilities
                 // h must be at least 0 and under 360. h=360 gives i=6, which matches no case and
                 // returns black.
                 int i = (int)Math.Floor(h1);
-                double f = h1 - (double)i;
-                double p = (double)(l * (1 - s));
-                double q = (double)(l * (1 - s * f));
-                double t = (double)(l * (1 - s * (1 - f)));
+                double f = h1 - i;
+                double p = l * (1 - s);
+                double q = l * (1 - s * f);
+                double t = l * (1 - s * (1 - f));
 
                 switch (i)
                 {
@@ -596,7 +596,7 @@ namespace Utilities
                 }
             }
             // Inputs above 1 overflow 255 and make FromArgb throw.
-            return Color.FromArgb((int)255, (int)((double)r * 255), (int)((double)g * 255), (int)((double)b * 255));
+            return Color.FromArgb(255, (int)(r * 255), (int)(g * 255), (int)(b * 255));
         }
 
 
