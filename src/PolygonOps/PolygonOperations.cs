@@ -1427,8 +1427,8 @@ namespace PolygonOps
             ArrayList edges = region.Edges;
             if (useIndex)
             {
-                // With the index, only edges within a 2x2 box around the point are examined
-                // instead of the whole region.
+                // With the index, only the edges of the index's Y bands that a 2x2 box around the
+                // point reaches are examined; each band holds its edges across the whole width.
                 RectangleD searchRect = new RectangleD(point.X - 1.0, point.Y - 1.0, 2.0, 2.0);
                 edges = region.FindEdgesInEnvelope(searchRect);
             }
