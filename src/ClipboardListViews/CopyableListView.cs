@@ -44,15 +44,15 @@ namespace ClipboardListViews
 		  if(Items.Count == 0) {
 			using(Font font = new Font(Resources2.StringTable.Get(18996), 12))
 			using(System.Drawing.Graphics graphics = this.CreateGraphics()) {
-			graphics.Clear(base.BackColor);
-			SizeF size = graphics.MeasureString(GetEmptyMessage(), font);
-			// Clamped so a long hint stays centred and wraps inside the control instead of
-			// starting left of it.
-			if(size.Width > base.Width)
-			  size.Width = base.Width;
-			if(graphics != null)
-			  using(SolidBrush brush = new SolidBrush(Color.FromArgb(150, Color.Black)))
-				graphics.DrawString(GetEmptyMessage(), font, brush, new RectangleF(base.Width / 2 - size.Width / 2, base.Height / 2 - size.Height / 2, size.Width, base.Height));
+				graphics.Clear(base.BackColor);
+				SizeF size = graphics.MeasureString(GetEmptyMessage(), font);
+				// Clamped so a long hint stays centred and wraps inside the control instead of
+				// starting left of it.
+				if(size.Width > base.Width)
+				  size.Width = base.Width;
+				if(graphics != null)
+				  using(SolidBrush brush = new SolidBrush(Color.FromArgb(150, Color.Black)))
+					graphics.DrawString(GetEmptyMessage(), font, brush, new RectangleF(base.Width / 2 - size.Width / 2, base.Height / 2 - size.Height / 2, size.Width, base.Height));
 			}
 		  }
 		}
