@@ -313,8 +313,9 @@ namespace DrawingImport
 			if (text.StartsWith(Resources2.StringTable.Get(14464)))
 			{
 				text = text.Remove(0, 1);
+				int yIndex = text.IndexOf(Resources2.StringTable.Get(14470));
 				int separatorIndex = text.IndexOf(Resources2.StringTable.Get(14730));
-				if (text.IndexOf(Resources2.StringTable.Get(14470)) > 0 && (separatorIndex < 0 || text.IndexOf(Resources2.StringTable.Get(14470)) < separatorIndex))
+				if (yIndex > 0 && (separatorIndex < 0 || yIndex < separatorIndex))
 				{
 					// The X value ends at 'Y'. The Y value is a numeric run, so any trailing codes
 					// are ignored.

@@ -291,8 +291,9 @@ namespace Excellon
             if (a.StartsWith(Resources2.StringTable.Get(14464)) && a.Length > 1)
             {
                 a = a.Remove(0, 1);
+                int yIndex = a.IndexOf(Resources2.StringTable.Get(14470));
                 int separatorIndex = a.IndexOf(Resources2.StringTable.Get(14730));
-                if (a.IndexOf(Resources2.StringTable.Get(14470)) > 0 && (separatorIndex < 0 || a.IndexOf(Resources2.StringTable.Get(14470)) < separatorIndex))
+                if (yIndex > 0 && (separatorIndex < 0 || yIndex < separatorIndex))
                 {
                     this.state.PosX = this.ParseCoordinate(SplitAt(ref a, 'Y'));
                     if (a.Length > 0)
