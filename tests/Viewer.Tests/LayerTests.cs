@@ -55,6 +55,22 @@ namespace Viewer.Tests
         }
 
         [Fact]
+        public void ACopyOfATurnedPadKeepsItsTurn()
+        {
+            var layer = NewLayer("top", null);
+            var aperture = new Shapes.RoundedRect.RoundedRectSymbol { Id = 11, Width = 20, Height = 40, Size = 20, Kind = CADClasses.Symbol_Type.rect };
+            aperture.Bounds = Equality.GeometryMath.CreateRectangle(-10, -20, 20, 40);
+            layer.Group.Observer.Add(aperture);
+            var pad = new PadSymbol { Layer = layer.Group, ApertureIndex = 11, Location = new MilPoint(0, 0) };
+            pad.Rotate(90);
+
+            var copy = (PadSymbol)pad.Clone();
+
+            Assert.Equal(pad.Bounds.Width, copy.Bounds.Width, 6);
+            Assert.Equal(40, copy.Bounds.Width, 6);
+        }
+
+        [Fact]
         public void TheDocumentNamesLayersUniquelyColoursShownOnesAndCoversThemAll()
         {
             using (new TestSettings())

@@ -91,6 +91,21 @@ namespace Viewer.Tests
         }
 
         [Fact]
+        public void APadWhoseApertureGivesNoOutlineLeavesTheTrackPainted()
+        {
+            using (var board = new BoardWindow())
+            {
+                board.Layer.Group.Observer.Add(new Shapes.Text.TextSymbol("", 11));
+                var pad = new Cad.PadSymbols.PadSymbol { Layer = board.Layer.Group, ApertureIndex = 11, Location = new MilPoint(500, 300) };
+                pad.Bounds = Equality.GeometryMath.CreateRectangle(490, 290, 20, 20);
+                board.Layer.Group.Selectables.Add(pad);
+                board.Window.RefreshView(true, true);
+
+                Assert.Equal(board.Layer.GetColor().ToArgb(), board.PixelAt(board.OnScreen(500, 0)).ToArgb());
+            }
+        }
+
+        [Fact]
         public void AClickOnTheTrackSelectsItAndTheStatusBarShowsIt()
         {
             using (var board = new BoardWindow())

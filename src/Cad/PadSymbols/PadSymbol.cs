@@ -533,6 +533,10 @@ namespace Cad.PadSymbols
                 return;
             }
             ShapePath shapePath = getPolygon();
+            if (shapePath == null)
+            {
+                return;
+            }
             // Edges are sorted after the transform, before either FillScanlines or DrawEdges uses
             // them.
             shapePath = shapePath.TransformSegments(matrix);
@@ -795,6 +799,7 @@ namespace Cad.PadSymbols
                 Location = Location,
                 DarkPolarity = DarkPolarity,
                 Rotation = Rotation,
+                OrientationIndex = OrientationIndex,
                 ApertureIndex = ApertureIndex,
                 GraphicType = GraphicType
             };
