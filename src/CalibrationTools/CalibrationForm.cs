@@ -70,14 +70,16 @@ namespace CalibrationTools
 			// Required for Windows Form Designer support
 			//
 			pickStep = -1;
-			document = layer;
 			InitializeComponent();
 			// The check boxes are loaded from the layer after InitializeComponent, overriding the
-			// designer defaults.
-			disableCheckBox.Checked = document.IsFlipped;
-			dataCheckBox.Checked = document.Smooth;
-			selectionCheckBox.Checked = document.Antialias;
-			targetCheckBox.Checked = document.Clip;
+			// designer defaults. The layer is assigned after them, so their change handler writes
+			// nothing back while they load.
+			disableCheckBox.Checked = layer.IsFlipped;
+			dataCheckBox.Checked = layer.Smooth;
+			selectionCheckBox.Checked = layer.Antialias;
+			targetCheckBox.Checked = layer.Clip;
+			arrowCheckBox.Checked = layer.UseSharpen;
+			document = layer;
 		}
 
 		/// <summary>
@@ -649,7 +651,7 @@ namespace CalibrationTools
 		/// Scales the layer so the distance between the two picked points matches the distance
 		/// between the two targets on each axis, then moves it so the first point lands on its
 		/// target. Example: targets 20 apart in X and sources 10 apart give an X factor of 2. If
-		/// the two source points share an X or Y, that factor divides by zero.
+		/// the two source points share an X or Y, that axis keeps its scale.
 		/// </summary>
 		private void ApplyPointTransform()
 		{
@@ -657,13 +659,15 @@ namespace CalibrationTools
 			double b1=(targetPoint1.Y-targetPoint2.Y);
 			double a2=(sourcePoint1.X-sourcePoint2.X);
 			double b2=(sourcePoint1.Y-sourcePoint2.Y);
+			double scaleX=(a2!=0) ? a1/a2 : 1.0;
+			double scaleY=(b2!=0) ? b1/b2 : 1.0;
 
-			document.Scale(a1/a2,b1/b2);
+			document.Scale(scaleX,scaleY);
 
 			// The source points are scaled the same way as the layer so the following translation
 			// is measured from where the first point now lies.
 			Matrix matrix = new Matrix();
-			matrix.Scale((float)(a1/a2),(float)(b1/b2));
+			matrix.Scale((float)scaleX,(float)scaleY);
 			PointF[] points = new PointF[2];
 			points[0]=sourcePoint1.ToPointF();
 			points[1]=sourcePoint2.ToPointF();
@@ -773,7 +777,7 @@ namespace CalibrationTools
 				targetCheckBox.Enabled=true;
 			}
 			// This handler also fires while the constructor sets the check boxes; the layer is
-			// already assigned there, so each change triggers a reload.
+			// not assigned yet there, so only the enabled states follow.
 			if(document!=null)
 			{
 				this.Cursor=Cursors.WaitCursor;

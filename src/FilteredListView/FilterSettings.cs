@@ -1466,13 +1466,14 @@ namespace FilteredListView {
             if (menu == null) {
                 menu = new System.Windows.Forms.ContextMenuStrip();
             }
-            // This separator splits the strip's own items from the built-in ones. It is added only
-            // when at least one built-in action is switched on.
-            if (this.dynamicMenuBuilt && this.dynamicMenuStart > 0) {
+            // The built-in items of the last build are removed first. The separator splits the
+            // strip's own items from the built-in ones. It is added only when the strip has items
+            // of its own and at least one built-in action is switched on.
+            if (this.dynamicMenuBuilt && this.dynamicMenuStart >= 0) {
                 for (int index = menu.Items.Count - 1; index >= this.dynamicMenuStart; index--) {
                     menu.Items.RemoveAt(index);
                 }
-                if (this.canCopy || this.canExcludeFilter || this.canExport || this.canIncludeFilter || this.canPageSetup || this.canPrint || this.canPrintPreview || this.canClearFilter) {
+                if (this.dynamicMenuStart > 0 && (this.canCopy || this.canExcludeFilter || this.canExport || this.canIncludeFilter || this.canPageSetup || this.canPrint || this.canPrintPreview || this.canClearFilter)) {
                     menu.Items.Add(new System.Windows.Forms.ToolStripSeparator());
                 }
             }

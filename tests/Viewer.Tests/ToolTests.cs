@@ -114,6 +114,41 @@ namespace Viewer.Tests
                 Assert.Equal(100, bounds.Top, 1);
                 Assert.Equal(2100, bounds.Right, 1);
                 Assert.Equal(1100, bounds.Bottom, 1);
+
+                // Two points on one vertical line leave the width as it is and stretch the height.
+                ((Button)typeof(CalibrationTools.CalibrationForm).GetField("startButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(calibration)).PerformClick();
+                foreach (var point in new[] { new MilPoint(100, 100), new MilPoint(100, 100), new MilPoint(100, 1100), new MilPoint(100, 2100) })
+                {
+                    Message click = At(window, 0x0203, point.X, point.Y);
+                    calibration.PreFilterMessage(ref click);
+                }
+
+                bounds = calibration.document.GetBounds();
+                Assert.Equal(100, bounds.Left, 1);
+                Assert.Equal(2100, bounds.Right, 1);
+                Assert.Equal(100, bounds.Top, 1);
+                Assert.Equal(2100, bounds.Bottom, 1);
+                calibration.Close();
+            }
+        }
+
+        [Fact]
+        public void TheCalibrationWindowOpensOnTheImagesOwnDisplaySettingsAndLeavesThemAsTheyAre()
+        {
+            using (new TestSettings())
+            using (var window = new MainForm(new[] { MainFormTests.RedImage() }))
+            {
+                var image = (App.Imaging.ImageLayer)window.Document.Layers.FindEntity("viewer-test-image");
+                image.Smooth = false;
+                image.Antialias = false;
+                image.UseSharpen = true;
+
+                var calibration = Open<CalibrationTools.CalibrationForm>(window, "&Tools", "&Calibrate image");
+
+                Assert.False(image.Smooth);
+                Assert.False(image.Antialias);
+                Assert.True(image.UseSharpen);
+                Assert.True(((CheckBox)typeof(CalibrationTools.CalibrationForm).GetField("arrowCheckBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(calibration)).Checked);
                 calibration.Close();
             }
         }
@@ -199,6 +234,21 @@ namespace Viewer.Tests
                 rows.SetColumnFilter(0, ">10");
                 Assert.Equal(new[] { "11", "12" }, rows.Items.Cast<ListViewItem>().Select(i => i.Text));
                 browser.Close();
+            }
+        }
+
+        [Fact]
+        public void EachRightClickRebuildsTheListsOwnEntriesOnceOnAnEmptyContextMenu()
+        {
+            using (var list = new Controls.ResultListView { CanCopy = true, CanExport = true, ContextMenuStrip = new ContextMenuStrip() })
+            {
+                MethodInfo build = typeof(FilteredListView.FilterSettings).GetMethod("createDynamicContextMenu", BindingFlags.NonPublic | BindingFlags.Instance);
+                build.Invoke(list, null);
+                int entries = list.ContextMenuStrip.Items.Count;
+                build.Invoke(list, null);
+
+                Assert.Equal(3, entries);
+                Assert.Equal(entries, list.ContextMenuStrip.Items.Count);
             }
         }
 
