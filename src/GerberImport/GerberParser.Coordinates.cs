@@ -214,10 +214,10 @@ namespace GerberImport
         }
         Options.ArcOffsetJ = ParseCoordinate(ReadNumber(ref line));
       }
-      // This fallback handles X/Y that appear after other words. It applies only when both were
-      // found past the start and the position is still unchanged. Whichever of X and Y comes first
-      // is parsed from that point on.
-      if (xIndex > 0 && yIndex > 0 && Options.PreviousX == Options.CurrentX && Options.PreviousY == Options.CurrentY)
+      // This fallback handles X/Y that appear after other words. It applies only when one of them
+      // was found past the start and the position is still unchanged. Whichever of X and Y comes
+      // first is parsed from that point on.
+      if ((xIndex > 0 || yIndex > 0) && Options.PreviousX == Options.CurrentX && Options.PreviousY == Options.CurrentY)
       {
         xIndex = line.IndexOf(Resources2.StringTable.Get(14464));
         yIndex = line.IndexOf(Resources2.StringTable.Get(14470));

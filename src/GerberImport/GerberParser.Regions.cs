@@ -308,7 +308,7 @@ namespace GerberImport
 
                     try
                     {
-                        if (a.StartsWith("G01") | a.StartsWith("G04") | a.StartsWith("G54") | a.StartsWith("G55")) ParseCoordinates(a);
+                        if (a.StartsWith("G01") | a.StartsWith("X") | a.StartsWith("Y") | a.StartsWith("G54") | a.StartsWith("G55")) ParseCoordinates(a);
                     }
                     catch (Exception ex)
                     {
@@ -393,7 +393,7 @@ namespace GerberImport
         [MethodImpl(MethodImplOptions.NoInlining)]
         private int GetSignAdjustedLength(string str)
         {
-            if (str.StartsWith("M01") || str.StartsWith("M03"))
+            if (str.StartsWith("-") || str.StartsWith("+"))
             {
                 return str.Length - 1;// the sign is not counted as a digit.
             }

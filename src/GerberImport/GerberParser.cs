@@ -527,8 +527,8 @@ namespace GerberImport
             {
                 // Macro body lines are either the '*'-separated parts after the ID on the same
                 // line, or, when that line holds no inner '%', the following commands up to the
-                // next one that starts with '%'. That closing command is left current and is not
-                // processed here.
+                // next one that starts with '%' or the end of the data. That closing command is
+                // left current and is not processed here.
                 MacroLines = new ArrayList();
                 currentLine = currentLine.Remove(0, 3).Trim();
 
@@ -554,13 +554,9 @@ namespace GerberImport
 
                 if (!innerLoop)
                 {
-                    lines.MoveNext();
-                    currentLine = lines.Current.ToString();
-                    while (!currentLine.StartsWith("%"))
+                    while (lines.MoveNext() && !(currentLine = lines.Current.ToString()).StartsWith("%"))
                     {
                         MacroLines.Add(currentLine);
-                        lines.MoveNext();
-                        currentLine = lines.Current.ToString();
                     }
                 }
 

@@ -99,7 +99,7 @@ namespace Viewer.Tests
             using (var window = new MainForm(new string[0]))
             {
                 string log;
-                var layer = LoadGerber(window, GerberHeader + TrackLines + "#16810*\nG54D1673410*\nG55#14464Y0#14470*\nG55#14464Y10000#14470*\nG55#14464\n0Y10000#14470*\nG37*\nM02*\n", out log);
+                var layer = LoadGerber(window, GerberHeader + TrackLines + "#16810*\nG54D1673410*\nG55#14464Y0#14470*\nG55#14464Y10000#14470*\nG55#14464\n0Y10000#14470*\nG55#14470\n0*\nG55#14464*\nG37*\nM02*\n", out log);
 
                 Assert.NotNull(layer);
                 Assert.Single(layer.Group.Selectables.OfType<App.Schematic.Graphics.SchematicLine>());
@@ -108,6 +108,37 @@ namespace Viewer.Tests
                 Assert.Contains("1446.4,0", points);
                 Assert.Contains("1446.4,1000", points);
                 Assert.Contains("14464,1000", points);
+                Assert.Contains("14464,14470", points);
+                Assert.Contains("1446.4,14470", points);
+            }
+        }
+
+        [Fact]
+        public void ASignedCoordinateWithTrailingZerosOmittedIsPaddedAfterItsSign()
+        {
+            using (new TestSettings())
+            using (var window = new MainForm(new string[0]))
+            {
+                string log;
+                var layer = LoadGerber(window, GerberHeader.Replace("%FSLAX", "%FSTAX") + "#14464Y-12#14470#17052*\n#14464Y12#14470#17034*\nM02*\n", out log);
+
+                var track = layer.Group.Selectables.OfType<App.Schematic.Graphics.SchematicLine>().Single();
+                Assert.Equal(-12000, track.StartPoint.Y, 6);
+                Assert.Equal(12000, track.EndPoint.Y, 6);
+            }
+        }
+
+        [Fact]
+        public void AMacroLeftOpenAtTheEndOfTheFileKeepsTheTrackBeforeIt()
+        {
+            using (new TestSettings())
+            using (var window = new MainForm(new string[0]))
+            {
+                string log;
+                var layer = LoadGerber(window, GerberHeader + TrackLines + "%AMBOX*\n21,1,1,1,0,0,0*\nM02*\n", out log);
+
+                Assert.NotNull(layer);
+                Assert.Single(layer.Group.Selectables.OfType<App.Schematic.Graphics.SchematicLine>());
             }
         }
 
