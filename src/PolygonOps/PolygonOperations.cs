@@ -2032,7 +2032,7 @@ namespace PolygonOps
             }
             catch (Exception)
             {
-                return new ArrayList();
+                throw;
             }
         }
 
