@@ -92,6 +92,17 @@ namespace Viewer.Tests
             }
         }
 
+        /// <summary>Presses Start and double-clicks source 1, target 1, source 2 and target 2.</summary>
+        private static void Register(MainForm window, CalibrationTools.CalibrationForm calibration, params MilPoint[] points)
+        {
+            ((Button)typeof(CalibrationTools.CalibrationForm).GetField("startButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(calibration)).PerformClick();
+            foreach (var point in points)
+            {
+                Message click = At(window, 0x0203, point.X, point.Y);
+                calibration.PreFilterMessage(ref click);
+            }
+        }
+
         [Fact]
         public void ATwoPointRegistrationScalesAndMovesTheImageOntoItsTargets()
         {
@@ -101,13 +112,7 @@ namespace Viewer.Tests
                 window.Show();
                 FixView(window);
                 var calibration = Open<CalibrationTools.CalibrationForm>(window, "&Tools", "&Calibrate image");
-                ((Button)typeof(CalibrationTools.CalibrationForm).GetField("startButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(calibration)).PerformClick();
-
-                foreach (var point in new[] { new MilPoint(0, 0), new MilPoint(100, 100), new MilPoint(1000, 500), new MilPoint(2100, 1100) })
-                {
-                    Message click = At(window, 0x0203, point.X, point.Y);
-                    calibration.PreFilterMessage(ref click);
-                }
+                Register(window, calibration, new MilPoint(0, 0), new MilPoint(100, 100), new MilPoint(1000, 500), new MilPoint(2100, 1100));
 
                 var bounds = calibration.document.GetBounds();
                 Assert.Equal(100, bounds.Left, 1);
@@ -116,12 +121,7 @@ namespace Viewer.Tests
                 Assert.Equal(1100, bounds.Bottom, 1);
 
                 // Two points on one vertical line leave the width as it is and stretch the height.
-                ((Button)typeof(CalibrationTools.CalibrationForm).GetField("startButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(calibration)).PerformClick();
-                foreach (var point in new[] { new MilPoint(100, 100), new MilPoint(100, 100), new MilPoint(100, 1100), new MilPoint(100, 2100) })
-                {
-                    Message click = At(window, 0x0203, point.X, point.Y);
-                    calibration.PreFilterMessage(ref click);
-                }
+                Register(window, calibration, new MilPoint(100, 100), new MilPoint(100, 100), new MilPoint(100, 1100), new MilPoint(100, 2100));
 
                 bounds = calibration.document.GetBounds();
                 Assert.Equal(100, bounds.Left, 1);
